@@ -1,12 +1,21 @@
 using System;
 using System.Linq;
 using Galtetro.Model;
-using Galtetro.Model.Basic;
-using Galtetro.Model.SqlNode;
 using Newtonsoft.Json;
-using Galtetro.Model.Gruob;
 
 namespace Galtetro.Model {
+    /// <summary>
+    /// Base of the text filters below: each compares a row's value with the filter's own
+    /// FilterValue.
+    /// </summary>
+    [global::System.Serializable]
+    public abstract class StringFilter : ComparisonFilter<FilterValue> {
+        public StringFilter(int col, FilterValue value) : base(col, value) {
+        }
+        public StringFilter() {
+        }
+    }
+
     [global::System.Serializable]
     public class StringNotBeginwith : StringFilter {
         public StringNotBeginwith(int col, FilterValue value) : base(col, value) {

@@ -1,0 +1,25 @@
+using System;
+using System.Windows.Forms;
+using Galtetro.PlatformResource;
+
+namespace Galtetro.UI.Platform
+{
+    /// <summary>
+    /// The program's start: creates the main window and runs it.
+    /// </summary>
+    public static class Program
+    {
+        public static MainForm MainForm { get; private set; }
+
+        public static PlatformType ClientPlatformType { get; set; }
+
+        [STAThread]
+        public static void Main(string[] args)
+        {
+            Application.EnableVisualStyles();
+            Application.SetCompatibleTextRenderingDefault(false);
+            MainForm = new MainForm();
+            Application.Run(MainForm.View);
+        }
+    }
+}

@@ -1,0 +1,15 @@
+#!/bin/bash
+# Builds everything and runs the tests under Mono (DISPLAY must name an X server, e.g. Xvfb).
+set -e
+cd "$(dirname "$0")"
+dotnet build Galtetro.sln -nologo -v q
+cd tests/Galtetro.Tests/bin/Debug
+runner="${NUGET_PACKAGES:-$HOME/.nuget/packages}/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe"
+set +e
+MONO_IOMAP=all mono "$runner" Galtetro.Tests.dll -noshadow | tee /tmp/galtetro-tests.log
+rc=${PIPESTATUS[0]}
+total=$(grep -oE 'Total: [0-9]+' /tmp/galtetro-tests.log | tail -1 | grep -oE '[0-9]+')
+failed=$(grep -oE 'Failed: [0-9]+' /tmp/galtetro-tests.log | tail -1 | grep -oE '[0-9]+')
+errors=$(grep -oE 'Errors: [0-9]+' /tmp/galtetro-tests.log | tail -1 | grep -oE '[0-9]+')
+echo "$(( ${total:-0} - ${failed:-0} )) passed, $(( ${failed:-0} + ${errors:-0} )) failed"
+exit $rc
