@@ -9,7 +9,7 @@ namespace Galtetro.UI.Platform
     /// </summary>
     public static class Program
     {
-        public static MainForm MainForm { get; private set; }
+        public static MainForm MainForm { get; internal set; }
 
         public static PlatformType ClientPlatformType { get; set; }
 

@@ -1,0 +1,48 @@
+using System.Collections.Generic;
+using C1.Win.C1Ribbon;
+using Galtetro.UI.Platform;
+
+namespace Galtetro.UI.Controls
+{
+    /// <summary>
+    /// A ribbon tab: its groups, shown or hidden by the tab as the main window's view changes.
+    /// </summary>
+    public class AppCommandTab
+    {
+        private bool _visible = true;
+
+        public List<AppCommandGroup> Groups { get; } = new List<AppCommandGroup>();
+
+        public virtual string Text
+        {
+            get { return null; }
+        }
+
+        public RibbonTab RibbonTab { get; private set; }
+
+        public bool Visible
+        {
+            get { return _visible; }
+            set
+            {
+                _visible = value;
+                if (RibbonTab != null)
+                    RibbonTab.Visible = value;
+            }
+        }
+
+        public RibbonTab GenerateRibbonTab()
+        {
+            RibbonTab = new RibbonTab(Text) { Visible = _visible };
+            foreach (var group in Groups)
+                RibbonTab.Groups.Add(group.GenerateRibbonGroup());
+            return RibbonTab;
+        }
+
+        public virtual void OnAppStateChanged(AppState state)
+        {
+            foreach (var group in Groups)
+                group.OnAppStateChanged(state);
+        }
+    }
+}

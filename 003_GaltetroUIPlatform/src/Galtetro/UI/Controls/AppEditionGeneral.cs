@@ -1,0 +1,9 @@
+namespace Galtetro.UI.Controls
+{
+    /// <summary>
+    /// The general edition, the one this program runs as.
+    /// </summary>
+    public class AppEditionGeneral : AppEdition
+    {
+    }
+}
