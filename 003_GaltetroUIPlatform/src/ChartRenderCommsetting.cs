@@ -1,7 +1,5 @@
 using Galtetro.Model;
-using PlatformResource;
 using System.Collections.Generic;
-using CommonControls;
 using System.Drawing;
 
 namespace Galtetro.UI.Platform

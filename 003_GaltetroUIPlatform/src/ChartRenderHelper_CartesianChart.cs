@@ -10,7 +10,6 @@ using LiveChartsCore.SkiaSharpView.Drawing;
 using LiveChartsCore.SkiaSharpView.Painting;
 using SkiaSharp;
 using System.Collections.Concurrent;
-using Shape = LiveChartsCore.SkiaSharpView.Painting.Shapes.Shape;
 using System.Linq;
 using LiveChartsCore.SkiaSharpView.WinForms;
 

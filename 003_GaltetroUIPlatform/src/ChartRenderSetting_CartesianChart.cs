@@ -8,7 +8,6 @@ using LiveChartsCore.SkiaSharpView.Drawing;
 using LiveChartsCore.SkiaSharpView.Painting;
 using SkiaSharp;
 using System.Collections.Concurrent;
-using Shape = LiveChartsCore.SkiaSharpView.Painting.Shapes.Shape;
 using LiveChartsCore.SkiaSharpView.WinForms;
 
 namespace Galtetro.UI.Platform

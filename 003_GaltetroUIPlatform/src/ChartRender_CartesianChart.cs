@@ -290,7 +290,7 @@ namespace Galtetro.UI.Platform
 
                 if (renderSetting.ValueList != null)
                 {
-                    if (renderSetting.LineType == ChartRenderSetting_CartesianChart.SeriesLineType.Polyline || renderSetting.LineType == ChartRenderSetting_CartesianChart.SeriesLineType.SmoothLine)
+                    if (renderSetting.LineType == ChartRenderSetting_CartesianChart.SeriesLineType.StraightLine || renderSetting.LineType == ChartRenderSetting_CartesianChart.SeriesLineType.SmoothLine)
                     {
 
                         for (var i = 0; i < renderSetting.ValueList.Length; i++)
@@ -298,7 +298,7 @@ namespace Galtetro.UI.Platform
                             var seriesData = renderSetting.ValueList[i];
                             var paint = renderSetting.ChartColorSetting.SeriesColor[i % renderSetting.ChartColorSetting.SeriesColor.Length].ToSKColor();
 
-                            if (renderSetting.LineType == ChartRenderSetting_CartesianChart.SeriesLineType.Polyline || renderSetting.LineType == ChartRenderSetting_CartesianChart.SeriesLineType.SmoothLine)
+                            if (renderSetting.LineType == ChartRenderSetting_CartesianChart.SeriesLineType.StraightLine || renderSetting.LineType == ChartRenderSetting_CartesianChart.SeriesLineType.SmoothLine)
                             {
                                 Func<ChartPoint, string> getLabelTextFun = value =>
                                 {

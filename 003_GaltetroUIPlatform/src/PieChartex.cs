@@ -1,8 +1,5 @@
 using System.ComponentModel;
 using Galtetro.Model;
-using Galtetro.UI.Resource;
-using Galtetro.UI.Styles;
-using Galtetro.UI.WinformUtils;
 using LiveChartsCore;
 using LiveChartsCore.SkiaSharpView;
 using LiveChartsCore.SkiaSharpView.Drawing;

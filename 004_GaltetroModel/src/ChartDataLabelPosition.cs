@@ -1,0 +1,13 @@
+namespace Galtetro.Model
+{
+    /// <summary>
+    /// Where the data labels stand relative to their column, bar or slice.
+    /// </summary>
+    public enum ChartDataLabelPosition
+    {
+        None,
+        Inside,
+        InsideCenter,
+        OutsideEnd
+    }
+}
