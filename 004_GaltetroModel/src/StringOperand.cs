@@ -24,7 +24,7 @@ namespace Galtetro.Model
         public override NumberOperand ToNumber()
         {
             double number;
-            if (double.TryParse(Value.Trim(), NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out number))
+            if (double.TryParse(Value.Trim(), NumberStyles.Float, CultureInfo.InvariantCulture, out number))
                 return new NumberOperand(number);
             return null;
         }
