@@ -1,0 +1,50 @@
+// Stands in for ComponentOne's C1.Win.C1Command.C1Command: a command with a text, an image and a
+// state, shown through links in menus and toolbars, which ask its state before showing it.
+using System.ComponentModel;
+using System.Drawing;
+
+namespace C1.Win.C1Command
+{
+    public class C1Command : Component
+    {
+        public string Text { get; set; }
+        public Image Image { get; set; }
+        public bool Visible { get; set; } = true;
+        public bool Enabled { get; set; } = true;
+        public bool Checked { get; set; }
+
+        /// <summary>Each click flips Checked before the Click handlers run.</summary>
+        public bool CheckAutoToggle { get; set; }
+
+        public object UserData { get; set; }
+
+        public event ClickEventHandler Click;
+        public event CommandStateQueryEventHandler CommandStateQuery;
+
+        /// <summary>
+        /// Asks the CommandStateQuery handlers for the state; they start from the current state
+        /// and what they leave is kept.
+        /// </summary>
+        internal void QueryState()
+        {
+            var handler = CommandStateQuery;
+            if (handler == null)
+                return;
+            var e = new CommandStateQueryEventArgs(Visible, Enabled, Checked);
+            handler(this, e);
+            Visible = e.Visible;
+            Enabled = e.Enabled;
+            Checked = e.Checked;
+        }
+
+        /// <summary>Runs the command as a click on one of its links does.</summary>
+        internal void Invoke()
+        {
+            if (!Enabled)
+                return;
+            if (CheckAutoToggle)
+                Checked = !Checked;
+            Click?.Invoke(this, new ClickEventArgs());
+        }
+    }
+}
