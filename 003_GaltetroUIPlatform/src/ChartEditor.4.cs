@@ -6,7 +6,6 @@ using Galtetro.UI.Controls;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.Windows.Forms;
-using TXTextControl;
 
 using LiveChartsCore.Kernel;
 

@@ -3,7 +3,6 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Windows.Forms;
-using TXTextControl;
 using Galtetro.Data.Model;
 using System.Net.Http;
 using LiveChartsCore;

@@ -1,8 +1,6 @@
 using C1.Win.C1Command;
 using C1.Win.C1FlexGrid;
 using C1.Win.C1FlexGrid.Util;
-using CefSharp;
-using CefSharp.WinForms;
 using Galtetro.DTO;
 using Galtetro.Model;
 using Galtetro.UI.Controls;

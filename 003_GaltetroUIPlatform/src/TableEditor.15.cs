@@ -5,7 +5,6 @@
   using System.Windows.Forms;
   using JalrorioWatch;
   using JalrorioWatch.Log;
-  using CefSharp;
   using C1.C1Excel;
   using ExcelFormulaImporter;
   using JalrorioWatch.Grid;

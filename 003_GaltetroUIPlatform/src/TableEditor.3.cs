@@ -4,7 +4,6 @@ using System.Linq;
 using System.Windows.Forms;
 using Galtetro.Model;
 using Galtetro.UI.Controls;
-using TXTextControl.DocumentServer;
 using C1.Win.C1FlexGrid;
 using Galtetro.UI.Platform.Properties;
 using CC = C1.Win.C1Command;

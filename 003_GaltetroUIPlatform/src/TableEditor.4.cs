@@ -12,8 +12,6 @@ using C1.Win.C1Input;
 using Galtetro.UI.Controls;
 using C1.Win.C1Editor;
 using Galtetro.UI.Platform.Dialogs;
-using TXTextControl.DocumentServer;
-using TXTextControl;
 using System.Web;
 using Galtetro.UI.Platform.CellGroup;
 using System.Dynamic;

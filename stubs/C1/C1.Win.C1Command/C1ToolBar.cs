@@ -119,8 +119,14 @@ namespace C1.Win.C1Command
         {
             base.OnLayout(levent);
             Size size = LayoutLinks();
-            if (AutoSize && Dock == DockStyle.None)
-                Size = size;
+            if (!AutoSize || Dock == DockStyle.Fill)
+                return;
+            // A docked toolbar keeps the length its dock gives it.
+            if (Dock == DockStyle.Top || Dock == DockStyle.Bottom)
+                size.Width = Width;
+            else if (Dock == DockStyle.Left || Dock == DockStyle.Right)
+                size.Height = Height;
+            Size = size;
         }
 
         protected override void OnPaint(PaintEventArgs e)
