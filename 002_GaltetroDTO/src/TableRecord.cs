@@ -1,0 +1,22 @@
+namespace Galtetro.DTO
+{
+    /// <summary>
+    /// The stored form of a table's own settings: one row of the `Table` table that TableDAL reads
+    /// and writes; title, foot, sort rule, page setup and border style are kept as text.
+    /// </summary>
+    public class TableRecord
+    {
+        public Id64 Id { get; set; }
+        public int FrozenCols { get; set; }
+        public long DefaultStyleId { get; set; }
+        public string BorderStyle { get; set; }
+        public string Title { get; set; }
+        public string Foot { get; set; }
+        public string SortRule { get; set; }
+        public string PageSetup { get; set; }
+        public string FilterInfo { get; set; }
+        public bool RowOwnerLoad { get; set; }
+        public bool RowOwnerExclusive { get; set; }
+        public bool IsLocked { get; set; }
+    }
+}

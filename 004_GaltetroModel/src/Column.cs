@@ -1,0 +1,152 @@
+using System.Drawing;
+using System.Linq;
+using Galtetro.DTO;
+
+namespace Galtetro.Model
+{
+    /// <summary>
+    /// A column of a table: caption, column formula (text), style, caption style, width,
+    /// visibility, lock and permissions. The column's style is the middle step of its cells'
+    /// style cascade.
+    /// </summary>
+    public class Column
+    {
+        public const int DefaultWidth = 100;
+
+        internal Column(Table table, Id64 id)
+        {
+            Table = table;
+            Id = id;
+            Permissions = new ObjectPermissions(() => Table.Project, () => Table.TreeNode?.Permissions);
+        }
+
+        public Id64 Id { get; internal set; }
+
+        public Table Table { get; internal set; }
+
+        public int Index { get; internal set; }
+
+        public string Caption
+        {
+            get { return _caption; }
+            set { UpdateCaption(value); }
+        }
+        private string _caption = string.Empty;
+
+        public string CaptionDisplay
+        {
+            get { return string.IsNullOrEmpty(Caption) ? GetLetter(Index) : Caption; }
+        }
+
+        public string CaptionFormula { get; internal set; }
+
+        /// <summary>
+        /// The formula every cell of the column takes, as text.
+        /// </summary>
+        public string Formula { get; internal set; }
+
+        public bool HasFormula
+        {
+            get { return !string.IsNullOrEmpty(Formula); }
+        }
+
+        public CellStyle Style { get; internal set; }
+
+        public CellStyle CaptionStyle { get; internal set; }
+
+        public bool Visible { get; internal set; } = true;
+
+        public int Width
+        {
+            get { return _width; }
+            set { UpdateWidth(value); }
+        }
+        private int _width = DefaultWidth;
+
+        public bool IsLocked { get; set; }
+
+        public ObjectPermissions Permissions { get; }
+
+        /// <summary>
+        /// The name formulas use for the column: its caption, with the column number when another
+        /// column has the same caption, or the column letter when it has none.
+        /// </summary>
+        public string GetUniqueFormulaName()
+        {
+            if (string.IsNullOrEmpty(Caption))
+                return GetLetter(Index);
+            return Table.Columns.Count(c => c.Caption == Caption) > 1 ? Caption + "#" + (Index + 1) : Caption;
+        }
+
+        public Font GetCaptionFont()
+        {
+            var family = CaptionStyle?.FontFamily ?? Table.DefaultStyle?.FontFamily ?? "宋体";
+            var size = CaptionStyle?.FontSize ?? Table.DefaultStyle?.FontSize ?? 10.5f;
+            var style = (CaptionStyle?.Bold ?? true) ? FontStyle.Bold : FontStyle.Regular;
+            return new Font(family, size, style);
+        }
+
+        public void UpdateCaption(string caption)
+        {
+            _caption = caption ?? string.Empty;
+            Table.TagStructureDirty();
+        }
+
+        public void UpdateCaptionFormula(string formula)
+        {
+            CaptionFormula = formula;
+            Table.TagStructureDirty();
+        }
+
+        public void UpdateFormula(string formula)
+        {
+            Formula = formula;
+            Table.TagStructureDirty();
+        }
+
+        public void UpdateStyle(CellStyle style)
+        {
+            Style = Table.CellStyles.Contains(style) ? style : Table.CellStyles.MutateAndGet(style, null);
+            Table.TagStructureDirty();
+        }
+
+        public void UpdateCaptionStyle(CellStyle style)
+        {
+            CaptionStyle = Table.CellStyles.Contains(style) ? style : Table.CellStyles.MutateAndGet(style, null);
+            Table.TagStructureDirty();
+        }
+
+        public void UpdateVisible(bool visible)
+        {
+            Visible = visible;
+            Table.TagStructureDirty();
+        }
+
+        public void UpdateWidth(int width)
+        {
+            _width = width;
+            Table.TagStructureDirty();
+        }
+
+        public void SortAscending()
+        {
+            Table.Rows.SortBy(new[] { new TableSortRule.ColumnSortSetting { ColumnId = Id, OrderType = TableSortRule.SortOrder.ASC } });
+        }
+
+        public void SortDescending()
+        {
+            Table.Rows.SortBy(new[] { new TableSortRule.ColumnSortSetting { ColumnId = Id, OrderType = TableSortRule.SortOrder.DESC } });
+        }
+
+        /// <summary>
+        /// A, B, …, Z, AA, AB, … for 0, 1, ….
+        /// </summary>
+        public static string GetLetter(int index)
+        {
+            var s = string.Empty;
+            for (int i = index + 1; i > 0; i = (i - 1) / 26)
+                s = (char)('A' + (i - 1) % 26) + s;
+            return s;
+        }
+    }
+}

@@ -1,0 +1,55 @@
+using System.Collections.Generic;
+
+namespace Galtetro.Model
+{
+    /// <summary>
+    /// A table's undo and redo history: a command run through ExecuteCommand can be undone, an
+    /// undone one redone; a new command clears what could be redone.
+    /// </summary>
+    public class CommandsManager
+    {
+        private readonly Stack<TableCommand> _undo = new Stack<TableCommand>();
+        private readonly Stack<TableCommand> _redo = new Stack<TableCommand>();
+
+        public bool CanUndo
+        {
+            get { return _undo.Count > 0; }
+        }
+
+        public bool CanRedo
+        {
+            get { return _redo.Count > 0; }
+        }
+
+        public void ExecuteCommand(TableCommand command)
+        {
+            command.Execute();
+            _undo.Push(command);
+            _redo.Clear();
+        }
+
+        public void Undo()
+        {
+            if (_undo.Count == 0)
+                return;
+            var command = _undo.Pop();
+            command.Undo();
+            _redo.Push(command);
+        }
+
+        public void Redo()
+        {
+            if (_redo.Count == 0)
+                return;
+            var command = _redo.Pop();
+            command.Execute();
+            _undo.Push(command);
+        }
+
+        public void Clear()
+        {
+            _undo.Clear();
+            _redo.Clear();
+        }
+    }
+}

@@ -1,0 +1,513 @@
+using System;
+using System.Collections.Generic;
+using System.Data.Common;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using Galtetro.DTO;
+using Newtonsoft.Json;
+
+namespace Galtetro.Model
+{
+    /// <summary>
+    /// The model of one sheet: rows and columns of cells, merges, interned styles, title, foot,
+    /// sort rule, page setup, attachments and the undo history. A table lives in a SQLite file of
+    /// its own in its project's folder (TableDAL); LoadAndReturn reads it, Save writes the parts
+    /// the dirty flags mark.
+    /// </summary>
+    public class Table
+    {
+        private readonly List<CellMerge> _merges = new List<CellMerge>();
+
+        public Table(Project project, TreeTableNode treeNode, Id64 id)
+        {
+            Project = project;
+            TreeNode = treeNode;
+            Id = id;
+            CellStyles = new CellStyleCollection(this);
+            Rows = new RowCollection(this);
+            Columns = new ColumnCollection(this);
+            Title = new TableTitle();
+            Foot = new TableFoot(this);
+            SortRule = new TableSortRule(this);
+            PageSetup = new TablePageSetup();
+            CellPropManager = new CellPropManager(this);
+            CommandsManager = new CommandsManager();
+        }
+
+        public Id64 Id { get; }
+
+        public Project Project { get; }
+
+        public TreeTableNode TreeNode { get; }
+
+        public RowCollection Rows { get; }
+
+        public ColumnCollection Columns { get; }
+
+        public Cell this[int row, int col]
+        {
+            get { return Rows[row].Cells[col]; }
+        }
+
+        public IEnumerable<Cell> Cells
+        {
+            get { return Rows.SelectMany(r => r.Cells); }
+        }
+
+        public CellStyleCollection CellStyles { get; }
+
+        public CellStyle DefaultStyle { get; private set; }
+
+        public TableBorderStyle BorderStyle { get; private set; } = new TableBorderStyle();
+
+        public int FrozenCols { get; private set; }
+
+        public TableTitle Title { get; }
+
+        public TableFoot Foot { get; }
+
+        public TableSortRule SortRule { get; }
+
+        public TablePageSetup PageSetup { get; }
+
+        /// <summary>
+        /// The saved column filters, as text; the grid's filter manager reads and writes it.
+        /// </summary>
+        public string FilterInfo
+        {
+            get { return _filterInfo; }
+            set { _filterInfo = value; TagSettingsDirty(); }
+        }
+        private string _filterInfo;
+
+        public CellPropManager CellPropManager { get; }
+
+        public CommandsManager CommandsManager { get; }
+
+        public bool IsLocked { get; set; }
+
+        public bool RowOwnerLoad { get; set; }
+
+        public bool RowOwnerExclusive { get; set; }
+
+        public IEnumerable<CellMerge> MergedCells
+        {
+            get { return _merges; }
+        }
+
+        public TableDirty Dirty { get; private set; } = TableDirty.All;
+
+        /// <summary>
+        /// The table's file: the table id in its project's folder.
+        /// </summary>
+        public string FileName
+        {
+            get { return Path.Combine(Project.Folder, Id + ".db"); }
+        }
+
+        /// <summary>
+        /// Whether the table's file is on this machine.
+        /// </summary>
+        public bool LocalExists
+        {
+            get { return File.Exists(FileName); }
+        }
+
+        /// <summary>
+        /// Whether the last load found the file unreadable or without the table's record.
+        /// </summary>
+        public bool IsCorrupted { get; private set; }
+
+        public bool IsLoaded { get; internal set; }
+
+        public string GetCanonicalName()
+        {
+            return TreeNode == null ? Id.ToString() : (TreeNode.Number + " " + TreeNode.Name).Trim();
+        }
+
+        public bool HasSchemaPermission()
+        {
+            return TreeNode == null || TreeNode.HasSchemaPermission();
+        }
+
+        /// <summary>
+        /// Whether the current user manages the project: its creator, or a member whose role is
+        /// manager, project owner or Written.
+        /// </summary>
+        public bool IsManager()
+        {
+            if (Project.Creator != null && Project.Creator.Id == User.Current.Id)
+                return true;
+            var member = Project.Users.Where(kv => kv.Key.Id == User.Current.Id).ToList();
+            return member.Count > 0 && member[0].Value != UserRole.Assistant && member[0].Value != UserRole.Reviewer;
+        }
+
+        public bool ContainsRow(Row row)
+        {
+            return row != null && row.Table == this && row.Index < Rows.Count && Rows[row.Index] == row;
+        }
+
+        public Cell GetCellById(Id64 id)
+        {
+            return Cells.FirstOrDefault(c => c.Id == id);
+        }
+
+        public IEnumerable<Cell> EnumerateCellRange(int top, int left, int bottom, int right)
+        {
+            for (int r = top; r <= bottom; r++)
+                for (int c = left; c <= right; c++)
+                    yield return this[r, c];
+        }
+
+        public void UpdateDefaultStyle(CellStyle style)
+        {
+            DefaultStyle = CellStyles.Contains(style) ? style : CellStyles.MutateAndGet(style, null);
+            TagSettingsDirty();
+        }
+
+        public void UpdateBorderStyle(TableBorderStyle style)
+        {
+            BorderStyle = style;
+            TagSettingsDirty();
+        }
+
+        public void UpdateFrozenCols(int count)
+        {
+            FrozenCols = count;
+            TagSettingsDirty();
+        }
+
+        #region Merges
+
+        /// <summary>
+        /// The merge that covers the cell, or null.
+        /// </summary>
+        public CellMerge GetMerge(int row, int col)
+        {
+            return _merges.FirstOrDefault(m => m.Contains(row, col));
+        }
+
+        /// <summary>
+        /// Whether two ranges overlap.
+        /// </summary>
+        public bool AreMergesConflict(int top1, int left1, int bottom1, int right1, int top2, int left2, int bottom2, int right2)
+        {
+            return top1 <= bottom2 && bottom1 >= top2 && left1 <= right2 && right1 >= left2;
+        }
+
+        /// <summary>
+        /// Whether merging the range would drop a value: a cell other than the top-left one holds
+        /// something.
+        /// </summary>
+        public bool WillMergeEraseValue(int top, int left, int bottom, int right)
+        {
+            return EnumerateCellRange(top, left, bottom, right).Skip(1)
+                .Any(c => !string.IsNullOrEmpty(Cell.GetDisplayValueImpl(c.Value, null, false)));
+        }
+
+        /// <summary>
+        /// Merges the range: merges inside it are absorbed, the values of the cells other than
+        /// the top-left one are cleared. A range that partly overlaps another merge is refused.
+        /// </summary>
+        public void MergeCells(int top, int left, int bottom, int right)
+        {
+            if (top == bottom && left == right)
+                return;
+            if (_merges.Any(m => m.Intersects(top, left, bottom, right) && !(m.Top >= top && m.Bottom <= bottom && m.Left >= left && m.Right <= right)))
+                throw new TableModelException("合并区域与已有的合并单元格部分重叠");
+            _merges.RemoveAll(m => m.Intersects(top, left, bottom, right));
+            foreach (var cell in EnumerateCellRange(top, left, bottom, right).Skip(1))
+                cell.Value = null;
+            _merges.Add(new CellMerge(this[top, left], this[bottom, right]));
+            TagStructureDirty();
+            TagValuesDirty();
+        }
+
+        public void UnmergeCells(int row, int col)
+        {
+            RemoveMerges(m => m.Contains(row, col));
+        }
+
+        internal void RemoveMerges(Predicate<CellMerge> match)
+        {
+            if (_merges.RemoveAll(match) > 0)
+                TagStructureDirty();
+        }
+
+        /// <summary>
+        /// Before rows (or columns) from position go: a merge loses the removed ones and keeps
+        /// the rest; one left with a single cell or none is dropped.
+        /// </summary>
+        internal void AdjustMergesForRemove(bool rows, int position, int count)
+        {
+            int last = position + count - 1;
+            foreach (var m in _merges.ToList())
+            {
+                int low = rows ? m.Top : m.Left, high = rows ? m.Bottom : m.Right;
+                if (high < position || low > last)
+                    continue;
+                int newLow = low < position ? low : last + 1;
+                int newHigh = high > last ? high : position - 1;
+                if (newLow <= newHigh)
+                {
+                    var topLeft = rows ? this[newLow, m.Left] : this[m.Top, newLow];
+                    var bottomRight = rows ? this[newHigh, m.Right] : this[m.Bottom, newHigh];
+                    m.TopLeft = topLeft;
+                    m.BottomRight = bottomRight;
+                }
+                if (newLow > newHigh || (m.Top == m.Bottom && m.Left == m.Right))
+                    _merges.Remove(m);
+            }
+        }
+
+        /// <summary>
+        /// Before rows (or columns) move: merges the move would tear apart (partly inside the
+        /// moved block, or with the destination inside them) are undone.
+        /// </summary>
+        internal void DropMergesBrokenByMove(bool rows, int position, int count, int destination)
+        {
+            int last = position + count - 1;
+            _merges.RemoveAll(m =>
+            {
+                int low = rows ? m.Top : m.Left, high = rows ? m.Bottom : m.Right;
+                bool inside = low >= position && high <= last;
+                bool outside = high < position || low > last;
+                return (!inside && !outside) || (outside && low < destination && destination <= high);
+            });
+        }
+
+        #endregion
+
+        internal void Renumber()
+        {
+            for (int i = 0; i < Rows.Count; i++)
+                Rows[i].Index = i;
+            for (int i = 0; i < Columns.Count; i++)
+                Columns[i].Index = i;
+        }
+
+        #region Dirty flags
+
+        public void TagFootDirty() { Dirty |= TableDirty.Foot; }
+        public void TagTitleDirty() { Dirty |= TableDirty.Title; }
+        public void TagSortRuleDirty() { Dirty |= TableDirty.SortRule; }
+        public void TagPageSetupDirty() { Dirty |= TableDirty.PageSetup; }
+        internal void TagSettingsDirty() { Dirty |= TableDirty.Settings; }
+        internal void TagStructureDirty() { Dirty |= TableDirty.Structure; }
+        internal void TagValuesDirty() { Dirty |= TableDirty.Values; }
+        internal void TagAttachmentsDirty() { Dirty |= TableDirty.Attachments; }
+
+        #endregion
+
+        #region Storage
+
+        /// <summary>
+        /// Reads the table from its file, once (again with reload). A missing file leaves the
+        /// table empty and unloaded (LocalExists false); an unreadable one sets IsCorrupted.
+        /// </summary>
+        public Table LoadAndReturn(bool reload = false)
+        {
+            if (IsLoaded && !reload)
+                return this;
+            IsCorrupted = false;
+            if (!LocalExists)
+                return this;
+            try
+            {
+                var dal = new TableDAL(FileName);
+                var record = dal.GetTable();
+                if (record == null)
+                {
+                    IsCorrupted = true;
+                    return this;
+                }
+                Load(dal, record);
+                IsLoaded = true;
+                Dirty = TableDirty.None;
+            }
+            catch (Exception ex) when (ex is DbException || ex is JsonException || ex is FormatException || ex is InvalidOperationException || ex is ArgumentException || ex is KeyNotFoundException)
+            {
+                IsCorrupted = true;
+            }
+            return this;
+        }
+
+        private void Load(TableDAL dal, TableRecord record)
+        {
+            CellStyles.Clear();
+            foreach (var s in dal.GetStyles())
+            {
+                var style = CellStyle.Deserialize(s.Setting);
+                style.Id = s.Id;
+                CellStyles.Load(style);
+            }
+            DefaultStyle = CellStyles.GetById(record.DefaultStyleId);
+            BorderStyle = JsonConvert.DeserializeObject<TableBorderStyle>(record.BorderStyle ?? "{}");
+            FrozenCols = record.FrozenCols;
+            Title.Deserialize(record.Title);
+            Foot.Deserialize(record.Foot);
+            SortRule.Deserialize(record.SortRule);
+            PageSetup.Deserialize(record.PageSetup);
+            _filterInfo = record.FilterInfo;
+            RowOwnerLoad = record.RowOwnerLoad;
+            RowOwnerExclusive = record.RowOwnerExclusive;
+            IsLocked = record.IsLocked;
+
+            Columns.Items.Clear();
+            foreach (var c in dal.GetColumns())
+            {
+                var column = new Column(this, c.Id) { IsLocked = c.IsLocked };
+                column.Caption = c.Caption;
+                column.Formula = c.Formula;
+                column.Width = c.Width;
+                column.Visible = c.Visible;
+                column.Style = CellStyles.GetById(c.StyleId);
+                column.CaptionStyle = CellStyles.GetById(c.CaptionStyleId);
+                column.Permissions.Deserialize(c.Permissions);
+                Columns.Items.Add(column);
+            }
+            Rows.Items.Clear();
+            var rowsById = new Dictionary<Id64, Row>();
+            foreach (var r in dal.GetRows())
+            {
+                var row = new Row(this, r.Id) { Role = (RowRole)r.Role, Height = r.Height, Creator = r.Creator, IsLocked = r.IsLocked };
+                row.Permissions.Deserialize(r.Permissions);
+                foreach (var column in Columns)
+                    row.Cells.Add(new Cell(row, column, IdGenerator.Next()));
+                Rows.Items.Add(row);
+                rowsById[r.Id] = row;
+            }
+            Renumber();
+            var columnIndexById = Columns.ToDictionary(c => c.Id, c => c.Index);
+            var cellsById = new Dictionary<Id64, Cell>();
+            foreach (var c in dal.GetCells())
+            {
+                var cell = rowsById[c.RowId].Cells[columnIndexById[c.ColumnId]];
+                cell.Id = c.Id;
+                cell.Value = ParseValue(c.Value, c.ValueType);
+                cell.Formula = c.Formula;
+                cell.Style = CellStyles.GetById(c.StyleId);
+                cell.IsExistManualInputValue = c.IsExistManualInputValue;
+                cellsById[c.Id] = cell;
+            }
+            _merges.Clear();
+            foreach (var m in dal.GetMerges())
+            {
+                var topLeft = rowsById[m.TopRowId].Cells[columnIndexById[m.LeftColumnId]];
+                var bottomRight = rowsById[m.BottomRowId].Cells[columnIndexById[m.RightColumnId]];
+                _merges.Add(new CellMerge(topLeft, bottomRight));
+            }
+            CellPropManager.DicCellAttachments.Clear();
+            foreach (var a in dal.GetAttachments())
+            {
+                CellAttachments attachments;
+                var cell = cellsById[a.CellId];
+                if (!CellPropManager.DicCellAttachments.TryGetValue(cell, out attachments))
+                    CellPropManager.DicCellAttachments[cell] = attachments = new CellAttachments();
+                attachments.Attachments.Add(new CellAttachment { FileId = Guid.Parse(a.FileId), Name = a.Name });
+            }
+            CommandsManager.Clear();
+        }
+
+        /// <summary>
+        /// Writes the parts the dirty flags mark to the table's file, then clears the flags.
+        /// Structure changes rewrite the cells too, since cells belong to rows and columns.
+        /// </summary>
+        public void Save()
+        {
+            if (Dirty == TableDirty.None)
+                return;
+            Directory.CreateDirectory(Project.Folder);
+            var dal = new TableDAL(FileName);
+            if ((Dirty & (TableDirty.Settings | TableDirty.Title | TableDirty.Foot | TableDirty.SortRule | TableDirty.PageSetup)) != 0)
+            {
+                dal.SaveTable(new TableRecord
+                {
+                    Id = Id,
+                    FrozenCols = FrozenCols,
+                    DefaultStyleId = DefaultStyle?.Id ?? 0,
+                    BorderStyle = JsonConvert.SerializeObject(BorderStyle),
+                    Title = Title.Serialize(),
+                    Foot = Foot.Serialize(),
+                    SortRule = SortRule.Serialize(),
+                    PageSetup = PageSetup.Serialize(),
+                    FilterInfo = FilterInfo,
+                    RowOwnerLoad = RowOwnerLoad,
+                    RowOwnerExclusive = RowOwnerExclusive,
+                    IsLocked = IsLocked
+                });
+            }
+            if ((Dirty & TableDirty.Structure) != 0)
+            {
+                dal.SaveStyles(CellStyles.Select(s => new CellStyleRecord { Id = s.Id, Setting = s.Serialize() }));
+                dal.SaveColumns(Columns.Select(c => new TableColumnRecord
+                {
+                    Id = c.Id, Idx = c.Index, Caption = c.Caption, Formula = c.Formula, Width = c.Width, Visible = c.Visible,
+                    IsLocked = c.IsLocked, StyleId = c.Style?.Id ?? 0, CaptionStyleId = c.CaptionStyle?.Id ?? 0, Permissions = c.Permissions.Serialize()
+                }));
+                dal.SaveRows(Rows.Select(r => new TableRowRecord
+                {
+                    Id = r.Id, Idx = r.Index, Role = (int)r.Role, Height = r.Height, Creator = r.Creator, IsLocked = r.IsLocked, Permissions = r.Permissions.Serialize()
+                }));
+                dal.SaveMerges(_merges.Select(m => new CellMergeRecord
+                {
+                    TopRowId = m.TopLeft.Row.Id, LeftColumnId = m.TopLeft.Column.Id, BottomRowId = m.BottomRight.Row.Id, RightColumnId = m.BottomRight.Column.Id
+                }));
+            }
+            if ((Dirty & (TableDirty.Structure | TableDirty.Values)) != 0)
+            {
+                dal.SaveCells(Cells.Select(c =>
+                {
+                    string type;
+                    var text = FormatValue(c.Value, out type);
+                    return new TableCellRecord
+                    {
+                        Id = c.Id, RowId = c.Row.Id, ColumnId = c.Column.Id, Value = text, ValueType = type, Formula = c.Formula,
+                        StyleId = c.Style?.Id ?? 0, IsExistManualInputValue = c.IsExistManualInputValue
+                    };
+                }));
+            }
+            if ((Dirty & (TableDirty.Structure | TableDirty.Attachments)) != 0)
+            {
+                dal.SaveAttachments(CellPropManager.DicCellAttachments.SelectMany(kv => kv.Value.Attachments.Select((a, i) =>
+                    new CellAttachmentRecord { CellId = kv.Key.Id, Idx = i, FileId = a.FileId.ToString(), Name = a.Name })));
+            }
+            Dirty = TableDirty.None;
+        }
+
+        /// <summary>
+        /// A value as invariant text and a type tag: s text, n number, b check, d date, ym
+        /// year-month, t time.
+        /// </summary>
+        private static string FormatValue(object value, out string type)
+        {
+            type = "s";
+            if (value == null)
+                return null;
+            if (value is double) { type = "n"; return ((double)value).ToString("R", CultureInfo.InvariantCulture); }
+            if (value is bool) { type = "b"; return (bool)value ? "1" : "0"; }
+            if (value is DateTime) { type = "d"; return ((DateTime)value).ToString("o", CultureInfo.InvariantCulture); }
+            if (value is DateYearMonth) { type = "ym"; return ((DateYearMonth)value).Date.ToString("yyyy-MM", CultureInfo.InvariantCulture); }
+            if (value is TimeSpan) { type = "t"; return ((TimeSpan)value).ToString("c", CultureInfo.InvariantCulture); }
+            return Convert.ToString(value, CultureInfo.InvariantCulture);
+        }
+
+        private static object ParseValue(string text, string type)
+        {
+            if (text == null)
+                return null;
+            switch (type)
+            {
+                case "n": return double.Parse(text, CultureInfo.InvariantCulture);
+                case "b": return text == "1";
+                case "d": return DateTime.Parse(text, CultureInfo.InvariantCulture, DateTimeStyles.RoundtripKind);
+                case "ym": return new DateYearMonth(DateTime.ParseExact(text, "yyyy-MM", CultureInfo.InvariantCulture));
+                case "t": return TimeSpan.ParseExact(text, "c", CultureInfo.InvariantCulture);
+                default: return text;
+            }
+        }
+
+        #endregion
+    }
+}
