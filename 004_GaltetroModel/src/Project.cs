@@ -149,7 +149,7 @@ namespace Galtetro.Model
                         else
                         {
                             var tableNode = new TreeTableNode(this, n.Id) { Number = n.Number };
-                            tableNode.Table = new Table(this, tableNode, n.Id);
+                            tableNode.Table = new Table(this, tableNode, n.Id) { Dirty = TableDirty.None };
                             node = tableNode;
                         }
                         node.Name = n.Name;

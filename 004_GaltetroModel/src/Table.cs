@@ -96,7 +96,10 @@ namespace Galtetro.Model
             get { return _merges; }
         }
 
-        public TableDirty Dirty { get; private set; } = TableDirty.All;
+        /// <summary>
+        /// A new table has every part dirty; a table read from its file (or about to be) none.
+        /// </summary>
+        public TableDirty Dirty { get; internal set; } = TableDirty.All;
 
         /// <summary>
         /// The table's file: the table id in its project's folder.

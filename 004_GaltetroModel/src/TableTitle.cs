@@ -21,7 +21,7 @@ namespace Galtetro.Model
         [JsonIgnore]
         public List<Id64> NavTreeCellIdList { get; set; } = new List<Id64>();
 
-        [JsonProperty("NavTree")]
+        [JsonProperty("NavTree", ObjectCreationHandling = ObjectCreationHandling.Replace)]
         private List<long> NavTreeIds
         {
             get { return NavTreeCellIdList.Select(id => id.Value).ToList(); }
