@@ -141,7 +141,7 @@ namespace Galtetro.Model
         /// <summary>
         /// A, B, …, Z, AA, AB, … for 0, 1, ….
         /// </summary>
-        public static string GetLetter(int index)
+        internal static string GetLetter(int index)
         {
             var s = string.Empty;
             for (int i = index + 1; i > 0; i = (i - 1) / 26)

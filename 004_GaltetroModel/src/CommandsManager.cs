@@ -11,16 +11,6 @@ namespace Galtetro.Model
         private readonly Stack<TableCommand> _undo = new Stack<TableCommand>();
         private readonly Stack<TableCommand> _redo = new Stack<TableCommand>();
 
-        public bool CanUndo
-        {
-            get { return _undo.Count > 0; }
-        }
-
-        public bool CanRedo
-        {
-            get { return _redo.Count > 0; }
-        }
-
         public void ExecuteCommand(TableCommand command)
         {
             command.Execute();
@@ -46,7 +36,7 @@ namespace Galtetro.Model
             _undo.Push(command);
         }
 
-        public void Clear()
+        internal void Clear()
         {
             _undo.Clear();
             _redo.Clear();

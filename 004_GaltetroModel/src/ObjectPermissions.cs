@@ -35,7 +35,7 @@ namespace Galtetro.Model
             get { return CanWrite(); }
         }
 
-        public static PermissionKind DefaultFor(UserRole role)
+        private static PermissionKind DefaultFor(UserRole role)
         {
             switch (role)
             {
@@ -53,7 +53,7 @@ namespace Galtetro.Model
         /// <summary>
         /// The grant of a role on this object, through the parents and the defaults.
         /// </summary>
-        public PermissionKind GetForRole(UserRole role)
+        private PermissionKind GetForRole(UserRole role)
         {
             PermissionKind kind;
             if (ByRole.TryGetValue(role, out kind))
@@ -65,7 +65,7 @@ namespace Galtetro.Model
         /// <summary>
         /// The grant of a user in the object's project.
         /// </summary>
-        public PermissionKind GetForUser(User user)
+        private PermissionKind GetForUser(User user)
         {
             var project = _project?.Invoke();
             if (project == null || user == null)

@@ -184,14 +184,6 @@ namespace Galtetro.Model
         #region Merges
 
         /// <summary>
-        /// The merge that covers the cell, or null.
-        /// </summary>
-        public CellMerge GetMerge(int row, int col)
-        {
-            return _merges.FirstOrDefault(m => m.Contains(row, col));
-        }
-
-        /// <summary>
         /// Whether two ranges overlap.
         /// </summary>
         public bool AreMergesConflict(int top1, int left1, int bottom1, int right1, int top2, int left2, int bottom2, int right2)

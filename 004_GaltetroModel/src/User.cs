@@ -9,7 +9,7 @@ namespace Galtetro.Model
     /// </summary>
     public class User
     {
-        public static readonly User LocalUser = new User { Id = new Id64(1), UserName = "local", Name = "本地用户", Role = UserRole.ProjectOwner };
+        private static readonly User LocalUser = new User { Id = new Id64(1), UserName = "local", Name = "本地用户", Role = UserRole.ProjectOwner };
 
         private static User _current = LocalUser;
 

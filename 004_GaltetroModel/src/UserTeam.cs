@@ -6,9 +6,7 @@ namespace Galtetro.Model
     /// </summary>
     public class UserTeam
     {
-        public static UserTeam Current { get; set; } = new UserTeam { Name = "本地", Level = 0 };
-
-        public string Name { get; set; }
+        public static UserTeam Current { get; set; } = new UserTeam { Level = 0 };
 
         /// <summary>
         /// The team's service level; level 1 and above offer ticket reports.
