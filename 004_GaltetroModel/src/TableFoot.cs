@@ -153,8 +153,8 @@ namespace Galtetro.Model
         }
 
         /// <summary>
-        /// Gives count columns from col the display width newWidth, taking the difference from
-        /// the columns after them. Returns whether any width changed.
+        /// Gives count columns from col the width newWidth, as their share and as their display
+        /// width; the other columns keep theirs. Returns whether any width changed.
         /// </summary>
         public bool ResizeColumn(int col, int count, int newWidth, int panelWidth, int firstColumnWidth)
         {
