@@ -101,7 +101,7 @@ namespace Galtetro.UI.Platform
         /// </summary>
         public void SwitchTeam()
         {
-            MessageBox.Show(View, "当前组织：" + UserTeam.Current.Name + "\r\n没有可切换的其他组织。", "切换组织");
+            MessageBox.Show(View, "没有可切换的其他组织。", "切换组织");
         }
     }
 }
