@@ -1,18 +1,27 @@
+using System.Collections.Generic;
 using System.Drawing;
 using System.Threading.Tasks;
 using System.Windows.Forms;
 using C1.Win.C1Ribbon;
+using C1.Win.C1SplitContainer;
+using Galtetro.DTO;
 using Galtetro.Model;
 using Galtetro.UI.Controls;
+using Galtetro.UI.HierarchyTree;
 
 namespace Galtetro.UI.Platform
 {
     /// <summary>
-    /// The main window's controller: owns the window (View), the ribbon of the current edition
-    /// and the view state that the ribbon follows.
+    /// The main window's controller: owns the window (View), the ribbon of the current edition,
+    /// the view state that the ribbon follows, the project tree and the opened project.
     /// </summary>
     public class MainForm
     {
+        private readonly List<TreeNodeBase> _history = new List<TreeNodeBase>();
+        private int _historyIndex = -1;
+        private int _navPanelVisibleSuspended;
+        private bool _navPanelVisibleAfterResume;
+
         public MainForm()
         {
             View = new C1RibbonForm
@@ -22,8 +31,178 @@ namespace Galtetro.UI.Platform
                 StartPosition = FormStartPosition.CenterScreen
             };
             CurrentEdition = new AppEditionGeneral();
+            MainPanel = new Panel { Dock = DockStyle.Fill };
+            NavigationPanel = new Panel { Dock = DockStyle.Left, Width = 220, Visible = false };
+            ProjectHierarchy = new ProjectHierarchy { Dock = DockStyle.Fill };
+            ProjectHierarchy.NodeOpening += (s, node) => OpenNode(node);
+            ProjectHierarchyTreePandel = new Panel { Dock = DockStyle.Left, Width = 260 };
+            ProjectHierarchyTreePandel.Controls.Add(ProjectHierarchy);
+            View.Controls.Add(MainPanel);
+            View.Controls.Add(NavigationPanel);
+            View.Controls.Add(new Splitter { Dock = DockStyle.Left });
+            View.Controls.Add(ProjectHierarchyTreePandel);
             View.Controls.Add(CurrentEdition.Ribbon);
             SwitchStateTo(MainFormView.Table);
+        }
+
+        public Project CurrentProject { get; private set; }
+
+        public ProjectHierarchy ProjectHierarchy { get; }
+
+        public Panel ProjectHierarchyTreePandel { get; }
+
+        public Panel MainPanel { get; }
+
+        /// <summary>
+        /// The panel beside the table that holds the table's navigation tree.
+        /// </summary>
+        public Panel NavigationPanel { get; }
+
+        /// <summary>
+        /// The table opened last from the tree.
+        /// </summary>
+        public Table CurrentTable { get; private set; }
+
+        /// <summary>
+        /// Opens the project with the id, or stays on it when it is the current one; null (after
+        /// saying why) when it is not on this machine or cannot be read.
+        /// </summary>
+        public Task<Project> OpenOrSwitchToProject(Id64 projectId)
+        {
+            if (CurrentProject != null && CurrentProject.Id == projectId)
+                return Task.FromResult(CurrentProject);
+            var project = Project.Open(projectId);
+            if (project.IsCorrupted || !project.IsLoaded)
+            {
+                MessageBox.Show(View, project.IsCorrupted ? "项目文件已损坏，无法打开。" : "项目不在本机。", "打开项目");
+                return Task.FromResult<Project>(null);
+            }
+            CurrentProject = Project.Current = project;
+            CurrentTable = null;
+            _history.Clear();
+            _historyIndex = -1;
+            View.Text = "Galtetro - " + project.Name;
+            ProjectHierarchy.ShowProject(project);
+            return Task.FromResult(project);
+        }
+
+        /// <summary>
+        /// Opens the table of the node selected in the project tree.
+        /// </summary>
+        public void OpenTable()
+        {
+            var node = ProjectHierarchy._currentGroup?.SelectedNode as TreeTableNode;
+            if (node != null)
+                OpenNode(node);
+        }
+
+        private void OpenNode(TreeNodeBase node)
+        {
+            var tableNode = node as TreeTableNode;
+            if (tableNode == null)
+                return;
+            if (!node.HasReadPermission())
+            {
+                MessageBox.Show(View, node.GetDontHavePermissionString(), "打开表格");
+                return;
+            }
+            var table = tableNode.Table.LoadAndReturn();
+            if (!table.LocalExists || table.IsCorrupted)
+            {
+                MessageBox.Show(View, table.IsCorrupted ? "表格文件已损坏，无法打开。" : "表格不在本机。", "打开表格");
+                return;
+            }
+            if (_historyIndex < 0 || _history[_historyIndex] != node)
+            {
+                _history.RemoveRange(_historyIndex + 1, _history.Count - _historyIndex - 1);
+                _history.Add(node);
+                _historyIndex = _history.Count - 1;
+            }
+            CurrentTable = table;
+            SwitchStateTo(MainFormView.Table);
+        }
+
+        public void Back()
+        {
+            if (_historyIndex <= 0)
+                return;
+            _historyIndex--;
+            ProjectHierarchy.FindAndSelectNode(_history[_historyIndex]);
+            OpenNode(_history[_historyIndex]);
+        }
+
+        public void Forward()
+        {
+            if (_historyIndex >= _history.Count - 1)
+                return;
+            _historyIndex++;
+            ProjectHierarchy.FindAndSelectNode(_history[_historyIndex]);
+            OpenNode(_history[_historyIndex]);
+        }
+
+        public void ShowNavigationPanel()
+        {
+            SetNavigationPanelVisible(true);
+        }
+
+        public void HideNavigationPanel()
+        {
+            SetNavigationPanelVisible(false);
+        }
+
+        private void SetNavigationPanelVisible(bool visible)
+        {
+            if (_navPanelVisibleSuspended > 0)
+                _navPanelVisibleAfterResume = visible;
+            else
+                NavigationPanel.Visible = visible;
+        }
+
+        public void BindControlToNavigationPanel(C1SplitContainer control)
+        {
+            if (control.Parent == NavigationPanel)
+                return;
+            control.Dock = DockStyle.Fill;
+            NavigationPanel.Controls.Add(control);
+        }
+
+        public void SuspendNavPanelDrawing()
+        {
+            NavigationPanel.SuspendLayout();
+        }
+
+        public void ResumeNavPanelDrawing()
+        {
+            NavigationPanel.ResumeLayout();
+        }
+
+        /// <summary>
+        /// Hides the navigation panel while a long load runs; the last resume shows it again if
+        /// it was shown, or was asked to show meanwhile.
+        /// </summary>
+        public void SuspendNavPanelVisible()
+        {
+            if (_navPanelVisibleSuspended++ == 0)
+            {
+                _navPanelVisibleAfterResume = NavigationPanel.Visible;
+                NavigationPanel.Visible = false;
+            }
+        }
+
+        public void ResumeNavPanelVisible()
+        {
+            if (_navPanelVisibleSuspended > 0 && --_navPanelVisibleSuspended == 0)
+                NavigationPanel.Visible = _navPanelVisibleAfterResume;
+        }
+
+        public void SuspendMainPanelDrawing()
+        {
+            MainPanel.SuspendLayout();
+        }
+
+        public void ResumeMainPanelDrawing()
+        {
+            MainPanel.ResumeLayout();
         }
 
         public C1RibbonForm View { get; }

@@ -1,5 +1,6 @@
 using System;
 using System.Windows.Forms;
+using Galtetro.Model;
 using Galtetro.PlatformResource;
 
 namespace Galtetro.UI.Platform
@@ -19,6 +20,7 @@ namespace Galtetro.UI.Platform
             Application.EnableVisualStyles();
             Application.SetCompatibleTextRenderingDefault(false);
             MainForm = new MainForm();
+            MainForm.OpenOrSwitchToProject(SampleProject.EnsureCreated().Id);
             Application.Run(MainForm.View);
         }
     }
