@@ -1,0 +1,4 @@
+using Xunit;
+
+// The tests share the program's statics (Program.MainForm, Project.DataFolder, User.Current).
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
