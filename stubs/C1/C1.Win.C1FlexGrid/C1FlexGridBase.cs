@@ -23,6 +23,7 @@ namespace C1.Win.C1FlexGrid
         Point _scroll;
         int _row = -1, _col = -1, _rowSel = -1, _colSel = -1;
         int _updating;
+        bool _painting;
         bool _layoutDirty = true;
         int _totalWidth, _totalHeight, _fixedWidth, _fixedHeight;
         ScrollBars _scrollBars = ScrollBars.Both;
@@ -201,9 +202,10 @@ namespace C1.Win.C1FlexGrid
             }
         }
 
+        /// <summary>Repaints unless updates are held (BeginUpdate) or the grid is painting now.</summary>
         public new void Invalidate()
         {
-            if (_updating == 0) base.Invalidate();
+            if (_updating == 0 && !_painting) base.Invalidate();
         }
 
         public void BeginUpdate()
@@ -806,6 +808,20 @@ namespace C1.Win.C1FlexGrid
         protected override void OnPaint(PaintEventArgs e)
         {
             if (_updating > 0) return;
+            _painting = true;
+            try
+            {
+                PaintGrid(e);
+            }
+            finally
+            {
+                _painting = false;
+            }
+            base.OnPaint(e);
+        }
+
+        void PaintGrid(PaintEventArgs e)
+        {
             EnsureLayout();
             Graphics g = e.Graphics;
             Rectangle view = ViewRect;
@@ -838,7 +854,6 @@ namespace C1.Win.C1FlexGrid
             {
                 ControlPaint.DrawBorder(g, ClientRectangle, SystemColors.ControlDark, ButtonBorderStyle.Solid);
             }
-            base.OnPaint(e);
         }
 
         void PaintArea(Graphics g, Rectangle clip, int r0, int r1, int c0, int c1)
