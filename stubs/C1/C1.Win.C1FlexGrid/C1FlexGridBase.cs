@@ -32,7 +32,7 @@ namespace C1.Win.C1FlexGrid
         DropModeEnum _dropMode = DropModeEnum.None;
 
         Control _editor;
-        bool _editorWasChild;
+        Control _editorParent;
         int _editRow = -1, _editCol = -1;
         bool _finishing, _cancelPending;
         TextBox _textBox;
@@ -1206,6 +1206,8 @@ namespace C1.Win.C1FlexGrid
 
         protected override void OnMouseMove(MouseEventArgs e)
         {
+            // A drag whose button went up elsewhere (e.g. during DoDragDrop) has ended.
+            if (e.Button == MouseButtons.None) _drag = DragKind.None;
             switch (_drag)
             {
                 case DragKind.ResizeColumn:
@@ -1465,8 +1467,8 @@ namespace C1.Win.C1FlexGrid
 
             ShowCell(row, col);
             Rectangle rc = Rectangle.Intersect(GetRangeRect(GetMergedRange(row, col)), ViewRect);
-            _editorWasChild = editor.Parent == this;
-            if (!_editorWasChild) Controls.Add(editor);
+            _editorParent = editor.Parent;
+            if (_editorParent != this) Controls.Add(editor);
             editor.Bounds = editor == _comboBox ? new Rectangle(rc.X, rc.Y, rc.Width, editor.Height) : rc;
             editor.KeyDown += Editor_KeyDown;
             editor.Visible = true;
@@ -1508,7 +1510,11 @@ namespace C1.Win.C1FlexGrid
                 editor.KeyDown -= Editor_KeyDown;
                 bool hadFocus = editor.ContainsFocus;
                 editor.Visible = false;
-                if (!_editorWasChild) Controls.Remove(editor);
+                if (_editorParent != this)
+                {
+                    Controls.Remove(editor);
+                    _editorParent?.Controls.Add(editor);
+                }
                 if (hadFocus) Focus();
                 if (!cancel) AfterEdit?.Invoke(this, new RowColEventArgs(row, col));
                 base.Invalidate();

@@ -45,7 +45,7 @@ namespace C1.Win.C1FlexGrid
             set { _isNode = value; _grid.InvalidateLayout(); }
         }
 
-        /// <summary>The outline node of the row (a node row's own, or the one the row belongs to).</summary>
+        /// <summary>The row seen as an outline node (Level, Expanded, children, AddNode).</summary>
         public Node Node => _node ?? (_node = new Node(this));
 
         public object this[int col]
