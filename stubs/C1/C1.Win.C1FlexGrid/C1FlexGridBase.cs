@@ -21,6 +21,7 @@ namespace C1.Win.C1FlexGrid
         readonly HScrollBar _hbar = new HScrollBar();
         readonly VScrollBar _vbar = new VScrollBar();
         Point _scroll;
+        bool _hbarShown, _vbarShown;
         int _row = -1, _col = -1, _rowSel = -1, _colSel = -1;
         int _updating;
         bool _painting;
@@ -226,8 +227,8 @@ namespace C1.Win.C1FlexGrid
             {
                 EnsureLayout();
                 Rectangle rc = InnerRect;
-                if (_vbar.Visible) rc.Width -= _vbar.Width;
-                if (_hbar.Visible) rc.Height -= _hbar.Height;
+                if (_vbarShown) rc.Width -= _vbar.Width;
+                if (_hbarShown) rc.Height -= _hbar.Height;
                 return rc;
             }
         }
@@ -294,8 +295,8 @@ namespace C1.Win.C1FlexGrid
                 _totalWidth = view.Width;
             }
             _scroll = ClampScroll(_scroll);
-            if (_hbar.Visible) _hbar.Value = Math.Min(-_scroll.X, _hbar.Maximum);
-            if (_vbar.Visible) _vbar.Value = Math.Min(-_scroll.Y, _vbar.Maximum);
+            if (_hbarShown) _hbar.Value = Math.Min(-_scroll.X, _hbar.Maximum);
+            if (_vbarShown) _vbar.Value = Math.Min(-_scroll.Y, _vbar.Maximum);
         }
 
         void UpdateScrollBars()
@@ -311,8 +312,8 @@ namespace C1.Win.C1FlexGrid
             }
             int viewW = inner.Width - (needV ? _vbar.Width : 0);
             int viewH = inner.Height - (needH ? _hbar.Height : 0);
-            _hbar.Visible = needH;
-            _vbar.Visible = needV;
+            _hbar.Visible = _hbarShown = needH;
+            _vbar.Visible = _vbarShown = needV;
             if (needH)
             {
                 _hbar.Bounds = new Rectangle(inner.Left, inner.Bottom - _hbar.Height, viewW, _hbar.Height);
@@ -363,8 +364,8 @@ namespace C1.Win.C1FlexGrid
                 CellRange old = VisibleRange;
                 if (_editor != null) FinishEditing(false);
                 _scroll = p;
-                if (_hbar.Visible) _hbar.Value = Math.Min(-p.X, _hbar.Maximum);
-                if (_vbar.Visible) _vbar.Value = Math.Min(-p.Y, _vbar.Maximum);
+                if (_hbarShown) _hbar.Value = Math.Min(-p.X, _hbar.Maximum);
+                if (_vbarShown) _vbar.Value = Math.Min(-p.Y, _vbar.Maximum);
                 base.Invalidate();
                 AfterScroll?.Invoke(this, new RangeEventArgs(old, VisibleRange));
             }
@@ -706,13 +707,13 @@ namespace C1.Win.C1FlexGrid
         public int Row
         {
             get { return _row; }
-            set { Select(value, _col); }
+            set { Select(value, Math.Max(_col, Cols.Fixed)); }
         }
 
         public int Col
         {
             get { return _col; }
-            set { Select(_row, value); }
+            set { Select(Math.Max(_row, Rows.Fixed), value); }
         }
 
         public int RowSel => _rowSel;
