@@ -1309,7 +1309,6 @@ namespace C1.Win.C1FlexGrid
                 case Keys.Home:
                 case Keys.End:
                 case Keys.Enter:
-                case Keys.Escape:
                     return true;
             }
             return base.IsInputKey(keyData);
@@ -1575,12 +1574,19 @@ namespace C1.Win.C1FlexGrid
             if (e.Handled) e.SuppressKeyPress = true;
         }
 
+        /// <summary>Enter, Escape and Tab close the grid's own editors rather than reaching the form.</summary>
+        void Editor_PreviewKeyDown(object sender, PreviewKeyDownEventArgs e)
+        {
+            if (e.KeyCode == Keys.Enter || e.KeyCode == Keys.Escape || e.KeyCode == Keys.Tab) e.IsInputKey = true;
+        }
+
         TextBox EnsureTextBox()
         {
             if (_textBox == null)
             {
                 _textBox = new TextBox { BorderStyle = System.Windows.Forms.BorderStyle.None, Visible = false, Multiline = false };
                 _textBox.LostFocus += (s, e) => { if (_editor == _textBox) FinishEditing(false); };
+                _textBox.PreviewKeyDown += Editor_PreviewKeyDown;
             }
             return _textBox;
         }
@@ -1590,6 +1596,7 @@ namespace C1.Win.C1FlexGrid
             if (_comboBox == null)
             {
                 _comboBox = new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList, Visible = false };
+                _comboBox.PreviewKeyDown += Editor_PreviewKeyDown;
                 _comboBox.SelectionChangeCommitted += (s, e) => { if (_editor == _comboBox && !_comboBox.DroppedDown) FinishEditing(false); };
             }
             return _comboBox;
