@@ -21,8 +21,10 @@ namespace C1.Win.C1FlexGrid
         readonly HScrollBar _hbar = new HScrollBar();
         readonly VScrollBar _vbar = new VScrollBar();
         Point _scroll;
+        bool _hbarShown, _vbarShown;
         int _row = -1, _col = -1, _rowSel = -1, _colSel = -1;
         int _updating;
+        bool _painting;
         bool _layoutDirty = true;
         int _totalWidth, _totalHeight, _fixedWidth, _fixedHeight;
         ScrollBars _scrollBars = ScrollBars.Both;
@@ -31,7 +33,7 @@ namespace C1.Win.C1FlexGrid
         DropModeEnum _dropMode = DropModeEnum.None;
 
         Control _editor;
-        bool _editorWasChild;
+        Control _editorParent;
         int _editRow = -1, _editCol = -1;
         bool _finishing, _cancelPending;
         TextBox _textBox;
@@ -201,9 +203,10 @@ namespace C1.Win.C1FlexGrid
             }
         }
 
+        /// <summary>Repaints unless updates are held (BeginUpdate) or the grid is painting now.</summary>
         public new void Invalidate()
         {
-            if (_updating == 0) base.Invalidate();
+            if (_updating == 0 && !_painting) base.Invalidate();
         }
 
         public void BeginUpdate()
@@ -224,8 +227,8 @@ namespace C1.Win.C1FlexGrid
             {
                 EnsureLayout();
                 Rectangle rc = InnerRect;
-                if (_vbar.Visible) rc.Width -= _vbar.Width;
-                if (_hbar.Visible) rc.Height -= _hbar.Height;
+                if (_vbarShown) rc.Width -= _vbar.Width;
+                if (_hbarShown) rc.Height -= _hbar.Height;
                 return rc;
             }
         }
@@ -292,8 +295,8 @@ namespace C1.Win.C1FlexGrid
                 _totalWidth = view.Width;
             }
             _scroll = ClampScroll(_scroll);
-            if (_hbar.Visible) _hbar.Value = Math.Min(-_scroll.X, _hbar.Maximum);
-            if (_vbar.Visible) _vbar.Value = Math.Min(-_scroll.Y, _vbar.Maximum);
+            if (_hbarShown) _hbar.Value = Math.Min(-_scroll.X, _hbar.Maximum);
+            if (_vbarShown) _vbar.Value = Math.Min(-_scroll.Y, _vbar.Maximum);
         }
 
         void UpdateScrollBars()
@@ -309,8 +312,8 @@ namespace C1.Win.C1FlexGrid
             }
             int viewW = inner.Width - (needV ? _vbar.Width : 0);
             int viewH = inner.Height - (needH ? _hbar.Height : 0);
-            _hbar.Visible = needH;
-            _vbar.Visible = needV;
+            _hbar.Visible = _hbarShown = needH;
+            _vbar.Visible = _vbarShown = needV;
             if (needH)
             {
                 _hbar.Bounds = new Rectangle(inner.Left, inner.Bottom - _hbar.Height, viewW, _hbar.Height);
@@ -361,8 +364,8 @@ namespace C1.Win.C1FlexGrid
                 CellRange old = VisibleRange;
                 if (_editor != null) FinishEditing(false);
                 _scroll = p;
-                if (_hbar.Visible) _hbar.Value = Math.Min(-p.X, _hbar.Maximum);
-                if (_vbar.Visible) _vbar.Value = Math.Min(-p.Y, _vbar.Maximum);
+                if (_hbarShown) _hbar.Value = Math.Min(-p.X, _hbar.Maximum);
+                if (_vbarShown) _vbar.Value = Math.Min(-p.Y, _vbar.Maximum);
                 base.Invalidate();
                 AfterScroll?.Invoke(this, new RangeEventArgs(old, VisibleRange));
             }
@@ -704,13 +707,13 @@ namespace C1.Win.C1FlexGrid
         public int Row
         {
             get { return _row; }
-            set { Select(value, _col); }
+            set { Select(value, Math.Max(_col, Cols.Fixed)); }
         }
 
         public int Col
         {
             get { return _col; }
-            set { Select(_row, value); }
+            set { Select(Math.Max(_row, Rows.Fixed), value); }
         }
 
         public int RowSel => _rowSel;
@@ -806,6 +809,20 @@ namespace C1.Win.C1FlexGrid
         protected override void OnPaint(PaintEventArgs e)
         {
             if (_updating > 0) return;
+            _painting = true;
+            try
+            {
+                PaintGrid(e);
+            }
+            finally
+            {
+                _painting = false;
+            }
+            base.OnPaint(e);
+        }
+
+        void PaintGrid(PaintEventArgs e)
+        {
             EnsureLayout();
             Graphics g = e.Graphics;
             Rectangle view = ViewRect;
@@ -838,7 +855,6 @@ namespace C1.Win.C1FlexGrid
             {
                 ControlPaint.DrawBorder(g, ClientRectangle, SystemColors.ControlDark, ButtonBorderStyle.Solid);
             }
-            base.OnPaint(e);
         }
 
         void PaintArea(Graphics g, Rectangle clip, int r0, int r1, int c0, int c1)
@@ -1191,6 +1207,8 @@ namespace C1.Win.C1FlexGrid
 
         protected override void OnMouseMove(MouseEventArgs e)
         {
+            // A drag whose button went up elsewhere (e.g. during DoDragDrop) has ended.
+            if (e.Button == MouseButtons.None) _drag = DragKind.None;
             switch (_drag)
             {
                 case DragKind.ResizeColumn:
@@ -1291,7 +1309,6 @@ namespace C1.Win.C1FlexGrid
                 case Keys.Home:
                 case Keys.End:
                 case Keys.Enter:
-                case Keys.Escape:
                     return true;
             }
             return base.IsInputKey(keyData);
@@ -1450,8 +1467,8 @@ namespace C1.Win.C1FlexGrid
 
             ShowCell(row, col);
             Rectangle rc = Rectangle.Intersect(GetRangeRect(GetMergedRange(row, col)), ViewRect);
-            _editorWasChild = editor.Parent == this;
-            if (!_editorWasChild) Controls.Add(editor);
+            _editorParent = editor.Parent;
+            if (_editorParent != this) Controls.Add(editor);
             editor.Bounds = editor == _comboBox ? new Rectangle(rc.X, rc.Y, rc.Width, editor.Height) : rc;
             editor.KeyDown += Editor_KeyDown;
             editor.Visible = true;
@@ -1493,7 +1510,11 @@ namespace C1.Win.C1FlexGrid
                 editor.KeyDown -= Editor_KeyDown;
                 bool hadFocus = editor.ContainsFocus;
                 editor.Visible = false;
-                if (!_editorWasChild) Controls.Remove(editor);
+                if (_editorParent != this)
+                {
+                    Controls.Remove(editor);
+                    _editorParent?.Controls.Add(editor);
+                }
                 if (hadFocus) Focus();
                 if (!cancel) AfterEdit?.Invoke(this, new RowColEventArgs(row, col));
                 base.Invalidate();
@@ -1553,12 +1574,19 @@ namespace C1.Win.C1FlexGrid
             if (e.Handled) e.SuppressKeyPress = true;
         }
 
+        /// <summary>Enter, Escape and Tab close the grid's own editors rather than reaching the form.</summary>
+        void Editor_PreviewKeyDown(object sender, PreviewKeyDownEventArgs e)
+        {
+            if (e.KeyCode == Keys.Enter || e.KeyCode == Keys.Escape || e.KeyCode == Keys.Tab) e.IsInputKey = true;
+        }
+
         TextBox EnsureTextBox()
         {
             if (_textBox == null)
             {
                 _textBox = new TextBox { BorderStyle = System.Windows.Forms.BorderStyle.None, Visible = false, Multiline = false };
                 _textBox.LostFocus += (s, e) => { if (_editor == _textBox) FinishEditing(false); };
+                _textBox.PreviewKeyDown += Editor_PreviewKeyDown;
             }
             return _textBox;
         }
@@ -1568,6 +1596,7 @@ namespace C1.Win.C1FlexGrid
             if (_comboBox == null)
             {
                 _comboBox = new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList, Visible = false };
+                _comboBox.PreviewKeyDown += Editor_PreviewKeyDown;
                 _comboBox.SelectionChangeCommitted += (s, e) => { if (_editor == _comboBox && !_comboBox.DroppedDown) FinishEditing(false); };
             }
             return _comboBox;

@@ -9,7 +9,6 @@ namespace C1.Win.C1FlexGrid
         internal readonly Dictionary<Column, GridCell> _cells = new Dictionary<Column, GridCell>();
         internal int _level;
         internal bool _collapsed;
-        internal object _key;
         int _height = -1;
         bool _isNode;
         Node _node;
@@ -46,7 +45,7 @@ namespace C1.Win.C1FlexGrid
             set { _isNode = value; _grid.InvalidateLayout(); }
         }
 
-        /// <summary>The outline node of the row (a node row's own, or the one the row belongs to).</summary>
+        /// <summary>The row seen as an outline node (Level, Expanded, children, AddNode).</summary>
         public Node Node => _node ?? (_node = new Node(this));
 
         public object this[int col]
