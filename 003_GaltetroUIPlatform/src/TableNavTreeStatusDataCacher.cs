@@ -6,6 +6,7 @@ using Galtetro.UI.Controls;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
+using Row = C1.Win.C1FlexGrid.Row;
 
 namespace Galtetro.UI.Platform
 {

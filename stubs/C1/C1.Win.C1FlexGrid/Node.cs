@@ -24,10 +24,11 @@ namespace C1.Win.C1FlexGrid
             set { _row._level = value; Grid.InvalidateLayout(); }
         }
 
+        /// <summary>The node's key: its row's UserData.</summary>
         public object Key
         {
-            get { return _row._key; }
-            set { _row._key = value; }
+            get { return _row.UserData; }
+            set { _row.UserData = value; }
         }
 
         public bool Collapsed
@@ -78,7 +79,7 @@ namespace C1.Win.C1FlexGrid
             }
             Row row = Grid.Rows.Insert(index);
             row._level = level;
-            row._key = key;
+            row.UserData = key;
             row.IsNode = true;
             int col = Grid.TreeColumnIndex;
             if (col >= 0)

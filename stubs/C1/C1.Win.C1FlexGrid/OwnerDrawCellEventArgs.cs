@@ -9,6 +9,7 @@ namespace C1.Win.C1FlexGrid
     public class OwnerDrawCellEventArgs : EventArgs
     {
         readonly C1FlexGridBase _grid;
+        readonly int _drawRow, _drawCol;
 
         internal OwnerDrawCellEventArgs(C1FlexGridBase grid, Graphics graphics, int row, int col,
             CellStyle style, Rectangle bounds, string text, Image image, bool measuring)
@@ -22,6 +23,19 @@ namespace C1.Win.C1FlexGrid
             Text = text;
             Image = image;
             Measuring = measuring;
+            _drawRow = row;
+            _drawCol = col;
+        }
+
+        /// <summary>
+        /// The same cell under other indexes (such as a body's); DrawCell still draws the cell
+        /// <paramref name="cell"/> names.
+        /// </summary>
+        public OwnerDrawCellEventArgs(OwnerDrawCellEventArgs cell, int row, int col)
+            : this(cell._grid, cell.Graphics, row, col, cell.Style, cell.Bounds, cell.Text, cell.Image, cell.Measuring)
+        {
+            _drawRow = cell._drawRow;
+            _drawCol = cell._drawCol;
         }
 
         public Graphics Graphics { get; }
@@ -40,7 +54,7 @@ namespace C1.Win.C1FlexGrid
         {
             if (!Measuring)
             {
-                _grid.DrawCellParts(Graphics, Row, Col, Bounds, Style, Text, Image, flags);
+                _grid.DrawCellParts(Graphics, _drawRow, _drawCol, Bounds, Style, Text, Image, flags);
             }
         }
 

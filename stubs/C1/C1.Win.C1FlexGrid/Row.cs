@@ -9,7 +9,6 @@ namespace C1.Win.C1FlexGrid
         internal readonly Dictionary<Column, GridCell> _cells = new Dictionary<Column, GridCell>();
         internal int _level;
         internal bool _collapsed;
-        internal object _key;
         int _height = -1;
         bool _isNode;
         Node _node;
