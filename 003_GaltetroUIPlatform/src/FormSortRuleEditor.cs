@@ -4,7 +4,6 @@ using C1.Win.C1Ribbon;
 using C1.Win.C1SplitContainer;
 using Galtetro.UI.CommonControls;
 using Galtetro.UI.Controls;
-using Galtetro.UI.Controls.Ledger;
 using Galtetro.UI.Platform.Properties;
 using System;
 using System.Collections.Generic;
@@ -14,6 +13,7 @@ using System.Windows.Forms;
 using Galtetro.Model;
 using Column = Galtetro.Model.Column;
 using ColumnCollection = Galtetro.Model.ColumnCollection;
+using CellStyle = C1.Win.C1FlexGrid.CellStyle;
 
 namespace Galtetro.UI.Platform
 {

@@ -1,0 +1,50 @@
+using System.Windows.Forms;
+using C1.Win.C1FlexGrid;
+
+namespace Galtetro.UI.Controls
+{
+    /// <summary>
+    /// The theme in use, and giving controls its colours.
+    /// </summary>
+    public static class Theme
+    {
+        public static JalrorioTheme SelectedJalrorioTheme { get; } = new JalrorioTheme();
+
+        /// <summary>
+        /// Gives the control and every control inside it the theme's colours.
+        /// </summary>
+        public static void SetCurrentTree(Control root)
+        {
+            SetCurrentObject(root);
+            foreach (Control child in root.Controls)
+            {
+                SetCurrentTree(child);
+            }
+        }
+
+        /// <summary>
+        /// Gives one control the theme's colours: a grid its cell, header and selection colours,
+        /// a window or panel its background; buttons and scroll bars keep their own.
+        /// </summary>
+        public static void SetCurrentObject(Control control)
+        {
+            var theme = SelectedJalrorioTheme;
+            var grid = control as C1FlexGridBase;
+            if (grid != null)
+            {
+                grid.Styles.Normal.BackColor = theme.BackColor;
+                grid.Styles.Normal.ForeColor = theme.ForeColor;
+                grid.Styles.Fixed.BackColor = theme.HeaderColor;
+                grid.Styles.Fixed.ForeColor = theme.ForeColor;
+                grid.Styles.Highlight.BackColor = theme.HighlightColor;
+                grid.Styles.Highlight.ForeColor = theme.HighlightTextColor;
+                grid.BackColor = theme.BackColor;
+            }
+            else if (control is Form || control is Panel)
+            {
+                control.BackColor = theme.BackColor;
+                control.ForeColor = theme.ForeColor;
+            }
+        }
+    }
+}
