@@ -1,14 +1,14 @@
 using Galtetro.UI.Controls;
-using Galtetro.UI.WinformUtils;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
 
-using Galtetro.UI.Styles;
 using Galtetro.Model;
 using C1.Win.C1FlexGrid;
 using C1.Win.C1FlexGrid.Util;
+using Row = C1.Win.C1FlexGrid.Row;
+using CellStyle = C1.Win.C1FlexGrid.CellStyle;
 
 namespace Galtetro.UI.Platform
 {

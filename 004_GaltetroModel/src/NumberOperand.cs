@@ -20,5 +20,10 @@ namespace Galtetro.Model
         {
             return this;
         }
+
+        public override bool? ToBool()
+        {
+            return Value != 0;
+        }
     }
 }

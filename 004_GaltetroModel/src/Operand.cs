@@ -18,5 +18,25 @@ namespace Galtetro.Model
         {
             return null;
         }
+
+        /// <summary>
+        /// A formula's =: as numbers when both values read as numbers, else as text. The result
+        /// is the number 1 when they are equal and 0 when not.
+        /// </summary>
+        public Operand Equal(Operand other)
+        {
+            other = other ?? StringOperand.Empty;
+            NumberOperand a = ToNumber(), b = other.ToNumber();
+            bool equal = a != null && b != null ? a.Value == b.Value : ToStringOp().Value == other.ToStringOp().Value;
+            return new NumberOperand(equal ? 1 : 0);
+        }
+
+        /// <summary>
+        /// The value as a condition: a number is true unless it is 0; other values give null.
+        /// </summary>
+        public virtual bool? ToBool()
+        {
+            return null;
+        }
     }
 }
