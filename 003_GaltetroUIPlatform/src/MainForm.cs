@@ -8,6 +8,7 @@ using Galtetro.DTO;
 using Galtetro.Model;
 using Galtetro.UI.Controls;
 using Galtetro.UI.HierarchyTree;
+using MessageBox = System.Windows.Forms.MessageBox;
 
 namespace Galtetro.UI.Platform
 {

@@ -9,6 +9,7 @@ using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
 using MessageBox = Galtetro.UI.Controls.MessageBox;
+using Row = C1.Win.C1FlexGrid.Row;
 
 namespace Galtetro.UI.Platform
 {

@@ -10,6 +10,7 @@ namespace Galtetro.UI.Controls
     {
         public Color BackColor { get; } = Color.White;
         public Color ForeColor { get; } = Color.FromArgb(0x33, 0x33, 0x33);
+        public Color BorderColor { get; } = Color.FromArgb(0xD0, 0xD0, 0xD0);
         public Color HeaderColor { get; } = Color.FromArgb(0xF2, 0xF2, 0xF2);
         public Color HighlightColor { get; } = Color.FromArgb(0x1E, 0x64, 0xC8);
         public Color HighlightTextColor { get; } = Color.White;

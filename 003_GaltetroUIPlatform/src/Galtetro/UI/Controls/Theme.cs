@@ -1,3 +1,4 @@
+using System.Drawing;
 using System.Windows.Forms;
 using C1.Win.C1FlexGrid;
 
@@ -44,6 +45,18 @@ namespace Galtetro.UI.Controls
             {
                 control.BackColor = theme.BackColor;
                 control.ForeColor = theme.ForeColor;
+            }
+        }
+
+        /// <summary>
+        /// Draws a one-pixel frame of the theme's border colour round the control's client area.
+        /// </summary>
+        public static void DrawFormBorder(Control control, Graphics graphics)
+        {
+            using (var pen = new Pen(SelectedJalrorioTheme.BorderColor))
+            {
+                Rectangle rc = control.ClientRectangle;
+                graphics.DrawRectangle(pen, rc.X, rc.Y, rc.Width - 1, rc.Height - 1);
             }
         }
     }

@@ -1,10 +1,11 @@
 using System;
 using System.Drawing;
+using Galtetro.Model;
 
 namespace Galtetro.UI.Controls
 {
     /// <summary>
-    /// Small helpers for colours.
+    /// Small helpers for colours and pictures.
     /// </summary>
     public static class Util
     {
@@ -15,6 +16,29 @@ namespace Galtetro.UI.Controls
         {
             Func<int, int> darken = v => (int)Math.Round(v * (1 - amount));
             return Color.FromArgb(color.A, darken(color.R), darken(color.G), darken(color.B));
+        }
+
+        /// <summary>
+        /// The picture drawn into a square of the size given.
+        /// </summary>
+        public static Image StandardImage(Image image, int size)
+        {
+            var result = new Bitmap(size, size);
+            using (var g = Graphics.FromImage(result))
+            {
+                g.InterpolationMode = System.Drawing.Drawing2D.InterpolationMode.HighQualityBicubic;
+                g.DrawImage(image, 0, 0, size, size);
+            }
+            return result;
+        }
+
+        /// <summary>
+        /// The user's head picture in a square of the size given, cut to a circle when
+        /// <paramref name="round"/>. Users have no pictures here, so the picture is blank.
+        /// </summary>
+        public static Image GetHeadPic(User user, int size, bool round)
+        {
+            return new Bitmap(size, size);
         }
     }
 }
