@@ -1,7 +1,10 @@
+using Galtetro.Model;
+
 namespace Galtetro.UI.Platform
 {
     /// <summary>
-    /// The licence check. No licence is installed here, so every check refuses.
+    /// The licence check. No licence is installed here, so every check refuses: nothing is
+    /// allowed, every limit counts as reached and no rows may be added by a paste.
     /// </summary>
     public static class SoftwareLicenseManager
     {
@@ -13,6 +16,66 @@ namespace Galtetro.UI.Platform
         public static bool IsAllowDesignTicket()
         {
             return false;
+        }
+
+        public static bool IsAllowEditFormula()
+        {
+            return false;
+        }
+
+        public static bool IsAllowEditChart()
+        {
+            return false;
+        }
+
+        public static bool IsAllowAddTableRows(bool showMessage)
+        {
+            return false;
+        }
+
+        public static bool IsAllowAddColumn(bool showMessage)
+        {
+            return false;
+        }
+
+        public static bool IsShowHelpDocumentButton()
+        {
+            return false;
+        }
+
+        public static bool IsConsolidateOutOfLicenseLimit()
+        {
+            return true;
+        }
+
+        public static bool IsAddFileOutOfLicenseLimit()
+        {
+            return true;
+        }
+
+        public static bool IsProjectHierarchyTreeNodesCountOutOfLimit(Project project)
+        {
+            return true;
+        }
+
+        public static bool IsTableRowsCountOutOfLicenseLimit(Table table, int addedRows)
+        {
+            return true;
+        }
+
+        public static bool IsTableColsCountOutOfLicenseLimit(Table table, int addedColumns)
+        {
+            return true;
+        }
+
+        public static bool IsTableRowsAndColsOutOfLicenseLimit(int rows, int columns)
+        {
+            return true;
+        }
+
+        public static int GetCurrentLicenseAllowPasteTableRowsCount(int wantedRows)
+        {
+            return 0;
         }
     }
 }
