@@ -1,4 +1,5 @@
 using Galtetro.Model;
+using Galtetro.UI.Micoat.Audit;
 using LiveChartsCore;
 using LiveChartsCore.Defaults;
 using LiveChartsCore.Drawing;
