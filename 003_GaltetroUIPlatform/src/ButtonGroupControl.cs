@@ -8,7 +8,6 @@ using C1.Win.C1Command;
 using C1.Win.C1FlexGrid;
 using Galtetro.UI.Controls;
 using Galtetro.Model;
-using Galtetro.Core;
 
 namespace Galtetro.UI.Platform
 {
@@ -94,7 +93,7 @@ namespace Galtetro.UI.Platform
                     // back to the name when the whole key no longer matches.
                     btn.KeyData = new ButtonKeyData()
                     {
-                        ButtonName = btn.Name,
+                        ButtonName = btn.Text,
                         ButtonIndex = i,
                     };
 

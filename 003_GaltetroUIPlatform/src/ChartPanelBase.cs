@@ -39,7 +39,7 @@ namespace Galtetro.UI.Platform
         /// 
         protected class CaptionAreaSetting
         {
-            public CaptionAreaPosition Postion;
+            public CaptionPostion Postion;
 
             public int AreaSize = 30;
         }
@@ -57,9 +57,10 @@ namespace Galtetro.UI.Platform
             RightBottomCorner
         }
 
-        public enum CaptionAreaPosition
+        public enum CaptionPostion
         {
-            Top//暂时设定为Top
+            Top,//暂时设定为Top
+            Left = Top
         }
 
         protected DragAreaSetting _dragAreaSetting = new DragAreaSetting();

@@ -7,14 +7,11 @@ using System.Windows.Forms;
 using C1.Win.C1Ribbon;
 using C1.Win.C1TileControl;
 using Galtetro.Model;
-using Galtetro.Core;
 using Galtetro.UI.Controls;
-using Galtetro.AccounterReport;
-using Galtetro.AccountSystem;
 using C1.Win.C1Command;
 using C1.Win.C1FlexGrid;
+using Row = C1.Win.C1FlexGrid.Row;
 using System.Xml.Linq;
-using Galtetro.UI.LedgerComponents;
 
 namespace Galtetro.UI.Platform
 {

@@ -1,9 +1,7 @@
 using Galtetro.Model;
-using PlatformResource;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using CommonControls;
 
 namespace Galtetro.UI.Platform
 {
@@ -75,7 +73,7 @@ namespace Galtetro.UI.Platform
 
                             // 按钮显示的 属性值显示不要用文本格式化, 必须用值显示否则 OEM软件 的‘按钮局域调拨’风格 功能 会显示不全 (这样显示整个按钮的主文本就会和 实际列显示 4K 分辨率下完全一致)
                             // 按钮显示的 属性值显示不要用文本格式化. 必须用值显示否则 OEM软件 的‘按钮局域调拨’功能 会显示不全 (这样显示整个按钮的主文本就会和 4K 分辨率下 实际列显示效果一模一样)
-                            string btnName = cell.GetDisplayValue(doNotReplaceSpecicalText: true);
+                            string btnName = cell.GetDisplayValue(true);
                             // Sorting uses the raw cell value rather than the display text, so
                             // numbers and dates keep their natural order.
                             object sortOrderValue = cell.Value;

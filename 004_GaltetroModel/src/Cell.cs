@@ -160,6 +160,17 @@ namespace Galtetro.Model
             return GetDisplayValueImpl(Value, DisplayFormat, view);
         }
 
+        /// <summary>
+        /// The value converted to the type, as an operand: a number, else its text.
+        /// </summary>
+        public static ValueOperand ChangeToValueOperand(object value, Type type)
+        {
+            object v = ChangeDataTypeImpl(value, type);
+            if (v is double)
+                return new NumberOperand((double)v);
+            return new StringOperand(GetDisplayValueImpl(v, null, false));
+        }
+
         public void SortAscending()
         {
             Column.SortAscending();

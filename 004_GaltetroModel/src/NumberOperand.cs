@@ -21,6 +21,11 @@ namespace Galtetro.Model
             return this;
         }
 
+        public override object Evaluate()
+        {
+            return Value;
+        }
+
         public override bool? ToBool()
         {
             return Value != 0;

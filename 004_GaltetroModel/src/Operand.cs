@@ -38,5 +38,13 @@ namespace Galtetro.Model
         {
             return null;
         }
+
+        /// <summary>
+        /// The plain value (a number as double, else its text), as cell values are held.
+        /// </summary>
+        public virtual object Evaluate()
+        {
+            return ToStringOp().Value;
+        }
     }
 }

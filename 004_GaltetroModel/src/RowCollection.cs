@@ -125,7 +125,7 @@ namespace Galtetro.Model
             _table.TagStructureDirty();
         }
 
-        private static int CompareValues(object a, object b, bool descending)
+        internal static int CompareValues(object a, object b, bool descending)
         {
             bool aEmpty = a == null || (a is string && ((string)a).Length == 0);
             bool bEmpty = b == null || (b is string && ((string)b).Length == 0);

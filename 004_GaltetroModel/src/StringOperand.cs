@@ -13,6 +13,11 @@ namespace Galtetro.Model
             Value = value ?? string.Empty;
         }
 
+        public override string ToString()
+        {
+            return Value;
+        }
+
         public override StringOperand ToStringOp()
         {
             return this;

@@ -12,10 +12,13 @@ namespace Galtetro.UI.Controls
         public static JalrorioTheme SelectedJalrorioTheme { get; } = new JalrorioTheme();
 
         /// <summary>
-        /// Gives the control and every control inside it the theme's colours.
+        /// Gives the control and every control inside it the theme's colours, except controls
+        /// marked INotUseThemeControl and what is inside them.
         /// </summary>
         public static void SetCurrentTree(Control root)
         {
+            if (root is INotUseThemeControl)
+                return;
             SetCurrentObject(root);
             foreach (Control child in root.Controls)
             {

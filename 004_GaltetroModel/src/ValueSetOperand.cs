@@ -1,0 +1,18 @@
+using System;
+using System.Collections.Generic;
+
+namespace Galtetro.Model
+{
+    /// <summary>
+    /// The value of a formula that gives a set of values, each with the row it comes from.
+    /// </summary>
+    public class ValueSetOperand : Operand
+    {
+        public IEnumerable<Tuple<Row, ValueOperand>> Set { get; private set; }
+
+        public ValueSetOperand(IEnumerable<Tuple<Row, ValueOperand>> set)
+        {
+            Set = set;
+        }
+    }
+}
