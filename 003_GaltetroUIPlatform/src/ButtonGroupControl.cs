@@ -527,7 +527,7 @@ namespace Galtetro.UI.Platform
             if (_chartSetting == null)
                 return;
 
-            if (_captionAreaSetting.Postion == CaptionPostion.Left)
+            if (_captionAreaSetting.Postion == CaptionAreaPosition.Top)
             {
                 var renderRecr = GetPanelRectangle_OnNotMouseHoving();
 

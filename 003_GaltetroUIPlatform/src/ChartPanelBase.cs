@@ -39,7 +39,7 @@ namespace Galtetro.UI.Platform
         /// 
         protected class CaptionAreaSetting
         {
-            public CaptionPostion Postion;
+            public CaptionAreaPosition Postion;
 
             public int AreaSize = 30;
         }
@@ -57,10 +57,9 @@ namespace Galtetro.UI.Platform
             RightBottomCorner
         }
 
-        public enum CaptionPostion
+        public enum CaptionAreaPosition
         {
-            Top,//暂时设定为Top
-            Left = Top
+            Top//暂时设定为Top
         }
 
         protected DragAreaSetting _dragAreaSetting = new DragAreaSetting();

@@ -166,7 +166,7 @@ namespace Galtetro.UI.Platform
             if (_chartSetting == null)
                 return;
 
-            if (_captionAreaSetting.Postion == CaptionPostion.Left)
+            if (_captionAreaSetting.Postion == CaptionAreaPosition.Top)
             {
                 var renderRecr = GetListControlMaxRenderRect();
                 _listRenderControl.Left = renderRecr.X;
