@@ -14,8 +14,6 @@ namespace Galtetro.UI.HierarchyTree
 
         public event EventHandler<TreeNodeBase> NodeOpening;
 
-        public event EventHandler<TreeNodeBase> NodeSelected;
-
         /// <summary>
         /// Shows the tree of the project in place of the one shown before.
         /// </summary>
@@ -29,12 +27,6 @@ namespace Galtetro.UI.HierarchyTree
             {
                 if (e.KeyCode == Keys.Enter)
                     OpenSelected();
-            };
-            _currentGroup.Grid.AfterSelChange += (s, e) =>
-            {
-                var node = _currentGroup.SelectedNode;
-                if (node != null)
-                    NodeSelected?.Invoke(this, node);
             };
             Controls.Add(_currentGroup.Grid);
         }
