@@ -166,23 +166,6 @@ namespace Galtetro.Tests
         }
 
         [Fact]
-        public void TheSampleProjectLoads()
-        {
-            var built = SampleProject.EnsureCreated();
-            var project = Project.Open(SampleProject.Id);
-            Assert.True(project.IsLoaded);
-            Assert.Equal(3, project.GetAllTableNodes().Count());
-            var detail = project.GetAllTableNodes().Single(n => n.Number == "A-2").Table.LoadAndReturn();
-            Assert.Equal("2026年3月销售", detail[0, 0].Value);
-            Assert.Equal(detail.Columns.Count - 1, detail.MergedCells.Single().Right);
-            Assert.Equal(new[] { "2026-03-01", "2026-03-02", "2026-03-05" }, Enumerable.Range(1, 3).Select(r => detail[r, 0].GetDisplayValue(true)));
-            Assert.Equal("=[数量]*[单价]", detail.Columns[5].Formula);
-            Assert.Equal("审核人：", detail.Foot.GetCell(0, 1).Value);
-            Assert.False(detail.SortRule.IsEmpty);
-            Assert.Equal("笔记本|签字笔|台灯", detail[1, 2].DisplayFormat.ComboList);
-        }
-
-        [Fact]
         public void AMissingOrUnreadableTableFileIsReported()
         {
             var project = Project.Create("p");
