@@ -84,4 +84,41 @@ namespace C1.Win.C1Ribbon
         {
         }
     }
+
+    public class RibbonNumericBox : RibbonItem
+    {
+        private readonly NumericUpDown _box;
+
+        public RibbonNumericBox() : base(new NumericUpDown { Width = 60, DecimalPlaces = 2, Maximum = 100, Minimum = 0 })
+        {
+            _box = (NumericUpDown)Control;
+            _box.ValueChanged += (s, e) => ValueChanged?.Invoke(this, EventArgs.Empty);
+        }
+
+        public event EventHandler ValueChanged;
+
+        public decimal Value
+        {
+            get { return _box.Value; }
+            set { _box.Value = Math.Max(_box.Minimum, Math.Min(_box.Maximum, value)); }
+        }
+
+        public decimal Increment
+        {
+            get { return _box.Increment; }
+            set { _box.Increment = value; }
+        }
+
+        /// <summary>
+        /// A .NET format string for the shown value ("P0" in AppCommandFormat.cs); the box keeps it
+        /// but still shows plain decimals.
+        /// </summary>
+        public string Format { get; set; }
+
+        public int TextAreaWidth
+        {
+            get { return _box.Width; }
+            set { _box.Width = value + 20; }
+        }
+    }
 }
