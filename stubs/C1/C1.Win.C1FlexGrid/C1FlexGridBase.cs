@@ -71,6 +71,7 @@ namespace C1.Win.C1FlexGrid
         public event EventHandler<BeforeMouseDownEventArgs> BeforeMouseDown;
         public event EventHandler<RangeEventArgs> BeforeSelChange;
         public event EventHandler<RangeEventArgs> AfterSelChange;
+        public event EventHandler<RangeEventArgs> AfterRowColChange;
         public event EventHandler<RangeEventArgs> AfterScroll;
         public event EventHandler SelChange;
         public event EventHandler<OwnerDrawCellEventArgs> OwnerDrawCell;
@@ -84,6 +85,7 @@ namespace C1.Win.C1FlexGrid
         public event EventHandler<RowColEventArgs> BeforeResizeRow;
         public event EventHandler<RowColEventArgs> AfterResizeRow;
         public event EventHandler<RowColEventArgs> BeforeResizeColumn;
+        public event EventHandler<RowColEventArgs> AfterResizeColumn;
         public event EventHandler<RowColEventArgs> BeforeAutosizeRow;
         public event EventHandler<RowColEventArgs> BeforeAutosizeColumn;
         #endregion Events
@@ -745,7 +747,7 @@ namespace C1.Win.C1FlexGrid
 
         /// <summary>
         /// Moves the cursor to (r1, c1) and extends the selection to (r2, c2), raising
-        /// BeforeSelChange (which may cancel), AfterSelChange and SelChange.
+        /// BeforeSelChange (which may cancel), AfterRowColChange, AfterSelChange and SelChange.
         /// Negative indexes clear the selection.
         /// </summary>
         public void Select(int r1, int c1, int r2, int c2, bool show)
@@ -758,6 +760,7 @@ namespace C1.Win.C1FlexGrid
             if (_selectionMode == SelectionModeEnum.Row) r2 = r2 < 0 ? r1 : r2;
 
             CellRange oldRange = Selection;
+            CellRange oldCursor = GetCellRange(_row, _col);
             if (r1 == _row && c1 == _col && r2 == _rowSel && c2 == _colSel)
             {
                 if (show && r2 >= 0) ShowCell(r2, c2);
@@ -769,12 +772,14 @@ namespace C1.Win.C1FlexGrid
             if (before.Cancel) return;
             if (_editor != null && !FinishEditing(false)) return;
 
+            bool cursorMoved = r1 != _row || c1 != _col;
             _row = r1;
             _col = c1;
             _rowSel = r2;
             _colSel = c2;
             if (show && r2 >= 0) ShowCell(r2, c2);
             Invalidate();
+            if (cursorMoved) AfterRowColChange?.Invoke(this, new RangeEventArgs(oldCursor, GetCellRange(_row, _col)));
             AfterSelChange?.Invoke(this, new RangeEventArgs(oldRange, Selection));
             SelChange?.Invoke(this, EventArgs.Empty);
         }
@@ -1272,6 +1277,7 @@ namespace C1.Win.C1FlexGrid
         {
             DragKind drag = _drag;
             _drag = DragKind.None;
+            if (drag == DragKind.ResizeColumn) AfterResizeColumn?.Invoke(this, new RowColEventArgs(-1, _dragIndex));
             if (drag == DragKind.ResizeRow) AfterResizeRow?.Invoke(this, new RowColEventArgs(_dragIndex, -1));
             base.OnMouseUp(e);
         }
