@@ -1393,11 +1393,6 @@ namespace C1.Win.C1FlexGrid
                 && Rows[row].AllowEditing && Cols[col].AllowEditing;
         }
 
-        public bool StartEditing()
-        {
-            return StartEditing(_row, _col);
-        }
-
         /// <summary>
         /// Opens the cell's editor (the style's Editor, a list for a data map, else a text box),
         /// raising BeforeEdit and StartEdit (which may cancel) and SetupEditor. A check box cell is
