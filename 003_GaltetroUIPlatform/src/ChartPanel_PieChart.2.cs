@@ -149,7 +149,7 @@ namespace Galtetro.UI.Platform
 
             // Chart bounds are set only for a top caption. For any other position the chart keeps
             // its current bounds.
-            if (_captionAreaSetting.Postion == ChartCard.CaptionAreaSetting.PostionType.Top)
+            if (_captionAreaSetting.Postion == CaptionAreaPosition.Top)
             {
                 Rectangle panelRec = GetPanelRectangle_OnNotMouseHoving();
                 _chartRenderControl.Left = panelRec.X + _leftEdgePadding;

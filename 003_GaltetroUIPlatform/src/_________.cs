@@ -149,7 +149,7 @@ namespace Galtetro.UI.Platform
 
             // Bounds are set only for a top caption. Other caption positions leave the chart where
             // it is.
-            if (_captionAreaSetting.Postion == ChartCard.CaptionAreaSetting.PostionType.Top)
+            if (_captionAreaSetting.Postion == CaptionAreaPosition.Top)
             {
                 Rectangle panelRec = GetPanelRectangle_OnNotMouseHoving();
                 _chartRenderControl.Left = panelRec.X + _leftEdgePadding;
