@@ -8,6 +8,7 @@ using C1.Win.C1FlexGrid;
 using Galtetro.DTO;
 using Galtetro.UI.Controls;
 using Galtetro.Model;
+using Column = Galtetro.Model.Column;
 using System.Linq;
 using Galtetro.UI.Controls.Event;
 using Galtetro.UI.Controls.Theme;

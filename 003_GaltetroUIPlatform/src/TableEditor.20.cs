@@ -5,6 +5,8 @@ using Galtetro.DTO;
 using Galtetro.UI.Controls;
 using Galtetro.UI.Platform.Properties;
 using Galtetro.Model;
+using Row = Galtetro.Model.Row;
+using CellStyle = Galtetro.Model.CellStyle;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
