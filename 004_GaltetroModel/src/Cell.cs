@@ -11,7 +11,7 @@ namespace Galtetro.Model
     /// a formula (kept as text) and a style. What the cell shows comes from its own style, then
     /// its column's, then the table's default style.
     /// </summary>
-    public class Cell
+    public partial class Cell
     {
         internal Cell(Row row, Column column, Id64 id)
         {

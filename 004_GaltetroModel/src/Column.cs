@@ -9,7 +9,7 @@ namespace Galtetro.Model
     /// visibility, lock and permissions. The column's style is the middle step of its cells'
     /// style cascade.
     /// </summary>
-    public class Column
+    public partial class Column
     {
         public const int DefaultWidth = 100;
 

@@ -13,7 +13,7 @@ namespace Galtetro.Model
     /// (ProjectDAL) holds the project, its members and its tree; each table has a file of its
     /// own beside it (see Table).
     /// </summary>
-    public class Project
+    public partial class Project
     {
         /// <summary>
         /// The folder the projects live in: Data next to the program.

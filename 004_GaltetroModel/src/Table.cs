@@ -15,7 +15,7 @@ namespace Galtetro.Model
     /// its own in its project's folder (TableDAL); LoadAndReturn reads it, Save writes the parts
     /// the dirty flags mark.
     /// </summary>
-    public class Table
+    public partial class Table
     {
         private readonly List<CellMerge> _merges = new List<CellMerge>();
 
