@@ -16,7 +16,7 @@ namespace Galtetro.UI.Platform
     /// The main window's controller: owns the window (View), the ribbon of the current edition,
     /// the view state that the ribbon follows, the project tree and the opened project.
     /// </summary>
-    public class MainForm
+    public partial class MainForm
     {
         private readonly List<TreeNodeBase> _history = new List<TreeNodeBase>();
         private int _historyIndex = -1;
