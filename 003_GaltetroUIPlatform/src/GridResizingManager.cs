@@ -7,12 +7,17 @@ using Galtetro.UI.Controls;
 namespace Galtetro.UI.Platform
 {
     /// <summary>
-    /// Takes row and column resizing over from a grid: the grid keeps its sizes while a border is
-    /// dragged, a line shows where it will go, and on release ResizeRow or ResizeColumn tells the
-    /// new size, so the owner can store it in its model and repopulate.
+    /// Lets a grid without header rows or columns be resized at its cell borders: where the grid
+    /// allows it (AllowResizing), dragging the bottom or right border of a cell (a merged range
+    /// counts as one cell) shows a line where it will go, and on release ResizeRow or
+    /// ResizeColumn tells the new size. The grid keeps its sizes; the owner stores the new one in
+    /// its model and repopulates.
     /// </summary>
     public class GridResizingManager
     {
+        // 边界两侧可拖动的像素数。
+        private const int EdgeWidth = 3;
+
         private readonly C1FlexGridEx _grid;
 
         // 正在调整的是行（true）还是列（false）。
@@ -21,12 +26,12 @@ namespace Galtetro.UI.Platform
         private int _start;
         private int _size;
         private int _newSize;
+        private bool _cursorSet;
 
         public GridResizingManager(C1FlexGridEx grid)
         {
             _grid = grid;
-            _grid.BeforeResizeRow += (s, e) => Begin(e, true, e.Row, _grid.Rows[e.Row].HeightDisplay);
-            _grid.BeforeResizeColumn += (s, e) => Begin(e, false, e.Col, _grid.Cols[e.Col].WidthDisplay);
+            _grid.BeforeMouseDown += _grid_BeforeMouseDown;
             _grid.MouseMove += _grid_MouseMove;
             _grid.MouseUp += _grid_MouseUp;
             _grid.Paint += _grid_Paint;
@@ -41,24 +46,37 @@ namespace Galtetro.UI.Platform
         // 指示是否正在拖动行或列的边界。
         public bool IsResizing { get; private set; }
 
-        private void Begin(RowColEventArgs e, bool isRow, int index, int size)
+        private void _grid_BeforeMouseDown(object sender, BeforeMouseDownEventArgs e)
         {
-            // The grid's own drag is cancelled; this manager follows the mouse instead.
+            if (e.Button != MouseButtons.Left || !FindEdge(e.X, e.Y, out _isRow, out _index)) return;
+            // The grid does not select the cell under a border being dragged.
             e.Cancel = true;
-            var p = _grid.PointToClient(Control.MousePosition);
-            _isRow = isRow;
-            _index = index;
-            _start = isRow ? p.Y : p.X;
-            _size = _newSize = size;
+            _start = _isRow ? e.Y : e.X;
+            _size = _newSize = _isRow ? _grid.Rows[_index].HeightDisplay : _grid.Cols[_index].WidthDisplay;
             IsResizing = true;
         }
 
         private void _grid_MouseMove(object sender, MouseEventArgs e)
         {
-            if (!IsResizing) return;
-            // A row or column keeps at least one pixel.
-            _newSize = Math.Max(1, _size + (_isRow ? e.Y : e.X) - _start);
-            _grid.Invalidate();
+            if (IsResizing)
+            {
+                // A row or column keeps at least one pixel.
+                _newSize = Math.Max(1, _size + (_isRow ? e.Y : e.X) - _start);
+                _grid.Invalidate();
+                return;
+            }
+            bool isRow;
+            int index;
+            if (FindEdge(e.X, e.Y, out isRow, out index))
+            {
+                _grid.Cursor = isRow ? Cursors.HSplit : Cursors.VSplit;
+                _cursorSet = true;
+            }
+            else if (_cursorSet)
+            {
+                _grid.Cursor = Cursors.Default;
+                _cursorSet = false;
+            }
         }
 
         private void _grid_MouseUp(object sender, MouseEventArgs e)
@@ -79,12 +97,44 @@ namespace Galtetro.UI.Platform
             if (!IsResizing) return;
             using (var pen = new Pen(Color.Gray) { DashStyle = System.Drawing.Drawing2D.DashStyle.Dash })
             {
-                var rc = _isRow ? _grid.GetCellRect(_index, 0) : _grid.GetCellRect(0, _index);
                 if (_isRow)
-                    e.Graphics.DrawLine(pen, 0, rc.Top + _newSize, _grid.ClientSize.Width, rc.Top + _newSize);
+                {
+                    int y = _grid.GetCellRect(_index, 0).Top + _newSize;
+                    e.Graphics.DrawLine(pen, 0, y, _grid.ClientSize.Width, y);
+                }
                 else
-                    e.Graphics.DrawLine(pen, rc.Left + _newSize, 0, rc.Left + _newSize, _grid.ClientSize.Height);
+                {
+                    int x = _grid.GetCellRect(0, _index).Left + _newSize;
+                    e.Graphics.DrawLine(pen, x, 0, x, _grid.ClientSize.Height);
+                }
             }
+        }
+
+        /// <summary>
+        /// Whether (x, y) is on a border the grid lets resize; isRow and index tell the row or
+        /// column whose bottom or right border it is.
+        /// </summary>
+        private bool FindEdge(int x, int y, out bool isRow, out int index)
+        {
+            isRow = false;
+            index = -1;
+            var hit = _grid.HitTest(x, y);
+            if (hit.Type != HitTestTypeEnum.Cell) return false;
+            var range = _grid.GetMergedRange(hit.Row, hit.Column);
+            var topLeft = _grid.GetCellRect(range.TopRow, range.LeftCol);
+            var bottomRight = _grid.GetCellRect(range.BottomRow, range.RightCol);
+            bool rows = _grid.AllowResizing == AllowResizingEnum.Rows || _grid.AllowResizing == AllowResizingEnum.Both;
+            bool cols = _grid.AllowResizing == AllowResizingEnum.Columns || _grid.AllowResizing == AllowResizingEnum.Both;
+            if (rows && y >= bottomRight.Bottom - EdgeWidth)
+                index = range.BottomRow;
+            else if (rows && y < topLeft.Top + EdgeWidth)
+                index = range.TopRow - 1;
+            isRow = index >= 0;
+            if (!isRow && cols && x >= bottomRight.Right - EdgeWidth)
+                index = range.RightCol;
+            else if (!isRow && cols && x < topLeft.Left + EdgeWidth)
+                index = range.LeftCol - 1;
+            return index >= 0;
         }
     }
 }
