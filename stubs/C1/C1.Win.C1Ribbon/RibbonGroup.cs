@@ -69,7 +69,7 @@ namespace C1.Win.C1Ribbon
     }
 
     /// <summary>
-    /// The items of a group; adding one places its control in the group's panel.
+    /// The items of a group or tool bar; adding one places its control in the owner's panel.
     /// </summary>
     public class RibbonItemCollection : Collection<RibbonItem>
     {
@@ -88,7 +88,7 @@ namespace C1.Win.C1Ribbon
             item.Group = _group;
             _panel.Controls.Add(item.Control);
             _panel.Controls.SetChildIndex(item.Control, index);
-            _group.Relayout();
+            _group?.Relayout();
         }
     }
 }

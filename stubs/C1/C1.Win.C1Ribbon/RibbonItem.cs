@@ -20,7 +20,7 @@ namespace C1.Win.C1Ribbon
         internal Control Control { get; }
 
         /// <summary>
-        /// The group the item sits in.
+        /// The group the item sits in (an item of a tool bar has none).
         /// </summary>
         public RibbonGroup Group { get; internal set; }
 
@@ -62,9 +62,13 @@ namespace C1.Win.C1Ribbon
 
     public class RibbonButton : RibbonItem
     {
-        public RibbonButton() : base(new Button { AutoSize = true, TextImageRelation = TextImageRelation.ImageAboveText, FlatStyle = FlatStyle.Flat })
+        public RibbonButton() : this(new Button { AutoSize = true, TextImageRelation = TextImageRelation.ImageAboveText, FlatStyle = FlatStyle.Flat })
         {
-            Control.Click += (s, e) => Click?.Invoke(this, EventArgs.Empty);
+        }
+
+        protected RibbonButton(ButtonBase control) : base(control)
+        {
+            control.Click += (s, e) => Click?.Invoke(this, EventArgs.Empty);
         }
 
         public event EventHandler Click;
@@ -78,6 +82,31 @@ namespace C1.Win.C1Ribbon
         }
     }
 
+    public class RibbonToggleButton : RibbonButton
+    {
+        public RibbonToggleButton() : base(new CheckBox { Appearance = Appearance.Button, AutoSize = true, FlatStyle = FlatStyle.Flat })
+        {
+            ((CheckBox)Control).CheckedChanged += (s, e) => PressedChanged?.Invoke(this, EventArgs.Empty);
+        }
+
+        public event EventHandler PressedChanged;
+
+        public bool Pressed
+        {
+            get { return ((CheckBox)Control).Checked; }
+            set { ((CheckBox)Control).Checked = value; }
+        }
+    }
+
+    public class RibbonCheckBox : RibbonToggleButton
+    {
+        public bool Checked
+        {
+            get { return Pressed; }
+            set { Pressed = value; }
+        }
+    }
+
     public class RibbonSeparator : RibbonItem
     {
         public RibbonSeparator() : base(new Label { Width = 2, Height = 60, BorderStyle = BorderStyle.Fixed3D })
@@ -87,12 +116,23 @@ namespace C1.Win.C1Ribbon
 
     public class RibbonNumericBox : RibbonItem
     {
-        private readonly NumericUpDown _box;
+        private readonly Label _label = new Label { AutoSize = true, Anchor = AnchorStyles.Left };
+        private readonly NumericUpDown _box = new NumericUpDown { Width = 60, DecimalPlaces = 2, Maximum = 100, Minimum = 0 };
 
-        public RibbonNumericBox() : base(new NumericUpDown { Width = 60, DecimalPlaces = 2, Maximum = 100, Minimum = 0 })
+        public RibbonNumericBox() : base(new FlowLayoutPanel { AutoSize = true, WrapContents = false, Margin = new Padding(0) })
         {
-            _box = (NumericUpDown)Control;
+            Control.Controls.Add(_label);
+            Control.Controls.Add(_box);
             _box.ValueChanged += (s, e) => ValueChanged?.Invoke(this, EventArgs.Empty);
+        }
+
+        /// <summary>
+        /// The caption beside the box.
+        /// </summary>
+        public override string Text
+        {
+            get { return _label.Text; }
+            set { _label.Text = value; }
         }
 
         public event EventHandler ValueChanged;
@@ -120,5 +160,71 @@ namespace C1.Win.C1Ribbon
             get { return _box.Width; }
             set { _box.Width = value + 20; }
         }
+    }
+
+    public class RibbonColorPicker : RibbonButton
+    {
+        public RibbonColorPicker()
+        {
+            Click += (s, e) =>
+            {
+                using (var dialog = new ColorDialog { Color = Color })
+                {
+                    if (dialog.ShowDialog(Control.FindForm()) != DialogResult.OK)
+                        return;
+                    Color = dialog.Color;
+                    SelectedColorChanged?.Invoke(this, EventArgs.Empty);
+                }
+            };
+        }
+
+        public event EventHandler SelectedColorChanged;
+
+        public Color Color { get; set; } = Color.Black;
+    }
+
+    public class RibbonComboBox : RibbonItem
+    {
+        public RibbonComboBox() : base(new ComboBox { Width = 100, DropDownStyle = ComboBoxStyle.DropDown })
+        {
+            ComboBox.SelectedIndexChanged += (s, e) => SelectedIndexChanged?.Invoke(this, EventArgs.Empty);
+        }
+
+        internal ComboBox ComboBox
+        {
+            get { return (ComboBox)Control; }
+        }
+
+        public event EventHandler SelectedIndexChanged;
+
+        public ComboBox.ObjectCollection Items
+        {
+            get { return ComboBox.Items; }
+        }
+
+        public int SelectedIndex
+        {
+            get { return ComboBox.SelectedIndex; }
+            set { ComboBox.SelectedIndex = value; }
+        }
+
+        public override string Text
+        {
+            get { return ComboBox.Text; }
+            set { ComboBox.Text = value; }
+        }
+    }
+
+    /// <summary>
+    /// A row of small items inside a group.
+    /// </summary>
+    public class RibbonToolBar : RibbonItem
+    {
+        public RibbonToolBar() : base(new FlowLayoutPanel { AutoSize = true, WrapContents = false, Margin = new Padding(0) })
+        {
+            Items = new RibbonItemCollection(null, Control);
+        }
+
+        public RibbonItemCollection Items { get; }
     }
 }
