@@ -1,10 +1,12 @@
+using Galtetro.UI.Platform.Properties;
+
 namespace Galtetro.UI.Platform
 {
     /// <summary>
     /// The shared command instances: a command placed in a group, or set by an editor, is always
     /// the one instance here.
     /// </summary>
-    public static class AppCommands
+    public static partial class AppCommands
     {
         public static AppCommandUserInfo UserInfo { get; } = new AppCommandUserInfo();
 
@@ -23,5 +25,47 @@ namespace Galtetro.UI.Platform
         public static AppCommandTitleDecreaseRowHeight TitleDecreaseRowHeight { get; } = new AppCommandTitleDecreaseRowHeight();
 
         public static AppCommandTitleUnifyRowHeight TitleUnifyRowHeight { get; } = new AppCommandTitleUnifyRowHeight();
+
+        public static AppCommandSwitchTeam SwitchTeam { get; } = new AppCommandSwitchTeam();
+
+        public static AppCommandTablePrintPreview TablePrintPreview { get; } = new AppCommandTablePrintPreview();
+
+        public static AppCommandScalePageWidth ScalePageWidth { get; } = new AppCommandScalePageWidth();
+
+        public static AppCommandScalePageHeight ScalePageHeight { get; } = new AppCommandScalePageHeight();
+
+        public static AppCommandDocPreviousError DocPreviousError { get; } = new AppCommandDocPreviousError();
+
+        public static AppCommandDocNextError DocNextError { get; } = new AppCommandDocNextError();
+
+        public static AppCommandMoveLeftColumn MoveLeftColumn { get; } = new AppCommandMoveLeftColumn();
+
+        public static AppCommandMoveRightColumn MoveRightColumn { get; } = new AppCommandMoveRightColumn();
+
+        public static AppCommandIncreaseColumnWidth IncreaseColumnWidth { get; } = new AppCommandIncreaseColumnWidth();
+
+        public static AppCommandDecreaseColumnWidth DecreaseColumnWidth { get; } = new AppCommandDecreaseColumnWidth();
+
+        public static AppCommandMoveUpTicketRow MoveUpTicketRow { get; } = new AppCommandMoveUpTicketRow();
+
+        public static AppCommandMoveDownTicketRow MoveDownTicketRow { get; } = new AppCommandMoveDownTicketRow();
+
+        public static AppCommandTableStyle TableStyle0 { get; } = new AppCommandTableStyle(0, "样式一", Resources.TableStyle0);
+
+        public static AppCommandTableStyle TableStyle1 { get; } = new AppCommandTableStyle(1, "样式二", Resources.TableStyle1);
+
+        public static AppCommandTableStyle TableStyle2 { get; } = new AppCommandTableStyle(2, "样式三", Resources.TableStyle2);
+
+        public static AppCommandTableStyle TableStyle3 { get; } = new AppCommandTableStyle(3, "样式四", Resources.TableStyle3);
+
+        public static AppCommandTableStyle TableStyleNoLine { get; } = new AppCommandTableStyle(4, "无线条", Resources.TableStyleNoLine);
+
+        public static AppCommandRowOwnerExclusive RowOwnerExclusive { get; } = new AppCommandRowOwnerExclusive();
+
+        public static AppCommandRowOwnerLoad RowOwnerLoad { get; } = new AppCommandRowOwnerLoad();
+
+        public static AppCommandGenerateBatchFormula GenerateBatchFormula { get; } = new AppCommandGenerateBatchFormula();
+
+        public static AppCommandInformation Information { get; } = new AppCommandInformation();
     }
 }

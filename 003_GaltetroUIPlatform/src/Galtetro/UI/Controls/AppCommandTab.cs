@@ -9,13 +9,26 @@ namespace Galtetro.UI.Controls
     /// </summary>
     public class AppCommandTab
     {
+        private readonly string _text;
         private bool _visible = true;
+
+        public AppCommandTab()
+        {
+        }
+
+        /// <summary>
+        /// A tab that only holds groups, with its title.
+        /// </summary>
+        public AppCommandTab(string text)
+        {
+            _text = text;
+        }
 
         public List<AppCommandGroup> Groups { get; } = new List<AppCommandGroup>();
 
         public virtual string Text
         {
-            get { return null; }
+            get { return _text; }
         }
 
         public RibbonTab RibbonTab { get; private set; }

@@ -3,7 +3,7 @@ namespace Galtetro.UI.Controls
     /// <summary>
     /// The general edition, the one this program runs as.
     /// </summary>
-    public class AppEditionGeneral : AppEdition
+    public partial class AppEditionGeneral : AppEdition
     {
     }
 }

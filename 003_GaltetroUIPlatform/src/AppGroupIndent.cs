@@ -1,0 +1,13 @@
+namespace Galtetro.UI.Platform
+{
+    /// <summary>
+    /// 段落缩进类命令组（B04 项卡二·文字屏中）。
+    /// </summary>
+    public class AppGroupIndent : AppCommandGroup
+    {
+        public override string Text
+        {
+            get { return "段落缩进"; }
+        }
+    }
+}

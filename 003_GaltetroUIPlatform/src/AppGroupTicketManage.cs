@@ -1,0 +1,22 @@
+namespace Galtetro.UI.Platform
+{
+    /// <summary>
+    /// 票管理类命令组（B04 项卡二 第2row 第1col）。
+    /// </summary>
+    public class AppGroupTicketManage : AppCommandGroup
+    {
+        public AppGroupTicketManage()
+        {
+            this.Commands.Add(AppCommands.TicketDelete);
+            this.Commands.Add(AppCommands.TicketSave);
+            this.Commands.Add(AppCommands.TicketPrevious);
+            this.Commands.Add(AppCommands.TicketNext);
+            this.Commands.Add(AppCommands.TicketDesign);
+        }
+
+        public override string Text
+        {
+            get { return "票管理"; }
+        }
+    }
+}
