@@ -1,3 +1,4 @@
+using System;
 using System.Drawing;
 using System.Linq;
 using C1.Win.C1Ribbon;
@@ -43,11 +44,14 @@ namespace Galtetro.UI.Platform
 
         /// <summary>
         /// Shows the family without running FontSelected; a family not installed here throws
-        /// ArgumentException, as FontFamily does.
+        /// ArgumentException.
         /// </summary>
         public void SelectFontFamily(string fontFamily)
         {
-            var name = new FontFamily(fontFamily).Name;
+            var family = FontFamily.Families.FirstOrDefault(f => string.Equals(f.Name, fontFamily, StringComparison.OrdinalIgnoreCase));
+            if (family == null)
+                throw new ArgumentException("字体未安装：" + fontFamily, nameof(fontFamily));
+            var name = family.Name;
             if (ComboBox == null)
                 return;
             _showing = true;
