@@ -17,17 +17,10 @@ namespace Galtetro.UI.Platform
     {
         private const int IndentStep = 20;
         private readonly List<KeyValuePair<Table, string>> _tables = new List<KeyValuePair<Table, string>>();
+        // The ranges (start, length) of the errors the last check found.
         private readonly List<KeyValuePair<int, int>> _errors = new List<KeyValuePair<int, int>>();
 
         public RichTextBox TextBox { get; } = new RichTextBox { Dock = DockStyle.Fill, AcceptsTab = true, HideSelection = false };
-
-        /// <summary>
-        /// The ranges (start, length) of the errors the last check found.
-        /// </summary>
-        public IReadOnlyList<KeyValuePair<int, int>> Errors
-        {
-            get { return _errors; }
-        }
 
         private Font SelectionFont
         {

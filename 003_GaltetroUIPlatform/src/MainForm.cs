@@ -43,6 +43,8 @@ namespace Galtetro.UI.Platform
             View.Controls.Add(new Splitter { Dock = DockStyle.Left });
             View.Controls.Add(ProjectHierarchyTreePandel);
             View.Controls.Add(CurrentEdition.Ribbon);
+            // The advanced tab reads the edition through Program.MainForm on this first change.
+            Program.MainForm = this;
             SwitchStateTo(MainFormView.Table);
         }
 
