@@ -1,0 +1,32 @@
+using Galtetro.Model;
+
+namespace Galtetro.UI.Platform
+{
+    /// <summary>
+    /// The target of the formula being edited: its kind and the table, cell, column or title/foot
+    /// cell it belongs to.
+    /// </summary>
+    public class FormulaContext
+    {
+        public FormulaContextKind Kind { get; set; }
+
+        public Table Table { get; set; }
+
+        public Cell Cell { get; set; }
+
+        public Column Column { get; set; }
+
+        public Project Project { get; set; }
+
+        public TableTitleCell TitleOrFoot { get; set; }
+
+        public int TitleOrFootRow { get; set; }
+
+        public int TitleOrFootCol { get; set; }
+
+        public FormulaContext Clone()
+        {
+            return (FormulaContext)MemberwiseClone();
+        }
+    }
+}
