@@ -14,6 +14,7 @@ namespace Galtetro.UI.Platform
     {
         private readonly DropDownEditor _editor;
         private readonly ListBox _list;
+        private bool _isSettingInit;
 
         public DropDownSimpleList(DropDownEditor editor, bool isChecked)
         {
@@ -59,9 +60,17 @@ namespace Galtetro.UI.Platform
             var checkedList = _list as CheckedListBox;
             if (checkedList == null) return;
             var values = new HashSet<string>(Split(value));
-            for (int i = 0; i < checkedList.Items.Count; i++)
+            _isSettingInit = true;
+            try
             {
-                checkedList.SetItemChecked(i, values.Contains(checkedList.Items[i].ToString()));
+                for (int i = 0; i < checkedList.Items.Count; i++)
+                {
+                    checkedList.SetItemChecked(i, values.Contains(checkedList.Items[i].ToString()));
+                }
+            }
+            finally
+            {
+                _isSettingInit = false;
             }
         }
 
@@ -82,6 +91,7 @@ namespace Galtetro.UI.Platform
         private void BeginPickChecked()
         {
             // ItemCheck comes before the tick changes, so the text is taken afterwards.
+            if (_isSettingInit || !_list.IsHandleCreated) return;
             _list.BeginInvoke(new Action(() =>
                 _editor.Pick(string.Join(",", ((CheckedListBox)_list).CheckedItems.Cast<object>()), false)));
         }
