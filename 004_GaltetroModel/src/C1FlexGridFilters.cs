@@ -10,6 +10,7 @@ namespace Galtetro.Model
     {
         public List<FilterBase> filters { get; set; }
         public int ResultCount { get; set; }
+        public int Count => filters.Count;
 
         public C1FlexGridFilters()
         {
@@ -44,7 +45,7 @@ namespace Galtetro.Model
             return filter.GetType() == typeof(RandomFilter) || filter.GetType() == typeof(EquidistanceFilter) || filter.GetType() == typeof(PPSFilter);
         }
 
-        internal List<int> Apply(List<Dictionary<int, FilterValue>> source)
+        public List<int> Apply(List<Dictionary<int, FilterValue>> source)
         {
             List<int> result = source[0].Keys.ToList();
 
@@ -104,7 +105,7 @@ namespace Galtetro.Model
         }
         public void Deserialize(string SerializeData)
         {
-            filters = JsonConvert.DeserializeObject<List<FilterBase>>(SerializeData,
+            filters = string.IsNullOrEmpty(SerializeData) ? new List<FilterBase>() : JsonConvert.DeserializeObject<List<FilterBase>>(SerializeData,
             new JsonSerializerSettings { TypeNameHandling = TypeNameHandling.Auto });
         }
     }

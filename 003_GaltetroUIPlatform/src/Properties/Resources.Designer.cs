@@ -4020,6 +4020,15 @@ namespace Galtetro.UI.Platform.Properties {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to 源.
+        /// </summary>
+        internal static string Source {
+            get {
+                return ResourceManager.GetString("Source", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized resource of type System.Drawing.Bitmap.
         /// </summary>
         internal static System.Drawing.Bitmap serviceman {

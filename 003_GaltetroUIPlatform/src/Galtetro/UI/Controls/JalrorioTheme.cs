@@ -1,4 +1,6 @@
+using System.Collections.Generic;
 using System.Drawing;
+using C1.Win.C1Themes;
 
 namespace Galtetro.UI.Controls
 {
@@ -15,7 +17,39 @@ namespace Galtetro.UI.Controls
         public Color HighlightColor { get; } = Color.FromArgb(0x1E, 0x64, 0xC8);
         public Color HighlightTextColor { get; } = Color.White;
 
-        public ThemeContext ThemeContext { get; } = new ThemeContext { GridMoreMenuImageIndexOnHighLightRow = GridMoreMenuImageIndex.Option2 };
+        public ThemeContext ThemeContext { get; }
+
+        /// <summary>
+        /// The light theme has no background picture and draws charts in colour.
+        /// </summary>
+        public ThemeEnum ThemeFlags { get; } = ThemeEnum.None;
+
+        public JalrorioTheme()
+        {
+            ThemeContext = new ThemeContext { GridMoreMenuImageIndexOnHighLightRow = GridMoreMenuImageIndex.Option2, DarkColor = HighlightColor };
+        }
+
+        /// <summary>
+        /// The theme's colours by the path of the control part they paint.
+        /// </summary>
+        public C1Theme GetC1Theme()
+        {
+            return new C1Theme(new Dictionary<string, Color>
+            {
+                { @"C1FlexGrid\Styles\Normal\Border\Color", BorderColor },
+                { @"C1FlexGrid\Styles\Highlight\ForeColor", HighlightTextColor },
+                { @"C1FlexGrid\Styles\Highlight\Background", HighlightColor },
+                { @"C1Command\C1OutBar\Page\Title\Hot\Background", HeaderColor }
+            });
+        }
+
+        /// <summary>
+        /// The one colour of the background at the path; the light theme paints no gradients.
+        /// </summary>
+        public Color GetBackgroundSolidColor(string path)
+        {
+            return GetC1Theme().GetColor(path);
+        }
 
         /// <summary>
         /// A window icon of the picture; the light theme shows pictures as they are.

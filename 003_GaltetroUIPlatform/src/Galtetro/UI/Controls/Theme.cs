@@ -12,6 +12,11 @@ namespace Galtetro.UI.Controls
         public static JalrorioTheme SelectedJalrorioTheme { get; } = new JalrorioTheme();
 
         /// <summary>
+        /// The picture behind the window in themes that have one; a blank placeholder here.
+        /// </summary>
+        public static Bitmap CurrentBackgroudImage { get; } = new Bitmap(1, 1);
+
+        /// <summary>
         /// Gives the control and every control inside it the theme's colours, except controls
         /// marked INotUseThemeControl and what is inside them.
         /// </summary>

@@ -1,3 +1,5 @@
+using System.Drawing;
+
 namespace Galtetro.UI.Controls
 {
     /// <summary>
@@ -6,5 +8,10 @@ namespace Galtetro.UI.Controls
     public class ThemeContext
     {
         public GridMoreMenuImageIndex GridMoreMenuImageIndexOnHighLightRow { get; set; }
+
+        /// <summary>
+        /// The strong colour of the theme, for outlines drawn over the grid.
+        /// </summary>
+        public Color DarkColor { get; set; }
     }
 }

@@ -19,6 +19,14 @@ namespace Galtetro.UI.Controls
         }
 
         /// <summary>
+        /// True when the two colours have the same red, green and blue, whatever their alpha.
+        /// </summary>
+        public static bool RgbEquals(Color a, Color b)
+        {
+            return a.R == b.R && a.G == b.G && a.B == b.B;
+        }
+
+        /// <summary>
         /// The picture drawn into a square of the size given.
         /// </summary>
         public static Image StandardImage(Image image, int size)

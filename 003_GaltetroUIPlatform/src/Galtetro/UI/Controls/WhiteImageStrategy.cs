@@ -5,9 +5,9 @@ namespace Galtetro.UI.Controls
     /// <summary>
     /// Turns a picture white, keeping its transparency, for icons on dark backgrounds.
     /// </summary>
-    public class WhiteImageStrategy
+    public class WhiteImageStrategy : DefaultImageStrategy
     {
-        public Image ProcessImage(Image image)
+        public override Image ProcessImage(Image image)
         {
             var source = new Bitmap(image);
             var result = new Bitmap(source.Width, source.Height);

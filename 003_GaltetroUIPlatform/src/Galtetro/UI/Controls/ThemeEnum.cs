@@ -1,0 +1,17 @@
+using System;
+
+namespace Galtetro.UI.Controls
+{
+    /// <summary>
+    /// Traits of a theme: a background picture behind the window (DesktopLogin), a hatched
+    /// background behind the grids (HatchBackground), charts and icons drawn white (WhiteChart).
+    /// </summary>
+    [Flags]
+    public enum ThemeEnum
+    {
+        None = 0,
+        DesktopLogin = 1,
+        HatchBackground = 2,
+        WhiteChart = 4
+    }
+}

@@ -1,8 +1,0 @@
-// Stands in for ComponentOne's C1.Win.C1Themes namespace, which the program imports but takes no type
-// from: this internal class only makes the namespace exist, and collides with no name in use.
-namespace C1.Win.C1Themes
-{
-    internal static class C1ThemesNamespacePlaceholder
-    {
-    }
-}
