@@ -821,17 +821,21 @@ namespace C1.Win.C1FlexGrid
             base.OnPaint(e);
         }
 
+        /// <summary>Fills the client area with the empty-area colour, before any cell is drawn.</summary>
+        protected override void OnPaintBackground(PaintEventArgs e)
+        {
+            Color empty = Styles.EmptyArea.BackColor;
+            using (var brush = new SolidBrush(empty.A == 0 ? BackColor : empty))
+            {
+                e.Graphics.FillRectangle(brush, ClientRectangle);
+            }
+        }
+
         void PaintGrid(PaintEventArgs e)
         {
             EnsureLayout();
             Graphics g = e.Graphics;
             Rectangle view = ViewRect;
-            Color empty = Styles.EmptyArea.BackColor;
-            using (var brush = new SolidBrush(empty.A == 0 ? BackColor : empty))
-            {
-                g.FillRectangle(brush, ClientRectangle);
-            }
-
             int fixedRight = Math.Min(view.Right, _fixedWidth);
             int fixedBottom = Math.Min(view.Bottom, _fixedHeight);
             var scrollingX = Rectangle.FromLTRB(fixedRight, 0, view.Right, 0);
