@@ -18,7 +18,13 @@ namespace Galtetro.UI.Controls
             DrawMode = DrawModeEnum.OwnerDraw;
             OwnerDrawCell += RaiseBodyOwnerDrawCell;
             SelChange += (s, e) => BodySelectionChanged?.Invoke(this, e);
-            BeforeEdit += RaiseBodyBeforeEdit;
+            BeforeEdit += (s, e) => RaiseBody(BodyBeforeEdit, e, (r, c) => new RowColEventArgs(r, c));
+            StartEdit += (s, e) => RaiseBody(BodyStartEdit, e, (r, c) => new RowColEventArgs(r, c));
+            SetupEditor += (s, e) => RaiseBody(BodySetupEditor, e, (r, c) => new RowColEventArgs(r, c));
+            ValidateEdit += (s, e) => RaiseBody(BodyValidateEdit, e, (r, c) => new ValidateEditEventArgs(r, c));
+            AfterEdit += (s, e) => RaiseBody(BodyAfterEdit, e, (r, c) => new RowColEventArgs(r, c));
+            AfterRowColChange += (s, e) => BodyAfterRowColChange?.Invoke(this, new RangeEventArgs(ToBodyRange(e.OldRange), ToBodyRange(e.NewRange)));
+            AfterScroll += (s, e) => BodyAfterScroll?.Invoke(this, new RangeEventArgs(ToBodyRange(e.OldRange), ToBodyRange(e.NewRange)));
             BeforeResizeColumn += (s, e) => _resizeColumnArgs = e;
             BeforeResizeRow += (s, e) => _resizeRowArgs = e;
             FilterManager = new FilterManager(this);
@@ -45,6 +51,20 @@ namespace Galtetro.UI.Controls
         /// A body cell is about to be edited; Row and Col are body indexes, Cancel stops the edit.
         /// </summary>
         public event EventHandler<RowColEventArgs> BodyBeforeEdit;
+
+        /// <summary>
+        /// The edit events of body cells, in body indexes; Cancel goes back to the grid's event.
+        /// </summary>
+        public event EventHandler<RowColEventArgs> BodyStartEdit;
+        public event EventHandler<RowColEventArgs> BodySetupEditor;
+        public event EventHandler<ValidateEditEventArgs> BodyValidateEdit;
+        public event EventHandler<RowColEventArgs> BodyAfterEdit;
+
+        /// <summary>
+        /// The cursor moved, or the grid scrolled; the ranges are in body indexes.
+        /// </summary>
+        public event EventHandler<RangeEventArgs> BodyAfterRowColChange;
+        public event EventHandler<RangeEventArgs> BodyAfterScroll;
 
         /// <summary>
         /// The background is being painted, before any cell; what is drawn here shows where no
@@ -363,14 +383,14 @@ namespace Galtetro.UI.Controls
             return extent;
         }
 
-        void RaiseBodyBeforeEdit(object sender, RowColEventArgs e)
+        void RaiseBody<T>(EventHandler<T> handler, T e, Func<int, int, T> create) where T : RowColEventArgs
         {
-            if (BodyBeforeEdit == null || e.Row < Rows.Fixed || e.Col < Cols.Fixed)
+            if (handler == null || e.Row < Rows.Fixed || e.Col < Cols.Fixed)
             {
                 return;
             }
-            var body = new RowColEventArgs(e.Row - Rows.Fixed, e.Col - Cols.Fixed);
-            BodyBeforeEdit(this, body);
+            T body = create(e.Row - Rows.Fixed, e.Col - Cols.Fixed);
+            handler(this, body);
             e.Cancel = body.Cancel;
         }
 
