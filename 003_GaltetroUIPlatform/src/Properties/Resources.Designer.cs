@@ -4301,6 +4301,16 @@ namespace Galtetro.UI.Platform.Properties {
         /// <summary>
         ///   Looks up a localized resource of type System.Drawing.Bitmap.
         /// </summary>
+        internal static System.Drawing.Bitmap TableCollect16 {
+            get {
+                object obj = ResourceManager.GetObject("TableCollect16", resourceCulture);
+                return ((System.Drawing.Bitmap)(obj));
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized resource of type System.Drawing.Bitmap.
+        /// </summary>
         internal static System.Drawing.Bitmap TableFoot {
             get {
                 object obj = ResourceManager.GetObject("TableFoot", resourceCulture);
