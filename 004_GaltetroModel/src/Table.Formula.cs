@@ -1,0 +1,130 @@
+using System.Collections.Generic;
+using System.Drawing;
+using System.Linq;
+
+namespace Galtetro.Model
+{
+    public partial class Table
+    {
+        /// <summary>
+        /// The table's control formula (see FormulaEvaluator.ApplyControl), as text.
+        /// </summary>
+        public string ControlFormula { get; private set; }
+
+        public HashSet<Cell> ControlLockCells { get; } = new HashSet<Cell>();
+
+        public HashSet<Row> ControlLockRows { get; } = new HashSet<Row>();
+
+        public Dictionary<Cell, Color> ControlForeColorCells { get; } = new Dictionary<Cell, Color>();
+
+        public Dictionary<Cell, Color> ControlBackColorCells { get; } = new Dictionary<Cell, Color>();
+
+        public HashSet<Cell> ControlWarningCells { get; } = new HashSet<Cell>();
+
+        public HashSet<Cell> ControlRemindCells { get; } = new HashSet<Cell>();
+
+        public void UpdateControlFormula(string formula)
+        {
+            ControlFormula = formula;
+            TagSettingsDirty();
+        }
+
+        /// <summary>
+        /// Evaluates the control formula anew into the locked, coloured, warning and remind
+        /// cells and the locked rows.
+        /// </summary>
+        public void EvalControlFormula()
+        {
+            ControlLockCells.Clear();
+            ControlLockRows.Clear();
+            ControlForeColorCells.Clear();
+            ControlBackColorCells.Clear();
+            ControlWarningCells.Clear();
+            ControlRemindCells.Clear();
+            if (!string.IsNullOrWhiteSpace(ControlFormula))
+                new FormulaEvaluator(ControlFormula) { Env = NewFormulaEnvironment(-1) }.ApplyControl(this);
+        }
+
+        /// <summary>
+        /// Whether the control formula leaves the row open to editing (no LockRow takes it).
+        /// </summary>
+        public bool IsControlFormulaAllowEditRow(Row row)
+        {
+            return !ControlLockRows.Contains(row);
+        }
+
+        public void LoadFormulaDependencies()
+        {
+            Project?.FormulaManager.Load(this);
+        }
+
+        /// <summary>
+        /// Calculates the table: the column formulas (when includeColumnFormulas) and the cell
+        /// formulas, twice so that formulas reading other formulas' cells settle. Values typed
+        /// over a formula stay; a formula that fails empties its cell.
+        /// </summary>
+        public void TryApplyFormula(bool includeColumnFormulas)
+        {
+            for (int pass = 0; pass < 2; pass++)
+            {
+                if (includeColumnFormulas)
+                    foreach (var column in Columns.Where(c => c.HasFormula))
+                        column.TryApplyFormula(false, true, true);
+                foreach (var cell in Cells.Where(c => c.HasFormula && !c.IsExistManualInputValue).ToList())
+                {
+                    try
+                    {
+                        cell.UpdateValue(new FormulaEvaluator(cell.Formula) { Env = NewFormulaEnvironment(cell.Row.Index) }.EvaluateValue());
+                    }
+                    catch (FormulaException)
+                    {
+                        cell.UpdateValue(null);
+                    }
+                }
+            }
+        }
+
+        /// <summary>
+        /// Adds (or renews) the total row at the bottom: 合计 in labelColumn and the sum of every
+        /// other column that holds numbers.
+        /// </summary>
+        public void SumColumns(Column labelColumn)
+        {
+            var data = Rows.Where(r => r.Role != RowRole.AUTO_TOTAL).ToList();
+            if (data.Count == 0)
+                throw new TableModelException("表格没有数据行，无法合计");
+            var total = Rows.FirstOrDefault(r => r.Role == RowRole.AUTO_TOTAL);
+            if (total == null)
+            {
+                Rows.Append(1);
+                total = Rows[Rows.Count - 1];
+                total.UpdateRole(RowRole.AUTO_TOTAL);
+            }
+            this[total.Index, labelColumn.Index].UpdateFormula("\"合计\"");
+            foreach (var column in Columns.Where(c => c != labelColumn && data.Any(r => this[r.Index, c.Index].Value is double)))
+                this[total.Index, column.Index].UpdateFormula("Sum([2:" + Id + ":" + column.Id + "])");
+            TryApplyFormula(false);
+        }
+
+        /// <summary>
+        /// Removes the total rows SumColumns added.
+        /// </summary>
+        public void CancelSumColumns()
+        {
+            foreach (var row in Rows.Where(r => r.Role == RowRole.AUTO_TOTAL).Reverse().ToList())
+                row.Remove();
+        }
+
+        internal FormulaEvaluationEnvironment NewFormulaEnvironment(int row)
+        {
+            return new FormulaEvaluationEnvironment
+            {
+                Resolver = new FormulaReferenceModelResolver(Project),
+                HostTable = this,
+                RowIndex = row,
+                RefManager = Project?.DataReferenceManager,
+                RefEvalContext = new DataReferenceEvaluationContext { Project = Project, CurrentTreeNode = TreeNode }
+            };
+        }
+    }
+}
