@@ -1,3 +1,7 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
 namespace Galtetro.Model
 {
     /// <summary>
@@ -45,6 +49,27 @@ namespace Galtetro.Model
         public virtual object Evaluate()
         {
             return ToStringOp().Value;
+        }
+
+        /// <summary>
+        /// Text as a value (an empty list, a chart's selection).
+        /// </summary>
+        public static implicit operator Operand(string text)
+        {
+            return new StringOperand(text);
+        }
+
+        /// <summary>
+        /// The value as a set of values ordered by the rows they come from (the items of a
+        /// drop-down list): the cells' values, a set's values, or the one value.
+        /// </summary>
+        public Operand ToValueSetOrderByRowIndex()
+        {
+            IEnumerable<Tuple<Row, ValueOperand>> set = this is CellsOperand ? ((CellsOperand)this).Cells.Select(c => Tuple.Create(c.Row, Cell.ChangeToValueOperand(c.Value, null)))
+                : this is ValueSetOperand ? ((ValueSetOperand)this).Set
+                : this is ValueOperand ? new[] { Tuple.Create((Row)null, (ValueOperand)this) }
+                : Enumerable.Empty<Tuple<Row, ValueOperand>>();
+            return new ValueSetOperand(set.OrderBy(t => t.Item1?.Index ?? -1).ToList());
         }
     }
 }

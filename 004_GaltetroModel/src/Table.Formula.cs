@@ -60,8 +60,9 @@ namespace Galtetro.Model
 
         /// <summary>
         /// Calculates the table: the column formulas (when includeColumnFormulas) and the cell
-        /// formulas, twice so that formulas reading other formulas' cells settle. Values typed
-        /// over a formula stay; a formula that fails empties its cell.
+        /// formulas, twice so that formulas reading other formulas' cells settle, then the control
+        /// formula. Values typed over a formula stay; a formula that fails empties its cell, a
+        /// control formula that fails leaves no cell controlled.
         /// </summary>
         public void TryApplyFormula(bool includeColumnFormulas)
         {
@@ -81,6 +82,13 @@ namespace Galtetro.Model
                         cell.UpdateValue(null);
                     }
                 }
+            }
+            try
+            {
+                EvalControlFormula();
+            }
+            catch (FormulaException)
+            {
             }
         }
 
