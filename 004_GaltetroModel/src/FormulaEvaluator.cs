@@ -293,7 +293,7 @@ namespace Galtetro.Model
         /// <summary>
         /// The cells a reference covers (a [列,*] reference: its cell in the row at Env.RowIndex).
         /// </summary>
-        internal List<Cell> ReferenceCells(Reference r, int row)
+        private List<Cell> ReferenceCells(Reference r, int row)
         {
             var t = Resolve(r);
             switch (r.Kind)
@@ -494,6 +494,9 @@ namespace Galtetro.Model
             return Calls("InputList");
         }
 
+        /// <summary>
+        /// Whether the formula uses the cross table function (LqCrossTable, CrossTable).
+        /// </summary>
         public bool HasLqCrossTable()
         {
             return Calls("LqCrossTable", "CrossTable");
@@ -711,12 +714,13 @@ namespace Galtetro.Model
                 return null;
             var call = Unwrap(Root);
             bool distinct = call.Kind == 'c' && call.Text.StartsWith("Distinct", StringComparison.OrdinalIgnoreCase);
-            var parts = new List<string> { distinct ? string.Join(",", call.Args.Select(a => Text(a, Raw))) : Text(Root, Raw) };
+            Func<Action<Reference, StringBuilder>, string> body = write => distinct ? string.Join(",", call.Args.Select(a => Text(a, write))) : Text(Root, write);
+            var parts = new List<string> { body(Raw) };
             foreach (var table in tables.Where(t => t != null && t != source && t != hostTable))
             {
                 try
                 {
-                    parts.Add(Text(distinct ? null : Root, call, distinct, (r, sb) =>
+                    parts.Add(body((r, sb) =>
                     {
                         var t = r.Ids != null && r.TableId == source.Id ? Resolve(r, source, resolver) : null;
                         if (t == null)
@@ -742,11 +746,6 @@ namespace Galtetro.Model
             if (parts.Count == 1)
                 return null;
             return distinct ? call.Text + "(" + string.Join(",", parts) + ")" : "(" + string.Join(")+(", parts) + ")";
-        }
-
-        private string Text(Node whole, Node call, bool arguments, Action<Reference, StringBuilder> writeReference)
-        {
-            return arguments ? string.Join(",", call.Args.Select(a => Text(a, writeReference))) : Text(whole, writeReference);
         }
 
         private static Node Unwrap(Node n)
