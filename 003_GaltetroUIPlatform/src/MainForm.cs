@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Threading.Tasks;
 using System.Windows.Forms;
+using C1.C1Excel;
 using C1.Win.C1Ribbon;
 using C1.Win.C1SplitContainer;
 using Galtetro.DTO;
@@ -39,6 +40,8 @@ namespace Galtetro.UI.Platform
             ProjectHierarchyTreePandel = new Panel { Dock = DockStyle.Left, Width = 260 };
             ProjectHierarchyTreePandel.Controls.Add(ProjectHierarchy);
             View.Controls.Add(MainPanel);
+            StatusBar = new MainFormStatusBar();
+            View.Controls.Add(StatusBar);
             View.Controls.Add(NavigationPanel);
             View.Controls.Add(new Splitter { Dock = DockStyle.Left });
             View.Controls.Add(ProjectHierarchyTreePandel);
@@ -121,6 +124,139 @@ namespace Galtetro.UI.Platform
             }
             CurrentTable = table;
             SwitchStateTo(MainFormView.Table);
+            ShowTableInEditor(table);
+        }
+
+        /// <summary>
+        /// Shows the opened table in the table editor in the main panel.
+        /// </summary>
+        partial void ShowTableInEditor(Table table);
+
+        /// <summary>
+        /// The nodes whose table opens in ticket (form) mode rather than as a table.
+        /// </summary>
+        private readonly HashSet<TreeNodeBase> _ticketModeNodes = new HashSet<TreeNodeBase>();
+
+        public void SetOpenModeToTableMode(TreeNodeBase node)
+        {
+            _ticketModeNodes.Remove(node);
+        }
+
+        public void SetOpenModeToTicketMode(TreeNodeBase node)
+        {
+            _ticketModeNodes.Add(node);
+        }
+
+        /// <summary>
+        /// Whether the node's table opens as a ticket (form) next time.
+        /// </summary>
+        public bool IsOpenInTicketMode(TreeNodeBase node)
+        {
+            return _ticketModeNodes.Contains(node);
+        }
+
+        public MainFormStatusBar StatusBar { get; }
+
+        /// <summary>
+        /// The summary of the selected cells in the status bar.
+        /// </summary>
+        public SelectionStatsPanel SelectionStats
+        {
+            get { return StatusBar.SelectionStats; }
+        }
+
+        /// <summary>
+        /// Whether tooltips show the cells' comments and validation results.
+        /// </summary>
+        public bool ShowHelperTooltip { get; set; } = true;
+
+        /// <summary>
+        /// Set while every table of the project is recalculated.
+        /// </summary>
+        public bool IsInCalculatingAllTable { get; set; }
+
+        /// <summary>
+        /// Set while the project is synced with the server; the server is not rebuilt here, so
+        /// nothing sets it.
+        /// </summary>
+        public bool IsInSyncingProject { get; set; }
+
+        public bool IsInEditingFormula()
+        {
+            return State.ViewKind == MainFormView.EditingFormula;
+        }
+
+        /// <summary>
+        /// A screen point in the coordinates of the main panel.
+        /// </summary>
+        public Point PnlMainRelativePosition(Point screenPoint)
+        {
+            return MainPanel.PointToClient(screenPoint);
+        }
+
+        /// <summary>
+        /// Saves the current table as an Excel workbook: the column captions, then the rows' display
+        /// values, with the column widths.
+        /// </summary>
+        public void ExportExcelDialog()
+        {
+            var table = CurrentTable;
+            if (table == null)
+                return;
+            using (var dialog = new SaveFileDialog { Title = "导出表格", Filter = "Excel 工作簿 (*.xlsx)|*.xlsx", FileName = table.TreeNode.Name + ".xlsx" })
+            {
+                if (dialog.ShowDialog(View) != DialogResult.OK)
+                    return;
+                var book = new C1XLBook();
+                var sheet = book.Sheets[0];
+                sheet.Name = table.TreeNode.Name;
+                foreach (var column in table.Columns)
+                {
+                    sheet[0, column.Index].Value = column.CaptionDisplay;
+                    sheet.Columns[column.Index].Width = C1XLBook.PixelsToTwips(column.Width);
+                    sheet.Columns[column.Index].Visible = column.Visible;
+                }
+                foreach (var row in table.Rows)
+                {
+                    foreach (var cell in row.GetCells())
+                        sheet[row.Index + 1, cell.Column.Index].Value = cell.GetDisplayValue();
+                }
+                try
+                {
+                    book.Save(dialog.FileName, FileFormat.OpenXml);
+                }
+                catch (System.IO.IOException ex)
+                {
+                    MessageBox.Show(View, ex.Message, "导出表格");
+                }
+            }
+        }
+
+        /// <summary>
+        /// Fills the table's collect cells from the project's ledger. Ledgers come from the
+        /// server, which is not rebuilt here, so there is none to fill from.
+        /// </summary>
+        public Task AutoImport()
+        {
+            MessageBox.Show(View, "当前项目没有可采集的账套。", "采账填充");
+            return Task.FromResult(0);
+        }
+
+        /// <summary>
+        /// Sets up collecting the current cell from the project's ledger; see AutoImport.
+        /// </summary>
+        public void CellCollectSet()
+        {
+            MessageBox.Show(View, "当前项目没有可采集的账套。", "单元格采账设置");
+        }
+
+        /// <summary>
+        /// Sets up collecting the current table's columns from the project's ledger; see AutoImport.
+        /// </summary>
+        public Task TableCollectSet()
+        {
+            MessageBox.Show(View, "当前项目没有可采集的账套。", "列对应采账设置");
+            return Task.FromResult(0);
         }
 
         public void Back()
@@ -221,15 +357,20 @@ namespace Galtetro.UI.Platform
             CurrentEdition.OnAppStateChanged(State);
         }
 
-        // The table editor joins the window in a later step; until then the table commands below
-        // have no editor to hand on to.
+        // The table commands below hand on to the table editor where it has the command.
         public void Undo()
         {
+            TableEditorUndo();
         }
 
         public void Redo()
         {
+            TableEditorRedo();
         }
+
+        partial void TableEditorUndo();
+
+        partial void TableEditorRedo();
 
         public void Test()
         {
