@@ -10,6 +10,11 @@ namespace Galtetro.UI.Platform
     /// </summary>
     public partial class MainForm
     {
+        /// <summary>
+        /// Re-draws the tool bars' icons for the current theme.
+        /// </summary>
+        public static ImageProcessor ImageProcess { get; } = new ImageProcessor();
+
         private TableEditor _tableEditor;
         private FormulaEditor _formulaEditor;
         private ChartEditor _chartEditor;

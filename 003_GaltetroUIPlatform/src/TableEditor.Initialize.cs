@@ -45,7 +45,8 @@ namespace Galtetro.UI.Platform
             InputListDropDown = new InputListDropDown(_grid);
             TableNavGrid = new TableNavGrid(_grid);
 
-            pnlGrid = new C1SplitterPanel { Dock = PanelDockStyle.Fill, Resizable = false };
+            // The last panel of a split container takes the room the others leave.
+            pnlGrid = new C1SplitterPanel { Dock = PanelDockStyle.Top, Resizable = false };
             pnlGrid.Controls.Add(TitleEditor.View);
             pnlGrid.Controls.Add(_grid);
             pnlGrid.Controls.Add(FootEditor.View);
@@ -54,6 +55,7 @@ namespace Galtetro.UI.Platform
             ToolBar.Horizontal = false;
             ToolBar.Dock = DockStyle.Fill;
             pnlToolbar.Controls.Add(ToolBar);
+            MainForm.ImageProcess.Register(ToolBar);
             pnlValidation = new C1SplitterPanel { Dock = PanelDockStyle.Bottom, Height = 150 };
             pnlValidation.Controls.Add(ValidationEditor);
             View = new C1SplitContainer { Dock = DockStyle.Fill };
@@ -69,7 +71,7 @@ namespace Galtetro.UI.Platform
                 var textRect = Rectangle.Inflate(_navTreeTitlePanel.ClientRectangle, -8, 0);
                 e.Graphics.DrawString("表格导航", _navTreeTitlePanel.Font, Brushes.White, textRect, _navTreeTitleTextFormat);
             };
-            _navTreeGridPanel = new C1SplitterPanel { Dock = PanelDockStyle.Fill };
+            _navTreeGridPanel = new C1SplitterPanel { Dock = PanelDockStyle.Top };
             _navTreeGridPanel.Controls.Add(TableNavGrid.View);
             _navTreeContainer = new C1SplitContainer();
             _navTreeContainer.Panels.Add(_navTreeTitlePanel);
@@ -113,6 +115,9 @@ namespace Galtetro.UI.Platform
 
             _timerFormulaHighlight.Tick += _timerFormulaHighlight_Tick;
             _timerWarningHighlight.Tick += _timerWarningHighlight_Tick;
+            // The warning cells blink for as long as the editor lives; the tick does nothing while
+            // there is nothing to flash.
+            _timerWarningHighlight.Start();
         }
 
         /// <summary>

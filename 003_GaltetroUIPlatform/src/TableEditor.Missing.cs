@@ -74,19 +74,21 @@ namespace Galtetro.UI.Platform
         /// </summary>
         private bool IsSelectedRangeContainsSunTotalRow(out CellRange converted, bool export, bool includeOverlappingBoundary)
         {
-            converted = _grid.BodySelection;
-            if (Table == null || converted.TopRow < 0)
+            var range = _grid.BodySelection;
+            converted = range;
+            if (Table == null || range.TopRow < 0)
                 return false;
             if (includeOverlappingBoundary)
             {
-                foreach (var m in Table.MergedCells.Where(m => m.TopLeft.Row.Index <= converted.BottomRow && m.BottomRight.Row.Index >= converted.TopRow
-                    && m.TopLeft.Column.Index <= converted.RightCol && m.BottomRight.Column.Index >= converted.LeftCol).ToList())
+                foreach (var m in Table.MergedCells.Where(m => m.TopLeft.Row.Index <= range.BottomRow && m.BottomRight.Row.Index >= range.TopRow
+                    && m.TopLeft.Column.Index <= range.RightCol && m.BottomRight.Column.Index >= range.LeftCol).ToList())
                 {
-                    converted.r1 = Math.Min(converted.TopRow, m.TopLeft.Row.Index);
-                    converted.r2 = Math.Max(converted.BottomRow, m.BottomRight.Row.Index);
+                    range.r1 = Math.Min(range.TopRow, m.TopLeft.Row.Index);
+                    range.r2 = Math.Max(range.BottomRow, m.BottomRight.Row.Index);
                 }
+                converted = range;
             }
-            for (int i = converted.TopRow; i <= converted.BottomRow && i < Table.Rows.Count; i++)
+            for (int i = range.TopRow; i <= range.BottomRow && i < Table.Rows.Count; i++)
             {
                 if (!export && !_grid.BodyGetRow(i).Visible)
                     continue;
@@ -149,7 +151,7 @@ namespace Galtetro.UI.Platform
             _owner.SwitchStateTo(MainFormView.Table);
         }
 
-        internal FormulaEvaluator NewFormulaEvaluator(string formula, int tableRowIndex)
+        internal Galtetro.Model.FormulaEvaluator NewFormulaEvaluator(string formula, int tableRowIndex)
         {
             return new LedgerEvaluatorScope { editor = this }.CreateEvaluator(formula, tableRowIndex);
         }
@@ -165,10 +167,11 @@ namespace Galtetro.UI.Platform
         /// </summary>
         private static void RollBackFormatStyle(CellStyle s, bool? oldIsAllowManualInput)
         {
-            if (s.Format == null || s.Format.IsAllowEditOnExistFormula == oldIsAllowManualInput)
+            bool keep = oldIsAllowManualInput ?? false;
+            if (s.Format == null || s.Format.IsAllowEditOnExistFormula == keep)
                 return;
             var format = s.Format.Clone();
-            format.IsAllowEditOnExistFormula = oldIsAllowManualInput;
+            format.IsAllowEditOnExistFormula = keep;
             s.Format = format;
         }
 
@@ -396,7 +399,7 @@ namespace Galtetro.UI.Platform
         {
             if (!_isEditingHeaders)
                 return;
-            _grid.FinishEditing();
+            _grid.FinishEditing(false);
             _isEditingHeaders = false;
             // The caption row goes back to fixed rows, rebuilt from the captions.
             _grid.Rows.RemoveRange(0, 1);
