@@ -233,6 +233,15 @@ namespace Galtetro.UI.Platform
         }
 
         /// <summary>
+        /// The clipboard's text, to be pasted into the table at the body cell (row, col). It may be
+        /// called from a worker thread, and the clipboard is read on the window's thread.
+        /// </summary>
+        public string GetFromClipboard(Table table, int row, int col)
+        {
+            return (string)View.Invoke(new System.Func<string>(() => Clipboard.ContainsText() ? Clipboard.GetText() : string.Empty));
+        }
+
+        /// <summary>
         /// Fills the table's collect cells from the project's ledger. Ledgers come from the
         /// server, which is not rebuilt here, so there is none to fill from.
         /// </summary>

@@ -187,6 +187,39 @@ namespace Galtetro.UI.Platform
 
         #endregion
 
+        #region 合并报表、粘贴
+
+        /// <summary>
+        /// Runs the consolidation of the table's sources: the settings are checked first, then the
+        /// columns are rebuilt on the UI thread.
+        /// </summary>
+        internal Task Consolidate(Table table, bool showDataCols, ProgressRuntimeData progressRuntimeData)
+        {
+            return new ConsolidateScope { editor = this, showDataCols = showDataCols, progressRuntimeData = progressRuntimeData }.ConsolidateAsync();
+        }
+
+        /// <summary>
+        /// A pasted block over merged cells can give one cell several values; only the last one
+        /// is kept, so each cell is written once.
+        /// </summary>
+        private static void MergeServiceRetIfNeeded(ref Tuple<string, List<Tuple<Cell, object>>> ret)
+        {
+            var values = ret.Item2;
+            if (values == null || values.Select(t => t.Item1).Distinct().Count() == values.Count)
+                return;
+            var last = new Dictionary<Cell, object>();
+            var order = new List<Cell>();
+            foreach (var t in values)
+            {
+                if (!last.ContainsKey(t.Item1))
+                    order.Add(t.Item1);
+                last[t.Item1] = t.Item2;
+            }
+            ret = Tuple.Create(ret.Item1, order.Select(c => Tuple.Create(c, last[c])).ToList());
+        }
+
+        #endregion
+
         #region 移动行列
 
         /// <summary>
