@@ -23,6 +23,10 @@ namespace Galtetro.PlatformResource
         /// 企业报告内审版
         /// </summary>
         EnterpriseManagerPlatform,
+        /// <summary>
+        /// 企业报告内审版的简称
+        /// </summary>
+        Manager = EnterpriseManagerPlatform,
 
         /// <summary>
         /// 表格开发平台

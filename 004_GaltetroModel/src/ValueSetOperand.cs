@@ -8,6 +8,11 @@ namespace Galtetro.Model
     /// </summary>
     public class ValueSetOperand : Operand
     {
+        /// <summary>
+        /// The set with no values, which a list formula that fails gives.
+        /// </summary>
+        public static readonly ValueSetOperand Empty = new ValueSetOperand(new Tuple<Row, ValueOperand>[0]);
+
         public IEnumerable<Tuple<Row, ValueOperand>> Set { get; private set; }
 
         public ValueSetOperand(IEnumerable<Tuple<Row, ValueOperand>> set)

@@ -16,5 +16,18 @@ namespace Galtetro.UI.Controls
         {
             get { return "项目助理"; }
         }
+
+        public virtual string Project
+        {
+            get { return "项目"; }
+        }
+
+        /// <summary>
+        /// The name of a table's note, as the ribbon's link to it reads.
+        /// </summary>
+        public virtual string TableNote
+        {
+            get { return "底稿说明"; }
+        }
     }
 }
