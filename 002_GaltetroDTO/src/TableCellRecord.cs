@@ -14,5 +14,8 @@ namespace Galtetro.DTO
         public string Formula { get; set; }
         public long StyleId { get; set; }
         public bool IsExistManualInputValue { get; set; }
+        public string HeaderFormula { get; set; }
+        public string CollectSource { get; set; }
+        public bool IsLocked { get; set; }
     }
 }

@@ -15,5 +15,7 @@ namespace Galtetro.DTO
         public long StyleId { get; set; }
         public long CaptionStyleId { get; set; }
         public string Permissions { get; set; }
+        public int Subtotal { get; set; }
+        public string Consolidate { get; set; }
     }
 }

@@ -36,10 +36,10 @@ namespace Galtetro.DTO
         {
             using (var connection = GetConnection())
             {
-                connection.Execute("CREATE TABLE IF NOT EXISTS `Table`(`Id` INTEGER PRIMARY KEY, `FrozenCols` INTEGER NOT NULL, `DefaultStyleId` INTEGER NOT NULL, `BorderStyle` TEXT, `Title` TEXT, `Foot` TEXT, `SortRule` TEXT, `PageSetup` TEXT, `FilterInfo` TEXT, `RowOwnerLoad` INTEGER NOT NULL, `RowOwnerExclusive` INTEGER NOT NULL, `IsLocked` INTEGER NOT NULL);"
-                    + "CREATE TABLE IF NOT EXISTS `Column`(`Id` INTEGER PRIMARY KEY, `Idx` INTEGER NOT NULL, `Caption` TEXT, `Formula` TEXT, `Width` INTEGER NOT NULL, `Visible` INTEGER NOT NULL, `IsLocked` INTEGER NOT NULL, `StyleId` INTEGER NOT NULL, `CaptionStyleId` INTEGER NOT NULL, `Permissions` TEXT);"
+                connection.Execute("CREATE TABLE IF NOT EXISTS `Table`(`Id` INTEGER PRIMARY KEY, `FrozenCols` INTEGER NOT NULL, `DefaultStyleId` INTEGER NOT NULL, `BorderStyle` TEXT, `Title` TEXT, `Foot` TEXT, `SortRule` TEXT, `PageSetup` TEXT, `FilterInfo` TEXT, `RowOwnerLoad` INTEGER NOT NULL, `RowOwnerExclusive` INTEGER NOT NULL, `IsLocked` INTEGER NOT NULL, `HeaderHeights` TEXT, `ConsolidateSettings` TEXT, `RowOwnerLoadShare` TEXT);"
+                    + "CREATE TABLE IF NOT EXISTS `Column`(`Id` INTEGER PRIMARY KEY, `Idx` INTEGER NOT NULL, `Caption` TEXT, `Formula` TEXT, `Width` INTEGER NOT NULL, `Visible` INTEGER NOT NULL, `IsLocked` INTEGER NOT NULL, `StyleId` INTEGER NOT NULL, `CaptionStyleId` INTEGER NOT NULL, `Permissions` TEXT, `Subtotal` INTEGER NOT NULL, `Consolidate` TEXT);"
                     + "CREATE TABLE IF NOT EXISTS `Row`(`Id` INTEGER PRIMARY KEY, `Idx` INTEGER NOT NULL, `Role` INTEGER NOT NULL, `Height` INTEGER NOT NULL, `Creator` INTEGER NOT NULL, `IsLocked` INTEGER NOT NULL, `Permissions` TEXT);"
-                    + "CREATE TABLE IF NOT EXISTS `Cell`(`Id` INTEGER PRIMARY KEY, `RowId` INTEGER NOT NULL, `ColumnId` INTEGER NOT NULL, `Value` TEXT, `ValueType` TEXT, `Formula` TEXT, `StyleId` INTEGER NOT NULL, `IsExistManualInputValue` INTEGER NOT NULL);"
+                    + "CREATE TABLE IF NOT EXISTS `Cell`(`Id` INTEGER PRIMARY KEY, `RowId` INTEGER NOT NULL, `ColumnId` INTEGER NOT NULL, `Value` TEXT, `ValueType` TEXT, `Formula` TEXT, `StyleId` INTEGER NOT NULL, `IsExistManualInputValue` INTEGER NOT NULL, `HeaderFormula` TEXT, `CollectSource` TEXT, `IsLocked` INTEGER NOT NULL);"
                     + "CREATE TABLE IF NOT EXISTS `CellStyle`(`Id` INTEGER PRIMARY KEY, `Setting` TEXT NOT NULL);"
                     + "CREATE TABLE IF NOT EXISTS `CellMerge`(`TopRowId` INTEGER NOT NULL, `LeftColumnId` INTEGER NOT NULL, `BottomRowId` INTEGER NOT NULL, `RightColumnId` INTEGER NOT NULL);"
                     + "CREATE TABLE IF NOT EXISTS `CellAttachment`(`CellId` INTEGER NOT NULL, `Idx` INTEGER NOT NULL, `FileId` TEXT NOT NULL, `Name` TEXT);");
@@ -107,12 +107,12 @@ namespace Galtetro.DTO
 
         public void SaveTable(TableRecord dto)
         {
-            ReplaceAll("Table", "INSERT INTO `Table` VALUES(@Id, @FrozenCols, @DefaultStyleId, @BorderStyle, @Title, @Foot, @SortRule, @PageSetup, @FilterInfo, @RowOwnerLoad, @RowOwnerExclusive, @IsLocked)", new[] { dto });
+            ReplaceAll("Table", "INSERT INTO `Table` VALUES(@Id, @FrozenCols, @DefaultStyleId, @BorderStyle, @Title, @Foot, @SortRule, @PageSetup, @FilterInfo, @RowOwnerLoad, @RowOwnerExclusive, @IsLocked, @HeaderHeights, @ConsolidateSettings, @RowOwnerLoadShare)", new[] { dto });
         }
 
         public void SaveColumns(IEnumerable<TableColumnRecord> dtos)
         {
-            ReplaceAll("Column", "INSERT INTO `Column` VALUES(@Id, @Idx, @Caption, @Formula, @Width, @Visible, @IsLocked, @StyleId, @CaptionStyleId, @Permissions)", dtos);
+            ReplaceAll("Column", "INSERT INTO `Column` VALUES(@Id, @Idx, @Caption, @Formula, @Width, @Visible, @IsLocked, @StyleId, @CaptionStyleId, @Permissions, @Subtotal, @Consolidate)", dtos);
         }
 
         public void SaveRows(IEnumerable<TableRowRecord> dtos)
@@ -122,7 +122,7 @@ namespace Galtetro.DTO
 
         public void SaveCells(IEnumerable<TableCellRecord> dtos)
         {
-            ReplaceAll("Cell", "INSERT INTO `Cell` VALUES(@Id, @RowId, @ColumnId, @Value, @ValueType, @Formula, @StyleId, @IsExistManualInputValue)", dtos);
+            ReplaceAll("Cell", "INSERT INTO `Cell` VALUES(@Id, @RowId, @ColumnId, @Value, @ValueType, @Formula, @StyleId, @IsExistManualInputValue, @HeaderFormula, @CollectSource, @IsLocked)", dtos);
         }
 
         public void SaveStyles(IEnumerable<CellStyleRecord> dtos)

@@ -2,7 +2,8 @@ namespace Galtetro.DTO
 {
     /// <summary>
     /// The stored form of a table's own settings: one row of the `Table` table that TableDAL reads
-    /// and writes; title, foot, sort rule, page setup and border style are kept as text.
+    /// and writes; title, foot, sort rule, page setup, border style, header row heights, consolidation and
+    /// row sharing are kept as text.
     /// </summary>
     public class TableRecord
     {
@@ -18,5 +19,8 @@ namespace Galtetro.DTO
         public bool RowOwnerLoad { get; set; }
         public bool RowOwnerExclusive { get; set; }
         public bool IsLocked { get; set; }
+        public string HeaderHeights { get; set; }
+        public string ConsolidateSettings { get; set; }
+        public string RowOwnerLoadShare { get; set; }
     }
 }

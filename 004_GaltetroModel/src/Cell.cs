@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Globalization;
+using System.Linq;
 using Galtetro.DTO;
 
 namespace Galtetro.Model
@@ -66,6 +67,58 @@ namespace Galtetro.Model
 
         public CellStyle Style { get; internal set; }
 
+        public bool IsLocked { get; set; }
+
+        /// <summary>
+        /// The formula of a cell in a header row: it fills the cells under it, down to the last
+        /// row of the header's block (GetHeaderLastRow), in place of the column formula.
+        /// </summary>
+        public string HeaderFormula { get; internal set; }
+
+        public bool HasHeaderFormula
+        {
+            get { return !string.IsNullOrEmpty(HeaderFormula); }
+        }
+
+        /// <summary>
+        /// The collect formula that says where in the ledger the cell's value is collected from.
+        /// </summary>
+        public string CollectSource { get; internal set; }
+
+        /// <summary>
+        /// Whether the cell is still in its table: its row and column have not been removed.
+        /// </summary>
+        public bool IsExisting
+        {
+            get
+            {
+                return Table.ContainsRow(Row) && Column.Status != SyncStatus.Removed && Column.Index < Row.Cells.Count && Row.Cells[Column.Index] == this;
+            }
+        }
+
+        /// <summary>
+        /// What locks the cell: 0 nothing, 1 the cell's own lock, 2 its column's lock.
+        /// </summary>
+        public int DisplayLocked
+        {
+            get { return IsLocked ? 1 : Column.IsLocked ? 2 : 0; }
+        }
+
+        /// <summary>
+        /// Whether the cell can take a value at all: the table, its row and the cell (or its
+        /// column) are not locked, it is not hidden inside a merge, and the current user may
+        /// write the table.
+        /// </summary>
+        public bool IsEditable
+        {
+            get
+            {
+                return !Table.IsLocked && !Row.IsLocked && DisplayLocked == 0
+                    && !Table.MergedCells.Any(m => m.ContainsAndNotTopLeft(this))
+                    && (Table.TreeNode == null || Table.TreeNode.HasWritePermission());
+            }
+        }
+
         public DataFormat DisplayFormat
         {
             get { return Style?.Format ?? Column.Style?.Format ?? Table.DefaultStyle?.Format ?? new DataFormat(DataFormatType.General); }
@@ -128,6 +181,7 @@ namespace Galtetro.Model
 
         public void UpdateValue(object value)
         {
+            Table.RecordBatchValue(this);
             Value = value;
             Table.TagValuesDirty();
         }
@@ -136,6 +190,82 @@ namespace Galtetro.Model
         {
             Formula = formula;
             Table.TagValuesDirty();
+        }
+
+        public void UpdateHeaderFormula(string formula)
+        {
+            HeaderFormula = formula;
+            Table.TagValuesDirty();
+        }
+
+        public void UpdateCollectSource(string source)
+        {
+            CollectSource = source;
+            Table.TagValuesDirty();
+        }
+
+        /// <summary>
+        /// The last row of the block a header row heads: the row before the next header row, or
+        /// the table's last row.
+        /// </summary>
+        public int GetHeaderLastRow()
+        {
+            int r = Row.Index + 1;
+            while (r < Table.Rows.Count && Table.Rows[r].Role != RowRole.Header)
+                r++;
+            return r - 1;
+        }
+
+        /// <summary>
+        /// The header cell above whose header formula fills this cell: the nearest cell of the
+        /// same column in a header row above, if it has a header formula.
+        /// </summary>
+        public bool TryGetHeaderCellFormulaCell(out Cell headerCell)
+        {
+            headerCell = null;
+            if (Row.Role == RowRole.Header)
+                return false;
+            for (int r = Row.Index - 1; r >= 0; r--)
+            {
+                if (Table.Rows[r].Role == RowRole.Header)
+                {
+                    headerCell = Table[r, Column.Index];
+                    return headerCell.HasHeaderFormula;
+                }
+            }
+            return false;
+        }
+
+        private static readonly RowRole[] ColumnFormulaRoles = { RowRole.Normal, RowRole.Data, RowRole.Detail, RowRole.ListDetail, RowRole.FillerDetail, RowRole.HeaderDetail, RowRole.LinkData, RowRole.MachData };
+
+        /// <summary>
+        /// Whether the column formula gives this cell its value: the cell is in a data row, has no
+        /// formula of its own and no header formula above it.
+        /// </summary>
+        public bool ShouldApplyColumnFormula()
+        {
+            Cell header;
+            return ColumnFormulaRoles.Contains(Row.Role) && !HasFormula && !TryGetHeaderCellFormulaCell(out header);
+        }
+
+        /// <summary>
+        /// The name a formula gives a header cell: its text, with the column letter after '#'
+        /// when another header cell reads the same, or the column letter and row number when it
+        /// is empty.
+        /// </summary>
+        public string GetUniqueFormulaName()
+        {
+            var text = GetDisplayValue();
+            if (string.IsNullOrEmpty(text))
+                return Column.GetLetter(Column.Index) + (Row.Index + 1);
+            bool shared = Table.Rows.Where(r => r.Role == RowRole.Header).SelectMany(r => r.Cells).Any(c => c != this && c.GetDisplayValue() == text);
+            return shared ? text + "#" + Column.GetLetter(Column.Index) + (Row.Index + 1) : text;
+        }
+
+        public Font GetFont()
+        {
+            var style = (DisplayBold ? FontStyle.Bold : 0) | (DisplayItalic ? FontStyle.Italic : 0) | (DisplayUnderline ? FontStyle.Underline : 0);
+            return new Font(DisplayFontFamily, DisplayFontSize, style);
         }
 
         /// <summary>

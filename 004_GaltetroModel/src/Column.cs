@@ -1,6 +1,7 @@
 using System.Drawing;
 using System.Linq;
 using Galtetro.DTO;
+using Newtonsoft.Json;
 
 namespace Galtetro.Model
 {
@@ -68,6 +69,41 @@ namespace Galtetro.Model
         public ObjectPermissions Permissions { get; }
 
         /// <summary>
+        /// Removed once the column is taken out of its table.
+        /// </summary>
+        public SyncStatus Status { get; internal set; }
+
+        public ColumnSubtotal SubtotalAttributes { get; internal set; }
+
+        /// <summary>
+        /// The column's part in a consolidation; null for a column that has none.
+        /// </summary>
+        public ConsolidateAttributes ConsolidateAttributes { get; internal set; }
+
+        public CrossAttributes CrossAttributes { get; } = new CrossAttributes();
+
+        /// <summary>
+        /// Whether the column formula fills the column with rows of its own (Distinct, DistinctF),
+        /// which makes the table's values follow the formula.
+        /// </summary>
+        public bool IsExistFillFormula
+        {
+            get
+            {
+                var f = (Formula ?? string.Empty).TrimStart('=', ' ');
+                return f.StartsWith("Distinct(", System.StringComparison.OrdinalIgnoreCase) || f.StartsWith("DistinctF(", System.StringComparison.OrdinalIgnoreCase);
+            }
+        }
+
+        /// <summary>
+        /// Whether the column has a formula whose results may be typed over.
+        /// </summary>
+        public bool IsAllowManualInputValueFormulaColumn
+        {
+            get { return HasFormula && (Style?.Format?.IsAllowEditOnExistFormula ?? false); }
+        }
+
+        /// <summary>
         /// The name formulas use for the column: its caption, with the column number when another
         /// column has the same caption, or the column letter when it has none.
         /// </summary>
@@ -114,6 +150,28 @@ namespace Galtetro.Model
         {
             CaptionStyle = Table.CellStyles.Contains(style) ? style : Table.CellStyles.MutateAndGet(style, null);
             Table.TagStructureDirty();
+        }
+
+        public void UpdateSubtotalAttribs(ColumnSubtotal subtotal)
+        {
+            SubtotalAttributes = subtotal;
+            Table.TagStructureDirty();
+        }
+
+        public void UpdateConsolidateAttribs(ConsolidateAttributes attributes)
+        {
+            ConsolidateAttributes = attributes;
+            Table.TagStructureDirty();
+        }
+
+        internal string SerializeConsolidateAttributes()
+        {
+            return ConsolidateAttributes == null ? null : JsonConvert.SerializeObject(ConsolidateAttributes, Id64JsonConverter.Settings);
+        }
+
+        internal void DeserializeConsolidateAttributes(string text)
+        {
+            ConsolidateAttributes = string.IsNullOrEmpty(text) ? null : JsonConvert.DeserializeObject<ConsolidateAttributes>(text, Id64JsonConverter.Settings);
         }
 
         public void UpdateVisible(bool visible)

@@ -67,6 +67,8 @@ namespace Galtetro.Model
                     _table.CellPropManager.DicCellAttachments.Remove(cell);
                 row.Cells.RemoveRange(position, count);
             }
+            foreach (var column in Items.Skip(position).Take(count))
+                column.Status = SyncStatus.Removed;
             Items.RemoveRange(position, count);
             _table.Renumber();
             _table.TagStructureDirty();

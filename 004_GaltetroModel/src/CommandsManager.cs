@@ -18,6 +18,15 @@ namespace Galtetro.Model
             _redo.Clear();
         }
 
+        /// <summary>
+        /// Puts a change already made on the undo stack.
+        /// </summary>
+        internal void Record(TableCommand command)
+        {
+            _undo.Push(command);
+            _redo.Clear();
+        }
+
         public void Undo()
         {
             if (_undo.Count == 0)

@@ -56,6 +56,15 @@ namespace Galtetro.Model
         /// </summary>
         public bool IsAllowEditOnExistFormula { get; set; }
 
+        /// <summary>
+        /// The format itself, for callers that read a style's format as an optional value.
+        /// </summary>
+        [Newtonsoft.Json.JsonIgnore]
+        public DataFormat Value
+        {
+            get { return this; }
+        }
+
         public DataFormat Clone()
         {
             return (DataFormat)MemberwiseClone();

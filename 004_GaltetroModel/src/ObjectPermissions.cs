@@ -28,11 +28,12 @@ namespace Galtetro.Model
         public Dictionary<UserRole, PermissionKind> ByRole { get; } = new Dictionary<UserRole, PermissionKind>();
 
         /// <summary>
-        /// Whether the current user may write; the same as CanWrite().
+        /// The write right as this object grants it; whether the current user may write is
+        /// CanWrite().
         /// </summary>
-        public bool Write
+        public PermissionGrant Write
         {
-            get { return CanWrite(); }
+            get { return new PermissionGrant(ByRole.Values.All(k => (k & PermissionKind.Write) != 0)); }
         }
 
         private static PermissionKind DefaultFor(UserRole role)

@@ -28,7 +28,13 @@ namespace Galtetro.Model
         public Project()
         {
             Root = new TreeDirectoryNode(this, Id64.Empty);
+            FileCacheManager = new FileCacheManager(this);
         }
+
+        /// <summary>
+        /// The project's attachment files.
+        /// </summary>
+        public FileCacheManager FileCacheManager { get; }
 
         public Id64 Id { get; set; }
 

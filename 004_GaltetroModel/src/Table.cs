@@ -33,6 +33,8 @@ namespace Galtetro.Model
             PageSetup = new TablePageSetup();
             CellPropManager = new CellPropManager(this);
             CommandsManager = new CommandsManager();
+            Ticket = new TicketTable(this);
+            Title.Table = this;
         }
 
         public Id64 Id { get; }
@@ -90,6 +92,23 @@ namespace Galtetro.Model
         public bool RowOwnerLoad { get; set; }
 
         public bool RowOwnerExclusive { get; set; }
+
+        /// <summary>
+        /// Whom row owners share their rows with while RowOwnerExclusive holds.
+        /// </summary>
+        public RowOwnerShare RowOwnerLoadShare { get; private set; } = new RowOwnerShare();
+
+        public ConsolidateSettings ConsolidateSettings { get; private set; } = new ConsolidateSettings();
+
+        public TicketTable Ticket { get; }
+
+        /// <summary>
+        /// The body rows that are header rows (role Header).
+        /// </summary>
+        public HashSet<Row> HeaderRowCache
+        {
+            get { return new HashSet<Row>(Rows.Where(r => r.Role == RowRole.Header)); }
+        }
 
         public IEnumerable<CellMerge> MergedCells
         {
@@ -180,6 +199,130 @@ namespace Galtetro.Model
             FrozenCols = count;
             TagSettingsDirty();
         }
+
+        #region Column header
+
+        private List<int> _headerHeights = new List<int>();
+
+        /// <summary>
+        /// The heights of the column header's caption rows, top down; a row past the end has
+        /// none stored.
+        /// </summary>
+        public IEnumerable<int> HeaderHeights
+        {
+            get { return _headerHeights; }
+            set { _headerHeights = new List<int>(value); TagSettingsDirty(); }
+        }
+
+        /// <summary>
+        /// The number of caption rows: a caption split by '_' takes one row a part, and the
+        /// header has as many rows as the longest caption has parts.
+        /// </summary>
+        public int GetNumCaptionRows()
+        {
+            return Columns.Select(c => c.CaptionDisplay.Split('_').Length).DefaultIfEmpty(1).Max();
+        }
+
+        /// <summary>
+        /// The stored height of a caption row; ArgumentOutOfRangeException when it has none.
+        /// </summary>
+        public int GetHeaderHeight(int row)
+        {
+            return _headerHeights[row];
+        }
+
+        /// <summary>
+        /// The height of the first count caption rows together; a row without a stored height
+        /// counts the rows' default height.
+        /// </summary>
+        public int SumHeaderHeight(int count)
+        {
+            return Enumerable.Range(0, count).Sum(i => i < _headerHeights.Count ? _headerHeights[i] : Rows.DefaultHeight);
+        }
+
+        /// <summary>
+        /// Stores a caption row's height; rows above it without one get the default height.
+        /// </summary>
+        public void UpdateHeaderRowHeight(int row, int height)
+        {
+            while (_headerHeights.Count <= row)
+                _headerHeights.Add(Rows.DefaultHeight);
+            _headerHeights[row] = height;
+            TagSettingsDirty();
+        }
+
+        /// <summary>
+        /// The merged ranges of the column header. Neighbouring columns whose captions start with
+        /// the same parts share those parts' cells; a caption shorter than the header stretches
+        /// its last part down to the bottom row. With includeBody, the body's merges follow,
+        /// moved down by the caption rows.
+        /// </summary>
+        public List<CaptionMerge> GetMergeInfo(bool includeBody)
+        {
+            int rows = GetNumCaptionRows();
+            var parts = Columns.Select(c => c.CaptionDisplay.Split('_')).ToList();
+            var merges = new List<CaptionMerge>();
+            for (int r = 0; r < rows; r++)
+            {
+                for (int c = 0; c < parts.Count;)
+                {
+                    int end = c;
+                    if (parts[c].Length > r)
+                    {
+                        string key = string.Join("_", parts[c].Take(r + 1));
+                        bool last = parts[c].Length == r + 1;
+                        while (end + 1 < parts.Count && parts[end + 1].Length > r && (parts[end + 1].Length == r + 1) == last
+                            && string.Join("_", parts[end + 1].Take(r + 1)) == key)
+                            end++;
+                        int bottom = last ? rows - 1 : r;
+                        if (end > c || bottom > r)
+                            merges.Add(new CaptionMerge { r1 = r, c1 = c, r2 = bottom, c2 = end });
+                    }
+                    c = end + 1;
+                }
+            }
+            if (includeBody)
+                merges.AddRange(_merges.Select(m => new CaptionMerge { r1 = m.Top + rows, c1 = m.Left, r2 = m.Bottom + rows, c2 = m.Right }));
+            return merges;
+        }
+
+        #endregion
+
+        #region Batch update
+
+        private int _batchDepth;
+        private Dictionary<Cell, Tuple<Cell, object, bool>> _batchBefore;
+
+        /// <summary>
+        /// Starts a batch: the values set until the matching EndBatchUpdateValue are undone and
+        /// redone as one step. Batches may nest; the outermost one counts.
+        /// </summary>
+        public void BeginBatchUpdateValue()
+        {
+            if (_batchDepth++ == 0)
+                _batchBefore = new Dictionary<Cell, Tuple<Cell, object, bool>>();
+        }
+
+        public void EndBatchUpdateValue()
+        {
+            if (_batchDepth == 0 || --_batchDepth > 0)
+                return;
+            var before = _batchBefore.Values.ToList();
+            _batchBefore = null;
+            if (before.Count > 0)
+                CommandsManager.Record(new BatchValuesCommand(before));
+        }
+
+        /// <summary>
+        /// Within a batch, keeps a cell's value and manual-input flag from before its first change.
+        /// </summary>
+        internal void RecordBatchValue(Cell cell)
+        {
+            if (_batchBefore != null && !_batchBefore.ContainsKey(cell))
+                _batchBefore[cell] = Tuple.Create(cell, cell.Value, cell.IsExistManualInputValue);
+        }
+
+        #endregion
 
         #region Merges
 
@@ -348,6 +491,9 @@ namespace Galtetro.Model
             RowOwnerLoad = record.RowOwnerLoad;
             RowOwnerExclusive = record.RowOwnerExclusive;
             IsLocked = record.IsLocked;
+            _headerHeights = string.IsNullOrEmpty(record.HeaderHeights) ? new List<int>() : record.HeaderHeights.Split(',').Select(h => int.Parse(h, CultureInfo.InvariantCulture)).ToList();
+            ConsolidateSettings = ConsolidateSettings.Deserialize(record.ConsolidateSettings);
+            RowOwnerLoadShare = RowOwnerShare.Deserialize(record.RowOwnerLoadShare);
 
             Columns.Items.Clear();
             foreach (var c in dal.GetColumns())
@@ -360,6 +506,8 @@ namespace Galtetro.Model
                 column.Style = CellStyles.GetById(c.StyleId);
                 column.CaptionStyle = CellStyles.GetById(c.CaptionStyleId);
                 column.Permissions.Deserialize(c.Permissions);
+                column.SubtotalAttributes = (ColumnSubtotal)c.Subtotal;
+                column.DeserializeConsolidateAttributes(c.Consolidate);
                 Columns.Items.Add(column);
             }
             Rows.Items.Clear();
@@ -384,6 +532,9 @@ namespace Galtetro.Model
                 cell.Formula = c.Formula;
                 cell.Style = CellStyles.GetById(c.StyleId);
                 cell.IsExistManualInputValue = c.IsExistManualInputValue;
+                cell.HeaderFormula = c.HeaderFormula;
+                cell.CollectSource = c.CollectSource;
+                cell.IsLocked = c.IsLocked;
                 cellsById[c.Id] = cell;
             }
             _merges.Clear();
@@ -430,7 +581,10 @@ namespace Galtetro.Model
                     FilterInfo = FilterInfo,
                     RowOwnerLoad = RowOwnerLoad,
                     RowOwnerExclusive = RowOwnerExclusive,
-                    IsLocked = IsLocked
+                    IsLocked = IsLocked,
+                    HeaderHeights = string.Join(",", _headerHeights.Select(h => h.ToString(CultureInfo.InvariantCulture))),
+                    ConsolidateSettings = ConsolidateSettings.Serialize(),
+                    RowOwnerLoadShare = RowOwnerLoadShare.Serialize()
                 });
             }
             if ((Dirty & TableDirty.Structure) != 0)
@@ -439,7 +593,8 @@ namespace Galtetro.Model
                 dal.SaveColumns(Columns.Select(c => new TableColumnRecord
                 {
                     Id = c.Id, Idx = c.Index, Caption = c.Caption, Formula = c.Formula, Width = c.Width, Visible = c.Visible,
-                    IsLocked = c.IsLocked, StyleId = c.Style?.Id ?? 0, CaptionStyleId = c.CaptionStyle?.Id ?? 0, Permissions = c.Permissions.Serialize()
+                    IsLocked = c.IsLocked, StyleId = c.Style?.Id ?? 0, CaptionStyleId = c.CaptionStyle?.Id ?? 0, Permissions = c.Permissions.Serialize(),
+                    Subtotal = (int)c.SubtotalAttributes, Consolidate = c.SerializeConsolidateAttributes()
                 }));
                 dal.SaveRows(Rows.Select(r => new TableRowRecord
                 {
@@ -459,7 +614,8 @@ namespace Galtetro.Model
                     return new TableCellRecord
                     {
                         Id = c.Id, RowId = c.Row.Id, ColumnId = c.Column.Id, Value = text, ValueType = type, Formula = c.Formula,
-                        StyleId = c.Style?.Id ?? 0, IsExistManualInputValue = c.IsExistManualInputValue
+                        StyleId = c.Style?.Id ?? 0, IsExistManualInputValue = c.IsExistManualInputValue,
+                        HeaderFormula = c.HeaderFormula, CollectSource = c.CollectSource, IsLocked = c.IsLocked
                     };
                 }));
             }

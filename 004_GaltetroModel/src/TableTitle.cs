@@ -28,6 +28,21 @@ namespace Galtetro.Model
             set { NavTreeCellIdList = value.Select(v => new Id64(v)).ToList(); }
         }
 
+        /// <summary>
+        /// The table the title is over.
+        /// </summary>
+        [JsonIgnore]
+        public Table Table { get; internal set; }
+
+        /// <summary>
+        /// The table cell a navigation tree level is built from, by its id; null when the table
+        /// has no such cell any more.
+        /// </summary>
+        public Cell GetUIRenderCellByCellId(Id64 cellId)
+        {
+            return Table?.GetCellById(cellId);
+        }
+
         public string Serialize()
         {
             return JsonConvert.SerializeObject(this);

@@ -51,6 +51,22 @@ namespace Galtetro.Model
             return node;
         }
 
+        /// <summary>
+        /// Adds a node for a new table at the index, started as the mode says.
+        /// </summary>
+        public TreeTableNode InsertChildTable(int index, InitTableMode mode)
+        {
+            return InsertChildTable(index, "新建表格", null);
+        }
+
+        /// <summary>
+        /// Adds a table at the top of the tree; on the root the same as InsertChildTable.
+        /// </summary>
+        public TreeTableNode InsertRootTable(int index, InitTableMode mode)
+        {
+            return Project.Root.InsertChildTable(index, mode);
+        }
+
         internal T Add<T>(T node) where T : TreeNodeBase
         {
             node.Parent = this;

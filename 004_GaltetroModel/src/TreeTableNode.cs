@@ -18,5 +18,21 @@ namespace Galtetro.Model
         public string Number { get; set; }
 
         public Table Table { get; internal set; }
+
+        /// <summary>
+        /// Whether the node is at the top of the project's tree.
+        /// </summary>
+        public bool IsRoot
+        {
+            get { return Parent == Project.Root; }
+        }
+
+        /// <summary>
+        /// The top of the project's tree, where root tables are added.
+        /// </summary>
+        public TreeDirectoryNode Group
+        {
+            get { return Project.Root; }
+        }
     }
 }

@@ -56,6 +56,10 @@ namespace Galtetro.Tests
             table.Foot.AppendRow();
             table.Foot.GetCell(0, 0).Value = "制表人";
             table.SortRule.SortColumn.Add(new TableSortRule.ColumnSortSetting { ColumnId = table.Columns[1].Id, OrderType = TableSortRule.SortOrder.DESC });
+            table.Columns[0].UpdateSubtotalAttribs(ColumnSubtotal.GroupBy);
+            table.Columns[2].UpdateConsolidateAttribs(new ConsolidateAttributes { Role = ConsolidateRole.SrcCol, TableId = new Id64(77) });
+            table[0, 1].UpdateHeaderFormula("SUM([金额])");
+            table.UpdateHeaderRowHeight(1, 40);
             project.Save();
 
             var loaded = Project.Open(project.Id).GetTableById(table.Id);
@@ -74,6 +78,11 @@ namespace Galtetro.Tests
             var sort = loaded.SortRule.GetSortColumnList().Single();
             Assert.Same(loaded.Columns[1], sort.Column);
             Assert.Equal(TableSortRule.SortOrder.DESC, sort.OrderType);
+            Assert.Equal(ColumnSubtotal.GroupBy, loaded.Columns[0].SubtotalAttributes);
+            Assert.Equal(new Id64(77), loaded.Columns[2].ConsolidateAttributes.TableId);
+            Assert.Null(loaded.Columns[1].ConsolidateAttributes);
+            Assert.Equal("SUM([金额])", loaded[0, 1].HeaderFormula);
+            Assert.Equal(new[] { RowCollection.StandardHeight, 40 }, loaded.HeaderHeights);
         }
 
         [Fact]
