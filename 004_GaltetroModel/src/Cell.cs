@@ -315,9 +315,9 @@ namespace Galtetro.Model
         /// The text of a value in a format. With view, a zero shown as blank is blank and
         /// numbers take the format's separators; without, numbers are plain (the edit text).
         /// </summary>
-        public static string GetDisplayValueImpl(object value, DataFormat format, bool view)
+        public static string GetDisplayValueImpl(object value, DataFormat? dataFormat, bool view)
         {
-            format = format ?? new DataFormat(DataFormatType.General);
+            var format = dataFormat ?? new DataFormat(DataFormatType.General);
             string fs = format.GetFormatString();
             if (value == null)
                 return string.Empty;

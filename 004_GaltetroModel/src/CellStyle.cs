@@ -25,7 +25,7 @@ namespace Galtetro.Model
         public bool? Underline { get; set; }
         public string FontFamily { get; set; }
         public float? FontSize { get; set; }
-        public DataFormat Format { get; set; }
+        public DataFormat? Format { get; set; }
         public Type DataType { get; set; }
         public int? Margin { get; set; }
         public string Comment { get; set; }
@@ -78,7 +78,7 @@ namespace Galtetro.Model
             if (Underline.HasValue) o["Underline"] = Underline.Value;
             if (FontFamily != null) o["FontFamily"] = FontFamily;
             if (FontSize.HasValue) o["FontSize"] = FontSize.Value;
-            if (Format != null) o["Format"] = JObject.FromObject(Format);
+            if (Format != null) o["Format"] = JObject.FromObject(Format.Value);
             if (DataType != null) o["DataType"] = DataType.AssemblyQualifiedName;
             if (Margin.HasValue) o["Margin"] = Margin.Value;
             if (Comment != null) o["Comment"] = Comment;

@@ -6,16 +6,13 @@ namespace Galtetro.Model
 {
     /// <summary>
     /// A cell's display format: its type, decimals, zero display, drop-down list and the flags
-    /// that go with a format. Formats are compared by value.
+    /// that go with a format. A format is a value: copied on assignment, compared by value; a style
+    /// without one holds null (DataFormat?).
     /// </summary>
     [Serializable]
-    public class DataFormat : IEquatable<DataFormat>
+    public struct DataFormat : IEquatable<DataFormat>
     {
-        public DataFormat()
-        {
-        }
-
-        public DataFormat(DataFormatType formatType)
+        public DataFormat(DataFormatType formatType) : this()
         {
             FormatType = formatType;
             DecimalLength = IsNumericFormat() && formatType != DataFormatType.Int ? 2 : 0;
@@ -56,18 +53,9 @@ namespace Galtetro.Model
         /// </summary>
         public bool IsAllowEditOnExistFormula { get; set; }
 
-        /// <summary>
-        /// The format itself, for callers that read a style's format as an optional value.
-        /// </summary>
-        [Newtonsoft.Json.JsonIgnore]
-        public DataFormat Value
-        {
-            get { return this; }
-        }
-
         public DataFormat Clone()
         {
-            return (DataFormat)MemberwiseClone();
+            return this;
         }
 
         public bool IsNumericFormat()
@@ -243,14 +231,14 @@ namespace Galtetro.Model
 
         public bool Equals(DataFormat other)
         {
-            return other != null && FormatType == other.FormatType && DecimalLength == other.DecimalLength && ZeroFormat == other.ZeroFormat
+            return FormatType == other.FormatType && DecimalLength == other.DecimalLength && ZeroFormat == other.ZeroFormat
                 && ComboList == other.ComboList && IgnoreComboList == other.IgnoreComboList && MultiComboList == other.MultiComboList
                 && LedgerCollectFormula == other.LedgerCollectFormula && IsAllowEditOnExistFormula == other.IsAllowEditOnExistFormula;
         }
 
         public override bool Equals(object obj)
         {
-            return Equals(obj as DataFormat);
+            return obj is DataFormat && Equals((DataFormat)obj);
         }
 
         public override int GetHashCode()

@@ -30,9 +30,7 @@ namespace Galtetro.Model
 
         public TableTitleCell Clone()
         {
-            var clone = (TableTitleCell)MemberwiseClone();
-            clone.DataFormat = DataFormat?.Clone();
-            return clone;
+            return (TableTitleCell)MemberwiseClone();
         }
 
         public string GetDisplayValue()
