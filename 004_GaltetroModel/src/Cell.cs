@@ -105,17 +105,16 @@ namespace Galtetro.Model
         }
 
         /// <summary>
-        /// Whether the cell can take a value at all: the table, its row and the cell (or its
-        /// column) are not locked, it is not hidden inside a merge, and the current user may
-        /// write the table.
+        /// Whether the cell can take a value at all, whoever edits it: the table, its row and the
+        /// cell (or its column) are not locked and it is not hidden inside a merge. Who may edit
+        /// is the permissions' part (a column's write grant, then the row's and column's rights).
         /// </summary>
         public bool IsEditable
         {
             get
             {
                 return !Table.IsLocked && !Row.IsLocked && DisplayLocked == 0
-                    && !Table.MergedCells.Any(m => m.ContainsAndNotTopLeft(this))
-                    && (Table.TreeNode == null || Table.TreeNode.HasWritePermission());
+                    && !Table.MergedCells.Any(m => m.ContainsAndNotTopLeft(this));
             }
         }
 

@@ -431,7 +431,7 @@ namespace Galtetro.Model
         public void TagTitleDirty() { Dirty |= TableDirty.Title; }
         public void TagSortRuleDirty() { Dirty |= TableDirty.SortRule; }
         public void TagPageSetupDirty() { Dirty |= TableDirty.PageSetup; }
-        internal void TagSettingsDirty() { Dirty |= TableDirty.Settings; }
+        public void TagSettingsDirty() { Dirty |= TableDirty.Settings; }
         internal void TagStructureDirty() { Dirty |= TableDirty.Structure; }
         internal void TagValuesDirty() { Dirty |= TableDirty.Values; }
         internal void TagAttachmentsDirty() { Dirty |= TableDirty.Attachments; }

@@ -1,4 +1,3 @@
-using System.IO;
 using System.Linq;
 using Galtetro.DTO;
 using Galtetro.Model;
@@ -72,7 +71,7 @@ namespace Galtetro.Tests
         }
 
         [Fact]
-        public void LocksMergesAndWritePermissionDecideWhetherACellIsEditable()
+        public void LocksAndMergesDecideWhetherACellIsEditableAndAColumnGrantCanLimitWriting()
         {
             var table = NewTable(2, "A", "B");
             Assert.True(table[0, 0].IsEditable);
@@ -82,20 +81,12 @@ namespace Galtetro.Tests
             Assert.Equal(2, table[0, 1].DisplayLocked);
             Assert.False(table[0, 1].IsEditable);
 
-            var reviewer = new User { Id = new Id64(5), UserName = "r" };
-            table.Project.Users[reviewer] = UserRole.Reviewer;
-            User.Current = reviewer;
-            try
-            {
-                Assert.False(table[0, 0].IsEditable);
-                Assert.True(table.Columns[0].Permissions.Write.GrantAll);
-                table.Columns[0].Permissions.ByRole[UserRole.Reviewer] = PermissionKind.Read;
-                Assert.False(table.Columns[0].Permissions.Write.GrantAll);
-            }
-            finally
-            {
-                User.Current = null;
-            }
+            table.IsLocked = true;
+            Assert.False(table[0, 0].IsEditable);
+
+            Assert.True(table.Columns[0].Permissions.Write.GrantAll);
+            table.Columns[0].Permissions.ByRole[UserRole.Reviewer] = PermissionKind.Read;
+            Assert.False(table.Columns[0].Permissions.Write.GrantAll);
         }
     }
 }
