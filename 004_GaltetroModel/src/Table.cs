@@ -4,6 +4,7 @@ using System.Data.Common;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Threading.Tasks;
 using Galtetro.DTO;
 using Newtonsoft.Json;
 
@@ -320,6 +321,49 @@ namespace Galtetro.Model
         {
             if (_batchBefore != null && !_batchBefore.ContainsKey(cell))
                 _batchBefore[cell] = Tuple.Create(cell, cell.Value, cell.IsExistManualInputValue);
+        }
+
+        #endregion
+
+        #region Paste
+
+        /// <summary>
+        /// Loads the table in the background (a paste's source table), then hands back the
+        /// content read for the paste.
+        /// </summary>
+        public Task<string> BeginLoadAsync(string content)
+        {
+            return Task.Run(() => { LoadAndReturn(); return content; });
+        }
+
+        /// <summary>
+        /// The values pasted text puts in the table from (row, col) on: lines are rows, tabs part
+        /// the cells, a cell in quotes is unquoted. Cells past the table's last row or column, and
+        /// cells that cannot be edited (or, with onlyFormulaArea, do not take typed values over
+        /// their formula) are left out. Text copied inside the program (fromOutside false) reads
+        /// the same way, as the clipboard holds only text. The text comes back with its line ends
+        /// as "\n"; Item1 is null when nothing is to be written.
+        /// </summary>
+        public static Tuple<string, List<Tuple<Cell, object>>> PrepareForPaste_Rich(ref string text, bool fromOutside, Table table, int row, int col, bool onlyFormulaArea)
+        {
+            text = (text ?? string.Empty).Replace("\r\n", "\n").Replace('\r', '\n');
+            var lines = text.TrimEnd('\n').Split('\n');
+            var values = new List<Tuple<Cell, object>>();
+            for (int i = 0; i < lines.Length && row + i < table.Rows.Count; i++)
+            {
+                var parts = lines[i].Split('\t');
+                for (int j = 0; j < parts.Length && col + j < table.Columns.Count; j++)
+                {
+                    var cell = table[row + i, col + j];
+                    if (!cell.IsEditable || (onlyFormulaArea && !cell.IsAllowManualInputOnFormula))
+                        continue;
+                    var v = parts[j];
+                    if (v.Length >= 2 && v[0] == '"' && v[v.Length - 1] == '"')
+                        v = v.Substring(1, v.Length - 2).Replace("\"\"", "\"");
+                    values.Add(Tuple.Create(cell, (object)v));
+                }
+            }
+            return Tuple.Create(values.Count > 0 ? text : null, values);
         }
 
         #endregion
