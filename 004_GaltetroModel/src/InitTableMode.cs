@@ -1,7 +1,8 @@
 namespace Galtetro.Model
 {
     /// <summary>
-    /// How a table added to a project's tree starts; AntiBalance: empty, without rows or columns.
+    /// How a table inserted into the project tree is set up (InsertRootTable, InsertChildTable);
+    /// the grouped summary table (生成分类汇总表) asks for AntiBalance.
     /// </summary>
     public enum InitTableMode
     {
