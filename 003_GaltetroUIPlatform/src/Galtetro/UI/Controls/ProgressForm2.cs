@@ -46,18 +46,12 @@ namespace Galtetro.UI.Controls
         public void ShowDialog(ProgressRuntimeData data, Action<ProgressForm2> work)
         {
             Exception error = null;
-            Shown += async (s, e) =>
+            // The window closes through BeginInvoke, as the job ends on the worker thread.
+            Shown += (s, e) => Task.Run(() => work(this)).ContinueWith(t =>
             {
-                try
-                {
-                    await Task.Run(() => work(this));
-                }
-                catch (Exception ex)
-                {
-                    error = ex;
-                }
-                Close();
-            };
+                error = t.Exception?.InnerException;
+                BeginInvoke(new Action(Close));
+            });
             Run(data);
             if (error != null)
                 throw error;
@@ -72,18 +66,8 @@ namespace Galtetro.UI.Controls
             var task = work();
             if (await Task.WhenAny(task, Task.Delay(showDelay)) != task)
             {
-                Shown += async (s, e) =>
-                {
-                    try
-                    {
-                        await task;
-                    }
-                    catch
-                    {
-                        // The error is thrown to the caller below, once the window has closed.
-                    }
-                    Close();
-                };
+                // An error of the job is thrown to the caller below, once the window has closed.
+                Shown += (s, e) => task.ContinueWith(t => BeginInvoke(new Action(Close)));
                 Run(data);
             }
             await task;
