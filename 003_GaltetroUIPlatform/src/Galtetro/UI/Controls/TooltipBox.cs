@@ -109,15 +109,15 @@ namespace Galtetro.UI.Controls
         }
 
         /// <summary>
-        /// Shows the box at <paramref name="point"/>, in the grid's client coordinates.
+        /// Shows the box at <paramref name="point"/>, in the client coordinates of <paramref name="control"/>.
         /// </summary>
-        public void Show(C1FlexGridEx grid, Point point)
+        public void Show(Control control, Point point)
         {
             ClientSize = _panel.GetPreferredSize(Size.Empty);
-            var p = grid.PointToScreen(point);
+            var p = control.PointToScreen(point);
             Location = IsBalloon ? new Point(p.X, p.Y - Height) : p;
             if (!Visible)
-                Show(grid.FindForm());
+                Show(control.FindForm());
         }
     }
 }
