@@ -9,6 +9,13 @@ namespace Galtetro.DTO
     [Serializable]
     public class DateYearMonth : IEquatable<DateYearMonth>, IComparable<DateYearMonth>
     {
+        /// <summary>
+        /// The current month.
+        /// </summary>
+        public DateYearMonth() : this(DateTime.Today)
+        {
+        }
+
         public DateYearMonth(DateTime date)
         {
             Date = new DateTime(date.Year, date.Month, 1);

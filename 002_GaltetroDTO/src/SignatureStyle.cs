@@ -13,5 +13,9 @@ namespace Galtetro.DTO
         public string ReviewSignFormat { get; set; } = "复核人：";
 
         public string ReviewSignRow { get; set; } = "1";
+
+        public SignAlign SignatureAlign { get; set; } = SignAlign.Left;
+
+        public SignAlign ReviewSignAlign { get; set; } = SignAlign.Right;
     }
 }

@@ -45,11 +45,23 @@ namespace Galtetro.UI.Platform
         public void Populate()
         {
             _list.Items.Clear();
-            if (Op?.Set == null) return;
-            foreach (var item in Op.Set.Select(t => t.Item2?.ToStringOp().Value ?? string.Empty).Distinct())
+            foreach (var item in GetValues().Distinct())
             {
                 _list.Items.Add(item);
             }
+        }
+
+        /// <summary>
+        /// The values the list shows, from its operand.
+        /// </summary>
+        protected virtual IEnumerable<string> GetValues()
+        {
+            return Op?.Set == null ? Enumerable.Empty<string>() : Values(Op);
+        }
+
+        internal static IEnumerable<string> Values(ValueSetOperand op)
+        {
+            return op.Set.Select(t => t.Item2?.ToStringOp().Value ?? string.Empty);
         }
 
         /// <summary>

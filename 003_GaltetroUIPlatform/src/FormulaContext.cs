@@ -24,6 +24,12 @@ namespace Galtetro.UI.Platform
 
         public int TitleOrFootCol { get; set; }
 
+        /// <summary>
+        /// The ledger virtual table a ledger-collect formula is shown against (none here: no
+        /// ledger is kept locally).
+        /// </summary>
+        public object LegderVirtualTableSetting { get; set; }
+
         public FormulaContext Clone()
         {
             return (FormulaContext)MemberwiseClone();

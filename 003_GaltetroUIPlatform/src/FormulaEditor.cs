@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Drawing;
 using System.Windows.Forms;
 using Galtetro.Model;
@@ -25,6 +26,11 @@ namespace Galtetro.UI.Platform
         }
 
         public FormulaContext Context { get; } = new FormulaContext();
+
+        /// <summary>
+        /// The references of the formula being edited, outlined in the grids while it is edited.
+        /// </summary>
+        public List<FormulaDisplayRef> RefIntervals { get; set; }
 
         public Control View
         {

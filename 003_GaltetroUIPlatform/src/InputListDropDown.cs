@@ -1,5 +1,6 @@
 using System.Linq;
 using System.Windows.Forms;
+using Galtetro.Model;
 using Galtetro.UI.Controls;
 
 namespace Galtetro.UI.Platform
@@ -29,6 +30,18 @@ namespace Galtetro.UI.Platform
         {
             get { return !DropDown.ReadOnly; }
             set { DropDown.ReadOnly = !value; }
+        }
+
+        public InputListOperand Op { get; set; }
+
+        /// <summary>
+        /// Lists the input list's items.
+        /// </summary>
+        public void Populate()
+        {
+            _list.Items.Clear();
+            if (Op?.Items != null)
+                _list.Items.AddRange(Op.Items.Cast<object>().ToArray());
         }
 
         public void Clear()

@@ -17,6 +17,10 @@ namespace Galtetro.UI.Platform
             SimpleCheckedList = new DropDownSimpleList(DropDown, true);
             TreeList = new DropDownTreeList(DropDown, false);
             TreeCheckedList = new DropDownTreeList(DropDown, true);
+            TableList = new DropDownTableList(DropDown, false);
+            TableCheckedList = new DropDownTableList(DropDown, true);
+            MultiList = new DropDownMultiList(DropDown, false);
+            MultiCheckedList = new DropDownMultiList(DropDown, true);
             grid.Controls.Add(DropDown);
             // Typing in the editor opens the list again, except for the text the grid puts back
             // when it commits an edit.
@@ -36,6 +40,14 @@ namespace Galtetro.UI.Platform
 
         public DropDownTreeList TreeCheckedList { get; }
 
+        public DropDownTableList TableList { get; }
+
+        public DropDownTableList TableCheckedList { get; }
+
+        public DropDownMultiList MultiList { get; }
+
+        public DropDownMultiList MultiCheckedList { get; }
+
         public bool SkipTextChanged { get; set; }
 
         public DropDownViewKind ViewKind
@@ -50,6 +62,10 @@ namespace Galtetro.UI.Platform
                     case DropDownViewKind.SimpleCheckList: DropDown.List = SimpleCheckedList.View; break;
                     case DropDownViewKind.TreeList: DropDown.List = TreeList.View; break;
                     case DropDownViewKind.TreeCheckList: DropDown.List = TreeCheckedList.View; break;
+                    case DropDownViewKind.TableList: DropDown.List = TableList.View; break;
+                    case DropDownViewKind.TableCheckList: DropDown.List = TableCheckedList.View; break;
+                    case DropDownViewKind.MultiList: DropDown.List = MultiList.View; break;
+                    case DropDownViewKind.MultiCheckList: DropDown.List = MultiCheckedList.View; break;
                     default: DropDown.List = null; break;
                 }
             }
@@ -68,6 +84,10 @@ namespace Galtetro.UI.Platform
                 case DropDownViewKind.SimpleCheckList: return SimpleCheckedList.Contains(text);
                 case DropDownViewKind.TreeList: return TreeList.Contains(text);
                 case DropDownViewKind.TreeCheckList: return TreeCheckedList.Contains(text);
+                case DropDownViewKind.TableList: return TableList.Contains(text);
+                case DropDownViewKind.TableCheckList: return TableCheckedList.Contains(text);
+                case DropDownViewKind.MultiList: return MultiList.Contains(text);
+                case DropDownViewKind.MultiCheckList: return MultiCheckedList.Contains(text);
                 default: return true;
             }
         }

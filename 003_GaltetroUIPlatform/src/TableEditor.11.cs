@@ -10,11 +10,9 @@ using Galtetro.UI.Controls;
 using Galtetro.Model;
 using Column = Galtetro.Model.Column;
 using System.Linq;
-using Galtetro.UI.Controls.Event;
-using Galtetro.UI.Controls.Theme;
 
 using TextBox = Galtetro.UI.Controls.C1TextBoxEx;
-using Galtetro.UI.Platform.Design;
+using CellStyle = Galtetro.Model.CellStyle;
 
 namespace Galtetro.UI.Platform
 {

@@ -1,11 +1,6 @@
 using C1.Win.C1Command;
-using DTO;
 using Galtetro.Model;
-using Galtetro.UI.Chart;
-using Galtetro.UI.Chart.DataPackages;
-using Galtetro.UI.Chart.Models;
 using Galtetro.UI.Controls;
-using Galtetro.UI.Platform.Forms;
 using Galtetro.UI.Platform.Properties;
 using System.Collections.Generic;
 using System.Drawing;
@@ -225,7 +220,7 @@ namespace Galtetro.UI.Platform
         private readonly C1.Win.C1Command.C1CommandLink lnkEditComment = new C1.Win.C1Command.C1CommandLink();
         private readonly C1.Win.C1Command.C1CommandLink lnkEditComment2 = new C1.Win.C1Command.C1CommandLink();
         private readonly C1.Win.C1Command.C1CommandLink lnkEditComment3 = new C1.Win.C1Command.C1CommandLink();
-        private readonly C1.Win.C1Command.C1Command cmdLedgerCollectFormulaEdit = new C1.Win.C1Command.C1Command() { Text = "采数公式", Image = Controls.Properties.Resources.TableCollect16 };
+        private readonly C1.Win.C1Command.C1Command cmdLedgerCollectFormulaEdit = new C1.Win.C1Command.C1Command() { Text = "采数公式", Image = Properties.Resources.TableCollect16 };
         private readonly C1.Win.C1Command.C1CommandLink lnkLedgerCollectFormulaEdit = new C1.Win.C1Command.C1CommandLink();
         private readonly C1.Win.C1Command.C1Command cmdFoot = new C1.Win.C1Command.C1Command();
         private readonly C1.Win.C1Command.C1CommandLink lnkFoot = new C1.Win.C1Command.C1CommandLink();
@@ -391,7 +386,7 @@ namespace Galtetro.UI.Platform
             AttachTooltip();
 
             SetTheme();
-            Controls.ThemeManager.GetInstance().Register(this);
+            UI.Controls.ThemeManager.GetInstance().Register(this);
 
             // This subscribes to the MemberManager singleton's event. The singleton holds a
             // delegate to this editor for as long as the subscription stays, so the editor cannot

@@ -8,15 +8,9 @@ using System.Windows.Forms;
 using C1.Win.C1FlexGrid;
 using C1.Win.C1FlexGrid.Util;
 
-using Galtetro.ApplicationServer.OltpDbService;
-using Galtetro.CommonControls;
 using Galtetro.DTO;
 using Galtetro.Model;
 using Galtetro.UI.Controls;
-using Galtetro.UI.Controls.RibbonGroups;
-using Galtetro.UI.Controls.Serials;
-using Galtetro.UI.Util;
-using Galtetro.WorkContext;
 
 namespace Galtetro.UI.Platform {
     /// <summary>

@@ -9,6 +9,7 @@ using C1.Win.C1SplitContainer;
 using Galtetro;
 using Galtetro.Model;
 using Galtetro.UI.Controls;
+using MessageBox = Galtetro.UI.Controls.MessageBox;
 
 namespace Galtetro.UI.Platform
 {

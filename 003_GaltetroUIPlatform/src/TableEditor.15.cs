@@ -3,24 +3,16 @@
   using System.Drawing;
   using System.Linq;
   using System.Windows.Forms;
-  using JalrorioWatch;
-  using JalrorioWatch.Log;
   using C1.C1Excel;
-  using ExcelFormulaImporter;
-  using JalrorioWatch.Grid;
   using C1.Win.C1SuperTooltip;
   using Galtetro.DTO;
-  using Galtetro.DTO.Linq;
-  using Galtetro.DTO.UserSet;
-  using Galtetro.Link;
   using Galtetro.UI.Controls;
   using Galtetro.Model;
-  using Galtetro.UI.Controls.EmailView;
-  using Galtetro.UI.Controls.Leqiedit.Style;
   using C1.Win.C1FlexGrid;
   using CellImage = C1.Win.C1FlexGrid.CellImage;
-  using CheckSeverity = Galtetro.Model.CheckSeverity;
   using Util = C1.Win.C1FlexGrid.Util;
+using Row = Galtetro.Model.Row;
+using Column = Galtetro.Model.Column;
 
   namespace Galtetro.UI.Platform
   {

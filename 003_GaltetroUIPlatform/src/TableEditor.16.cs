@@ -9,7 +9,7 @@ using Galtetro.Model;
 using Galtetro.UI.Controls;
 using Galtetro.UI.Platform.Properties;
 using FormatTypeEnum = C1.Win.C1Input.FormatTypeEnum;
-using TableStyle = Galtetro.DTO.UserSet.Config.TableStyle;
+using CellStyle = C1.Win.C1FlexGrid.CellStyle;
 
 namespace Galtetro.UI.Platform
 {

@@ -11,6 +11,7 @@ using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.Linq;
 using System.Windows.Forms;
+using Column = Galtetro.Model.Column;
 
 namespace Galtetro.UI.Platform
 {
@@ -327,7 +328,7 @@ namespace Galtetro.UI.Platform
             {
                 // The source rectangle is grown by one pixel on each side so the 2-pixel outline
                 // sits on the cell border and does not cover its content.
-                static void DrawARefRectangle(Rectangle rect, bool isFilled,
+                void DrawARefRectangle(Rectangle rect, bool isFilled,
                     PaintEventArgs id, FormulaDisplayRef rf)
                 {
                     using (SolidBrush b = new SolidBrush(Color.FromArgb(134, 188, 188, 235)))

@@ -1,5 +1,4 @@
 using Galtetro.Model;
-using Galtetro.Util;
 using Galtetro.UI.Controls;
 using C1.Win.C1FlexGrid;
 using System;

@@ -1,7 +1,6 @@
 using C1.Win.C1FlexGrid;
 using Galtetro.Model;
 using Galtetro.UI.Controls;
-using Galtetro.UI.Platform.Table;
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -9,24 +8,12 @@ using System.Linq;
 using System.Windows.Forms;
 using C1.Win.C1FlexGrid.Util;
 using C1.Win.C1Command;
-using Galtetro.UI.Base;
-using Galtetro.Platform.FileSystem.Share;
 using System.Web;
-using Galtetro.Platform.Service.Client;
 using System.Security.Cryptography;
 using System.IO;
-using Galtetro.Logic.Utility;
 using System.Windows.Documents;
 using System.Runtime.InteropServices;
 using System.Drawing.Text;
-using Galtetro.DTO.Fields;
-using Galtetro.Logic.DB;
-using Galtetro.Logic.ExportUtility;
-using Galtetro.Model.category;
-using Galtetro.Model.Category.Report;
-using Galtetro.Utility.Factory;
-using Galtetro.Platform.Protocol;
-using Galtetro.UI.Controls.NormalCell;
 
 namespace Galtetro.UI.Platform
 {

@@ -48,27 +48,27 @@ namespace Galtetro.UI.Platform
             }
             return "";
         }
-        private static string AmountEnumToString(CellCollect.AmountEnum ae)
+        private static string AmountEnumToString(UI.Controls.CellCollect.AmountEnum ae)
         {
             switch (ae)
             {
-                case CellCollect.AmountEnum.贷方发生额:
+                case UI.Controls.CellCollect.AmountEnum.贷方发生额:
                     // The enum names are short forms, and the captions shown to users add the
                     // period, such as current period or period end.
                     return "本期贷方发生额";
-                case CellCollect.AmountEnum.贷方余额:
+                case UI.Controls.CellCollect.AmountEnum.贷方余额:
                     return "期末贷方余额";
-                case CellCollect.AmountEnum.期初贷方余额:
+                case UI.Controls.CellCollect.AmountEnum.期初贷方余额:
                     return "期初贷方余额";
-                case CellCollect.AmountEnum.借方发生额:
+                case UI.Controls.CellCollect.AmountEnum.借方发生额:
                     return "本期借方发生额";
-                case CellCollect.AmountEnum.借方余额:
+                case UI.Controls.CellCollect.AmountEnum.借方余额:
                     return "期末借方余额";
-                case CellCollect.AmountEnum.期初借方余额:
+                case UI.Controls.CellCollect.AmountEnum.期初借方余额:
                     return "期初借方余额";
-                case CellCollect.AmountEnum.上期贷方发生额:
+                case UI.Controls.CellCollect.AmountEnum.上期贷方发生额:
                     return "上期贷方发生额";
-                case CellCollect.AmountEnum.上期借方发生额:
+                case UI.Controls.CellCollect.AmountEnum.上期借方发生额:
                     return "上期借方发生额";
             }
             return "";

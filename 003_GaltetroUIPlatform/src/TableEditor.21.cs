@@ -7,7 +7,6 @@ using System.Xml.Linq;
 using C1.Win.C1Ribbon;
 using Galtetro.Model;
 using Galtetro.UI.Controls;
-using Galtetro.Util;
 
 namespace Galtetro.UI.Platform
 {

@@ -7,6 +7,7 @@ using Galtetro.UI.Controls;
 using C1.Win.C1FlexGrid;
 using Galtetro.UI.Platform.Properties;
 using CC = C1.Win.C1Command;
+using Column = Galtetro.Model.Column;
 
 namespace Galtetro.UI.Platform
 {

@@ -11,24 +11,14 @@ using Galtetro.Model;
 using C1.Win.C1Input;
 using Galtetro.UI.Controls;
 using C1.Win.C1Editor;
-using Galtetro.UI.Platform.Dialogs;
 using System.Web;
-using Galtetro.UI.Platform.CellGroup;
 using System.Dynamic;
-using static Galtetro.Model.Utility;
-using static Galtetro.Model.CompareManager;
 using System.Net.Http;
-using WebApiLib;
 using System.IO.Compression;
 using Newtonsoft.Json;
 using Galtetro.PlatformResource;
-using Galtetro.UserControls;
-using Galtetro.UI.Platform.Dialogs.EChartThumbDlg;
-using static Galtetro.Model.LedgerSchemaImport;
-using Galtetro.LedgerViewer2;
 
 using Dapper;
-using SignalRClient;
 
 namespace Galtetro.UI.Platform
 {

@@ -506,7 +506,7 @@ namespace Galtetro.UI.Platform
             {
                 return;
             }
-            var result = InputForm.Numeric("追加多行", "请输入行数：", rowCount, this.CheckIsInputValidInt_BigThanZero);
+            var result = InputForm.Numeric("追加多行", "请输入行数：", rowCount, CheckIsInputValidInt_BigThanZero);
             if (result.HasValue)
             {
                 rowCount = (int)result.Value;

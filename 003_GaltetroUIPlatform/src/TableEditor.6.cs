@@ -6,15 +6,14 @@ using C1.Win.C1Input;
 using Galtetro.DTO;
 using Galtetro.Model;
 using Galtetro.UI.Controls;
-using Galtetro.UI.Platform.MainFormTabG4Pages;
 using Galtetro.UI.Platform.Properties;
-using Galtetro.UI.Services;
 using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
 using System.Text;
 using System.Windows.Forms;
+using Column = Galtetro.Model.Column;
 
 namespace Galtetro.UI.Platform
 {
@@ -92,7 +91,7 @@ namespace Galtetro.UI.Platform
         {
             int val;
             if (int.TryParse(strExp, out val) && val > 0) return true;
-            Controls.MessageBox.Show(MessageBoxIcon.Error, "不是有效的数值！", MessageBoxButtons.OK, "错误");
+            UI.Controls.MessageBox.Show(MessageBoxIcon.Error, "不是有效的数值！", MessageBoxButtons.OK, "错误");
             return false;
         }
 
@@ -109,7 +108,7 @@ namespace Galtetro.UI.Platform
                 // shows only the per-call message.
                 if (countWhatYouWant.Value > MAX_ADD_ROWS_ONCE)
                 {
-                    Controls.MessageBox.Show(icon: MessageBoxIcon.None, message: $"一次新增行数不得超过 {MAX_ADD_ROWS_ONCE}");
+                    UI.Controls.MessageBox.Show(icon: MessageBoxIcon.None, message: $"一次新增行数不得超过 {MAX_ADD_ROWS_ONCE}");
                     return;
                 }
 
@@ -134,7 +133,7 @@ namespace Galtetro.UI.Platform
                 }
                 catch (TableModelException ex)
                 {
-                    Controls.MessageBox.Show(icon: MessageBoxIcon.None, message: ex.Message);
+                    UI.Controls.MessageBox.Show(icon: MessageBoxIcon.None, message: ex.Message);
                 }
                 finally
                 {
@@ -161,7 +160,7 @@ namespace Galtetro.UI.Platform
                                                 );
             if (!haveRowWithoutRm)
             {
-                Controls.MessageBox.Show(icon: MessageBoxIcon.None, message: $"要删除的行包含您无权删除的行");
+                UI.Controls.MessageBox.Show(icon: MessageBoxIcon.None, message: $"要删除的行包含您无权删除的行");
                 return;
             }
 
@@ -222,7 +221,7 @@ namespace Galtetro.UI.Platform
                     strBuilder.Append("的校验");
                 }
                 strBuilder.Append("公式引用，删除后将导致该公式失效，确定要删除吗？");
-                if (Controls.MessageBox.Show(icon: MessageBoxIcon.None,
+                if (UI.Controls.MessageBox.Show(icon: MessageBoxIcon.None,
                                                     message: strBuilder.ToString(),
                                                     button: MessageBoxButtons.OKCancel)
                         != DialogResult.OK)
@@ -545,14 +544,14 @@ namespace Galtetro.UI.Platform
             if (_table.LocalExists == false)
             {
                 SetCorruptedView();
-                Controls.MessageBox.Show(icon: MessageBoxIcon.None, message: $"表格 {_table.TreeNode.Name} 未同步到本地，请重新同步。\n若同步后仍无数据，则表格还未同步过，请联系该表格的创建人执行同步。");
+                UI.Controls.MessageBox.Show(icon: MessageBoxIcon.None, message: $"表格 {_table.TreeNode.Name} 未同步到本地，请重新同步。\n若同步后仍无数据，则表格还未同步过，请联系该表格的创建人执行同步。");
                 return;
             }
 
             if (_table.IsCorrupted == true)
             {
                 SetCorruptedView();
-                Controls.MessageBox.Show(icon: MessageBoxIcon.None, message: $"表格 {_table.TreeNode.Name} 数据已损坏，请尝试删除此表格重新编辑。");
+                UI.Controls.MessageBox.Show(icon: MessageBoxIcon.None, message: $"表格 {_table.TreeNode.Name} 数据已损坏，请尝试删除此表格重新编辑。");
                 return;
             }
 
@@ -807,7 +806,7 @@ namespace Galtetro.UI.Platform
             {
                 if (countWhatYouWant.Value > MAX_ADD_COLUMNS_ONCE)
                 {
-                    Controls.MessageBox.Show(icon: MessageBoxIcon.None, message: $"一次新增列数不得超过 {MAX_ADD_COLUMNS_ONCE}");
+                    UI.Controls.MessageBox.Show(icon: MessageBoxIcon.None, message: $"一次新增列数不得超过 {MAX_ADD_COLUMNS_ONCE}");
                     return;
                 }
 
@@ -821,7 +820,7 @@ namespace Galtetro.UI.Platform
                 }
                 catch (TableModelException ex)
                 {
-                    Controls.MessageBox.Show(icon: MessageBoxIcon.None, message: ex.Message);
+                    UI.Controls.MessageBox.Show(icon: MessageBoxIcon.None, message: ex.Message);
                 }
                 finally
                 {

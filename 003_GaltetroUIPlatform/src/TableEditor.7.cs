@@ -11,12 +11,10 @@ using C1.Win.C1Input;
 using Galtetro.DTO;
 using Galtetro.Model;
 using Galtetro.UI.Controls;
-using Galtetro.UI.Platform.Chat;
-using Galtetro.UI.Platform.LedgerPad;
-using Galtetro.UI.Platform.Resources;
 using C1.Win.C1FlexGrid.Editor;
-using Galtetro.UI.Platform.Media;
 using MessageBox = Galtetro.UI.Controls.MessageBox;
+using Column = Galtetro.Model.Column;
+using CellStyle = Galtetro.Model.CellStyle;
 
 
 namespace Galtetro.UI.Platform
@@ -330,7 +328,7 @@ namespace Galtetro.UI.Platform
 
             // The grid style is mutated after the per-cell type changes, so the display refresh
             // sees the new types.
-            MutateCellStyle(cs => cs.DataType, typeof(T), false, dispForceRefresh: true);
+            MutateCellStyle(cs => cs.DataType, typeof(T), false, true);
         }
 
         public void SetDataFormatText()

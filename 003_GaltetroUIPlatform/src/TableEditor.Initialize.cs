@@ -33,7 +33,7 @@ namespace Galtetro.UI.Platform
             _grid.Cols.Fixed = 1;
             _grid.Cols[0].Width = MIN_ROW_NUMBER_COL_WIDTH;
             gridDecorator = new FlexGridDecorator(_grid);
-            _tableFilterContext = new TableFilterContext();
+            _tableFilterContext = new TableFilterContext(_grid);
 
             // The foot editor subscribes to the validation editor, so that one comes first.
             ValidationEditor = new ValidationEditor { Dock = DockStyle.Fill };

@@ -29,6 +29,14 @@ namespace Galtetro.UI.Platform
         private const int ColHeaderIconSize = 16;
         private const int ColHeaderIconGap = 2;
 
+        /// <summary>
+        /// The user's table colours (formula, row roles, locks, check results).
+        /// </summary>
+        private TableStyle TableStyle
+        {
+            get { return UserSet.Config.TableStyle; }
+        }
+
         #region 选择
 
         /// <summary>
@@ -168,9 +176,9 @@ namespace Galtetro.UI.Platform
         private static void RollBackFormatStyle(CellStyle s, bool? oldIsAllowManualInput)
         {
             bool keep = oldIsAllowManualInput ?? false;
-            if (s.Format == null || s.Format.IsAllowEditOnExistFormula == keep)
+            if (s.Format == null || s.Format.Value.IsAllowEditOnExistFormula == keep)
                 return;
-            var format = s.Format.Clone();
+            var format = s.Format.Value.Clone();
             format.IsAllowEditOnExistFormula = keep;
             s.Format = format;
         }
@@ -535,8 +543,9 @@ namespace Galtetro.UI.Platform
         /// Finds the next cell after the current one (by rows, wrapping round) whose display value
         /// matches, and selects it.
         /// </summary>
-        private void Frf_FindNextHandler(string findWhat, MatchMode mode, bool caseSensitive)
+        private void Frf_FindNextHandler(object sender, TableFindEventArgs e)
         {
+            string findWhat = e.FindWhat;
             if (Table == null || string.IsNullOrEmpty(findWhat) || Table.Rows.Count == 0 || Table.Columns.Count == 0)
                 return;
             int cols = Table.Columns.Count;
@@ -548,22 +557,25 @@ namespace Galtetro.UI.Platform
                 int row = n / cols, col = n % cols;
                 if (!_grid.BodyGetRow(row).Visible || !_grid.BodyGetCol(col).Visible)
                     continue;
-                if (FindImpl(Table[row, col].GetDisplayValue(), findWhat, mode, caseSensitive))
+                if (FindImpl(Table[row, col].GetDisplayValue(), findWhat, e.Mode, e.CaseSensitive))
                 {
                     Select(row, col);
                     _grid.ShowCell(row + _grid.Rows.Fixed, col + _grid.Cols.Fixed);
+                    e.Found = true;
                     return;
                 }
             }
-            MessageBox.Show(MessageBoxIcon.None, "找不到“" + findWhat + "”。");
         }
 
         /// <summary>
         /// Replaces the matching value of the current cell (or of every editable cell with all)
         /// and moves on to the next match.
         /// </summary>
-        private void Frf_ReplaceHandler(string findWhat, string replaceWith, MatchMode mode, bool caseSensitive, bool all)
+        private void Frf_ReplaceHandler(object sender, TableFindEventArgs e)
         {
+            string findWhat = e.FindWhat, replaceWith = e.ReplaceWith;
+            MatchMode mode = e.Mode;
+            bool caseSensitive = e.CaseSensitive, all = e.ReplaceAll;
             if (Table == null || IsTableLocked || string.IsNullOrEmpty(findWhat))
                 return;
             bool fill = IsTableExistFillFormula();
@@ -585,8 +597,8 @@ namespace Galtetro.UI.Platform
                 _grid.Invalidate();
             }
             if (!all)
-                Frf_FindNextHandler(findWhat, mode, caseSensitive);
-            else
+                Frf_FindNextHandler(sender, e);
+            else if (e.Found = values.Count > 0)
                 MessageBox.Show(MessageBoxIcon.None, "已替换 " + values.Count + " 处。");
         }
 
@@ -905,10 +917,8 @@ namespace Galtetro.UI.Platform
                 var cmd = new C1Command { Text = u.Name, Checked = Table.RowOwnerLoadShare.Exists(me, u.Id) };
                 cmd.Click += (s, a) =>
                 {
-                    if (Table.RowOwnerLoadShare.Exists(me, u.Id))
-                        Table.RowOwnerLoadShare.Remove(me, u.Id);
-                    else
-                        Table.RowOwnerLoadShare.Add(me, u.Id);
+                    Table.RowOwnerLoadShare.Share(me, u.Id, !Table.RowOwnerLoadShare.Exists(me, u.Id));
+                    Table.TagSettingsDirty();
                     PopulateRows();
                 };
                 mnuRowOwnerShare.CommandLinks.Add(new C1CommandLink(cmd));
@@ -941,7 +951,7 @@ namespace Galtetro.UI.Platform
                     return;
                 foreach (var path in dialog.FileNames)
                 {
-                    Guid fileId = await Table.Project.FileCacheManager.AddFile(path);
+                    Guid fileId = Table.Project.FileCacheManager.Add(path);
                     Table.CellPropManager.AddAttachment(cell, new CellAttachment { FileId = fileId, Name = Path.GetFileName(path) });
                 }
             }

@@ -2,7 +2,6 @@ using C1.Win.C1Command;
 using C1.Win.C1FlexGrid;
 using C1.Win.C1FlexGrid.Util;
 using Galtetro.DTO;
-using Galtetro.DTO.UserSet;
 using Galtetro.Model;
 using Galtetro.UI.Controls;
 using Galtetro.UI.Platform.Properties;

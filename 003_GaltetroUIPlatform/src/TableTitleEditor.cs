@@ -178,6 +178,22 @@ namespace Galtetro.UI.Platform
             MutateSelection(cell => cell.FontSize = fontSize);
         }
 
+        /// <summary>
+        /// One size up (GrowFont) or down (ShrinkFont) from the first selected cell's size, for
+        /// the whole selection.
+        /// </summary>
+        public void GrowFont()
+        {
+            var cells = GetSelectedCells();
+            if (cells.Count > 0) SetFontSize(Galtetro.UI.Controls.FontSize.Grow(cells[0].FontSize));
+        }
+
+        public void ShrinkFont()
+        {
+            var cells = GetSelectedCells();
+            if (cells.Count > 0) SetFontSize(Galtetro.UI.Controls.FontSize.Shrink(cells[0].FontSize));
+        }
+
         // 应用指定的前景色。
         public void SetForeColor(Color color)
         {

@@ -23,13 +23,15 @@ namespace Galtetro.UI.Platform
         };
         private readonly TextBox _expression = new TextBox { Dock = DockStyle.Top };
         private DataGridViewCell _editingCell;
+        // 比较符的文字。
+        private static readonly string[] OperatorTexts = { "=", "<>", ">", ">=", "<", "<=" };
 
         public ValidationEditor()
         {
             _grid.Columns.Add("Note", "说明");
             _grid.Columns.Add("LeftExpr", "左式");
             var op = new DataGridViewComboBoxColumn { Name = "Operator", HeaderText = "比较" };
-            op.Items.AddRange("=", "<>", ">", ">=", "<", "<=");
+            op.Items.AddRange(OperatorTexts);
             _grid.Columns.Add(op);
             _grid.Columns.Add("RightExpr", "右式");
             _grid.CurrentCellChanged += (s, e) =>
@@ -75,9 +77,42 @@ namespace Galtetro.UI.Platform
             FormulaEditor.RemoveRef(_expression);
         }
 
+        /// <summary>
+        /// Shows the rules of the context table.
+        /// </summary>
+        public void PopulateGrid()
+        {
+            _editingCell = null;
+            _grid.Rows.Clear();
+            if (ContextTable == null) return;
+            foreach (var rule in ContextTable.ValidationRules)
+            {
+                _grid.Rows.Add(rule.Note, rule.LeftExpr, rule.Operator?.Display, rule.RightExpr);
+            }
+        }
+
         public void SetTheme()
         {
             Theme.SetCurrentTree(this);
+        }
+
+        // 把表格里的规则写回上下文表格。
+        private void SaveRules()
+        {
+            if (ContextTable == null) return;
+            ContextTable.ValidationRules.Clear();
+            foreach (DataGridViewRow row in _grid.Rows)
+            {
+                if (row.IsNewRow) continue;
+                var op = row.Cells["Operator"].Value as string;
+                ContextTable.ValidationRules.Add(new ValidationRule
+                {
+                    Note = row.Cells["Note"].Value as string,
+                    LeftExpr = row.Cells["LeftExpr"].Value as string,
+                    Operator = op == null ? null : new ValidationOperator(op),
+                    RightExpr = row.Cells["RightExpr"].Value as string
+                });
+            }
         }
 
         private static bool IsExpressionCell(DataGridViewCell cell)
@@ -99,6 +134,7 @@ namespace Galtetro.UI.Platform
             {
                 DataGridViewRow row = _editingCell.OwningRow.IsNewRow ? _grid.Rows[_grid.Rows.Add()] : _editingCell.OwningRow;
                 row.Cells[_editingCell.ColumnIndex].Value = _expression.Text;
+                SaveRules();
             }
             else
             {

@@ -69,6 +69,12 @@ namespace Galtetro.Model
 
         public bool IsLocked { get; set; }
 
+        public void UpdateLocked(bool locked)
+        {
+            IsLocked = locked;
+            Table.TagValuesDirty();
+        }
+
         /// <summary>
         /// The formula of a cell in a header row: it fills the cells under it, down to the last
         /// row of the header's block (GetHeaderLastRow), in place of the column formula.

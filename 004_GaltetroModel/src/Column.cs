@@ -53,7 +53,18 @@ namespace Galtetro.Model
 
         public CellStyle Style { get; internal set; }
 
-        public CellStyle CaptionStyle { get; internal set; }
+        /// <summary>
+        /// The style of the column's caption; a column without one shows black, centred text.
+        /// </summary>
+        public CellStyle CaptionStyle
+        {
+            get { return _captionStyle ?? DefaultCaptionStyle; }
+            internal set { _captionStyle = value; }
+        }
+
+        private CellStyle _captionStyle;
+
+        private static readonly CellStyle DefaultCaptionStyle = new CellStyle { ForeColor = Color.Black, Align = CellTextAlign.MiddleCenter };
 
         public bool Visible { get; internal set; } = true;
 
@@ -138,6 +149,20 @@ namespace Galtetro.Model
         {
             Formula = formula;
             Table.TagStructureDirty();
+        }
+
+        public void UpdateLocked(bool locked)
+        {
+            IsLocked = locked;
+            Table.TagStructureDirty();
+        }
+
+        /// <summary>
+        /// The data format of the column's style (the plain one when it has none).
+        /// </summary>
+        public DataFormat GetFormat()
+        {
+            return Style != null && Style.Format.HasValue ? Style.Format.Value : new DataFormat();
         }
 
         public void UpdateStyle(CellStyle style)

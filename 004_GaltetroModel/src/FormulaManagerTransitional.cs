@@ -18,6 +18,11 @@ namespace Galtetro.Model
         }
 
         /// <param name="report">Called after each table with the tables done and the total.</param>
+        public Task CalculateAllTables(TaskProgressValueUpdater updater)
+        {
+            return CalculateAllTables(updater.Update);
+        }
+
         public Task CalculateAllTables(Action<int, int> report)
         {
             return Task.Run(() =>

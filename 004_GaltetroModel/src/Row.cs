@@ -49,6 +49,12 @@ namespace Galtetro.Model
             Table.TagStructureDirty();
         }
 
+        public void UpdateLocked(bool locked)
+        {
+            IsLocked = locked;
+            Table.TagStructureDirty();
+        }
+
         public void UpdateRole(RowRole role)
         {
             Role = role;

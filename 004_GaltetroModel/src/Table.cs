@@ -90,6 +90,51 @@ namespace Galtetro.Model
 
         public bool IsLocked { get; set; }
 
+        /// <summary>
+        /// The table's checks, edited in the validation panel (kept while the program runs).
+        /// </summary>
+        public List<ValidationRule> ValidationRules { get; } = new List<ValidationRule>();
+
+        public void UpdateLocked(bool locked)
+        {
+            IsLocked = locked;
+            TagSettingsDirty();
+        }
+
+        /// <summary>
+        /// Whether the column captions are the fixed names or custom ones.
+        /// </summary>
+        public TableHeaderMode HeaderMode { get; private set; }
+
+        public void UpdateHeaderMode(TableHeaderMode mode)
+        {
+            HeaderMode = mode;
+            TagSettingsDirty();
+        }
+
+        /// <summary>
+        /// Writes pasted values into their cells as one undo step, reporting the progress.
+        /// </summary>
+        public static Task BatchPopulateValue(List<Tuple<Cell, object>> values, ProgressRuntimeData progress)
+        {
+            foreach (var table in values.Select(v => v.Item1.Table).Distinct())
+                table.BeginBatchUpdateValue();
+            try
+            {
+                for (int i = 0; i < values.Count; i++)
+                {
+                    values[i].Item1.UpdateValue(values[i].Item2);
+                    progress?.UpdateProgress(i + 1, values.Count);
+                }
+            }
+            finally
+            {
+                foreach (var table in values.Select(v => v.Item1.Table).Distinct())
+                    table.EndBatchUpdateValue();
+            }
+            return Task.CompletedTask;
+        }
+
         public bool RowOwnerLoad { get; set; }
 
         public bool RowOwnerExclusive { get; set; }
@@ -476,7 +521,7 @@ namespace Galtetro.Model
         public void TagSortRuleDirty() { Dirty |= TableDirty.SortRule; }
         public void TagPageSetupDirty() { Dirty |= TableDirty.PageSetup; }
         public void TagSettingsDirty() { Dirty |= TableDirty.Settings; }
-        internal void TagStructureDirty() { Dirty |= TableDirty.Structure; }
+        public void TagStructureDirty() { Dirty |= TableDirty.Structure; }
         internal void TagValuesDirty() { Dirty |= TableDirty.Values; }
         internal void TagAttachmentsDirty() { Dirty |= TableDirty.Attachments; }
 

@@ -20,8 +20,8 @@ namespace Galtetro.Model
         public CellTextAlign Align { get; set; } = CellTextAlign.MiddleLeft;
         public Color BackColor { get; set; } = Color.Empty;
         public Color ForeColor { get; set; } = Color.Empty;
-        public string FontFamily { get; set; }
-        public float FontSize { get; set; }
+        public string FontFamily { get; set; } = "宋体";
+        public float FontSize { get; set; } = 10.5f;
         public bool Bold { get; set; }
         public bool Italic { get; set; }
         public bool Underline { get; set; }

@@ -24,6 +24,8 @@ namespace Galtetro.Model
         /// </summary>
         public bool IsCacheExpired { get; set; }
 
+        public TicketLevel Level { get; set; }
+
         public bool IsEmpty()
         {
             return FieldsCount == 0;

@@ -11,15 +11,15 @@ namespace Galtetro.UI.Controls
         /// Shows the message and returns the button chosen; <paramref name="topMost"/> keeps the
         /// box above every other window.
         /// </summary>
-        public static DialogResult Show(MessageBoxIcon icon, string message, MessageBoxButtons buttons = MessageBoxButtons.OK, string caption = "", bool topMost = false)
+        public static DialogResult Show(MessageBoxIcon icon, string message, MessageBoxButtons button = MessageBoxButtons.OK, string caption = "", bool topMost = false)
         {
             if (!topMost)
             {
-                return System.Windows.Forms.MessageBox.Show(message, caption, buttons, icon);
+                return System.Windows.Forms.MessageBox.Show(message, caption, button, icon);
             }
             using (var owner = new Form { TopMost = true })
             {
-                return System.Windows.Forms.MessageBox.Show(owner, message, caption, buttons, icon);
+                return System.Windows.Forms.MessageBox.Show(owner, message, caption, button, icon);
             }
         }
     }

@@ -1,3 +1,6 @@
+using System.Drawing;
+using System.Windows.Forms;
+
 namespace Galtetro.UI.Controls
 {
     /// <summary>
@@ -11,6 +14,16 @@ namespace Galtetro.UI.Controls
         /// Whether help tips are shown at all.
         /// </summary>
         public bool ShouldDisplay { get; set; } = true;
+
+        /// <summary>
+        /// Shows the tip at the point of the control, unless tips are switched off.
+        /// </summary>
+        public void Show(TipInfo tip, Control control, int x, int y)
+        {
+            if (!ShouldDisplay) return;
+            _box.SetText(tip.Title, tip.Text, false);
+            _box.Show(control, new Point(x, y));
+        }
 
         public void Hide()
         {
