@@ -4,7 +4,10 @@ set -e
 cd "$(dirname "$0")"
 dotnet build Galtetro.sln -nologo -v q
 cd tests/Galtetro.Tests/bin/Debug
-runner="${NUGET_PACKAGES:-$HOME/.nuget/packages}/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe"
+# The runner is copied beside the tests: Application.StartupPath (where the table editor loads
+# its cursor pictures from) is the runner's folder.
+cp "${NUGET_PACKAGES:-$HOME/.nuget/packages}"/xunit.runner.console/2.9.3/tools/net48/* .
+runner=./xunit.console.exe
 set +e
 MONO_IOMAP=all mono "$runner" Galtetro.Tests.dll -noshadow | tee /tmp/galtetro-tests.log
 rc=${PIPESTATUS[0]}

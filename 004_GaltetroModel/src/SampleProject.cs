@@ -54,7 +54,7 @@ namespace Galtetro.Model
                 });
             detail.Title.TitleCell.Value = "销售明细表";
             detail.Columns[2].UpdateStyle(detail.CellStyles.MutateAndGet(detail.Columns[2].Style, s => s.Format = new DataFormat(DataFormatType.String) { ComboList = "笔记本|签字笔|台灯" }));
-            detail.Columns[5].UpdateFormula("=[数量]*[单价]");
+            detail.Columns[5].UpdateFormula("[数量]*[单价]");
             // A merged title row over the body and a total row under it.
             detail.Rows.Insert(0, 1);
             detail.Rows[0].UpdateRole(RowRole.Title);
@@ -65,8 +65,8 @@ namespace Galtetro.Model
             var total = detail.Rows[detail.Rows.Count - 1];
             total.UpdateRole(RowRole.Total);
             detail[total.Index, 0].UpdateValue("合计");
-            detail[total.Index, 3].UpdateFormula("=SUM([数量])");
-            detail[total.Index, 5].UpdateFormula("=SUM([金额])");
+            detail[total.Index, 3].UpdateFormula("SUM([数量])");
+            detail[total.Index, 5].UpdateFormula("SUM([金额])");
             detail.Foot.AppendRow();
             detail.Foot.InsertColumn(1, 600, 0);
             detail.Foot.GetCell(0, 0).Value = "制表人：";
@@ -85,8 +85,8 @@ namespace Galtetro.Model
                     new object[] { new DateYearMonth(new DateTime(2026, 3, 1)), null, null },
                 });
             summary.Title.TitleCell.Value = "月度汇总";
-            summary[1, 1].UpdateFormula("=SUM('A-2'!金额)");
-            summary.Columns[2].UpdateFormula("=[销售额]/SUM([销售额])");
+            summary[1, 1].UpdateFormula("SUM({A-2 销售明细}[金额])");
+            summary.Columns[2].UpdateFormula("[销售额]/SUM([销售额])");
             return project;
         }
 

@@ -1,0 +1,114 @@
+using System;
+using System.IO;
+using System.Linq;
+using Galtetro.Model;
+using Galtetro.UI.Platform;
+using Xunit;
+
+namespace Galtetro.Tests
+{
+    /// <summary>
+    /// The table editor's jobs, from the main window's start: the sample's 销售明细 (a title row,
+    /// three sales rows, a total row; 金额 = 数量 × 单价) opened from the project tree.
+    /// </summary>
+    public class TableEditorTests : IDisposable
+    {
+        private readonly string _folder = Path.Combine(Path.GetTempPath(), "galtetro-editor-" + Guid.NewGuid().ToString("N"));
+        private readonly MainForm _main;
+        private readonly TableEditor _editor;
+
+        public TableEditorTests()
+        {
+            Project.DataFolder = _folder;
+            _main = Program.MainForm = new MainForm();
+            var project = _main.OpenOrSwitchToProject(SampleProject.EnsureCreated().Id).Result;
+            _main.ProjectHierarchy.FindAndSelectNode(project.GetAllTableNodes().First(n => n.Name == "销售明细"));
+            _main.OpenTable();
+            _editor = _main.TableEditor;
+        }
+
+        public void Dispose()
+        {
+            if (Directory.Exists(_folder)) Directory.Delete(_folder, true);
+        }
+
+        private Table Table
+        {
+            get { return _editor.Table; }
+        }
+
+        [Fact]
+        public void OpeningATableShowsItsCellsInTheGrid()
+        {
+            Assert.Same(_main.CurrentTable, Table);
+            Assert.Equal(MainFormView.Table, _main.State.ViewKind);
+            Assert.Equal(Table.Rows.Count, _editor._grid.Rows.Count - _editor._grid.Rows.Fixed);
+            Assert.Equal(Table.Columns.Count, _editor._grid.Cols.Count - _editor._grid.Cols.Fixed);
+        }
+
+        [Fact]
+        public void CalculatingTheTableFillsTheFormulaColumnAndTheTotal()
+        {
+            _editor.CalcCurrentTable();
+
+            Assert.Equal(900d, Convert.ToDouble(Table[1, 5].Value));
+            Assert.Equal(2756d, Convert.ToDouble(Table[4, 5].Value));
+        }
+
+        [Fact]
+        public void BoldingASelectionChangesOnlyItsCells()
+        {
+            _editor.Select(1, 1, 2, 2);
+            _editor.SetBold(true);
+
+            Assert.True(Table[1, 1].DisplayBold && Table[2, 2].DisplayBold);
+            Assert.False(Table[3, 1].DisplayBold || Table[1, 3].DisplayBold);
+        }
+
+        [Fact]
+        public void AppendingARowIsRefusedWithoutALicence()
+        {
+            int count = Table.Rows.Count;
+            _editor.AppendRow();
+
+            Assert.Equal(count, Table.Rows.Count);
+            Assert.Equal(count, _editor._grid.Rows.Count - _editor._grid.Rows.Fixed);
+        }
+
+        [Fact]
+        public void MergingEmptyCellsKeepsTheMergeInTheModel()
+        {
+            _editor.Select(4, 1, 4, 2);
+            _editor.MergeCells();
+            Assert.Contains(Table.MergedCells, m => m.Top == 4 && m.Left == 1 && m.Right == 2);
+
+            _editor.Select(4, 1, 4, 1);
+            _editor.UnmergeCells();
+            Assert.DoesNotContain(Table.MergedCells, m => m.Top == 4 && m.Left == 1);
+        }
+
+        [Fact]
+        public void SortingAscendingOrdersTheDataRowsByTheCurrentColumn()
+        {
+            _editor.Select(1, 3, 1, 3);
+            _editor.SortAscending();
+
+            var amounts = Table.Rows.Where(r => r.Role == RowRole.Normal).Select(r => Convert.ToDouble(Table[r.Index, 3].Value)).ToList();
+            Assert.Equal(new[] { 4d, 120d, 300d }, amounts);
+            Assert.Equal(RowRole.Total, Table.Rows[Table.Rows.Count - 1].Role);
+        }
+
+        [Fact]
+        public void FillingCopiesTheFirstValueDownAndOneUndoTakesItBack()
+        {
+            _editor.Select(1, 1, 3, 1);
+            _editor.CopyFill();
+            Assert.Equal(new object[] { "北方文化", "北方文化", "北方文化" }, new[] { Table[1, 1].Value, Table[2, 1].Value, Table[3, 1].Value });
+
+            _editor.Undo();
+            Assert.Equal("华东商贸", Table[2, 1].Value);
+            _editor.Redo();
+            Assert.Equal("北方文化", Table[3, 1].Value);
+        }
+    }
+}
