@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using System.Drawing;
 using System.Threading.Tasks;
 using System.Windows.Forms;
@@ -387,21 +388,55 @@ namespace Galtetro.UI.Platform
         {
         }
 
+        /// <summary>
+        /// Runs the checks of every table of the project, then shows the current table's.
+        /// </summary>
         public Task ValidateAll()
         {
+            if (CurrentProject != null)
+            {
+                foreach (var node in CurrentProject.GetAllTableNodes())
+                    TableValidationResults[node] = node.Table.LoadAndReturn().Validate();
+            }
+            _tableEditor?._grid.Invalidate();
             return Task.FromResult(0);
         }
 
+        /// <summary>
+        /// Runs the current table's checks; the editor colours the checked cells.
+        /// </summary>
         public void ValidateCurrentTable()
         {
+            if (CurrentTable == null)
+                return;
+            TableValidationResults[CurrentTable.TreeNode] = CurrentTable.Validate();
+            _tableEditor?._grid.Invalidate();
         }
 
         public void PreviousError()
         {
+            SelectError(-1);
         }
 
         public void NextError()
         {
+            SelectError(1);
+        }
+
+        // 选中当前单元格之前（step 为 -1）或之后的下一个未通过检查的单元格，到头时绕回。
+        private void SelectError(int step)
+        {
+            TableValidationInfo info;
+            if (_tableEditor?.Table == null || !TableValidationResults.TryGetValue(_tableEditor.Table.TreeNode, out info))
+                return;
+            var failed = info.Cells.Where(t => !t.Item2.Passed).Select(t => t.Item1).Distinct()
+                .OrderBy(c => c.Row.Index).ThenBy(c => c.Column.Index).ToList();
+            if (failed.Count == 0)
+                return;
+            var grid = _tableEditor._grid;
+            int current = failed.FindIndex(c => c.Row.Index == grid.BodyRow && c.Column.Index == grid.BodyCol);
+            int next = current < 0 ? (step > 0 ? 0 : failed.Count - 1) : (current + step + failed.Count) % failed.Count;
+            _tableEditor.Select(failed[next].Row.Index, failed[next].Column.Index);
         }
 
         public void TitleIncreaseRowHeight()

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Threading.Tasks;
 using Galtetro.Model;
 using Galtetro.UI.Platform;
 using Xunit;
@@ -109,6 +110,23 @@ namespace Galtetro.Tests
             Assert.Equal("华东商贸", Table[2, 1].Value);
             _editor.Redo();
             Assert.Equal("北方文化", Table[3, 1].Value);
+        }
+
+        [Fact]
+        public async Task ValidatingMarksTheCheckedCellsAndNextErrorGoesToTheFailedOne()
+        {
+            _editor.CalcCurrentTable();
+            Table.ValidationRules.Add(new ValidationRule { LeftExpr = "[金额,5]", Operator = new ValidationOperator("="), RightExpr = "SUM([金额])" });
+            Table.ValidationRules.Add(new ValidationRule { LeftExpr = "[数量,2]", Operator = new ValidationOperator(">"), RightExpr = "1000" });
+
+            await AppCommands.ValidateCurrentTable.Click();
+            var info = _main.TableValidationResults[Table.TreeNode];
+            Assert.True(info.Cells.Single(t => t.Item1 == Table[4, 5]).Item2.Passed);
+            Assert.False(info.Cells.Single(t => t.Item1 == Table[1, 3]).Item2.Passed);
+
+            _editor.Select(0, 0);
+            _main.NextError();
+            Assert.Equal(new[] { 1, 3 }, new[] { _editor._grid.BodyRow, _editor._grid.BodyCol });
         }
     }
 }
