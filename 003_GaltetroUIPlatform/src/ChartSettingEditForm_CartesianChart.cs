@@ -147,11 +147,11 @@ namespace Galtetro.UI.Platform
 
             this.AddInputArea_FormulaInputArea(layoutSetting,
                 FormulaInputAreaType.DefaultFormula, 
-                paddingTop: 25,
+                toolBarHeight: 25,
                 inputBoxHeight: OnGetDataSourceFormulaInputBoxHeight(),
-                preferedLabelWidth: 0,
-                useInputBoxControlName: ChartSettingEditForm_DataSourceFormula.NoUseControlName, // 不需要自动调整宽度，显式指定
-                inputLabel: "数据源：");
+                hintLabelHeight: 0,
+                areaHeight: -1, // 区域高度自动计算
+                rowLabelText: "数据源：");
             return layoutSetting;
         }
 

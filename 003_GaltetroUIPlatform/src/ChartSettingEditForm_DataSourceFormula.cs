@@ -742,13 +742,13 @@ namespace Galtetro.UI.Platform
 
         /// <summary>区域之间增加空白行</summary>
         /// <param name="layoutSetting">布局配置</param>
-        /// <param name="rowHeight">高度</param>
-        protected void AddInputRow_Empty(RightPanelLayoutSetting layoutSetting, int rowHeight)
+        /// <param name="heightInPixels">高度</param>
+        protected void AddInputRow_Empty(RightPanelLayoutSetting layoutSetting, int heightInPixels)
         {
             var layoutTable = layoutSetting.AddLayoutTable(0, 3);
             // 行
             var layoutTableRow = layoutTable.AddRow();
-            layoutTableRow.Height = rowHeight;
+            layoutTableRow.Height = heightInPixels;
         }
 
         /// <summary>增加输入区 - 统计方式选择 - 标题</summary>
@@ -1151,9 +1151,9 @@ namespace Galtetro.UI.Platform
                 Program.MainForm.FormulaEditor.NextColor = t.Item2;
                 foreach (var i in Program.MainForm.FormulaEditor.RefIntervals)
                 {
-                    foreach (var e in i.Intervals)
+                    foreach (var interval in i.Intervals)
                     {
-                        inputBox.Select(e.Item1, e.Item2);
+                        inputBox.Select(interval.Item1, interval.Item2);
                         inputBox.SelectionColor = i.Color;
                     }
                 }

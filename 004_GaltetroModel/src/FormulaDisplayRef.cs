@@ -1,3 +1,5 @@
+using System;
+using System.Collections.Generic;
 using System.Drawing;
 
 namespace Galtetro.Model
@@ -24,5 +26,10 @@ namespace Galtetro.Model
         public int TitleOrFootCol { get; set; }
 
         public Color Color { get; set; }
+
+        /// <summary>
+        /// Start and length of each place the reference stands in the formula text.
+        /// </summary>
+        public List<Tuple<int, int>> Intervals { get; set; }
     }
 }

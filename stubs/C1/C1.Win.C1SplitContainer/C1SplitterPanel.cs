@@ -1,5 +1,6 @@
 // Stands in for ComponentOne's C1.Win.C1SplitContainer.C1SplitterPanel: a scrollable WinForms
 // Panel that its C1SplitContainer places on one side of the space left by the panels before it.
+using System.Drawing;
 using System.Windows.Forms;
 
 namespace C1.Win.C1SplitContainer
@@ -48,6 +49,9 @@ namespace C1.Win.C1SplitContainer
         public bool Resizable { get; set; } = true;
 
         public bool Collapsible { get; set; }
+
+        /// <summary>The colour of the panel's frame, which controls framed inside it take too.</summary>
+        public Color BorderColor { get; set; } = SystemColors.ControlDark;
         public int MinWidth { get; set; }
         public int MinHeight { get; set; }
 

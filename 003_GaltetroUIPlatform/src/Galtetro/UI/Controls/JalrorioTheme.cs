@@ -19,6 +19,8 @@ namespace Galtetro.UI.Controls
 
         public ThemeContext ThemeContext { get; }
 
+        public string Name { get; } = "jalrorio_Light";
+
         /// <summary>
         /// The light theme has no background picture and draws charts in colour.
         /// </summary>
@@ -57,6 +59,14 @@ namespace Galtetro.UI.Controls
         public Icon GetThemedIcon(Bitmap bitmap)
         {
             return Icon.FromHandle(bitmap.GetHicon());
+        }
+
+        /// <summary>
+        /// The picture in the theme's colours; the light theme shows pictures as they are.
+        /// </summary>
+        public Bitmap GetThemedBitmap(Bitmap bitmap)
+        {
+            return bitmap;
         }
     }
 }

@@ -4,7 +4,8 @@ namespace Galtetro.UI.Controls
 {
     /// <summary>
     /// Traits of a theme: a background picture behind the window (DesktopLogin), a hatched
-    /// background behind the grids (HatchBackground), charts and icons drawn white (WhiteChart).
+    /// background behind the grids (HatchBackground), charts and icons drawn white (WhiteChart), a
+    /// white or a dark look (White, Dark), pictures recoloured by the theme (ColorMask__).
     /// </summary>
     [Flags]
     public enum ThemeEnum
@@ -12,6 +13,9 @@ namespace Galtetro.UI.Controls
         None = 0,
         DesktopLogin = 1,
         HatchBackground = 2,
-        WhiteChart = 4
+        WhiteChart = 4,
+        White = 8,
+        Dark = 16,
+        ColorMask__ = 32
     }
 }

@@ -1,4 +1,5 @@
 using Galtetro.Model;
+using Galtetro.UI.Platform;
 
 namespace Galtetro.UI.Micoat.Audit
 {

@@ -1,0 +1,53 @@
+using System.Collections.Generic;
+
+namespace Galtetro.Model
+{
+    /// <summary>
+    /// A function the formula engine (FormulaEvaluator) knows: its name, the category the function
+    /// menus group it under, what it does and its parameters.
+    /// </summary>
+    public class FunctionInfo
+    {
+        public string Name { get; set; }
+
+        public string Category { get; set; }
+
+        public string Description { get; set; }
+
+        public List<FunctionParameterInfo> Parameters { get; set; }
+
+        /// <summary>
+        /// Every function the engine evaluates.
+        /// </summary>
+        public static List<FunctionInfo> AllFunctionInfos { get; } = new List<FunctionInfo>
+        {
+            Create("SUM", "统计", "求数值之和", "数值", "数值、列或区域，可有多个"),
+            Create("AVERAGE", "统计", "求数值的平均值", "数值", "数值、列或区域，可有多个"),
+            Create("COUNT", "统计", "统计数值的个数", "数值", "数值、列或区域，可有多个"),
+            Create("MAX", "统计", "求数值中的最大值", "数值", "数值、列或区域，可有多个"),
+            Create("MIN", "统计", "求数值中的最小值", "数值", "数值、列或区域，可有多个"),
+            Create("IF", "逻辑", "条件成立时取第二个参数，否则取第三个参数", "条件", "判断的条件", "成立值", "条件成立时的值", "不成立值", "条件不成立时的值，可省略"),
+            Create("SUMIF", "统计", "对满足条件的行求和", "条件", "在求和列的每一行判断的条件", "求和列", "求和的列"),
+            Create("DISTINCT", "数据", "列出列中不重复的非空值，每个值一行", "列", "取值的列，可有多个")
+        };
+
+        /// <summary>
+        /// The functions offered in the function menus: all of them, none is kept back.
+        /// </summary>
+        public static List<FunctionInfo> PublicFunctionInfos
+        {
+            get { return AllFunctionInfos; }
+        }
+
+        /// <summary>
+        /// parameters: name and description of each parameter in turn.
+        /// </summary>
+        private static FunctionInfo Create(string name, string category, string description, params string[] parameters)
+        {
+            var result = new FunctionInfo { Name = name, Category = category, Description = description, Parameters = new List<FunctionParameterInfo>() };
+            for (int i = 0; i + 1 < parameters.Length; i += 2)
+                result.Parameters.Add(new FunctionParameterInfo(parameters[i], parameters[i + 1]));
+            return result;
+        }
+    }
+}
