@@ -71,5 +71,16 @@ namespace Galtetro.DTO
                 tran.Commit();
             }
         }
+
+        /// <summary>
+        /// Writes the settings of the chart saved before under the same Id.
+        /// </summary>
+        public void UpdateChart(Chart dto)
+        {
+            using (var connection = GetConnection())
+            {
+                connection.Execute("UPDATE `Chart` SET `Setting` = @Setting WHERE `Id` = @Id", dto);
+            }
+        }
     }
 }

@@ -2,7 +2,7 @@ using C1.Win.C1Command;
 using CommonControls;
 using DTO;
 using Galtetro.Model;
-using Galtetro.Model.Chart;
+using static Galtetro.Model.Chart;
 using Galtetro.Model.ViewModel;
 using Galtetro.UI.Constant;
 using Galtetro.UI.Controls;

@@ -1,5 +1,6 @@
 using Galtetro.DTO;
 using Galtetro.Model;
+using Chart = Galtetro.Model.Chart;
 using Galtetro.UI.Controls;
 using Galtetro.UI.HierarchyTree;
 using Galtetro.UI.Preference;
@@ -855,11 +856,6 @@ namespace Galtetro.UI.Platform
                 }
             }
             return appendedIdsHash;
-        }
-
-        protected void ClearChartDependReferences()
-        {
-            _chartDependReferecnes = null;
         }
 
         /// <summary>

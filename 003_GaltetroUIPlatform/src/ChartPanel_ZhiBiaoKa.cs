@@ -1,4 +1,5 @@
 using Galtetro.Model;
+using Galtetro.UI.Micoat.Audit;
 using LiveChartsCore.SkiaSharpView;
 using LiveChartsCore.SkiaSharpView.WinForms;
 using System;
@@ -131,9 +132,8 @@ namespace Galtetro.UI.Platform
                 return;
 
 
-            // The text control is repositioned only when the caption sits in the middle; for other
-            // caption positions it keeps its previous bounds.
-            if (_captionAreaSetting.Postion == PositionEnum.Middle)
+            // The text control is repositioned for the caption position the panels have (top).
+            if (_captionAreaSetting.Postion == CaptionAreaPosition.Top)
             {
                 Rectangle maxControlRenderArea = GetTextControlMaxRenderRect();
 

@@ -1,5 +1,6 @@
 using Galtetro.Model;
 using LiveChartsCore;
+using Chart = LiveChartsCore.Chart;
 using LiveChartsCore.Drawing;
 using LiveChartsCore.Drawing.Layouts;
 using LiveChartsCore.Kernel;

@@ -5,8 +5,6 @@ using C1.Win.C1Command;
 using C1.Win.C1FlexGrid;
 using Galtetro.UI.Controls;
 using Galtetro.Model;
-using Galtetro.Core;
-using Galtetro.AccountSystem;
 using C1.Win.C1SplitContainer;
 
 namespace Galtetro.UI.Platform

@@ -9,6 +9,16 @@ namespace Galtetro.Model
         public string DataSourceFormula { get; set; }
 
         /// <summary>
+        /// The name other cards' formulas read the selected value under (GetValue("name")).
+        /// </summary>
+        public string ChartName { get; set; }
+
+        public override string GetChartName()
+        {
+            return ChartName;
+        }
+
+        /// <summary>
         /// Size of each button in pixels.
         /// </summary>
         public int ButtonWidth { get; set; } = 100;

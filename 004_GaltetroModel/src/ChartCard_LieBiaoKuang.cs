@@ -7,5 +7,15 @@ namespace Galtetro.Model
     public class ChartCard_LieBiaoKuang : ChartCard
     {
         public string DataSourceFormula { get; set; }
+
+        /// <summary>
+        /// The name other cards' formulas read the selected value under (GetValue("name")).
+        /// </summary>
+        public string ChartName { get; set; }
+
+        public override string GetChartName()
+        {
+            return ChartName;
+        }
     }
 }

@@ -16,6 +16,8 @@ namespace Galtetro.Model
         Label = CategoryName,
         Value = 4,
         ValueValue = Value,
-        ValuePercent = 8
+        DataPointValue = Value,
+        ValuePercent = 8,
+        PercentageOfWhole = ValuePercent
     }
 }

@@ -8,6 +8,10 @@ namespace Galtetro.Model
         None,
         Inside,
         InsideCenter,
-        OutsideEnd
+        OutsideEnd,
+        // The names a chart type conversion uses for the same places.
+        InCenter = InsideCenter,
+        InEnd = Inside,
+        End = OutsideEnd
     }
 }

@@ -152,6 +152,8 @@ namespace Galtetro.Model
                         TreeNodeBase node;
                         if (n.Kind == "Directory")
                             node = nodes[n.Id] = new TreeDirectoryNode(this, n.Id);
+                        else if (n.Kind == "Chart")
+                            node = new TreeChartNode(this, n.Id);
                         else
                         {
                             var tableNode = new TreeTableNode(this, n.Id) { Number = n.Number };
@@ -190,7 +192,7 @@ namespace Galtetro.Model
                     Id = n.Id,
                     ParentId = n.Parent == Root ? Id64.Empty : n.Parent.Id,
                     Idx = n.Index,
-                    Kind = n is TreeDirectoryNode ? "Directory" : "Table",
+                    Kind = n is TreeDirectoryNode ? "Directory" : n is TreeChartNode ? "Chart" : "Table",
                     Name = n.Name,
                     Number = (n as TreeTableNode)?.Number,
                     Permissions = n.Permissions.Serialize(),
@@ -202,6 +204,8 @@ namespace Galtetro.Model
                 if (node.Table.IsLoaded)
                     node.Table.Save();
             }
+            foreach (var node in Root.GetDescendants().OfType<TreeChartNode>())
+                node.Chart.Save();
         }
     }
 }

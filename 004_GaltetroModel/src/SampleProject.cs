@@ -8,7 +8,8 @@ namespace Galtetro.Model
     /// The sample project shipped with the program: written under Project.DataFolder on first
     /// start, read from there afterwards. Three tables in two directories with text, numbers,
     /// dates, a drop-down list column, a merged title row, a foot, a sort rule and formula
-    /// columns (the formulas are text until the formula engine evaluates them).
+    /// columns (the formulas are text until the formula engine evaluates them), and a chart
+    /// dashboard.
     /// </summary>
     public static class SampleProject
     {
@@ -87,6 +88,7 @@ namespace Galtetro.Model
             summary.Title.TitleCell.Value = "月度汇总";
             summary[1, 1].UpdateFormula("=SUM('A-2'!金额)");
             summary.Columns[2].UpdateFormula("=[销售额]/SUM([销售额])");
+            project.Root.AddChart("销售看板");
             return project;
         }
 

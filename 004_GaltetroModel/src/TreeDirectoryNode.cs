@@ -36,6 +36,14 @@ namespace Galtetro.Model
         }
 
         /// <summary>
+        /// Adds a node for a new chart dashboard without pages at the end of the children.
+        /// </summary>
+        public TreeChartNode AddChart(string name)
+        {
+            return Add(new TreeChartNode(Project, IdGenerator.Next()) { Name = name });
+        }
+
+        /// <summary>
         /// Adds a node for a new, empty table (loaded, not yet saved) at the end of the children.
         /// </summary>
         public TreeTableNode AddTable(string name, string number)

@@ -1,0 +1,12 @@
+namespace Galtetro.Model
+{
+    /// <summary>
+    /// Horizontal placement of a dashboard page's title.
+    /// </summary>
+    public enum TextHorizontalAlignment
+    {
+        Left,
+        Center,
+        Right
+    }
+}

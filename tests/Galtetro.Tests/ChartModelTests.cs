@@ -1,0 +1,70 @@
+using System;
+using System.IO;
+using System.Linq;
+using Galtetro.Model;
+using Xunit;
+
+namespace Galtetro.Tests
+{
+    public class ChartModelTests : IDisposable
+    {
+        private readonly string _folder = Path.Combine(Path.GetTempPath(), "galtetro-chart-" + Guid.NewGuid().ToString("N"));
+
+        public ChartModelTests()
+        {
+            Project.DataFolder = _folder;
+        }
+
+        public void Dispose()
+        {
+            if (Directory.Exists(_folder)) Directory.Delete(_folder, true);
+        }
+
+        [Fact]
+        public void ADashboardIsSavedWithItsProjectAndReadBack()
+        {
+            var project = Project.Create("看板");
+            var chart = project.Root.AddChart("销售看板").Chart.LoadAndReturn();
+            var page = new ChartPage { PageName = "第一页", PageTitle = "销售" };
+            chart.AddPage(page);
+            chart.AddChartCard(page, new ChartCard_ZhuXingTu { DataSourceFormula = "=Table(A-2)", LocationX = 4, Width = 6, LegendPosition = ChartLegendPosition.Bottom });
+            chart.AddChartCard(page, new ChartCard_AnNiuZu { ChartName = "客户", ButtonWidth = 80 });
+            project.Save();
+
+            page.CardList[0].ChartTitle = "未保存";
+            chart.Save();
+            chart.AddChartCard(page, new ChartCard_ZhiBiaoKa());
+            project.Save();
+
+            var read = ((TreeChartNode)Project.Open(project.Id).Root.Children.Single()).Chart.LoadAndReturn();
+            Assert.False(read.IsCorrupted);
+            var readPage = read.PageList.Single();
+            Assert.Equal(page.PageGuid, readPage.PageGuid);
+            Assert.Equal(new[] { ChartCardType.ZhuXingTu, ChartCardType.AnNiuZu, ChartCardType.ZhiBiaoKa }, readPage.CardList.Select(c => c.ChartCardType).ToArray());
+            var column = (ChartCard_ZhuXingTu)readPage.CardList[0];
+            Assert.Equal(new object[] { "=Table(A-2)", 4, 6, ChartLegendPosition.Bottom, page.CardList[0].Id, "未保存" },
+                new object[] { column.DataSourceFormula, column.LocationX, column.Width, column.LegendPosition, column.Id, column.ChartTitle });
+            Assert.Equal("客户", readPage.CardList[1].GetChartName());
+        }
+
+        [Fact]
+        public void APastedCopyGetsAnIdOfItsOwnAndAConvertedCardKeepsItsData()
+        {
+            var chart = Project.Create("看板").Root.AddChart("看板").Chart;
+            var page = new ChartPage();
+            chart.AddPage(page);
+            var pie = new ChartCard_BingTu { DataSourceFormula = "=Table(A-1)", Height = 3, DataLabelContent = ChartDataLabelContent.CategoryName | ChartDataLabelContent.ValuePercent };
+            chart.AddChartCard(page, pie);
+            chart.AddChartCard(page, pie.Clone());
+            Assert.NotEqual(page.CardList[0].Id, page.CardList[1].Id);
+
+            var column = (ChartCard_ZhuXingTu)pie.ConvertToOtherChartType(ChartCardType.柱形图);
+            Assert.Equal("=Table(A-1)", column.DataSourceFormula);
+            Assert.Equal(3, column.Height);
+            Assert.Equal(ChartDataLabelContent.CategoryName, column.DataLabelContent.RemoveFlag(ChartDataLabelContent.PercentageOfWhole));
+            var formulas = new System.Collections.Generic.List<string>();
+            column.GetAllFormulas(formulas);
+            Assert.Equal(new[] { "=Table(A-1)" }, formulas);
+        }
+    }
+}
