@@ -1,6 +1,7 @@
 using Galtetro.DTO;
 using Galtetro.Model;
 using Chart = Galtetro.Model.Chart;
+using MessageBox = Galtetro.UI.Controls.MessageBox;
 using Galtetro.UI.Controls;
 using Galtetro.UI.HierarchyTree;
 using Galtetro.UI.Preference;

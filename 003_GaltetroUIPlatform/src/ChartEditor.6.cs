@@ -6,6 +6,7 @@ using FormulaLayoutDesign;
 using Galtetro.DTO.Components;
 using Galtetro.Model;
 using Galtetro.UI.Controls;
+using Galtetro.UI.Micoat.Audit;
 using Galtetro.UI.Dialogs.Controls;
 using Galtetro.UI.Platform.Dialogs;
 using LedgerModel.P6_Reports;
@@ -56,7 +57,7 @@ namespace Galtetro.UI.Platform
                 if (sd != null)
                 {
                     // The dialog hands the chart panel it borrowed back to the free pool.
-                    sd.FreeChartPanelControl(this.FreeChartPanel);
+                    sd.FreeChartPanelControl(FreeChartPanel);
                 }
             }
             catch (Exception ex)

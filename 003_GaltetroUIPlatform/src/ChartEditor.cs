@@ -7,6 +7,7 @@ using System.Drawing.Design;
 
 using Galtetro.Model;
 using Galtetro.UI.Controls;
+using Galtetro.UI.Micoat.Audit;
 using C1.Win.C1SplitContainer;
 using C1.Win.C1Command;
 using Galtetro.UI.Platform.Properties;

@@ -3,8 +3,8 @@ using Galtetro.Model;
 namespace Galtetro.UI.Platform
 {
     /// <summary>
-    /// The target of the formula being edited: its kind and the table, cell, column or title/foot
-    /// cell it belongs to.
+    /// The target of the formula being edited: its kind and the table, cell, column, title/foot
+    /// cell or chart dashboard it belongs to.
     /// </summary>
     public class FormulaContext
     {
@@ -17,6 +17,11 @@ namespace Galtetro.UI.Platform
         public Column Column { get; set; }
 
         public Project Project { get; set; }
+
+        /// <summary>
+        /// The chart dashboard whose card's formula is edited.
+        /// </summary>
+        public Chart Chart { get; set; }
 
         public TableTitleCell TitleOrFoot { get; set; }
 

@@ -46,6 +46,7 @@ namespace Galtetro.UI.Platform
             View.Controls.Add(new Splitter { Dock = DockStyle.Left });
             View.Controls.Add(ProjectHierarchyTreePandel);
             View.Controls.Add(CurrentEdition.Ribbon);
+            View.FormClosing += (s, e) => LeaveChartView();
             // The advanced tab reads the edition through Program.MainForm on this first change.
             Program.MainForm = this;
             SwitchStateTo(MainFormView.Table);
@@ -105,11 +106,17 @@ namespace Galtetro.UI.Platform
         private void OpenNode(TreeNodeBase node)
         {
             var tableNode = node as TreeTableNode;
-            if (tableNode == null)
+            if (tableNode == null && !(node is TreeChartNode))
                 return;
             if (!node.HasReadPermission())
             {
-                MessageBox.Show(View, node.GetDontHavePermissionString(), "打开表格");
+                MessageBox.Show(View, node.GetDontHavePermissionString(), tableNode == null ? "打开图表" : "打开表格");
+                return;
+            }
+            LeaveChartView();
+            if (tableNode == null)
+            {
+                ShowChartInEditor((TreeChartNode)node);
                 return;
             }
             var table = tableNode.Table.LoadAndReturn();
@@ -133,6 +140,16 @@ namespace Galtetro.UI.Platform
         /// Shows the opened table in the table editor in the main panel.
         /// </summary>
         partial void ShowTableInEditor(Table table);
+
+        /// <summary>
+        /// Shows the chart dashboard of the node in the chart editor in the main panel.
+        /// </summary>
+        partial void ShowChartInEditor(TreeChartNode node);
+
+        /// <summary>
+        /// Keeps the state of the dashboard shown, if one is, and saves its changes.
+        /// </summary>
+        partial void LeaveChartView();
 
         /// <summary>
         /// The nodes whose table opens in ticket (form) mode rather than as a table.

@@ -18,6 +18,7 @@ namespace Galtetro.UI.Platform
         TicketInput,
         TicketPrint,
         TicketFormula,
-        TicketDesign
+        TicketDesign,
+        ChartInput
     }
 }

@@ -1,3 +1,6 @@
+using System;
+using Galtetro.DTO;
+
 namespace Galtetro.Model
 {
     /// <summary>
@@ -16,5 +19,25 @@ namespace Galtetro.Model
         public DataReferenceManager RefManager { get; set; }
 
         public DataReferenceEvaluationContext RefEvalContext { get; set; }
+
+        /// <summary>
+        /// Whether the formula is evaluated in a ticket (form) rather than a table or chart.
+        /// </summary>
+        public bool IsInTicketEnvironment { get; set; }
+
+        public bool IsFormulaComeFromTable { get; set; }
+
+        /// <summary>
+        /// The table row a ticket cell's formula is evaluated at.
+        /// </summary>
+        public Row TicketCellRefTableRow { get; set; }
+
+        public Id64 CurrentUserId { get; set; }
+
+        /// <summary>
+        /// The value selected in the dashboard chart of the name, for GetValue; null outside a
+        /// dashboard.
+        /// </summary>
+        public Func<string, Operand> GetChartInputValueCallback { get; set; }
     }
 }

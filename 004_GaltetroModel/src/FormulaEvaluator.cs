@@ -34,7 +34,7 @@ namespace Galtetro.Model
     /// the summed column) and DISTINCT(column, …) (the distinct non-empty values, one a row).
     /// Columns leave out total and subtotal rows, so a total row can sum its own column.
     /// </summary>
-    public class FormulaEvaluator
+    public partial class FormulaEvaluator
     {
         private static readonly Dictionary<string, Node> ParsedFormulas = new Dictionary<string, Node>();
 
@@ -213,6 +213,8 @@ namespace Galtetro.Model
                                 distinct.Add(Tuple.Create(cell.Row, value));
                         }
                     return new ValueSetOperand(distinct);
+                case "GETVALUE": return ChartInputValue(n, x);
+                case "TABLE": return DataTable(n, x);
                 default:
                     throw new FormulaNotApplicableException("不支持的函数：" + n.Text);
             }

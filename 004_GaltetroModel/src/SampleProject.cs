@@ -9,7 +9,7 @@ namespace Galtetro.Model
     /// start, read from there afterwards. Three tables in two directories with text, numbers,
     /// dates, a drop-down list column, a merged title row, a foot, a sort rule and formula
     /// columns (the formulas are text until the formula engine evaluates them), and a chart
-    /// dashboard.
+    /// dashboard of the sales.
     /// </summary>
     public static class SampleProject
     {
@@ -88,7 +88,11 @@ namespace Galtetro.Model
             summary.Title.TitleCell.Value = "月度汇总";
             summary[1, 1].UpdateFormula("=SUM('A-2'!金额)");
             summary.Columns[2].UpdateFormula("=[销售额]/SUM([销售额])");
-            project.Root.AddChart("销售看板");
+            var chart = project.Root.AddChart("销售看板").Chart;
+            var page = new ChartPage { PageName = "销售概览", PageTitle = "3月销售概览" };
+            chart.AddPage(page);
+            chart.AddChartCard(page, new ChartCard_ZhuXingTu { ChartTitle = "客户销量", DataSourceFormula = "Table({销售明细}[客户],{销售明细}[数量])", Width = 6, Height = 4 });
+            chart.AddChartCard(page, new ChartCard_BingTu { ChartTitle = "产品销量", DataSourceFormula = "Table({销售明细}[产品],{销售明细}[数量])", LocationX = 6, Width = 6, Height = 4 });
             return project;
         }
 

@@ -93,6 +93,25 @@ namespace Galtetro.Model
         }
 
         /// <summary>
+        /// Calculates the tables the formulas of this table read (and theirs in turn), then this
+        /// table, so that a reader of its values sees them settled.
+        /// </summary>
+        public void CalculateRecursive()
+        {
+            CalculateRecursive(new HashSet<Table>());
+        }
+
+        private void CalculateRecursive(HashSet<Table> calculated)
+        {
+            if (!calculated.Add(this))
+                return;
+            var formulas = Columns.Where(c => c.HasFormula).Select(c => c.Formula).Concat(Cells.Where(c => c.HasFormula).Select(c => c.Formula));
+            foreach (var id in formulas.SelectMany(f => new FormulaEvaluator(f).GetReferredTableIds()).Distinct())
+                Project?.GetTableById(id)?.CalculateRecursive(calculated);
+            TryApplyFormula(true);
+        }
+
+        /// <summary>
         /// Adds (or renews) the total row at the bottom: 合计 in labelColumn and the sum of every
         /// other column that holds numbers.
         /// </summary>

@@ -36,11 +36,14 @@ namespace Galtetro.Model
         }
 
         /// <summary>
-        /// Adds a node for a new chart dashboard without pages at the end of the children.
+        /// Adds a node for a new chart dashboard without pages (loaded, not yet saved) at the end of
+        /// the children.
         /// </summary>
         public TreeChartNode AddChart(string name)
         {
-            return Add(new TreeChartNode(Project, IdGenerator.Next()) { Name = name });
+            var node = Add(new TreeChartNode(Project, IdGenerator.Next()) { Name = name });
+            node.Chart._isLoaded = true;
+            return node;
         }
 
         /// <summary>

@@ -24,7 +24,7 @@ namespace Galtetro.Tests
         public void ADashboardIsSavedWithItsProjectAndReadBack()
         {
             var project = Project.Create("看板");
-            var chart = project.Root.AddChart("销售看板").Chart.LoadAndReturn();
+            var chart = project.Root.AddChart("销售看板").Chart;
             var page = new ChartPage { PageName = "第一页", PageTitle = "销售" };
             chart.AddPage(page);
             chart.AddChartCard(page, new ChartCard_ZhuXingTu { DataSourceFormula = "=Table(A-2)", LocationX = 4, Width = 6, LegendPosition = ChartLegendPosition.Bottom });
@@ -65,6 +65,21 @@ namespace Galtetro.Tests
             var formulas = new System.Collections.Generic.List<string>();
             column.GetAllFormulas(formulas);
             Assert.Equal(new[] { "=Table(A-1)" }, formulas);
+        }
+
+        [Fact]
+        public void ACardsFormulaGivesATableOfColumnsAndReadsAnotherCardsSelection()
+        {
+            var project = SampleProject.EnsureCreated();
+            var env = new FormulaEvaluationEnvironment { Resolver = new FormulaReferenceModelResolver(project), GetChartInputValueCallback = name => new StringOperand(name + "的选择") };
+            var formula = "Table({销售明细}[客户],{销售明细}[数量])";
+
+            var table = (DataTableOperand)new FormulaEvaluator(formula) { Env = env }.EvaluateOnChart();
+            Assert.Equal(new[] { "客户", "数量" }, new[] { table.GetColumnName(0), table.GetColumnName(1) });
+            Assert.Equal(new object[] { "华东商贸", 120.0 }, new[] { table.GetCellValue(1, 0).Evaluate(), table.GetCellValue(1, 1).Evaluate() });
+            Assert.Equal("地区的选择", new FormulaEvaluator("GetValue(\"地区\")") { Env = env }.EvaluateOnChart().Evaluate());
+            Assert.Equal(new[] { "地区" }, new FormulaEvaluator("IF(GetValue(\"地区\")=\"华东\",1,2)").GetReferencesChart().ChartNameReferences);
+            Assert.Throws<FormulaNotApplicableException>(() => new FormulaEvaluator("GetValue(\"地区\")").EvaluateOnChart());
         }
     }
 }

@@ -5,9 +5,9 @@ namespace Galtetro.UI.Controls
     /// <summary>
     /// Shows pictures as they are; other strategies change them for the theme.
     /// </summary>
-    public class DefaultImageStrategy
+    public class DefaultImageStrategy : ImageStrategy
     {
-        public virtual Image ProcessImage(Image image)
+        public override Image ProcessImage(Image image)
         {
             return image;
         }
