@@ -9,9 +9,12 @@ namespace Galtetro.Model
         Inside,
         InsideCenter,
         OutsideEnd,
-        // The names a chart type conversion uses for the same places.
+        // The names a chart type conversion and the settings forms use for the same places.
         InCenter = InsideCenter,
         InEnd = Inside,
-        End = OutsideEnd
+        End = OutsideEnd,
+        TopEnd = OutsideEnd,
+        BottomEnd = Inside,
+        Center = InsideCenter
     }
 }
