@@ -8,6 +8,13 @@ namespace Galtetro.Model
         None,
         Inside,
         InsideCenter,
-        OutsideEnd
+        OutsideEnd,
+        // The names a chart type conversion and the settings forms use for the same places.
+        InCenter = InsideCenter,
+        InEnd = Inside,
+        End = OutsideEnd,
+        TopEnd = OutsideEnd,
+        BottomEnd = Inside,
+        Center = InsideCenter
     }
 }

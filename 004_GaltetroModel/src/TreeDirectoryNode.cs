@@ -36,6 +36,17 @@ namespace Galtetro.Model
         }
 
         /// <summary>
+        /// Adds a node for a new chart dashboard without pages (loaded, not yet saved) at the end of
+        /// the children.
+        /// </summary>
+        public TreeChartNode AddChart(string name)
+        {
+            var node = Add(new TreeChartNode(Project, IdGenerator.Next()) { Name = name });
+            node.Chart._isLoaded = true;
+            return node;
+        }
+
+        /// <summary>
         /// Adds a node for a new, empty table (loaded, not yet saved) at the end of the children.
         /// </summary>
         public TreeTableNode AddTable(string name, string number)
