@@ -231,7 +231,7 @@ namespace Galtetro.UI.Platform
             {
                 // After default processing the horizontal bar is hidden again in case it was
                 // re-shown.
-                ShowScrollBar(this.Handle, SB_HORZ, false);
+                HideHorizontalScrollBar();
             }
 
 			// On loss of mouse capture during a drag, the drag is cancelled and reported with null
@@ -298,11 +298,20 @@ namespace Galtetro.UI.Platform
             return p;
         }
 
+        // user32 is there on Windows only; elsewhere (Mono) the panel's own scroll bar is hidden.
+        private void HideHorizontalScrollBar()
+        {
+            if (Environment.OSVersion.Platform == PlatformID.Win32NT)
+                ShowScrollBar(this.Handle, SB_HORZ, false);
+            else
+                HorizontalScroll.Visible = false;
+        }
+
         protected override void OnLayout(LayoutEventArgs levent)
         {
             // Hidden before each layout pass so scroll recalculation does not show the horizontal
             // bar.
-            ShowScrollBar(this.Handle, SB_HORZ, false);
+            HideHorizontalScrollBar();
             base.OnLayout(levent);
         }
 	}

@@ -8,9 +8,6 @@ using C1.Win.C1Command;
 
 using Galtetro.UI.Controls;
 using C1.Win.C1Report;
-using Galtetro.Utilities;
-using Galtetro.Client.Platform;
-using Galtetro.Client.Tools;
 using Newtonsoft.Json;
 
 using Galtetro.Model;

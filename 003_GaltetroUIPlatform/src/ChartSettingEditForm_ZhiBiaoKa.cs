@@ -9,9 +9,6 @@ using C1.Win.C1Command;
 
 using Galtetro.UI.Controls;
 using C1.Win.C1Report;
-using Galtetro.Utilities;
-using Galtetro.Client.Platform;
-using Galtetro.Client.Tools;
 using Newtonsoft.Json;
 
 namespace Galtetro.UI.Platform
