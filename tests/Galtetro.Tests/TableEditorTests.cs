@@ -57,10 +57,10 @@ namespace Galtetro.Tests
         }
 
         [Fact]
-        public void BoldingASelectionChangesOnlyItsCells()
+        public void TheRibbonsBoldButtonBoldsOnlyTheSelectedCells()
         {
             _editor.Select(1, 1, 2, 2);
-            _editor.SetBold(true);
+            AppCommands.Bold.Toggle(true);
 
             Assert.True(Table[1, 1].DisplayBold && Table[2, 2].DisplayBold);
             Assert.False(Table[3, 1].DisplayBold || Table[1, 3].DisplayBold);
