@@ -31,7 +31,7 @@ namespace Galtetro.UI.HierarchyTree
             Controls.Add(_currentGroup.Grid);
         }
 
-        private void OpenSelected()
+        internal void OpenSelected()
         {
             var node = _currentGroup.SelectedNode;
             if (node != null)
