@@ -1,3 +1,6 @@
+using System.Collections.Generic;
+using System.Linq;
+
 namespace Galtetro.Model
 {
     /// <summary>
@@ -13,10 +16,40 @@ namespace Galtetro.Model
 
         public Table Table { get; private set; }
 
+        public TicketKind Kind { get; set; }
+
+        /// <summary>
+        /// The design grid: its columns, the heights of its rows, its cells and merged ranges.
+        /// </summary>
+        public List<TicketColumn> Columns { get; } = new List<TicketColumn>();
+
+        public List<int> RowHeights { get; } = new List<int>();
+
+        public List<TicketCell> Cells { get; } = new List<TicketCell>();
+
+        public List<TicketMerge> Merges { get; } = new List<TicketMerge>();
+
+        /// <summary>
+        /// The design row the record's rows are shown in, repeated once a row (one row for an
+        /// Input ticket).
+        /// </summary>
+        public int DataRowStart { get; set; }
+
         /// <summary>
         /// The number of fields the design binds to the table's columns.
         /// </summary>
-        public int FieldsCount { get; set; }
+        public int FieldsCount
+        {
+            get { return Cells.Count(c => c.HasField()); }
+        }
+
+        /// <summary>
+        /// The cell at a design row and column; null where the design has none.
+        /// </summary>
+        public TicketCell GetCell(int row, int column)
+        {
+            return Cells.FirstOrDefault(c => c.Row == row && c.Column == column);
+        }
 
         /// <summary>
         /// Set when the table changed in a way the cached ticket records no longer match, so the
