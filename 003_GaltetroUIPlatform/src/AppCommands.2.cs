@@ -69,5 +69,9 @@ namespace Galtetro.UI.Platform
         public static AppCommandTicketNext TicketNext { get; } = new AppCommandTicketNext();
 
         public static AppCommandTicketDesign TicketDesign { get; } = new AppCommandTicketDesign();
+
+        public static AppCommandTicketNav TicketNav { get; } = new AppCommandTicketNav();
+
+        public static AppCommandTicketExport TicketExport { get; } = new AppCommandTicketExport();
     }
 }

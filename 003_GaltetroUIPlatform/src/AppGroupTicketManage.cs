@@ -12,6 +12,8 @@ namespace Galtetro.UI.Platform
             this.Commands.Add(AppCommands.TicketPrevious);
             this.Commands.Add(AppCommands.TicketNext);
             this.Commands.Add(AppCommands.TicketDesign);
+            this.Commands.Add(AppCommands.TicketNav);
+            this.Commands.Add(AppCommands.TicketExport);
         }
 
         public override string Text

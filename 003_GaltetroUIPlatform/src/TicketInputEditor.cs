@@ -1,22 +1,35 @@
 using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
 using System.Windows.Forms;
 using Galtetro.Model;
+using Galtetro.UI.Controls;
+using MessageBox = System.Windows.Forms.MessageBox;
 
 namespace Galtetro.UI.Platform
 {
     /// <summary>
     /// The ticket input editor: the rows of a table taken one at a time as records, listed in the
-    /// navigation panel, with the scale the ticket is shown at.
+    /// navigation panel (as a tree by the ticket's navigation columns when it has them), with the
+    /// scale the ticket is shown at.
     /// </summary>
     public class TicketInputEditor
     {
         private const int RowHeightStep = 5;
         private readonly ListBox _records = new ListBox { Dock = DockStyle.Fill, IntegralHeight = false };
+        private readonly TicketNavGrid _navTree = new TicketNavGrid();
         private bool _changed;
 
         public TicketInputEditor()
         {
             _records.SelectedIndexChanged += (s, e) => RecordIndex = _records.SelectedIndex;
+            _navTree.View.BodySelectionChanged += (s, e) =>
+            {
+                var node = _navTree.View.Row < 0 ? null : _navTree.View.Rows[_navTree.View.Row].UserData as TableNavGrid.NavNode;
+                if (node != null && node.Rows.Count > 0)
+                    GoTo(node.Rows[0]);
+            };
         }
 
         public Table Table { get; private set; }
@@ -36,10 +49,59 @@ namespace Galtetro.UI.Platform
         public void ShowNavTreePanelForTableEditor(Table table)
         {
             Table = table;
-            if (_records.Parent != Program.MainForm.NavigationPanel)
-                Program.MainForm.NavigationPanel.Controls.Add(_records);
-            _records.BringToFront();
+            Control list = table.Ticket.NavColumns.Count > 0 ? (Control)_navTree.View : _records;
+            if (list.Parent != Program.MainForm.NavigationPanel)
+                Program.MainForm.NavigationPanel.Controls.Add(list);
+            list.BringToFront();
+            _navTree.Ticket = table.Ticket;
+            _navTree.Nav = table.Ticket.NavColumns.Select(id => table.Columns.GetById(id)).Where(c => c != null).ToList();
             ListRecords(table.Rows.Count > 0 ? 0 : -1);
+        }
+
+        /// <summary>
+        /// Chooses the columns the records' navigation tree is built from; on OK the tree is
+        /// built anew by them.
+        /// </summary>
+        public void SetNavColumns()
+        {
+            if (Table == null)
+                return;
+            var form = new FormTicketNav
+            {
+                Ticket = Table.Ticket,
+                InputVM = new TicketInputTableVM(Table.Ticket, RecordIndex < 0 ? null : new TicketRecord(Table.Rows[RecordIndex])),
+                Result = Table.Ticket.NavColumns.Select(id => Table.Columns.GetById(id)).Where(c => c != null).ToList(),
+                Title = "导航树设置"
+            };
+            if (form.ShowDialog() != DialogResult.OK)
+                return;
+            Table.Ticket.NavColumns = form.Result.Select(c => c.Id).ToList();
+            ShowNavTreePanelForTableEditor(Table);
+        }
+
+        /// <summary>
+        /// Exports every record of the table as a ticket to an Excel workbook, one sheet a record.
+        /// </summary>
+        public void ExportRecords()
+        {
+            if (Table == null || Table.Rows.Count == 0)
+                return;
+            using (var dialog = new SaveFileDialog { Title = "导出表单", Filter = "Excel 工作簿 (*.xlsx)|*.xlsx", FileName = Table.TreeNode.Name + ".xlsx" })
+            {
+                if (dialog.ShowDialog(Program.MainForm.View) != DialogResult.OK)
+                    return;
+                var records = new List<Tuple<TicketTable, TicketRecord, string>>();
+                foreach (var row in Table.Rows)
+                    records.Add(Tuple.Create(Table.Ticket, new TicketRecord(row), _records.Items[row.Index].ToString()));
+                try
+                {
+                    new TicketExportXlsx().BatchExportToFile(dialog.FileName, records);
+                }
+                catch (IOException ex)
+                {
+                    MessageBox.Show(Program.MainForm.View, ex.Message, "导出表单");
+                }
+            }
         }
 
         private void ListRecords(int index)
@@ -50,6 +112,7 @@ namespace Galtetro.UI.Platform
                 foreach (var row in Table.Rows)
                     _records.Items.Add((row.Index + 1) + "  " + (Table.Columns.Count > 0 ? Table[row.Index, 0].GetDisplayValue(true) : ""));
             _records.EndUpdate();
+            _navTree.Populate();
             GoTo(index);
         }
 

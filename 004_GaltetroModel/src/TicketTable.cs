@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using Galtetro.DTO;
 
 namespace Galtetro.Model
 {
@@ -34,6 +35,11 @@ namespace Galtetro.Model
         /// Input ticket).
         /// </summary>
         public int DataRowStart { get; set; }
+
+        /// <summary>
+        /// The ids of the columns the records' navigation tree is built from, top level first.
+        /// </summary>
+        public List<Id64> NavColumns { get; set; } = new List<Id64>();
 
         /// <summary>
         /// The number of fields the design binds to the table's columns.
