@@ -30,11 +30,19 @@ namespace Galtetro.UI.Platform
 
         public static bool IsAllowAddTableRows(bool showMessage)
         {
-            return false;
+            return Refuse(showMessage, "没有软件许可，不能添加行。");
         }
 
         public static bool IsAllowAddColumn(bool showMessage)
         {
+            return Refuse(showMessage, "没有软件许可，不能添加列。");
+        }
+
+        // 拒绝，并在调用方要求时说明原因。
+        private static bool Refuse(bool showMessage, string message)
+        {
+            if (showMessage)
+                Galtetro.UI.Controls.MessageBox.Show(System.Windows.Forms.MessageBoxIcon.Information, message, caption: "软件许可");
             return false;
         }
 

@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
+using System.Windows.Forms;
 using Galtetro.Model;
 using Galtetro.UI.Platform;
 using Xunit;
@@ -70,7 +71,21 @@ namespace Galtetro.Tests
         public void AppendingARowIsRefusedWithoutALicence()
         {
             int count = Table.Rows.Count;
+            string shown = null;
+            var timer = new Timer { Interval = 50 };
+            timer.Tick += (s, e) =>
+            {
+                var box = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Text == "软件许可");
+                if (box == null) return;
+                timer.Stop();
+                shown = box.Text;
+                box.Close();
+            };
+            timer.Start();
             _editor.AppendRow();
+            timer.Dispose();
+
+            Assert.Equal("软件许可", shown);
 
             Assert.Equal(count, Table.Rows.Count);
             Assert.Equal(count, _editor._grid.Rows.Count - _editor._grid.Rows.Fixed);
