@@ -22,5 +22,8 @@ namespace Galtetro.DTO
         public string HeaderHeights { get; set; }
         public string ConsolidateSettings { get; set; }
         public string RowOwnerLoadShare { get; set; }
+        public string ControlFormula { get; set; }
+        public int HeaderMode { get; set; }
+        public string Checks { get; set; }
     }
 }

@@ -113,6 +113,7 @@ namespace Galtetro.UI.Platform
                     RightExpr = row.Cells["RightExpr"].Value as string
                 });
             }
+            ContextTable.TagSettingsDirty();
         }
 
         private static bool IsExpressionCell(DataGridViewCell cell)

@@ -91,7 +91,7 @@ namespace Galtetro.Model
         public bool IsLocked { get; set; }
 
         /// <summary>
-        /// The table's checks, edited in the validation panel (kept while the program runs).
+        /// The table's checks, edited in the validation panel.
         /// </summary>
         public List<ValidationRule> ValidationRules { get; } = new List<ValidationRule>();
 
@@ -583,6 +583,11 @@ namespace Galtetro.Model
             _headerHeights = string.IsNullOrEmpty(record.HeaderHeights) ? new List<int>() : record.HeaderHeights.Split(',').Select(h => int.Parse(h, CultureInfo.InvariantCulture)).ToList();
             ConsolidateSettings = ConsolidateSettings.Deserialize(record.ConsolidateSettings);
             RowOwnerLoadShare = RowOwnerShare.Deserialize(record.RowOwnerLoadShare);
+            ControlFormula = record.ControlFormula;
+            HeaderMode = (TableHeaderMode)record.HeaderMode;
+            ValidationRules.Clear();
+            if (!string.IsNullOrEmpty(record.Checks))
+                ValidationRules.AddRange(JsonConvert.DeserializeObject<List<ValidationRule>>(record.Checks));
 
             Columns.Items.Clear();
             foreach (var c in dal.GetColumns())
@@ -673,7 +678,10 @@ namespace Galtetro.Model
                     IsLocked = IsLocked,
                     HeaderHeights = string.Join(",", _headerHeights.Select(h => h.ToString(CultureInfo.InvariantCulture))),
                     ConsolidateSettings = ConsolidateSettings.Serialize(),
-                    RowOwnerLoadShare = RowOwnerLoadShare.Serialize()
+                    RowOwnerLoadShare = RowOwnerLoadShare.Serialize(),
+                    ControlFormula = ControlFormula,
+                    HeaderMode = (int)HeaderMode,
+                    Checks = JsonConvert.SerializeObject(ValidationRules)
                 });
             }
             if ((Dirty & TableDirty.Structure) != 0)

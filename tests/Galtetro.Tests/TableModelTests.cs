@@ -60,6 +60,8 @@ namespace Galtetro.Tests
             table.Columns[2].UpdateConsolidateAttribs(new ConsolidateAttributes { Role = ConsolidateRole.SrcCol, TableId = new Id64(77) });
             table[0, 1].UpdateHeaderFormula("SUM([金额])");
             table.UpdateHeaderRowHeight(1, 40);
+            table.ValidationRules.Add(new ValidationRule { LeftExpr = "[金额,2]", Operator = new ValidationOperator(">="), RightExpr = "0" });
+            table.UpdateControlFormula("Lock([金额,2])");
             project.Save();
 
             var loaded = Project.Open(project.Id).GetTableById(table.Id);
@@ -83,6 +85,8 @@ namespace Galtetro.Tests
             Assert.Null(loaded.Columns[1].ConsolidateAttributes);
             Assert.Equal("SUM([金额])", loaded[0, 1].HeaderFormula);
             Assert.Equal(new[] { RowCollection.StandardHeight, 40 }, loaded.HeaderHeights);
+            Assert.Equal(new[] { "[金额,2]", ">=", "0" }, loaded.ValidationRules.Select(r => new[] { r.LeftExpr, r.Operator.Display, r.RightExpr }).Single());
+            Assert.Equal("Lock([金额,2])", loaded.ControlFormula);
         }
 
         [Fact]
