@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using Galtetro.DTO;
 using System.Drawing;
 using System.Linq;
 
@@ -106,8 +107,21 @@ namespace Galtetro.Model
             if (!calculated.Add(this))
                 return;
             var formulas = Columns.Where(c => c.HasFormula).Select(c => c.Formula).Concat(Cells.Where(c => c.HasFormula).Select(c => c.Formula));
-            foreach (var id in formulas.SelectMany(f => new FormulaEvaluator(f).GetReferredTableIds()).Distinct())
-                Project?.GetTableById(id)?.CalculateRecursive(calculated);
+            foreach (var formula in formulas)
+            {
+                HashSet<Id64> tableIds;
+                try
+                {
+                    tableIds = new FormulaEvaluator(formula).GetReferredTableIds();
+                }
+                catch (FormulaException)
+                {
+                    // A formula that does not parse reads no table; TryApplyFormula empties its cells.
+                    continue;
+                }
+                foreach (var id in tableIds)
+                    Project?.GetTableById(id)?.CalculateRecursive(calculated);
+            }
             TryApplyFormula(true);
         }
 
