@@ -38,7 +38,7 @@ namespace Galtetro.UI.HierarchyTree
             gridNode.Key = node;
             var table = node as TreeTableNode;
             Grid[gridNode.Row.Index, 0] = table == null ? node.Name : table.Number + " " + node.Name;
-            Grid.SetCellImage(gridNode.Row.Index, 0, table == null ? Galtetro.UI.Platform.Properties.Resources.TreeDir : Galtetro.UI.Platform.Properties.Resources.TreeTable);
+            Grid.SetCellImage(gridNode.Row.Index, 0, table != null ? Galtetro.UI.Platform.Properties.Resources.TreeTable : node is TreeChartNode ? Galtetro.UI.Platform.Properties.Resources.TreeChart : Galtetro.UI.Platform.Properties.Resources.TreeDir);
             var directory = node as TreeDirectoryNode;
             if (directory != null)
                 foreach (var child in directory.Children)
