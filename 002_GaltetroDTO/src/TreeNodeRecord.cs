@@ -1,8 +1,8 @@
 namespace Galtetro.DTO
 {
     /// <summary>
-    /// The stored form of a node of a project's tree: Kind is "Directory" or "Table", ParentId is
-    /// empty for the children of the root, Idx orders siblings.
+    /// The stored form of a node of a project's tree: Kind is "Directory", "Table" or "Chart",
+    /// ParentId is empty for the children of the root, Idx orders siblings.
     /// </summary>
     public class TreeNodeRecord
     {

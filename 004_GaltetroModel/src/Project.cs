@@ -8,10 +8,10 @@ using Galtetro.DTO;
 namespace Galtetro.Model
 {
     /// <summary>
-    /// A project: its members with their roles, its creator and its tree of directories and
-    /// tables. A project lives in a folder named after its id under DataFolder: project.db
-    /// (ProjectDAL) holds the project, its members and its tree; each table has a file of its
-    /// own beside it (see Table).
+    /// A project: its members with their roles, its creator and its tree of directories, tables
+    /// and chart dashboards. A project lives in a folder named after its id under DataFolder:
+    /// project.db (ProjectDAL) holds the project, its members and its tree; each table and each
+    /// dashboard has a file of its own beside it (see Table, Chart).
     /// </summary>
     public partial class Project
     {
@@ -178,8 +178,8 @@ namespace Galtetro.Model
         }
 
         /// <summary>
-        /// Writes the project, its members and its tree, then every loaded table that has
-        /// changes.
+        /// Writes the project, its members and its tree, then every loaded table and dashboard that
+        /// has changes.
         /// </summary>
         public void Save()
         {
