@@ -1,6 +1,10 @@
 using C1.Win.C1Command;
+using CommonControls;
+using DTO;
 using Galtetro.Model;
 using static Galtetro.Model.Chart;
+using Galtetro.Model.ViewModel;
+using Galtetro.UI.Constant;
 using Galtetro.UI.Controls;
 using System;
 using System.Collections.Generic;

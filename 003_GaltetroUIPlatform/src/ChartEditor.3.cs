@@ -4,6 +4,7 @@ using Chart = Galtetro.Model.Chart;
 using MessageBox = Galtetro.UI.Controls.MessageBox;
 using Galtetro.UI.Controls;
 using Galtetro.UI.HierarchyTree;
+using Galtetro.UI.Preference;
 using System;
 using System.Collections.Generic;
 using System.Data;

@@ -1,9 +1,19 @@
 using C1.Win.C1FlexGrid;
 using C1.Win.C1Report;
 using C1.Win.C1SplitContainer;
+using DblParser;
+using FormulaLayoutDesign;
+using Galtetro.DTO.Components;
 using Galtetro.Model;
 using Galtetro.UI.Controls;
 using Galtetro.UI.Micoat.Audit;
+using Galtetro.UI.Dialogs.Controls;
+using Galtetro.UI.Platform.Dialogs;
+using LedgerModel.P6_Reports;
+using LedgerViewer2;
+using DevProForm;
+using Galtetro.UI.Specialized;
+using Galtetro.UI.Dialogs;
 using SkiaSharp;
 using System.Collections.Concurrent;
 

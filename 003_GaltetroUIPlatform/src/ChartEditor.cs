@@ -11,6 +11,9 @@ using Galtetro.UI.Micoat.Audit;
 using C1.Win.C1SplitContainer;
 using C1.Win.C1Command;
 using Galtetro.UI.Platform.Properties;
+using Galtetro.OpenAPI.RegularExpression;
+using Galtetro.Ledger.DataServices;
+using Galtetro.IO;
 using C1.Win.C1Themes;
 using MessageBox = Galtetro.UI.Controls.MessageBox;
 

@@ -58,13 +58,8 @@ namespace Galtetro.UI.Platform
         private static extern int GetWindowLong(IntPtr hWnd, int nIndex);
         [DllImport("user32.dll")]
         private static extern int SetWindowLong(IntPtr hWnd, int nIndex, int dwNewLong);
-        // Mono's user32 has no ShowScrollBar: the panel hides its horizontal bar through its own
-        // scroll properties.
-        private bool ShowScrollBar(IntPtr hWnd, int wBar, bool bShow)
-        {
-            HorizontalScroll.Visible = bShow;
-            return true;
-        }
+        [DllImport("user32.dll")]
+        private static extern bool ShowScrollBar(IntPtr hWnd, int wBar, bool bShow);
 
         public ChartLayoutDesignPanel() : base() {
             DoubleBuffered = true;            
