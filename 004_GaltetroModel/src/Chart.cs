@@ -49,10 +49,22 @@ namespace Galtetro.Model
         /// </summary>
         public int ChartStyleId { get; set; }
 
+        private string _lastShowingChartPageGuid;
+
         /// <summary>
-        /// The page shown when the dashboard was left, shown again when it opens.
+        /// The page shown when the dashboard was left, shown again when it opens; a change is
+        /// saved with the dashboard.
         /// </summary>
-        public string LastShowingChartPageGuid { get; set; }
+        public string LastShowingChartPageGuid
+        {
+            get { return _lastShowingChartPageGuid; }
+            set
+            {
+                if (value != _lastShowingChartPageGuid)
+                    FlagSettingDirty();
+                _lastShowingChartPageGuid = value;
+            }
+        }
 
         /// <summary>
         /// Whether the last load found the file unreadable.

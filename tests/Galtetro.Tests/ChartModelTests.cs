@@ -31,19 +31,21 @@ namespace Galtetro.Tests
             chart.AddChartCard(page, new ChartCard_AnNiuZu { ChartName = "客户", ButtonWidth = 80 });
             project.Save();
 
-            page.CardList[0].ChartTitle = "未保存";
+            chart.LastShowingChartPageGuid = page.PageGuid;
             chart.Save();
+            Func<Chart> read = () => ((TreeChartNode)Project.Open(project.Id).Root.Children.Single()).Chart.LoadAndReturn();
+            Assert.Equal(page.PageGuid, read().LastShowingChartPageGuid);
             chart.AddChartCard(page, new ChartCard_ZhiBiaoKa());
             project.Save();
 
-            var read = ((TreeChartNode)Project.Open(project.Id).Root.Children.Single()).Chart.LoadAndReturn();
-            Assert.False(read.IsCorrupted);
-            var readPage = read.PageList.Single();
+            var readChart = read();
+            Assert.False(readChart.IsCorrupted);
+            var readPage = readChart.PageList.Single();
             Assert.Equal(page.PageGuid, readPage.PageGuid);
             Assert.Equal(new[] { ChartCardType.ZhuXingTu, ChartCardType.AnNiuZu, ChartCardType.ZhiBiaoKa }, readPage.CardList.Select(c => c.ChartCardType).ToArray());
             var column = (ChartCard_ZhuXingTu)readPage.CardList[0];
-            Assert.Equal(new object[] { "=Table(A-2)", 4, 6, ChartLegendPosition.Bottom, page.CardList[0].Id, "未保存" },
-                new object[] { column.DataSourceFormula, column.LocationX, column.Width, column.LegendPosition, column.Id, column.ChartTitle });
+            Assert.Equal(new object[] { "=Table(A-2)", 4, 6, ChartLegendPosition.Bottom, page.CardList[0].Id },
+                new object[] { column.DataSourceFormula, column.LocationX, column.Width, column.LegendPosition, column.Id });
             Assert.Equal("客户", readPage.CardList[1].GetChartName());
         }
 
