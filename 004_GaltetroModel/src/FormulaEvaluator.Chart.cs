@@ -6,7 +6,8 @@ namespace Galtetro.Model
 {
     /// <summary>
     /// Formulas of a chart dashboard: they also read the selection of the dashboard's list boxes
-    /// and button groups (GetValue) and give tables of values (Table).
+    /// and button groups (GetValue) and give tables (Table) and trees (TreeList, also the
+    /// drop-down lists of table cells) of values.
     /// </summary>
     public partial class FormulaEvaluator
     {
@@ -65,6 +66,33 @@ namespace Galtetro.Model
             for (int r = 0; r < columns.Select(cells => cells.Count).DefaultIfEmpty(0).Max(); r++)
                 rows.Add(columns.Select(cells => r < cells.Count ? (Operand)ValueOf(cells[r]) : null).ToArray());
             return new DataTableOperand(names, rows);
+        }
+
+        /// <summary>
+        /// TreeList(键列, 第一级列, 第二级列, ...): the rows as a tree, one level a level column,
+        /// each value once under its parent; a node of the last level holds the row's key, the
+        /// others their text. A row ends at its first empty level value.
+        /// </summary>
+        private Operand TreeList(Node n, Context x)
+        {
+            Arity(n, 2, int.MaxValue);
+            var columns = n.Args.Select(arg => CellsOf(Eval(arg, x, true), n.Text).Where(c => c.Row.Role != RowRole.Title && c.Row.Role != RowRole.Header).ToList()).ToList();
+            var roots = new List<TreeListNode>();
+            for (int r = 0; r < columns[0].Count; r++)
+            {
+                var level = roots;
+                for (int c = 1; c < columns.Count && r < columns[c].Count; c++)
+                {
+                    var text = ValueOf(columns[c][r]).ToStringOp().Value;
+                    if (text.Length == 0)
+                        break;
+                    var node = level.FirstOrDefault(t => t.Text == text);
+                    if (node == null)
+                        level.Add(node = new TreeListNode { Text = text, Value = c == columns.Count - 1 ? ValueOf(columns[0][r]) : new StringOperand(text) });
+                    level = node.Children;
+                }
+            }
+            return new TreeListOperand(roots);
         }
     }
 }

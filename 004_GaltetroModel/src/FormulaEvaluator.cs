@@ -215,6 +215,7 @@ namespace Galtetro.Model
                     return new ValueSetOperand(distinct);
                 case "GETVALUE": return ChartInputValue(n, x);
                 case "TABLE": return DataTable(n, x);
+                case "TREELIST": return TreeList(n, x);
                 default:
                     throw new FormulaNotApplicableException("不支持的函数：" + n.Text);
             }

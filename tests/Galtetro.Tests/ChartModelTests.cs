@@ -70,7 +70,7 @@ namespace Galtetro.Tests
         }
 
         [Fact]
-        public void ACardsFormulaGivesATableOfColumnsAndReadsAnotherCardsSelection()
+        public void ACardsFormulaGivesATableOrATreeOfColumnsAndReadsAnotherCardsSelection()
         {
             var project = SampleProject.EnsureCreated();
             var env = new FormulaEvaluationEnvironment { Resolver = new FormulaReferenceModelResolver(project), GetChartInputValueCallback = name => new StringOperand(name + "的选择") };
@@ -79,6 +79,9 @@ namespace Galtetro.Tests
             var table = (DataTableOperand)new FormulaEvaluator(formula) { Env = env }.EvaluateOnChart();
             Assert.Equal(new[] { "客户", "数量" }, new[] { table.GetColumnName(0), table.GetColumnName(1) });
             Assert.Equal(new object[] { "华东商贸", 120.0 }, new[] { table.GetCellValue(1, 0).Evaluate(), table.GetCellValue(1, 1).Evaluate() });
+            var tree = (TreeListOperand)new FormulaEvaluator("TreeList({销售明细}[产品],{销售明细}[客户],{销售明细}[产品])") { Env = env }.EvaluateOnChart();
+            Assert.Equal(new[] { "北方文化", "华东商贸" }, tree.Roots.Select(r => r.Text));
+            Assert.Equal(new object[] { "笔记本", "台灯" }, tree.Roots[1].Children.Select(c => c.Value.Evaluate()));
             Assert.Equal("地区的选择", new FormulaEvaluator("GetValue(\"地区\")") { Env = env }.EvaluateOnChart().Evaluate());
             Assert.Equal(new[] { "地区" }, new FormulaEvaluator("IF(GetValue(\"地区\")=\"华东\",1,2)").GetReferencesChart().ChartNameReferences);
             Assert.Throws<FormulaNotApplicableException>(() => new FormulaEvaluator("GetValue(\"地区\")").EvaluateOnChart());
