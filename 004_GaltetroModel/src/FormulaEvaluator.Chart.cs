@@ -6,8 +6,8 @@ namespace Galtetro.Model
 {
     /// <summary>
     /// Formulas of a chart dashboard: they also read the selection of the dashboard's list boxes
-    /// and button groups (GetValue) and give tables (Table) and trees (TreeList, also the
-    /// drop-down lists of table cells) of values.
+    /// and button groups (GetValue) and give tables (Table, its summary TableH and cross table
+    /// TableCross) and trees (TreeList, also the drop-down lists of table cells) of values.
     /// </summary>
     public partial class FormulaEvaluator
     {
@@ -60,7 +60,7 @@ namespace Galtetro.Model
         /// </summary>
         private Operand DataTable(Node n, Context x)
         {
-            var columns = n.Args.Select(arg => CellsOf(Eval(arg, x, true), n.Text).Where(c => c.Row.Role != RowRole.Title && c.Row.Role != RowRole.Header).ToList()).ToList();
+            var columns = DataColumns(n, x);
             var names = columns.Select(cells => cells.Count == 0 ? string.Empty : cells[0].Column.CaptionDisplay).ToList();
             var rows = new List<Operand[]>();
             for (int r = 0; r < columns.Select(cells => cells.Count).DefaultIfEmpty(0).Max(); r++)
@@ -76,7 +76,7 @@ namespace Galtetro.Model
         private Operand TreeList(Node n, Context x)
         {
             Arity(n, 2, int.MaxValue);
-            var columns = n.Args.Select(arg => CellsOf(Eval(arg, x, true), n.Text).Where(c => c.Row.Role != RowRole.Title && c.Row.Role != RowRole.Header).ToList()).ToList();
+            var columns = DataColumns(n, x);
             var roots = new List<TreeListNode>();
             for (int r = 0; r < columns[0].Count; r++)
             {
@@ -93,6 +93,60 @@ namespace Galtetro.Model
                 }
             }
             return new TreeListOperand(roots);
+        }
+
+        /// <summary>
+        /// TableH(分类列, 值列1, ...): the summary (汇总) of Table: one row a category, first as it
+        /// comes, each value column the sum of the category's rows.
+        /// </summary>
+        private Operand SummaryTable(Node n, Context x)
+        {
+            Arity(n, 2, int.MaxValue);
+            var columns = DataColumns(n, x);
+            var rows = new List<Operand[]>();
+            foreach (var group in Groups(columns[0]))
+                rows.Add(new Operand[] { new StringOperand(group.Key) }.Concat(columns.Skip(1).Select(c => (Operand)new NumberOperand(Sum(c, group)))).ToArray());
+            return new DataTableOperand(columns.Select(c => c.Count == 0 ? string.Empty : c[0].Column.CaptionDisplay).ToList(), rows);
+        }
+
+        /// <summary>
+        /// TableCross(行分类列, 列分类列, 值列): the cross table (交叉表): one row a category of the
+        /// first column, one column a category of the second, each cell the sum of the values of
+        /// the rows of both.
+        /// </summary>
+        private Operand CrossTable(Node n, Context x)
+        {
+            Arity(n, 3, 3);
+            var columns = DataColumns(n, x);
+            var across = Groups(columns[1]);
+            var rows = new List<Operand[]>();
+            foreach (var group in Groups(columns[0]))
+                rows.Add(new Operand[] { new StringOperand(group.Key) }.Concat(across.Select(a => (Operand)new NumberOperand(Sum(columns[2], group.Intersect(a))))).ToArray());
+            var names = new[] { columns[0].Count == 0 ? string.Empty : columns[0][0].Column.CaptionDisplay }.Concat(across.Select(a => a.Key)).ToList();
+            return new DataTableOperand(names, rows);
+        }
+
+        /// <summary>
+        /// The cells of each column argument, without the title and header rows that caption the
+        /// table.
+        /// </summary>
+        private List<List<Cell>> DataColumns(Node n, Context x)
+        {
+            return n.Args.Select(arg => CellsOf(Eval(arg, x, true), n.Text).Where(c => c.Row.Role != RowRole.Title && c.Row.Role != RowRole.Header).ToList()).ToList();
+        }
+
+        /// <summary>
+        /// The positions of the cells by their text, the texts in the order they come; empty texts
+        /// are left out.
+        /// </summary>
+        private static List<IGrouping<string, int>> Groups(List<Cell> cells)
+        {
+            return Enumerable.Range(0, cells.Count).GroupBy(i => ValueOf(cells[i]).ToStringOp().Value).Where(g => g.Key.Length > 0).ToList();
+        }
+
+        private static double Sum(List<Cell> cells, IEnumerable<int> positions)
+        {
+            return positions.Where(i => i < cells.Count).Select(i => ValueOf(cells[i]).ToNumber()).Where(v => v != null).Sum(v => v.Value);
         }
     }
 }

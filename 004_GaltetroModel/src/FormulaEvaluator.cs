@@ -216,6 +216,8 @@ namespace Galtetro.Model
                 case "GETVALUE": return ChartInputValue(n, x);
                 case "TABLE": return DataTable(n, x);
                 case "TREELIST": return TreeList(n, x);
+                case "TABLEH": return SummaryTable(n, x);
+                case "TABLECROSS": return CrossTable(n, x);
                 default:
                     throw new FormulaNotApplicableException("不支持的函数：" + n.Text);
             }

@@ -91,8 +91,8 @@ namespace Galtetro.Model
             var chart = project.Root.AddChart("销售看板").Chart;
             var page = new ChartPage { PageName = "销售概览", PageTitle = "3月销售概览" };
             chart.AddPage(page);
-            chart.AddChartCard(page, new ChartCard_ZhuXingTu { ChartTitle = "客户销量", DataSourceFormula = string.Format("Table([2:{0}:{1}],[2:{0}:{2}])", detail.Id, detail.Columns[1].Id, detail.Columns[3].Id), Width = 6, Height = 4 });
-            chart.AddChartCard(page, new ChartCard_BingTu { ChartTitle = "产品销量", DataSourceFormula = string.Format("Table([2:{0}:{1}],[2:{0}:{2}])", detail.Id, detail.Columns[2].Id, detail.Columns[3].Id), LocationX = 6, Width = 6, Height = 4 });
+            chart.AddChartCard(page, new ChartCard_ZhuXingTu { ChartTitle = "客户销量", DataSourceFormula = string.Format("TableH([2:{0}:{1}],[2:{0}:{2}])", detail.Id, detail.Columns[1].Id, detail.Columns[3].Id), Width = 6, Height = 4 });
+            chart.AddChartCard(page, new ChartCard_BingTu { ChartTitle = "产品销量", DataSourceFormula = string.Format("TableH([2:{0}:{1}],[2:{0}:{2}])", detail.Id, detail.Columns[2].Id, detail.Columns[3].Id), LocationX = 6, Width = 6, Height = 4 });
             return project;
         }
 

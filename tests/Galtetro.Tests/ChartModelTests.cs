@@ -70,15 +70,20 @@ namespace Galtetro.Tests
         }
 
         [Fact]
-        public void ACardsFormulaGivesATableOrATreeOfColumnsAndReadsAnotherCardsSelection()
+        public void ACardsFormulaGivesTablesOrATreeOfColumnsAndReadsAnotherCardsSelection()
         {
             var project = SampleProject.EnsureCreated();
             var env = new FormulaEvaluationEnvironment { Resolver = new FormulaReferenceModelResolver(project), GetChartInputValueCallback = name => new StringOperand(name + "的选择") };
-            var formula = "Table({销售明细}[客户],{销售明细}[数量])";
+            Func<string, DataTableOperand> table = f => (DataTableOperand)new FormulaEvaluator(f) { Env = env }.EvaluateOnChart();
 
-            var table = (DataTableOperand)new FormulaEvaluator(formula) { Env = env }.EvaluateOnChart();
-            Assert.Equal(new[] { "客户", "数量" }, new[] { table.GetColumnName(0), table.GetColumnName(1) });
-            Assert.Equal(new object[] { "华东商贸", 120.0 }, new[] { table.GetCellValue(1, 0).Evaluate(), table.GetCellValue(1, 1).Evaluate() });
+            var rows = table("Table({销售明细}[客户],{销售明细}[数量])");
+            Assert.Equal(new[] { "客户", "数量" }, new[] { rows.GetColumnName(0), rows.GetColumnName(1) });
+            Assert.Equal(new object[] { "华东商贸", 120.0 }, new[] { rows.GetCellValue(1, 0).Evaluate(), rows.GetCellValue(1, 1).Evaluate() });
+            var summary = table("TableH({销售明细}[客户],{销售明细}[数量])");
+            Assert.Equal(new object[] { "北方文化", 300.0, "华东商贸", 124.0 }, new[] { summary.GetCellValue(0, 0), summary.GetCellValue(0, 1), summary.GetCellValue(1, 0), summary.GetCellValue(1, 1) }.Select(v => v.Evaluate()));
+            var cross = table("TableCross({销售明细}[客户],{销售明细}[产品],{销售明细}[数量])");
+            Assert.Equal(new[] { "客户", "签字笔", "笔记本", "台灯" }, Enumerable.Range(0, cross.ColsCount).Select(cross.GetColumnName));
+            Assert.Equal(new object[] { "华东商贸", 0.0, 120.0, 4.0 }, Enumerable.Range(0, 4).Select(c => cross.GetCellValue(1, c).Evaluate()));
             var tree = (TreeListOperand)new FormulaEvaluator("TreeList({销售明细}[产品],{销售明细}[客户],{销售明细}[产品])") { Env = env }.EvaluateOnChart();
             Assert.Equal(new[] { "北方文化", "华东商贸" }, tree.Roots.Select(r => r.Text));
             Assert.Equal(new object[] { "笔记本", "台灯" }, tree.Roots[1].Children.Select(c => c.Value.Evaluate()));
