@@ -456,16 +456,23 @@ namespace Galtetro.UI.Platform
             _tableEditor.Select(failed[next].Row.Index, failed[next].Column.Index);
         }
 
+        // 标题、表尾的行高命令交给正在编辑的表尾。
         public void TitleIncreaseRowHeight()
         {
+            if (State.ViewKind == MainFormView.EditingFoot)
+                TableEditor.FootEditor.IncreaseRowHeight();
         }
 
         public void TitleDecreaseRowHeight()
         {
+            if (State.ViewKind == MainFormView.EditingFoot)
+                TableEditor.FootEditor.DecreaseRowHeight();
         }
 
         public void TitleUnifyRowHeight()
         {
+            if (State.ViewKind == MainFormView.EditingFoot)
+                TableEditor.FootEditor.UnifyRowHeight();
         }
 
         public void AlterInfo()
