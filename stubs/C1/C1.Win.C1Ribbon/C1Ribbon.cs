@@ -16,7 +16,7 @@ namespace C1.Win.C1Ribbon
         {
             Tabs = new RibbonTabCollection(this);
             Dock = DockStyle.Top;
-            Height = 126;
+            Height = 164;
             Controls.Add(_body);
             Controls.Add(_headers);
         }

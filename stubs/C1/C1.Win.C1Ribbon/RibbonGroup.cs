@@ -14,7 +14,7 @@ namespace C1.Win.C1Ribbon
         public RibbonGroup()
         {
             Items = new RibbonItemCollection(this, _items);
-            Control = new Panel { Height = 96, Width = 120, Margin = new Padding(2), BorderStyle = BorderStyle.FixedSingle };
+            Control = new Panel { Height = 130, Width = 120, Margin = new Padding(2), BorderStyle = BorderStyle.FixedSingle };
             Control.Controls.Add(_items);
             Control.Controls.Add(_caption);
         }
