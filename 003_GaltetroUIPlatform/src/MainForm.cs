@@ -167,14 +167,6 @@ namespace Galtetro.UI.Platform
             _ticketModeNodes.Add(node);
         }
 
-        /// <summary>
-        /// Whether the node's table opens as a ticket (form) next time.
-        /// </summary>
-        public bool IsOpenInTicketMode(TreeNodeBase node)
-        {
-            return _ticketModeNodes.Contains(node);
-        }
-
         public MainFormStatusBar StatusBar { get; }
 
         /// <summary>

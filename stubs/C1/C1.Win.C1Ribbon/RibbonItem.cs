@@ -98,15 +98,6 @@ namespace C1.Win.C1Ribbon
         }
     }
 
-    public class RibbonCheckBox : RibbonToggleButton
-    {
-        public bool Checked
-        {
-            get { return Pressed; }
-            set { Pressed = value; }
-        }
-    }
-
     public class RibbonSeparator : RibbonItem
     {
         public RibbonSeparator() : base(new Label { Width = 2, Height = 60, BorderStyle = BorderStyle.Fixed3D })
