@@ -19,11 +19,6 @@ namespace Galtetro.Model
             _table = table;
         }
 
-        public int Count
-        {
-            get { return _styles.Count; }
-        }
-
         /// <summary>
         /// A copy of baseStyle (or an empty style) changed by mutate, interned: an equal style
         /// already in the table is returned instead of the copy.

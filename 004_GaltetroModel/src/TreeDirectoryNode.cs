@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Linq;
 using Galtetro.DTO;
 
 namespace Galtetro.Model
@@ -83,11 +82,6 @@ namespace Galtetro.Model
             node.Parent = this;
             Children.Add(node);
             return node;
-        }
-
-        internal TreeNodeBase Find(Id64 id)
-        {
-            return Id == id ? this : GetDescendants().FirstOrDefault(n => n.Id == id);
         }
     }
 }

@@ -35,19 +35,6 @@ namespace C1.Win.C1FlexGrid
         public bool ContainsRow(int row) => row >= TopRow && row <= BottomRow;
         public bool ContainsCol(int col) => col >= LeftCol && col <= RightCol;
 
-        /// <summary>The data of the top-left cell; setting it writes every cell of the range.</summary>
-        public object Data
-        {
-            get { return IsValid ? _grid.GetData(TopRow, LeftCol) : null; }
-            set
-            {
-                if (!IsValid) return;
-                for (int r = TopRow; r <= BottomRow; r++)
-                    for (int c = LeftCol; c <= RightCol; c++)
-                        _grid.SetData(r, c, value);
-            }
-        }
-
         /// <summary>The own style of the top-left cell; setting it gives every cell that style.</summary>
         public CellStyle Style
         {

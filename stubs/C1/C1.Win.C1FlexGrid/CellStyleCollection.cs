@@ -39,13 +39,7 @@ namespace C1.Win.C1FlexGrid
         public CellStyle EmptyArea { get; }
         public CellStyle SelectedColumnHeader { get; }
 
-        public int Count => _styles.Count;
-
         public CellStyle this[CellStyleEnum style] => _styles[style.ToString()];
-
-        public CellStyle this[string name] => _styles.TryGetValue(name, out CellStyle s) ? s : null;
-
-        public bool Contains(string name) => _styles.ContainsKey(name);
 
         /// <summary>Adds a named style based on Normal, or returns the one of that name.</summary>
         public CellStyle Add(string name)

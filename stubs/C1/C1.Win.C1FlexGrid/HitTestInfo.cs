@@ -1,6 +1,5 @@
 // Stands in for ComponentOne's C1.Win.C1FlexGrid.HitTestInfo: what C1FlexGrid.HitTest found at a
 // point: the row, column and kind of grid part.
-using System.Drawing;
 
 namespace C1.Win.C1FlexGrid
 {
@@ -17,7 +16,6 @@ namespace C1.Win.C1FlexGrid
 
         public int X { get; }
         public int Y { get; }
-        public Point Point => new Point(X, Y);
         public int Row { get; }
         public int Column { get; }
         public HitTestTypeEnum Type { get; }

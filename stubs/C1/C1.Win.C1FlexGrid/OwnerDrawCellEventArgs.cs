@@ -57,10 +57,5 @@ namespace C1.Win.C1FlexGrid
                 _grid.DrawCellParts(Graphics, _drawRow, _drawCol, Bounds, Style, Text, Image, flags);
             }
         }
-
-        public void DrawCell()
-        {
-            DrawCell(DrawCellFlags.All);
-        }
     }
 }

@@ -48,12 +48,6 @@ namespace C1.Win.C1FlexGrid
         /// <summary>The row seen as an outline node (Level, Expanded, children, AddNode).</summary>
         public Node Node => _node ?? (_node = new Node(this));
 
-        public object this[int col]
-        {
-            get { return _grid.GetData(_index, col); }
-            set { _grid.SetData(_index, col, value); }
-        }
-
         public object this[string colName]
         {
             get { return _grid.GetData(_index, _grid.Cols.IndexOf(colName)); }

@@ -74,11 +74,6 @@ namespace C1.Win.C1FlexGrid
             OnChanged(new List<T>());
         }
 
-        public void Remove(int index)
-        {
-            RemoveRange(index, 1);
-        }
-
         public void RemoveRange(int index, int count)
         {
             List<T> gone = _list.GetRange(index, count);
