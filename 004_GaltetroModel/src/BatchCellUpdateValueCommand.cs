@@ -13,11 +13,8 @@ namespace Galtetro.Model
 
         public BatchCellUpdateValueCommand(Table table, List<Tuple<Cell, object>> values)
         {
-            Table = table;
             _commands = values.Select(v => new CellUpdateValueCommand(v.Item1, v.Item2)).ToList();
         }
-
-        public Table Table { get; }
 
         /// <summary>
         /// The manual-input flag every cell of the batch gets.

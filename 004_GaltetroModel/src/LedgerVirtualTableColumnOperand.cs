@@ -9,9 +9,6 @@ namespace Galtetro.Model
     {
         public LedgerVirtualTableColumnOperand(Column column) : base(column.Table.Rows.Select(r => column.Table[r.Index, column.Index]).ToList())
         {
-            Column = column;
         }
-
-        public Column Column { get; }
     }
 }

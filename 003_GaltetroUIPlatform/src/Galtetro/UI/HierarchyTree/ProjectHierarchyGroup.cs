@@ -11,7 +11,6 @@ namespace Galtetro.UI.HierarchyTree
     {
         public ProjectHierarchyGroup(Project project)
         {
-            Project = project;
             Grid = new C1FlexGrid
             {
                 Dock = System.Windows.Forms.DockStyle.Fill,
@@ -27,8 +26,6 @@ namespace Galtetro.UI.HierarchyTree
             foreach (var child in project.Root.Children)
                 AddNode(child, 0);
         }
-
-        public Project Project { get; }
 
         public C1FlexGrid Grid { get; }
 
