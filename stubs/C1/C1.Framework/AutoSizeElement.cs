@@ -5,8 +5,6 @@ namespace C1.Framework
     public enum AutoSizeElement
     {
         None,
-        Width,
-        Height,
         Both
     }
 }

@@ -23,7 +23,6 @@ namespace C1.Win.C1FlexGrid
             Highlight = Add("Highlight");
             Highlight.BackColor = SystemColors.Highlight;
             Highlight.ForeColor = SystemColors.HighlightText;
-            Focus = Add("Focus");
             EmptyArea = Add("EmptyArea");
             EmptyArea.BackColor = SystemColors.AppWorkspace;
             SelectedColumnHeader = Add("SelectedColumnHeader", Fixed);
@@ -35,7 +34,6 @@ namespace C1.Win.C1FlexGrid
         public CellStyle Alternate { get; }
         public CellStyle Fixed { get; }
         public CellStyle Highlight { get; }
-        public CellStyle Focus { get; }
         public CellStyle EmptyArea { get; }
         public CellStyle SelectedColumnHeader { get; }
 

@@ -4,11 +4,7 @@ namespace C1.Win.C1FlexGrid
     public enum CellStyleEnum
     {
         Normal,
-        Alternate,
         Fixed,
-        Highlight,
-        Focus,
-        EmptyArea,
         SelectedColumnHeader
     }
 }

@@ -19,7 +19,6 @@ namespace C1.Win.C1FlexGrid
         Format = 0x200,
         DataType = 0x400,
         DataMap = 0x800,
-        Editor = 0x1000,
-        All = 0x1FFF
+        Editor = 0x1000
     }
 }

@@ -4,7 +4,6 @@ namespace C1.Win.C1Input
     public enum VerticalAlignEnum
     {
         Top,
-        Center,
-        Bottom
+        Center
     }
 }
