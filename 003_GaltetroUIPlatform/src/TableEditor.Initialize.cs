@@ -48,6 +48,20 @@ namespace Galtetro.UI.Platform
             // The last panel of a split container takes the room the others leave.
             pnlGrid = new C1SplitterPanel { Dock = PanelDockStyle.Top, Resizable = false };
             pnlGrid.Controls.Add(TitleEditor.View);
+            // A title edit marks the table's title changed and lays the editor out again; starting one
+            // ends the foot's or the column headers' edit.
+            TitleEditor.Changed += (s, e) =>
+            {
+                Table.TagTitleDirty();
+                DoLayout();
+            };
+            TitleEditor.BeganEditing += (s, e) =>
+            {
+                if (FootEditor.IsEditing)
+                    FootEditor.LeaveEdit();
+                else if (_isEditingHeaders)
+                    EndEditColHeaders();
+            };
             pnlGrid.Controls.Add(_grid);
             pnlGrid.Controls.Add(FootEditor.View);
             pnlGrid.Resize += (s, e) => { if (Table != null) DoLayout(); };
@@ -142,6 +156,8 @@ namespace Galtetro.UI.Platform
             cmdCalculateTable2.CommandStateQuery += CmdCalculateTable2_CommandStateQuery;
             lnkCalculateTable3.Command = cmdCalculateTable2;
             lnkCalculateTable3.Delimiter = true;
+            var cmdCalculateAllTables = new C1Command { Text = "计算所有表格", Image = Galtetro.UI.Platform.Properties.Resources.CalculateAllTables };
+            cmdCalculateAllTables.Click += async (s, e) => await CalculateAllTables();
             cmdValidateTable2.Image = Galtetro.UI.Platform.Properties.ContextResources.ctxValidateTable;
             cmdValidateTable2.Click += CmdValidateTable2_Click;
             cmdValidateTable2.CommandStateQuery += CmdValidateTable2_CommandStateQuery;
@@ -175,7 +191,7 @@ namespace Galtetro.UI.Platform
 
             ToolBar.CommandLinks.AddRange(new[]
             {
-                lnkBack, lnkForward, lnkToolbarTables, lnkCalculateTable3, lnkValidateTable3, lnkCollectFill2,
+                lnkBack, lnkForward, lnkToolbarTables, lnkCalculateTable3, new C1CommandLink(cmdCalculateAllTables), lnkValidateTable3, lnkCollectFill2,
                 lnkMakerSign, lnkCheckerSign, lnkLockTable, lnkExportTable, lnkHideToolbar
             });
 

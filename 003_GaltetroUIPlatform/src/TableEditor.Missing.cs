@@ -142,6 +142,21 @@ namespace Galtetro.UI.Platform
             BodySelectionChanged_Stats();
         }
 
+        /// <summary>
+        /// Recalculates every table of the project behind a progress window, then rebuilds the
+        /// grid (CalculateAllTablesScope).
+        /// </summary>
+        public async Task CalculateAllTables()
+        {
+            if (Program.MainForm.IsInCalculatingAllTable)
+                return;
+            Program.MainForm.IsInCalculatingAllTable = true;
+            var data = new ProgressRuntimeData();
+            data.NextStep("计算所有表格");
+            var scope = new CalculateAllTablesScope { editor = this, updater = new TaskProgressValueUpdater(data) };
+            await new ProgressForm2(new ProgressDisplayValueConverter_SmoothByTime(0.1f)).ShowDialog(data, scope.CalculateAllTablesAsync, 500);
+        }
+
         #endregion
 
         #region 公式模式

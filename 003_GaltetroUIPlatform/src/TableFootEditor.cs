@@ -66,6 +66,7 @@ namespace Galtetro.UI.Platform
             _dateEdit.EditFormat.FormatType = FormatTypeEnum.CustomFormat;
             _timeEdit.FormatType = FormatTypeEnum.CustomFormat;
             _timeEdit.ErrorInfo.ShowErrorMessage = false;
+            _timeEdit.Parsing += _timeEdit_Parsing;
         }
 
         // 上下文菜单包含的命令。

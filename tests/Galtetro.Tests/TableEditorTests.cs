@@ -143,5 +143,22 @@ namespace Galtetro.Tests
             _main.NextError();
             Assert.Equal(new[] { 1, 3 }, new[] { _editor._grid.BodyRow, _editor._grid.BodyCol });
         }
+
+        [Fact]
+        public void CalculatingAllTablesFillsTheFormulasThatReadOtherTables()
+        {
+            var summary = Table.Project.GetAllTableNodes().First(n => n.Name == "月度汇总").Table.LoadAndReturn();
+
+            // The calculation hands the grid's rebuild to the window's thread, so the window has its
+            // handle and messages are pumped while it runs, as in the running program.
+            Assert.NotEqual(IntPtr.Zero, _main.View.Handle);
+            var calculation = _editor.CalculateAllTables();
+            while (!calculation.IsCompleted)
+                Application.DoEvents();
+            calculation.Wait();
+
+            Assert.Equal(2756d, Convert.ToDouble(summary[1, 1].Value));
+            Assert.False(_main.IsInCalculatingAllTable);
+        }
     }
 }
