@@ -33,7 +33,7 @@ namespace Galtetro.Model
             SortRule = new TableSortRule(this);
             PageSetup = new TablePageSetup();
             CellPropManager = new CellPropManager(this);
-            CommandsManager = new CommandsManager();
+            CommandsManager = new CommandsManager(this);
             Ticket = new TicketTable(this);
             Title.Table = this;
         }

@@ -115,16 +115,20 @@ namespace Galtetro.Tests
         }
 
         [Fact]
-        public void FillingCopiesTheFirstValueDownAndOneUndoTakesItBack()
+        public void FillingCopiesTheFirstValueDownRecalculatesAndOneUndoTakesItBack()
         {
-            _editor.Select(1, 1, 3, 1);
+            _editor.Select(1, 3, 3, 3);
             _editor.CopyFill();
-            Assert.Equal(new object[] { "北方文化", "北方文化", "北方文化" }, new[] { Table[1, 1].Value, Table[2, 1].Value, Table[3, 1].Value });
+            Assert.Equal(new object[] { 300d, 300d, 300d }, new[] { Table[1, 3].Value, Table[2, 3].Value, Table[3, 3].Value });
+            // 金额 = 数量 × 单价 and the total follow the filled quantities.
+            Assert.Equal(26700d, Convert.ToDouble(Table[3, 5].Value));
+            Assert.Equal(31350d, Convert.ToDouble(Table[4, 5].Value));
 
             _editor.Undo();
-            Assert.Equal("华东商贸", Table[2, 1].Value);
+            Assert.Equal(120d, Table[2, 3].Value);
+            Assert.Equal(1500d, Convert.ToDouble(Table[2, 5].Value));
             _editor.Redo();
-            Assert.Equal("北方文化", Table[3, 1].Value);
+            Assert.Equal(300d, Table[3, 3].Value);
         }
 
         [Fact]
