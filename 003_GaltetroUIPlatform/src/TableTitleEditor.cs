@@ -366,7 +366,7 @@ namespace Galtetro.UI.Platform
             style.Font = CreateFont(cell);
             if (!cell.ForeColor.IsEmpty) style.ForeColor = cell.ForeColor;
             if (!cell.BackColor.IsEmpty) style.BackColor = cell.BackColor;
-            style.TextAlign = ToTextAlign(cell.Align);
+            style.TextAlign = C1FlexGridEx.ToTextAlign(cell.Align);
             // Only the left margin is used; it holds the indent.
             style.Margins = new System.Drawing.Printing.Margins(cell.Margin, 0, 0, 0);
             style.WordWrap = true;
@@ -393,25 +393,6 @@ namespace Galtetro.UI.Platform
             if (cell.Underline) fs |= FontStyle.Underline;
             string family = string.IsNullOrEmpty(cell.FontFamily) ? _grid.Font.FontFamily.Name : cell.FontFamily;
             return new Font(family, cell.FontSize > 0 ? cell.FontSize : _grid.Font.Size, fs);
-        }
-
-        private static TextAlignEnum ToTextAlign(CellTextAlign align)
-        {
-            switch (align)
-            {
-                case CellTextAlign.TopLeft: return TextAlignEnum.LeftTop;
-                case CellTextAlign.TopCenter:
-                case CellTextAlign.Top: return TextAlignEnum.CenterTop;
-                case CellTextAlign.TopRight: return TextAlignEnum.RightTop;
-                case CellTextAlign.MiddleCenter:
-                case CellTextAlign.Center: return TextAlignEnum.CenterCenter;
-                case CellTextAlign.MiddleRight:
-                case CellTextAlign.Right: return TextAlignEnum.RightCenter;
-                case CellTextAlign.BottomLeft: return TextAlignEnum.LeftBottom;
-                case CellTextAlign.BottomCenter: return TextAlignEnum.CenterBottom;
-                case CellTextAlign.BottomRight: return TextAlignEnum.RightBottom;
-                default: return TextAlignEnum.LeftCenter;
-            }
         }
     }
 }
