@@ -9,10 +9,11 @@ cd tests/Galtetro.Tests/bin/Debug
 cp "${NUGET_PACKAGES:-$HOME/.nuget/packages}"/xunit.runner.console/2.9.3/tools/net48/* .
 runner=./xunit.console.exe
 set +e
-MONO_IOMAP=all mono "$runner" Galtetro.Tests.dll -noshadow | tee /tmp/galtetro-tests.log
+log=$(mktemp)
+MONO_IOMAP=all mono "$runner" Galtetro.Tests.dll -noshadow | tee "$log"
 rc=${PIPESTATUS[0]}
-total=$(grep -oE 'Total: [0-9]+' /tmp/galtetro-tests.log | tail -1 | grep -oE '[0-9]+')
-failed=$(grep -oE 'Failed: [0-9]+' /tmp/galtetro-tests.log | tail -1 | grep -oE '[0-9]+')
-errors=$(grep -oE 'Errors: [0-9]+' /tmp/galtetro-tests.log | tail -1 | grep -oE '[0-9]+')
+total=$(grep -oE 'Total: [0-9]+' "$log" | tail -1 | grep -oE '[0-9]+')
+failed=$(grep -oE 'Failed: [0-9]+' "$log" | tail -1 | grep -oE '[0-9]+')
+errors=$(grep -oE 'Errors: [0-9]+' "$log" | tail -1 | grep -oE '[0-9]+')
 echo "$(( ${total:-0} - ${failed:-0} )) passed, $(( ${failed:-0} + ${errors:-0} )) failed"
 exit $rc
