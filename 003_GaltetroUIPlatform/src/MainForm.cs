@@ -47,7 +47,7 @@ namespace Galtetro.UI.Platform
             View.Controls.Add(new Splitter { Dock = DockStyle.Left });
             View.Controls.Add(ProjectHierarchyTreePandel);
             View.Controls.Add(CurrentEdition.Ribbon);
-            View.FormClosing += (s, e) => LeaveChartView();
+            View.FormClosing += (s, e) => { LeaveChartView(); CurrentProject?.Save(); };
             // The advanced tab reads the edition through Program.MainForm on this first change.
             Program.MainForm = this;
             SwitchStateTo(MainFormView.Table);
@@ -115,6 +115,7 @@ namespace Galtetro.UI.Platform
                 return;
             }
             LeaveChartView();
+            CurrentTable?.Save();
             if (tableNode == null)
             {
                 ShowChartInEditor((TreeChartNode)node);

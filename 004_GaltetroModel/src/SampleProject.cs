@@ -24,6 +24,9 @@ namespace Galtetro.Model
             if (project.IsLoaded)
                 return project;
             project = Build();
+            // The formulas' values are written too, for the dashboard's cards that read the tables.
+            foreach (var node in project.GetAllTableNodes())
+                node.Table.CalculateRecursive();
             project.Save();
             return project;
         }
