@@ -36,7 +36,7 @@ namespace Galtetro.DTO
         {
             using (var connection = GetConnection())
             {
-                connection.Execute("CREATE TABLE IF NOT EXISTS `Table`(`Id` INTEGER PRIMARY KEY, `FrozenCols` INTEGER NOT NULL, `DefaultStyleId` INTEGER NOT NULL, `BorderStyle` TEXT, `Title` TEXT, `Foot` TEXT, `SortRule` TEXT, `PageSetup` TEXT, `FilterInfo` TEXT, `RowOwnerLoad` INTEGER NOT NULL, `RowOwnerExclusive` INTEGER NOT NULL, `IsLocked` INTEGER NOT NULL, `HeaderHeights` TEXT, `ConsolidateSettings` TEXT, `RowOwnerLoadShare` TEXT, `ControlFormula` TEXT, `HeaderMode` INTEGER NOT NULL, `Checks` TEXT);"
+                connection.Execute("CREATE TABLE IF NOT EXISTS `Table`(`Id` INTEGER PRIMARY KEY, `FrozenCols` INTEGER NOT NULL, `DefaultStyleId` INTEGER NOT NULL, `BorderStyle` TEXT, `Title` TEXT, `Foot` TEXT, `SortRule` TEXT, `PageSetup` TEXT, `FilterInfo` TEXT, `RowOwnerLoad` INTEGER NOT NULL, `RowOwnerExclusive` INTEGER NOT NULL, `IsLocked` INTEGER NOT NULL, `HeaderHeights` TEXT, `ConsolidateSettings` TEXT, `RowOwnerLoadShare` TEXT, `ControlFormula` TEXT, `HeaderMode` INTEGER NOT NULL, `Checks` TEXT, `Ticket` TEXT);"
                     + "CREATE TABLE IF NOT EXISTS `Column`(`Id` INTEGER PRIMARY KEY, `Idx` INTEGER NOT NULL, `Caption` TEXT, `Formula` TEXT, `Width` INTEGER NOT NULL, `Visible` INTEGER NOT NULL, `IsLocked` INTEGER NOT NULL, `StyleId` INTEGER NOT NULL, `CaptionStyleId` INTEGER NOT NULL, `Permissions` TEXT, `Subtotal` INTEGER NOT NULL, `Consolidate` TEXT);"
                     + "CREATE TABLE IF NOT EXISTS `Row`(`Id` INTEGER PRIMARY KEY, `Idx` INTEGER NOT NULL, `Role` INTEGER NOT NULL, `Height` INTEGER NOT NULL, `Creator` INTEGER NOT NULL, `IsLocked` INTEGER NOT NULL, `Permissions` TEXT);"
                     + "CREATE TABLE IF NOT EXISTS `Cell`(`Id` INTEGER PRIMARY KEY, `RowId` INTEGER NOT NULL, `ColumnId` INTEGER NOT NULL, `Value` TEXT, `ValueType` TEXT, `Formula` TEXT, `StyleId` INTEGER NOT NULL, `IsExistManualInputValue` INTEGER NOT NULL, `HeaderFormula` TEXT, `CollectSource` TEXT, `IsLocked` INTEGER NOT NULL);"
@@ -107,7 +107,7 @@ namespace Galtetro.DTO
 
         public void SaveTable(TableRecord dto)
         {
-            ReplaceAll("Table", "INSERT INTO `Table` VALUES(@Id, @FrozenCols, @DefaultStyleId, @BorderStyle, @Title, @Foot, @SortRule, @PageSetup, @FilterInfo, @RowOwnerLoad, @RowOwnerExclusive, @IsLocked, @HeaderHeights, @ConsolidateSettings, @RowOwnerLoadShare, @ControlFormula, @HeaderMode, @Checks)", new[] { dto });
+            ReplaceAll("Table", "INSERT INTO `Table` VALUES(@Id, @FrozenCols, @DefaultStyleId, @BorderStyle, @Title, @Foot, @SortRule, @PageSetup, @FilterInfo, @RowOwnerLoad, @RowOwnerExclusive, @IsLocked, @HeaderHeights, @ConsolidateSettings, @RowOwnerLoadShare, @ControlFormula, @HeaderMode, @Checks, @Ticket)", new[] { dto });
         }
 
         public void SaveColumns(IEnumerable<TableColumnRecord> dtos)

@@ -25,5 +25,6 @@ namespace Galtetro.DTO
         public string ControlFormula { get; set; }
         public int HeaderMode { get; set; }
         public string Checks { get; set; }
+        public string Ticket { get; set; }
     }
 }

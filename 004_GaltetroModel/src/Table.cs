@@ -588,6 +588,7 @@ namespace Galtetro.Model
             ValidationRules.Clear();
             if (!string.IsNullOrEmpty(record.Checks))
                 ValidationRules.AddRange(JsonConvert.DeserializeObject<List<ValidationRule>>(record.Checks));
+            Ticket.Deserialize(record.Ticket);
 
             Columns.Items.Clear();
             foreach (var c in dal.GetColumns())
@@ -656,6 +657,9 @@ namespace Galtetro.Model
         /// </summary>
         public void Save()
         {
+            // An expired ticket is written with the table's settings.
+            if (Ticket.IsCacheExpired)
+                TagSettingsDirty();
             if (Dirty == TableDirty.None)
                 return;
             Directory.CreateDirectory(Project.Folder);
@@ -681,8 +685,10 @@ namespace Galtetro.Model
                     RowOwnerLoadShare = RowOwnerLoadShare.Serialize(),
                     ControlFormula = ControlFormula,
                     HeaderMode = (int)HeaderMode,
-                    Checks = JsonConvert.SerializeObject(ValidationRules)
+                    Checks = JsonConvert.SerializeObject(ValidationRules),
+                    Ticket = Ticket.Serialize()
                 });
+                Ticket.IsCacheExpired = false;
             }
             if ((Dirty & TableDirty.Structure) != 0)
             {

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using Galtetro.DTO;
+using Newtonsoft.Json;
 
 namespace Galtetro.Model
 {
@@ -15,6 +16,7 @@ namespace Galtetro.Model
             Table = table;
         }
 
+        [JsonIgnore]
         public Table Table { get; private set; }
 
         public TicketKind Kind { get; set; }
@@ -44,6 +46,7 @@ namespace Galtetro.Model
         /// <summary>
         /// The number of fields the design binds to the table's columns.
         /// </summary>
+        [JsonIgnore]
         public int FieldsCount
         {
             get { return Cells.Count(c => c.HasField()); }
@@ -61,9 +64,32 @@ namespace Galtetro.Model
         /// Set when the table changed in a way the cached ticket records no longer match, so the
         /// next save writes them anew.
         /// </summary>
+        [JsonIgnore]
         public bool IsCacheExpired { get; set; }
 
         public TicketLevel Level { get; set; }
+
+        public string Serialize()
+        {
+            return JsonConvert.SerializeObject(this, Id64JsonConverter.Settings);
+        }
+
+        /// <summary>
+        /// Replaces this design with the text's; empty text gives an empty ticket.
+        /// </summary>
+        public void Deserialize(string text)
+        {
+            Columns.Clear();
+            RowHeights.Clear();
+            Cells.Clear();
+            Merges.Clear();
+            NavColumns = new List<Id64>();
+            Kind = TicketKind.Input;
+            DataRowStart = 0;
+            Level = TicketLevel.General;
+            if (!string.IsNullOrEmpty(text))
+                JsonConvert.PopulateObject(text, this, Id64JsonConverter.Settings);
+        }
 
         public bool IsEmpty()
         {
