@@ -29,12 +29,15 @@ namespace Galtetro.UI.Platform
         }
 
         /// <summary>
-        /// The tab is shown only while the main form is in the ticket design view and hidden in
-        /// every other view.
+        /// The tab is shown in the ticket design view, and in the ticket input view with its
+        /// record groups (票管理, 行操作) only; it is hidden in every other view.
         /// </summary>
         public override void OnAppStateChanged(AppState state)
         {
-            Visible = state.ViewKind == MainFormView.TicketDesign;
+            Visible = state.ViewKind == MainFormView.TicketDesign || state.ViewKind == MainFormView.TicketInput;
+            foreach (var group in Groups)
+                group.Visible = state.ViewKind == MainFormView.TicketDesign || group == AppCommandGroups.TicketManage || group == AppCommandGroups.TicketRow;
+            AppCommandGroups.TicketManage.OnAppStateChanged(state);
         }
     }
 }

@@ -133,8 +133,12 @@ namespace Galtetro.UI.Platform
                 _historyIndex = _history.Count - 1;
             }
             CurrentTable = table;
-            SwitchStateTo(MainFormView.Table);
+            // A node set to ticket mode, or a table with a ticket, opens in the ticket input view
+            // where the organisation's level offers tickets.
+            bool ticketView = table.Ticket.IsCurrentLevelSupported() && (_ticketModeNodes.Contains(node) || !table.Ticket.IsEmpty());
+            SwitchStateTo(ticketView ? MainFormView.TicketInput : MainFormView.Table);
             ShowTableInEditor(table);
+            TicketInputEditor.ShowTicketView(ticketView ? table : null);
         }
 
         /// <summary>

@@ -103,6 +103,15 @@ namespace Galtetro.UI.Platform
         {
             Program.MainForm.SwitchToTicketDesignView();
         }
+
+        /// <summary>
+        /// The ticket input view's 票管理 holds the button too; the design view stays behind the
+        /// licence there as well.
+        /// </summary>
+        public override void OnAppStateChanged(AppState state)
+        {
+            this.Visible = SoftwareLicenseManager.IsAllowDesignTicket();
+        }
     }
 
     /// <summary>

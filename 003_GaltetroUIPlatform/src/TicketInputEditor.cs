@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
+using C1.Win.C1FlexGrid;
 using Galtetro.Model;
 using Galtetro.UI.Controls;
 using MessageBox = System.Windows.Forms.MessageBox;
@@ -11,8 +12,8 @@ namespace Galtetro.UI.Platform
 {
     /// <summary>
     /// The ticket input editor: the rows of a table taken one at a time as records, listed in the
-    /// navigation panel (as a tree by the ticket's navigation columns when it has them), with the
-    /// scale the ticket is shown at.
+    /// navigation panel (as a tree by the ticket's navigation columns when it has them), and the
+    /// current record's ticket shown in a grid over the table at the scale set.
     /// </summary>
     public class TicketInputEditor
     {
@@ -20,10 +21,20 @@ namespace Galtetro.UI.Platform
         private readonly ListBox _records = new ListBox { Dock = DockStyle.Fill, IntegralHeight = false };
         private readonly TicketNavGrid _navTree = new TicketNavGrid();
         private bool _changed;
+        private TicketInputTableVM _vm;
 
         public TicketInputEditor()
         {
-            _records.SelectedIndexChanged += (s, e) => RecordIndex = _records.SelectedIndex;
+            View.Rows.Fixed = 0;
+            View.Cols.Fixed = 0;
+            // Only the fields can be typed into; a typed value goes to the record's row.
+            View.BeforeEdit += (s, e) => e.Cancel = _vm == null || !_vm.GetCellVM(e.Row, e.Col).IsField || _vm.GetCellVM(e.Row, e.Col).Column == null || _vm.GetTableRow(e.Row) < 0;
+            View.AfterEdit += (s, e) => UpdateValue(e.Row, e.Col);
+            _records.SelectedIndexChanged += (s, e) =>
+            {
+                if (_records.SelectedIndex != RecordIndex)
+                    GoTo(_records.SelectedIndex);
+            };
             _navTree.View.BodySelectionChanged += (s, e) =>
             {
                 var node = _navTree.View.Row < 0 ? null : _navTree.View.Rows[_navTree.View.Row].UserData as TableNavGrid.NavNode;
@@ -33,6 +44,11 @@ namespace Galtetro.UI.Platform
         }
 
         public Table Table { get; private set; }
+
+        /// <summary>
+        /// The grid the current record's ticket is shown in.
+        /// </summary>
+        public C1FlexGrid View { get; } = new C1FlexGrid { Dock = DockStyle.Top, AllowMerging = AllowMergingEnum.Custom, AllowResizing = AllowResizingEnum.None };
 
         /// <summary>
         /// The row of the table the ticket shows; -1 when the table has none.
@@ -59,6 +75,26 @@ namespace Galtetro.UI.Platform
         }
 
         /// <summary>
+        /// Shows the ticket grid over the table in the main panel for the table's records, or
+        /// hides it (table null).
+        /// </summary>
+        public void ShowTicketView(Table table)
+        {
+            View.Visible = table != null;
+            if (table == null)
+                return;
+            var panel = Program.MainForm.MainPanel;
+            if (View.Parent != panel)
+            {
+                panel.Controls.Add(View);
+                // Under the formula bar, over the table that fills the rest.
+                panel.Controls.SetChildIndex(View, 1);
+            }
+            if (Table != table)
+                ShowNavTreePanelForTableEditor(table);
+        }
+
+        /// <summary>
         /// Chooses the columns the records' navigation tree is built from; on OK the tree is
         /// built anew by them.
         /// </summary>
@@ -76,6 +112,7 @@ namespace Galtetro.UI.Platform
             if (form.ShowDialog() != DialogResult.OK)
                 return;
             Table.Ticket.NavColumns = form.Result.Select(c => c.Id).ToList();
+            Table.Ticket.IsCacheExpired = true;
             ShowNavTreePanelForTableEditor(Table);
         }
 
@@ -121,6 +158,65 @@ namespace Galtetro.UI.Platform
             RecordIndex = index;
             if (index < _records.Items.Count)
                 _records.SelectedIndex = index;
+            ShowRecord();
+        }
+
+        /// <summary>
+        /// Fills the grid with the current record's ticket at the width and height scale.
+        /// </summary>
+        private void ShowRecord()
+        {
+            if (Table == null)
+                return;
+            _vm = new TicketInputTableVM(Table.Ticket, RecordIndex < 0 || RecordIndex >= Table.Rows.Count ? null : new TicketRecord(Table.Rows[RecordIndex]));
+            _vm.CalculateTicket(false);
+            View.BeginUpdate();
+            View.Rows.Count = 0;
+            View.MergedRanges.Clear();
+            View.Rows.Count = _vm.GetRowsCount();
+            View.Cols.Count = _vm.GetColumnsCount();
+            for (int k = 0; k < View.Cols.Count; k++)
+            {
+                View.Cols[k].Width = (int)(Table.Ticket.Columns[k].Width * WidthScale);
+                View.Cols[k].Visible = !Table.Ticket.Columns[k].IsHiddenColumn;
+            }
+            int height = 0;
+            for (int i = 0; i < View.Rows.Count; i++)
+            {
+                View.Rows[i].Height = (int)(_vm.GetRowHeight(i) * HeightScale);
+                height += View.Rows[i].Height;
+                for (int k = 0; k < View.Cols.Count; k++)
+                {
+                    var cell = _vm.GetCellVM(i, k);
+                    var style = View.GetCellRange(i, k).StyleNew;
+                    style.Font = cell.Font;
+                    style.TextAlign = C1FlexGridEx.ToTextAlign(cell.Align);
+                    if (!cell.BackColor.IsEmpty)
+                        style.BackColor = cell.BackColor;
+                    if (!cell.ForeColor.IsEmpty)
+                        style.ForeColor = cell.ForeColor;
+                    View.SetData(i, k, cell.IsField && cell.Column == null ? "(无效列引用)" : cell.GetDisplayValue());
+                }
+            }
+            foreach (var m in _vm.Merges)
+                View.MergedRanges.Add(m.TopRow, m.LeftColumn, m.BottomRow, m.RightColumn);
+            View.Height = Math.Min(height + 4, Math.Max(100, Program.MainForm.MainPanel.Height / 2));
+            View.EndUpdate();
+        }
+
+        /// <summary>
+        /// Writes the value typed into a field to the record's row through the table's update
+        /// command (so it can be undone and the formulas follow), then shows both again.
+        /// </summary>
+        private void UpdateValue(int row, int col)
+        {
+            var column = _vm.GetCellVM(row, col).Column;
+            var cell = Table[_vm.GetTableRow(row), column.Index];
+            Table.CommandsManager.ExecuteCommand(new CellUpdateValueCommand(cell, View[row, col]) { IsExistManualInputValue = cell.HasCellFormulaOrColumnFormula });
+            FormulaEvaluator.ClearCache();
+            FlagSomeUserStayedCellChanged();
+            ShowRecord();
+            Program.MainForm.TableEditor.PopulateTable();
         }
 
         /// <summary>
@@ -155,6 +251,7 @@ namespace Galtetro.UI.Platform
             Table.Rows.Remove(RecordIndex, 1);
             _changed = true;
             ListRecords(Math.Min(RecordIndex, Table.Rows.Count - 1));
+            Program.MainForm.TableEditor.PopulateTable();
         }
 
         /// <summary>
@@ -178,6 +275,7 @@ namespace Galtetro.UI.Platform
             Table.Rows.Move(RecordIndex, 1, RecordIndex - 1);
             _changed = true;
             ListRecords(RecordIndex - 1);
+            Program.MainForm.TableEditor.PopulateTable();
         }
 
         public void MoveDownRow()
@@ -187,6 +285,7 @@ namespace Galtetro.UI.Platform
             Table.Rows.Move(RecordIndex, 1, RecordIndex + 2);
             _changed = true;
             ListRecords(RecordIndex + 1);
+            Program.MainForm.TableEditor.PopulateTable();
         }
 
         public void IncreaseRowHeight()
@@ -206,16 +305,19 @@ namespace Galtetro.UI.Platform
             var row = Table.Rows[RecordIndex];
             row.UpdateHeight(Math.Max(RowHeightStep, row.Height + change));
             _changed = true;
+            Program.MainForm.TableEditor.PopulateTable();
         }
 
         public void SetWidthScale(double scale)
         {
             WidthScale = scale;
+            ShowRecord();
         }
 
         public void SetHeightScale(double scale)
         {
             HeightScale = scale;
+            ShowRecord();
         }
     }
 }

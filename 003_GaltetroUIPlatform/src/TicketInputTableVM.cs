@@ -54,7 +54,7 @@ namespace Galtetro.UI.Platform
                     {
                         cell.IsField = true;
                         cell.Column = Table.Columns.GetById(design.Field);
-                        int row = IsDataRow(i) ? _dataRows[i - ticket.DataRowStart] : _dataRows.DefaultIfEmpty(-1).First();
+                        int row = GetTableRow(i);
                         if (cell.Column != null && row >= 0)
                         {
                             var tableCell = Table[row, cell.Column.Index];
@@ -132,6 +132,15 @@ namespace Galtetro.UI.Platform
             if (!HasDataRow || vmRow <= _ticket.DataRowStart)
                 return vmRow;
             return vmRow < _ticket.DataRowStart + DataRowsCount ? _ticket.DataRowStart : vmRow - DataRowsCount + 1;
+        }
+
+        /// <summary>
+        /// The table row a field of the VM row shows: its data row's, or the record's first row
+        /// outside the data rows; -1 for no record.
+        /// </summary>
+        public int GetTableRow(int vmRow)
+        {
+            return IsDataRow(vmRow) ? _dataRows[vmRow - _ticket.DataRowStart] : _dataRows.DefaultIfEmpty(-1).First();
         }
 
         public int GetRowsCount()
