@@ -67,12 +67,18 @@ namespace Galtetro.Tests
         [Fact]
         public void ATicketIsSavedWithItsTableAndReadBack()
         {
+            // Navigation columns chosen later are saved once the ticket's cache expires.
+            _node.Table.Ticket.NavColumns.Add(_node.Table.Columns[1].Id);
+            _node.Table.Ticket.IsCacheExpired = true;
+            _node.Table.Save();
+
             var loaded = Project.Open(_node.Project.Id).GetTableById(_node.Table.Id).Ticket;
 
             Assert.Equal(new[] { 80, 160 }, loaded.Columns.Select(c => c.Width).ToArray());
             Assert.Equal(3, loaded.FieldsCount);
             Assert.Equal(_node.Table.Columns[3].Id, loaded.GetCell(1, 1).Field);
             Assert.Equal("金额", loaded.GetCell(2, 0).Value);
+            Assert.Equal(new[] { _node.Table.Columns[1].Id }, loaded.NavColumns);
         }
 
         [Fact]
