@@ -27,8 +27,8 @@ namespace Galtetro.UI.Platform
         {
             View.Rows.Fixed = 0;
             View.Cols.Fixed = 0;
-            // Only the fields can be typed into; a typed value goes to the record's row.
-            View.BeforeEdit += (s, e) => e.Cancel = _vm == null || !_vm.GetCellVM(e.Row, e.Col).IsField || _vm.GetCellVM(e.Row, e.Col).Column == null || _vm.GetTableRow(e.Row) < 0;
+            // Only the fields of a record can be typed into; a typed value goes to its row.
+            View.BeforeEdit += (s, e) => e.Cancel = _vm == null || _vm.GetCellVM(e.Row, e.Col).Column == null || _vm.GetTableRow(e.Row) < 0;
             View.AfterEdit += (s, e) => UpdateValue(e.Row, e.Col);
             _records.SelectedIndexChanged += (s, e) =>
             {
@@ -215,16 +215,17 @@ namespace Galtetro.UI.Platform
             Table.CommandsManager.ExecuteCommand(new CellUpdateValueCommand(cell, View[row, col]) { IsExistManualInputValue = cell.HasCellFormulaOrColumnFormula });
             FormulaEvaluator.ClearCache();
             FlagSomeUserStayedCellChanged();
-            ShowRecord();
             Program.MainForm.TableEditor.PopulateTable();
         }
 
         /// <summary>
-        /// Notes that a cell of the table changed while a record is shown, so the next save writes.
+        /// Notes that a cell of the table changed while a record is shown, so the next save writes,
+        /// and shows the record again.
         /// </summary>
         public void FlagSomeUserStayedCellChanged()
         {
             _changed = true;
+            ShowRecord();
         }
 
         public void PreviousRecord()

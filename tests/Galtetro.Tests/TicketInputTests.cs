@@ -150,6 +150,20 @@ namespace Galtetro.Tests
         }
 
         [Fact]
+        public void ATableWithoutATicketOpensInTheTicketViewOnlyWhenItsNodeIsInTicketMode()
+        {
+            UserTeam.Current.Level = 1;
+            var products = _node.Project.GetAllTableNodes().First(n => n.Name == "产品目录");
+            _main.ProjectHierarchy.FindAndSelectNode(products);
+            _main.OpenTable();
+            Assert.Equal(MainFormView.Table, _main.State.ViewKind);
+
+            _main.SetOpenModeToTicketMode(products);
+            _main.OpenTable();
+            Assert.Equal(MainFormView.TicketInput, _main.State.ViewKind);
+        }
+
+        [Fact]
         public void AtLevelZeroTheTableOpensAsATableAndNoTicketCommandShows()
         {
             _main.SetOpenModeToTicketMode(_node);
