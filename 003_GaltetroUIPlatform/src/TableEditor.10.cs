@@ -414,7 +414,7 @@ namespace Galtetro.UI.Platform
                 }
                 // Quoting turns the label into a string literal formula; group values "A" and "B"
                 // give "A B 小计".
-                firstAffectedCell.UpdateFormula("\"" + string.Join(" ", subtotalGroup.Key.Select(c => c.Value.ToString())) + " 小计\"");
+                firstAffectedCell.UpdateFormula("\"" + string.Join(" ", subtotalGroup.Key.Select(c => c.Value?.ToString())) + " 小计\"");
                 firstAffectedCell.UpdateStyle(centerAlignStyle);
             }
 
@@ -487,6 +487,8 @@ namespace Galtetro.UI.Platform
             }
 
             EndBatchUpdateValue();
+            // The labels and sums are formulas: the table is calculated so that they show.
+            CalcCurrentTable();
             PopulateRows();
             PopulateMerges();
 
