@@ -53,6 +53,8 @@ namespace Galtetro.Model
                     new object[] { new DateTime(2026, 3, 1), "北方文化", "签字笔", 300.0, 3.0, null },
                     new object[] { new DateTime(2026, 3, 5), "华东商贸", "台灯", 4.0, 89.0, null },
                 });
+            detail.Columns[3].UpdateSubtotalAttribs(ColumnSubtotal.Total);
+            detail.Columns[5].UpdateSubtotalAttribs(ColumnSubtotal.Total);
             detail.Title.TitleCell.Value = "销售明细表";
             detail.Columns[2].UpdateStyle(detail.CellStyles.MutateAndGet(detail.Columns[2].Style, s => s.Format = new DataFormat(DataFormatType.String) { ComboList = "笔记本|签字笔|台灯" }));
             detail.Columns[5].UpdateFormula("[数量]*[单价]");
@@ -64,7 +66,7 @@ namespace Galtetro.Model
             detail.MergeCells(0, 0, 0, detail.Columns.Count - 1);
             detail.Rows.Append(1);
             var total = detail.Rows[detail.Rows.Count - 1];
-            total.UpdateRole(RowRole.Total);
+            total.UpdateRole(RowRole.USER_TOTAL);
             detail[total.Index, 0].UpdateValue("合计");
             detail[total.Index, 3].UpdateFormula("SUM([数量])");
             detail[total.Index, 5].UpdateFormula("SUM([金额])");

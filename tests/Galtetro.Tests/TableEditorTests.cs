@@ -111,7 +111,7 @@ namespace Galtetro.Tests
 
             var amounts = Table.Rows.Where(r => r.Role == RowRole.Normal).Select(r => Convert.ToDouble(Table[r.Index, 3].Value)).ToList();
             Assert.Equal(new[] { 4d, 120d, 300d }, amounts);
-            Assert.Equal(RowRole.Total, Table.Rows[Table.Rows.Count - 1].Role);
+            Assert.Equal(RowRole.USER_TOTAL, Table.Rows[Table.Rows.Count - 1].Role);
         }
 
         [Fact]
