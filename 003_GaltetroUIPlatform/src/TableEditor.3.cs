@@ -637,8 +637,8 @@ namespace Galtetro.UI.Platform
         void CmdCancelSubtotal_CommandStateQuery(object sender, CC.CommandStateQueryEventArgs e)
         {
             cmdCancelSubtotal.Text = "取消汇总";
-            // Shown only when the table already contains a column or row subtotal row.
-            e.Visible = Table.Rows.Any(r => r.Role == RowRole.ColSub || r.Role == RowRole.RowSub);
+            // Shown only when the table already contains a subtotal row.
+            e.Visible = Table.Rows.Any(r => r.Role == RowRole.Subtotal);
             // For tables that load by row owner or are row-owner exclusive, subtotal changes are
             // limited to a manager. Otherwise the command stays enabled.
             if (Table.RowOwnerLoad || Table.RowOwnerExclusive)

@@ -491,8 +491,8 @@ namespace Galtetro.UI.Platform
         void CmdCancelSumColumns_CommandStateQuery(object sender, CommandStateQueryEventArgs e)
         {
             cmdCancelSumColumns.Text = "取消合计行";
-            // Only shown when at least one footer row exists to remove.
-            e.Visible = Table.Rows.Any(r => r.Role == RowRole.Footer);
+            // Only shown when at least one total row exists to remove.
+            e.Visible = Table.Rows.Any(r => r.Role == RowRole.AUTO_TOTAL);
 
             // When rows are owned by loading or exclusive ownership, only a manager may remove
             // total rows. Everyone else sees the command disabled.
