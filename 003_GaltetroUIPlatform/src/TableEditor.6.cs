@@ -794,6 +794,7 @@ namespace Galtetro.UI.Platform
             }
             AppCommands.TicketReport.Visible = ((int)UserTeam.Current.Level) >= 1;
             CmdCollectFill2_CommandStateQuery(cmdCollectFill2, null);
+            PopulateRerredTables();
         }
 
         public void AppendColumns()
