@@ -188,6 +188,11 @@ namespace Galtetro.UI.Platform
             cmdHideToolbar.Click += (s, e) => HideToolbar();
             lnkHideToolbar.Command = cmdHideToolbar;
             lnkHideToolbar.Delimiter = true;
+            // The blank-area menu brings the hidden tool bar back.
+            var cmdShowToolbar = new C1Command { Text = "显示工具栏", Image = Galtetro.UI.Platform.Properties.Resources.ShowSideToolbar16 };
+            cmdShowToolbar.Click += (s, e) => ShowToolbar();
+            cmdShowToolbar.CommandStateQuery += (s, e) => e.Visible = !pnlToolbar.Visible;
+            ctxEmpty.CommandLinks.Add(new C1CommandLink(cmdShowToolbar) { Delimiter = true });
 
             ToolBar.CommandLinks.AddRange(new[]
             {
