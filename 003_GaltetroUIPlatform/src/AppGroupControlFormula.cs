@@ -5,6 +5,11 @@ namespace Galtetro.UI.Platform
     /// </summary>
     public class AppGroupControlFormula : AppCommandGroup
     {
+        public AppGroupControlFormula()
+        {
+            this.Commands.Add(new AppCommandControlFormula());
+        }
+
         public override string Text
         {
             get { return "控制公式"; }
