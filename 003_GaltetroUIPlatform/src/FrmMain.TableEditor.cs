@@ -490,7 +490,7 @@ namespace Galtetro.UI.Platform
 
                     var cell = this.Table[_grid.BodyRow, _grid.BodyCol];
                     this.Table.CellPropManager.RemoveAttachmentAt(cell, i);
-                    this.Invalidate();
+                    this._grid.Invalidate();
 
                     // The tooltip is rebuilt so the removed attachment no longer appears in it.
                     ShowCommentTooltip();
