@@ -778,6 +778,7 @@ namespace Galtetro.UI.Platform
                     cmd.Click += (s, e) =>
                     {
                         _owner.ProjectHierarchy.FindAndSelectNode(referredTable.TreeNode);
+                        _owner.OpenTable();
                     };
                     var link = new C1CommandLink(cmd);
                     links.Add(link);
