@@ -493,6 +493,7 @@ namespace Galtetro.UI.Platform
             PopulateMerges();
 
             this._grid.EndUpdate();
+            this.DoLayout();
         }
 
         // 横向合计
@@ -638,6 +639,7 @@ namespace Galtetro.UI.Platform
             }
 
             PopulateMerges();
+            this.DoLayout();
         }
 
         // 取消横向合计
@@ -652,6 +654,7 @@ namespace Galtetro.UI.Platform
             this.Table.CancelSumColumns();
             PopulateRows();
             this._grid.EndUpdate();
+            this.DoLayout();
         }
 
         // 结束可能正在输入中的输入状态。对表格的各类单元格而言，
