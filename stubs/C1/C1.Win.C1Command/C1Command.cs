@@ -1,5 +1,6 @@
 // Stands in for ComponentOne's C1.Win.C1Command.C1Command: a command with a text, an image and a
 // state, shown through links in menus and toolbars, which ask its state before showing it.
+using System;
 using System.ComponentModel;
 using System.Drawing;
 
@@ -9,7 +10,22 @@ namespace C1.Win.C1Command
     {
         public string Text { get; set; }
         public Image Image { get; set; }
-        public bool Visible { get; set; } = true;
+        private bool _visible = true;
+
+        public bool Visible
+        {
+            get { return _visible; }
+            set
+            {
+                if (_visible == value)
+                    return;
+                _visible = value;
+                VisibleChanged?.Invoke(this, EventArgs.Empty);
+            }
+        }
+
+        /// <summary>Raised when Visible changes, so that the toolbars showing the command lay out again.</summary>
+        internal event EventHandler VisibleChanged;
         public bool Enabled { get; set; } = true;
         public bool Checked { get; set; }
 

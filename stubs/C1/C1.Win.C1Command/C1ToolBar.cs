@@ -17,12 +17,32 @@ namespace C1.Win.C1Command
 
         public C1ToolBar()
         {
-            CommandLinks = new C1CommandLinks(() => { PerformLayout(); Invalidate(); });
+            CommandLinks = new C1CommandLinks(() => { WatchCommands(); PerformLayout(); Invalidate(); });
             SetStyle(ControlStyles.AllPaintingInWmPaint | ControlStyles.OptimizedDoubleBuffer | ControlStyles.ResizeRedraw | ControlStyles.UserPaint, true);
             AutoSize = true;
         }
 
         public C1CommandLinks CommandLinks { get; }
+
+        /// <summary>
+        /// A command shown or hidden from code shows or hides its button at once.
+        /// </summary>
+        private void WatchCommands()
+        {
+            foreach (C1CommandLink link in CommandLinks)
+            {
+                if (link.Command == null)
+                    continue;
+                link.Command.VisibleChanged -= Command_VisibleChanged;
+                link.Command.VisibleChanged += Command_VisibleChanged;
+            }
+        }
+
+        private void Command_VisibleChanged(object sender, EventArgs e)
+        {
+            PerformLayout();
+            Invalidate();
+        }
 
         /// <summary>Buttons run left to right when true, top to bottom when false.</summary>
         public bool Horizontal { get; set; } = true;
