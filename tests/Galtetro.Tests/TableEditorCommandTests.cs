@@ -1,0 +1,70 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using C1.Win.C1Command;
+using Galtetro.Model;
+using Galtetro.UI.Platform;
+using Xunit;
+
+namespace Galtetro.Tests
+{
+    /// <summary>
+    /// Commands of the table editor's tool bar and ribbon, from the main window's start with the
+    /// sample project.
+    /// </summary>
+    public class TableEditorCommandTests : IDisposable
+    {
+        private readonly string _folder = Path.Combine(Path.GetTempPath(), "galtetro-commands-" + Guid.NewGuid().ToString("N"));
+        private readonly MainForm _main;
+        private readonly Project _project;
+
+        public TableEditorCommandTests()
+        {
+            Project.DataFolder = _folder;
+            _main = Program.MainForm = new MainForm();
+            _project = _main.OpenOrSwitchToProject(SampleProject.EnsureCreated().Id).Result;
+        }
+
+        public void Dispose()
+        {
+            if (Directory.Exists(_folder)) Directory.Delete(_folder, true);
+        }
+
+        private Table Open(string name)
+        {
+            _main.ProjectHierarchy.FindAndSelectNode(_project.GetAllTableNodes().First(n => n.Name == name));
+            _main.OpenTable();
+            return _main.TableEditor.Table;
+        }
+
+        [Fact]
+        public void RelatedTablesListTheTablesAFormulaReadsAndOpenThem()
+        {
+            var detail = Open("销售明细");
+            var summary = Open("月度汇总");
+            summary[1, 1].UpdateFormula(string.Format("SUM([2:{0}:{1}])", detail.Id, detail.Columns[5].Id));
+            Open("月度汇总");
+
+            var menu = (C1ContextMenu)typeof(TableEditor).GetField("ctxToolbarTables", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(_main.TableEditor);
+            var link = Assert.Single(menu.CommandLinks.Cast<C1CommandLink>());
+            Assert.Equal("A-2 销售明细", link.Text);
+            typeof(C1Command).GetMethod("Invoke", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(link.Command, null);
+            Assert.Same(detail, _main.CurrentTable);
+        }
+
+        [Fact]
+        public void TheControlFormulaCommandOpensTheTablesControlFormula()
+        {
+            var table = Open("销售明细");
+            table.UpdateControlFormula("1>0");
+
+            AppCommandGroups.ControlFormula.Commands.OfType<AppCommandButton>().Single().Click().Wait();
+
+            var form = _main.TableEditor.FormControlFormula;
+            Assert.True(form.Visible);
+            Assert.Equal("1>0", form.Result);
+            form.Close();
+        }
+    }
+}
