@@ -414,7 +414,7 @@ namespace Galtetro.UI.Platform
                 }
                 // Quoting turns the label into a string literal formula; group values "A" and "B"
                 // give "A B 小计".
-                firstAffectedCell.UpdateFormula("\"" + string.Join(" ", subtotalGroup.Key.Select(c => c.Value.ToString())) + " 小计\"");
+                firstAffectedCell.UpdateFormula("\"" + string.Join(" ", subtotalGroup.Key.Select(c => c.Value?.ToString())) + " 小计\"");
                 firstAffectedCell.UpdateStyle(centerAlignStyle);
             }
 
@@ -487,10 +487,13 @@ namespace Galtetro.UI.Platform
             }
 
             EndBatchUpdateValue();
+            // The labels and sums are formulas: the table is calculated so that they show.
+            CalcCurrentTable();
             PopulateRows();
             PopulateMerges();
 
             this._grid.EndUpdate();
+            this.DoLayout();
         }
 
         // 横向合计
@@ -636,6 +639,7 @@ namespace Galtetro.UI.Platform
             }
 
             PopulateMerges();
+            this.DoLayout();
         }
 
         // 取消横向合计
@@ -650,6 +654,7 @@ namespace Galtetro.UI.Platform
             this.Table.CancelSumColumns();
             PopulateRows();
             this._grid.EndUpdate();
+            this.DoLayout();
         }
 
         // 结束可能正在输入中的输入状态。对表格的各类单元格而言，

@@ -778,6 +778,7 @@ namespace Galtetro.UI.Platform
                     cmd.Click += (s, e) =>
                     {
                         _owner.ProjectHierarchy.FindAndSelectNode(referredTable.TreeNode);
+                        _owner.OpenTable();
                     };
                     var link = new C1CommandLink(cmd);
                     links.Add(link);
@@ -794,6 +795,7 @@ namespace Galtetro.UI.Platform
             }
             AppCommands.TicketReport.Visible = ((int)UserTeam.Current.Level) >= 1;
             CmdCollectFill2_CommandStateQuery(cmdCollectFill2, null);
+            PopulateRerredTables();
         }
 
         public void AppendColumns()
