@@ -941,7 +941,7 @@ namespace Galtetro.UI.Platform
         }
 
         /// <summary>
-        /// Selects the first referenced table that exists in the project tree and stops there;
+        /// Selects and opens the first referenced table that exists in the project tree and stops there;
         /// other referenced tables are ignored.
         /// </summary>
         protected void OpenChartReferenceTable(ChartCard chartSetting)
@@ -979,6 +979,7 @@ namespace Galtetro.UI.Platform
                             if (dependTable != null)
                             {
                                 Program.MainForm.ProjectHierarchy.FindAndSelectNode(dependTable.TreeNode);
+                                Program.MainForm.ProjectHierarchy.OpenSelected();
                                 return;
                             }
                         }

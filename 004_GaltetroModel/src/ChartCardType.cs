@@ -35,6 +35,10 @@ namespace Galtetro.Model
         zhibiaoka = ZhiBiaoKa,
         zhuhetuchart = ZuHeTu,
 
+        // The names the chart editor's source-table tracing uses for the same types.
+        ListJui = LieBiaoKuang,
+        ButtonGroup = AnNiuZu,
+
         // The names the chart editor's menus use for the same types.
         柱形图 = ZhuXingTu,
         堆积柱形图 = DuiJiZhuXingTu,
@@ -59,14 +63,12 @@ namespace Galtetro.Model
         PhotoWall,
         RoundLeftDisplay,
         BarH2,
-        ListJui,
         DualDataList,
         Table_JuniorColumn_Senior_Row,
         Table_SeniorColumn_Junior_Row,
         TwowayIntersectDataTable,
         TwowayTriangleDataTable,
         DetailDataTable,
-        DetailStaticTable_HoldOneTable,
-        ButtonGroup
+        DetailStaticTable_HoldOneTable
     }
 }

@@ -5,6 +5,6 @@ namespace Galtetro.Model
     /// </summary>
     public class ChartCard_ZuHeTu : ChartCard_CartesianChart
     {
-        public int LineCount { get; set; }
+        public int LineCount { get; set; } = 1;
     }
 }
