@@ -191,8 +191,11 @@ namespace Galtetro.Model
             Table.TagValuesDirty();
         }
 
+        /// <exception cref="FormulaSyntaxException">The formula does not parse.</exception>
         public void UpdateFormula(string formula)
         {
+            if (!string.IsNullOrEmpty(formula))
+                new FormulaEvaluator(formula);
             Formula = formula;
             Table.TagValuesDirty();
         }

@@ -145,8 +145,11 @@ namespace Galtetro.Model
             Table.TagStructureDirty();
         }
 
+        /// <exception cref="FormulaSyntaxException">The formula does not parse.</exception>
         public void UpdateFormula(string formula)
         {
+            if (!string.IsNullOrEmpty(formula))
+                new FormulaEvaluator(formula);
             Formula = formula;
             Table.TagStructureDirty();
         }
