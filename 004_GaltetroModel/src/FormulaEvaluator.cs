@@ -31,7 +31,9 @@ namespace Galtetro.Model
     /// Column names are Column.GetUniqueFormulaName(); {name} is the other table's canonical name.
     /// Functions: SUM, AVERAGE, COUNT, MAX, MIN over values, columns and ranges (text is skipped),
     /// IF(condition, then[, else]), SUMIF(condition, column) (the condition is read at each row of
-    /// the summed column) and DISTINCT(column, …) (the distinct non-empty values, one a row).
+    /// the summed column), VLOOKUP(condition, column) (the column's value at the first row whose
+    /// condition holds, empty where none) and DISTINCT(column, …) (the distinct non-empty values,
+    /// one a row).
     /// Columns leave out total and subtotal rows, so a total row can sum its own column.
     /// </summary>
     public partial class FormulaEvaluator
@@ -202,6 +204,14 @@ namespace Galtetro.Model
                             sum += number.Value;
                     }
                     return new NumberOperand(sum);
+                case "VLOOKUP":
+                    Arity(n, 2, 2);
+                    foreach (var cell in CellsOf(Eval(args[1], x, true), n.Text))
+                    {
+                        if (Truth(Eval(args[0], x.At(cell.Row.Index), false)))
+                            return ValueOf(cell);
+                    }
+                    return StringOperand.Empty;
                 case "DISTINCT":
                     var seen = new HashSet<string>();
                     var distinct = new List<Tuple<Row, ValueOperand>>();
@@ -807,7 +817,7 @@ namespace Galtetro.Model
         }
 
         /// <summary>
-        /// Row: the row a column reference is read at (SUMIF moves it over the summed rows);
+        /// Row: the row a column reference is read at (SUMIF and VLOOKUP move it over the column's rows);
         /// HostRow: the formula's own row, for [列,*].
         /// </summary>
         private sealed class Context
