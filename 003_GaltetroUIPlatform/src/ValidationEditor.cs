@@ -19,7 +19,11 @@ namespace Galtetro.UI.Platform
             AllowUserToAddRows = true,
             RowHeadersVisible = false,
             AutoSizeColumnsMode = DataGridViewAutoSizeColumnsMode.Fill,
-            SelectionMode = DataGridViewSelectionMode.CellSelect
+            SelectionMode = DataGridViewSelectionMode.CellSelect,
+            // Made up front: Mono makes a grid's binding context when it is first read, which is
+            // when the 比较 cell reads its items to begin an edit, and the change ends that edit,
+            // so its drop-down would never open.
+            BindingContext = new BindingContext()
         };
         private readonly TextBox _expression = new TextBox { Dock = DockStyle.Top };
         private DataGridViewCell _editingCell;
@@ -38,6 +42,8 @@ namespace Galtetro.UI.Platform
             {
                 if (!IsEditing) _expression.Text = IsExpressionCell(_grid.CurrentCell) ? _grid.CurrentCell.Value as string : string.Empty;
             };
+            // What is picked or typed in the grid is kept when its cell is left.
+            _grid.CellEndEdit += (s, e) => SaveRules();
             _expression.Enter += (s, e) => BeginEdit();
             _expression.KeyDown += Expression_KeyDown;
             Controls.Add(_grid);
@@ -109,7 +115,7 @@ namespace Galtetro.UI.Platform
                 {
                     Note = row.Cells["Note"].Value as string,
                     LeftExpr = row.Cells["LeftExpr"].Value as string,
-                    Operator = op == null ? null : new ValidationOperator(op),
+                    Operator = new ValidationOperator(op ?? "="),
                     RightExpr = row.Cells["RightExpr"].Value as string
                 });
             }
