@@ -9,7 +9,9 @@ namespace Galtetro.UI.Platform
     /// <summary>
     /// The formula bar: shows the formula of the current context (cell, column, header, title or
     /// foot cell) and, while it is being edited, takes the references clicked in the grids at its
-    /// caret. Enter writes the formula to the context, Escape drops the change.
+    /// caret. The bar shows a formula with references by name and writes it in its stored form
+    /// (references by id). Enter writes the formula to the context, or shows why it cannot and
+    /// stays in the edit; Escape drops the change.
     /// </summary>
     public class FormulaEditor
     {
@@ -71,7 +73,7 @@ namespace Galtetro.UI.Platform
             _isPopulating = true;
             try
             {
-                _view.Text = GetFormula() ?? string.Empty;
+                _view.Text = ToDisplayString(GetFormula()) ?? string.Empty;
             }
             finally
             {
@@ -90,6 +92,7 @@ namespace Galtetro.UI.Platform
         public void InsertRefText(string text)
         {
             InsertRef(_view, text);
+            _view.Focus();
         }
 
         public void RemoveRefAtPos()
@@ -119,12 +122,17 @@ namespace Galtetro.UI.Platform
                 IsFinishingEditing = true;
                 try
                 {
-                    SetFormula(string.IsNullOrWhiteSpace(_view.Text) ? null : _view.Text.Trim());
+                    SetFormula(string.IsNullOrWhiteSpace(_view.Text) ? null : new FormulaDisplay(_view.Text.Trim()).ToFormula(Context));
+                    IsEditing = false;
                     (LastClickedComponent as Control)?.Invalidate(true);
+                }
+                catch (FormulaException ex)
+                {
+                    UI.Controls.MessageBox.Show(MessageBoxIcon.None, ex.Message, MessageBoxButtons.OK);
+                    _view.Focus();
                 }
                 finally
                 {
-                    IsEditing = false;
                     IsFinishingEditing = false;
                 }
                 e.SuppressKeyPress = true;
@@ -156,6 +164,23 @@ namespace Galtetro.UI.Platform
                     return Context.TitleOrFoot?.Formula;
                 default:
                     return null;
+            }
+        }
+
+        /// <summary>
+        /// A stored formula with its references by name, as it is edited; a formula that does
+        /// not parse as it is.
+        /// </summary>
+        private string ToDisplayString(string formula)
+        {
+            if (string.IsNullOrEmpty(formula)) return formula;
+            try
+            {
+                return new FormulaEvaluator(formula).GetDisplayString(new FormulaReferenceModelResolver(Context.Project ?? Project.Current), Context.Table);
+            }
+            catch (FormulaException)
+            {
+                return formula;
             }
         }
 
