@@ -55,7 +55,7 @@ namespace Galtetro.Model
                 });
             detail.Title.TitleCell.Value = "销售明细表";
             detail.Columns[2].UpdateStyle(detail.CellStyles.MutateAndGet(detail.Columns[2].Style, s => s.Format = new DataFormat(DataFormatType.String) { ComboList = "笔记本|签字笔|台灯" }));
-            detail.Columns[5].UpdateFormula("[数量]*[单价]");
+            detail.Columns[5].UpdateFormula(Stored(detail, "[数量]*[单价]"));
             // A merged title row over the body and a total row under it.
             detail.Rows.Insert(0, 1);
             detail.Rows[0].UpdateRole(RowRole.Title);
@@ -66,8 +66,8 @@ namespace Galtetro.Model
             var total = detail.Rows[detail.Rows.Count - 1];
             total.UpdateRole(RowRole.Total);
             detail[total.Index, 0].UpdateValue("合计");
-            detail[total.Index, 3].UpdateFormula("SUM([数量])");
-            detail[total.Index, 5].UpdateFormula("SUM([金额])");
+            detail[total.Index, 3].UpdateFormula(Stored(detail, "SUM([数量])"));
+            detail[total.Index, 5].UpdateFormula(Stored(detail, "SUM([金额])"));
             detail.Foot.AppendRow();
             detail.Foot.InsertColumn(1, 600, 0);
             detail.Foot.GetCell(0, 0).Value = "制表人：";
@@ -86,14 +86,23 @@ namespace Galtetro.Model
                     new object[] { new DateYearMonth(new DateTime(2026, 3, 1)), null, null },
                 });
             summary.Title.TitleCell.Value = "月度汇总";
-            summary[1, 1].UpdateFormula("SUM({A-2 销售明细}[金额])");
-            summary.Columns[2].UpdateFormula("[销售额]/SUM([销售额])");
+            summary[1, 1].UpdateFormula(Stored(summary, "SUM({A-2 销售明细}[金额])"));
+            summary.Columns[2].UpdateFormula(Stored(summary, "[销售额]/SUM([销售额])"));
             var chart = project.Root.AddChart("销售看板").Chart;
             var page = new ChartPage { PageName = "销售概览", PageTitle = "3月销售概览" };
             chart.AddPage(page);
             chart.AddChartCard(page, new ChartCard_ZhuXingTu { ChartTitle = "客户销量", DataSourceFormula = string.Format("TableH([2:{0}:{1}],[2:{0}:{2}])", detail.Id, detail.Columns[1].Id, detail.Columns[3].Id), Width = 6, Height = 4 });
             chart.AddChartCard(page, new ChartCard_BingTu { ChartTitle = "产品销量", DataSourceFormula = string.Format("TableH([2:{0}:{1}],[2:{0}:{2}])", detail.Id, detail.Columns[2].Id, detail.Columns[3].Id), LocationX = 6, Width = 6, Height = 4 });
             return project;
+        }
+
+        /// <summary>
+        /// A formula written with references by name, in the form the engine stores (references
+        /// by id), its names resolved in the table's project.
+        /// </summary>
+        private static string Stored(Table table, string formula)
+        {
+            return new FormulaEvaluator(formula).ToStoredFormula(new FormulaReferenceModelResolver(table.Project), table);
         }
 
         /// <summary>
