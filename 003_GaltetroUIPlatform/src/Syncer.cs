@@ -1,12 +1,11 @@
-using System;
-using System.Net.Http;
 using System.Threading.Tasks;
 using Galtetro.Model;
 
 namespace Galtetro.UI.Platform
 {
-    // Stand-in: the sync server that projects and tables are pulled from is not rebuilt here.
-    // Every pull reports that the server cannot be reached, as a failed request would.
+    // Stand-in: the sync server that projects and tables are pulled from is not rebuilt here. Its
+    // store is the projects' local data folder (Project.DataFolder), so a pull reads the local
+    // copy of the project or table again.
     /// <summary>
     /// Pulls the server's copy of a project or table into the local one.
     /// </summary>
@@ -14,17 +13,14 @@ namespace Galtetro.UI.Platform
     {
         public static Task Pull(Project project)
         {
-            throw Offline();
+            project.LoadAndReturn(true);
+            return Task.CompletedTask;
         }
 
         public static Task Pull(Table table, object options)
         {
-            throw Offline();
-        }
-
-        internal static HttpRequestException Offline()
-        {
-            return new HttpRequestException("离线", new InvalidOperationException("无法连接服务器：当前为离线版本，不能从云端获取数据。"));
+            table.LoadAndReturn(true);
+            return Task.CompletedTask;
         }
     }
 }

@@ -1,10 +1,14 @@
+using System.Net;
+using System.Net.Http;
 using System.Threading.Tasks;
 using Galtetro.DTO;
+using Galtetro.Model;
 
 namespace Galtetro.UI.Platform
 {
-    // Stand-in: the web API server is not rebuilt here. Every request reports that the server
-    // cannot be reached, as a failed request would.
+    // Stand-in: the web API server is not rebuilt here. It answers from the projects' local data
+    // folder (Project.DataFolder); a project that is not there is reported as a deleted one, a
+    // WebException under the failed request.
     /// <summary>
     /// Requests to the web API server.
     /// </summary>
@@ -12,7 +16,11 @@ namespace Galtetro.UI.Platform
     {
         public static Task<ProjectRecord> GetProjectDto(Id64 projectId)
         {
-            throw Syncer.Offline();
+            var project = new Project { Id = projectId };
+            var record = project.LocalExists ? new ProjectDAL(project.FileName).GetProject() : null;
+            if (record == null)
+                throw new HttpRequestException("项目不存在", new WebException("项目不存在：" + projectId));
+            return Task.FromResult(record);
         }
     }
 }
