@@ -1,0 +1,186 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using Galtetro.Model;
+using Galtetro.UI.Platform;
+using Xunit;
+
+namespace Galtetro.Tests
+{
+    /// <summary>
+    /// Formulas as the user writes them (the formula bar, VLookUp, formulas across tables) and
+    /// the consolidation of a local table, from the main window's start on the sample project.
+    /// </summary>
+    public class FormulaRuleTests : IDisposable
+    {
+        private readonly string _folder = Path.Combine(Path.GetTempPath(), "galtetro-formularule-" + Guid.NewGuid().ToString("N"));
+        private readonly MainForm _main;
+        private readonly Project _project;
+
+        public FormulaRuleTests()
+        {
+            Project.DataFolder = _folder;
+            _main = Program.MainForm = new MainForm();
+            _project = _main.OpenOrSwitchToProject(SampleProject.EnsureCreated().Id).Result;
+        }
+
+        public void Dispose()
+        {
+            if (Directory.Exists(_folder)) Directory.Delete(_folder, true);
+        }
+
+        private Table TableNamed(string name)
+        {
+            return _project.GetAllTableNodes().First(n => n.Name == name).Table.LoadAndReturn();
+        }
+
+        private TableEditor Open(string name)
+        {
+            _main.ProjectHierarchy.FindAndSelectNode(_project.GetAllTableNodes().First(n => n.Name == name));
+            _main.OpenTable();
+            return _main.TableEditor;
+        }
+
+        /// <summary>
+        /// Types the text into the formula bar and presses Enter.
+        /// </summary>
+        private void TypeFormula(string text)
+        {
+            _main.FormulaEditor.SetFocus();
+            _main.FormulaEditor.View.Text = text;
+            typeof(Control).GetMethod("OnKeyDown", BindingFlags.NonPublic | BindingFlags.Instance)
+                .Invoke(_main.FormulaEditor.View, new object[] { new KeyEventArgs(Keys.Enter) });
+        }
+
+        /// <summary>
+        /// Runs the action, answering the first window that opens with answer (which closes it);
+        /// the window is returned.
+        /// </summary>
+        private static Form Answer(Action action, Action<Form> answer)
+        {
+            Form shown = null;
+            var timer = new Timer { Interval = 50 };
+            timer.Tick += (s, e) =>
+            {
+                var form = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Modal);
+                if (form == null) return;
+                timer.Stop();
+                shown = form;
+                answer(form);
+            };
+            timer.Start();
+            action();
+            timer.Dispose();
+            return shown;
+        }
+
+        [Fact]
+        public void ABrokenFormulaIsRefusedWithItsMessageAndTheBarStaysInItsEdit()
+        {
+            var editor = Open("销售明细");
+            var amount = editor.Table.Columns[5];
+            string formula = amount.Formula;
+            editor.Select(1, 5);
+
+            string message = null;
+            var box = Answer(() => TypeFormula("[数量]*("), f =>
+            {
+                message = (string)f.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance)?.GetValue(f);
+                f.Close();
+            });
+
+            Assert.NotNull(box);
+            Assert.StartsWith("公式不完整", message);
+            Assert.Equal(formula, amount.Formula);
+            Assert.True(_main.FormulaEditor.IsEditing);
+            Assert.Equal("[数量]*(", _main.FormulaEditor.View.Text);
+            Assert.Throws<FormulaSyntaxException>(() => amount.UpdateFormula("[数量]*("));
+            Assert.Throws<FormulaSyntaxException>(() => editor.Table[1, 5].UpdateFormula("100+("));
+            Assert.Equal(formula, amount.Formula);
+        }
+
+        [Fact]
+        public void VLookUpTakesTheValueAtTheFirstRowWhoseConditionHoldsAndIsEmptyWhereNone()
+        {
+            var detail = TableNamed("销售明细");
+            detail.Columns.Append(1);
+            var category = detail.Columns[detail.Columns.Count - 1];
+            category.UpdateFormula(new FormulaEvaluator("VLookUp({A-1 产品目录}[产品]=[产品,*],{A-1 产品目录}[类别])")
+                .ToStoredFormula(new FormulaReferenceModelResolver(_project), detail));
+            detail[3, 2].UpdateValue("钢笔");
+
+            detail.TryApplyFormula(true);
+
+            Assert.Equal(new object[] { "文具", "文具", null }, Enumerable.Range(1, 3).Select(r => detail[r, category.Index].Value));
+        }
+
+        [Fact]
+        public void AFormulaTypedAcrossTablesNamesItsTablesAndTheBatchFormulaSpreadsIt()
+        {
+            var detail = TableNamed("销售明细");
+            var catalogue = TableNamed("产品目录");
+            var editor = Open("月度汇总");
+            var share = editor.Table.Columns[2];
+            editor.SelectColumn(2);
+
+            TypeFormula("SumIf({A-2 销售明细}[产品]=\"台灯\",{A-2 销售明细}[单价])");
+            Assert.Equal(new[] { detail.Id }, new FormulaEvaluator(share.Formula).GetReferredTableIds());
+            editor.CalcCurrentTable();
+            Assert.Equal(89d, editor.Table[0, 2].Value);
+
+            bool referredTicked = false;
+            Answer(editor.GenerateBatchFormula, f =>
+            {
+                var tree = f.Controls.OfType<TreeView>().Single();
+                var nodes = tree.Nodes.Cast<TreeNode>().SelectMany(n => n.Nodes.Cast<TreeNode>()).ToList();
+                referredTicked = nodes.Single(n => n.Text == "A-2 销售明细").Checked;
+                nodes.Single(n => n.Text == "A-1 产品目录").Checked = true;
+                f.DialogResult = DialogResult.OK;
+            });
+            editor.CalcCurrentTable();
+
+            Assert.True(referredTicked);
+            Assert.Equal(new[] { detail.Id, catalogue.Id }, new FormulaEvaluator(share.Formula).GetReferredTableIds().OrderBy(id => id == catalogue.Id));
+            Assert.Equal(178d, editor.Table[0, 2].Value);
+        }
+
+        [Fact]
+        public void ConsolidatingTheLocalSalesGivesTheSumsPerCustomer()
+        {
+            var detail = TableNamed("销售明细");
+            var node = _project.Root.AddTable("客户汇总", "B-2");
+            var summary = node.Table;
+            summary.Columns.Append(2);
+            summary.Columns[0].UpdateCaption("客户");
+            summary.Columns[1].UpdateCaption("数量");
+            summary.ConsolidateSettings.GroupDestId.Add(summary.Columns[0].Id);
+            summary.ConsolidateSettings.AggregateDestId.Add(summary.Columns[1].Id);
+            summary.ConsolidateSettings.Sources.Add(new ConsolidateSource
+            {
+                ProjectId = _project.Id,
+                TableId = detail.Id,
+                GroupSrcId = { detail.Columns[1].Id },
+                DataSrcId = { detail.Columns[3].Id }
+            });
+            _project.Save();
+            _main.ProjectHierarchy.ShowProject(_project);
+            var editor = Open("客户汇总");
+
+            // Past the licence check, as ExecuteConsolidate runs it; the result is written on the
+            // window's thread, so messages are pumped meanwhile.
+            Assert.NotEqual(IntPtr.Zero, _main.View.Handle);
+            var consolidation = editor.Consolidate(summary, true, new ProgressRuntimeData());
+            var end = DateTime.Now.AddSeconds(20);
+            while (!consolidation.IsCompleted && DateTime.Now < end)
+                Application.DoEvents();
+            Assert.True(consolidation.Wait(0));
+
+            var sums = summary.Rows.ToDictionary(r => (string)summary[r.Index, 0].Value, r => summary[r.Index, summary.Columns.Count - 1].Value);
+            Assert.Equal(2, sums.Count);
+            Assert.Equal(124d, sums["华东商贸"]);
+            Assert.Equal(300d, sums["北方文化"]);
+        }
+    }
+}
