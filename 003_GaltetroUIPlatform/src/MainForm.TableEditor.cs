@@ -59,8 +59,13 @@ namespace Galtetro.UI.Platform
             }
             editor.SaveTableNavTreeStatusData();
             editor.Table = table;
-            FormulaEditor.Context.Table = table;
-            FormulaEditor.Context.Project = table.Project;
+            // A formula being edited keeps its table: references clicked in this one are written
+            // with this table's name.
+            if (!FormulaEditor.IsEditing)
+            {
+                FormulaEditor.Context.Table = table;
+                FormulaEditor.Context.Project = table.Project;
+            }
             editor.PopulateTable();
             editor.OnEnterView();
         }
