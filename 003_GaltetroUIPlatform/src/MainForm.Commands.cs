@@ -1,6 +1,7 @@
 using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Forms;
+using Galtetro.Model;
 using MessageBox = System.Windows.Forms.MessageBox;
 
 namespace Galtetro.UI.Platform
@@ -99,47 +100,59 @@ namespace Galtetro.UI.Platform
                 _information.Visible = false;
         }
 
-        // The table editor joins the window with the TableEditor files; until then the table
-        // commands below have no editor to hand on to. Each then calls the TableEditor member
-        // named beside it.
+        // The table commands below hand on to the table editor while a table is open.
         public void MoveLeftColumn()
         {
-            // TableEditor.MoveLeftColumns()
+            if (_tableEditor?.Table != null)
+                _tableEditor.MoveLeftColumns();
         }
 
         public void MoveRightColumn()
         {
-            // TableEditor.MoveRightColumns()
+            if (_tableEditor?.Table != null)
+                _tableEditor.MoveRightColumns();
         }
 
         public void IncreaseColumnWidth()
         {
-            // TableEditor.RibbonIncreaseColumnWidthClicked()
+            if (_tableEditor?.Table != null)
+                _tableEditor.RibbonIncreaseColumnWidthClicked();
         }
 
         public void DecreaseColumnWidth()
         {
-            // TableEditor.RibbonDecreaseColumnWidthClicked()
+            if (_tableEditor?.Table != null)
+                _tableEditor.RibbonDecreaseColumnWidthClicked();
         }
 
         public void SetTableStyle(int internalNumber)
         {
-            // TableEditor.SetBorderStyle(a TableBorderStyle of that InternalNumber)
+            if (_tableEditor?.Table != null)
+                _tableEditor.SetBorderStyle(TableBorderStyle.FromInternalNumber(internalNumber));
         }
 
         public void SetRowOwnerExclusive(bool exclusive)
         {
-            // TableEditor.Table.RowOwnerExclusive, then TableEditor.RefreshTableLockShowStatus()
+            if (_tableEditor?.Table == null)
+                return;
+            _tableEditor.Table.RowOwnerExclusive = exclusive;
+            _tableEditor.Table.TagSettingsDirty();
+            _tableEditor.RefreshTableLockShowStatus();
         }
 
         public void SetRowOwnerLoad(bool load)
         {
-            // TableEditor.Table.RowOwnerLoad, then TableEditor.RefreshTableLockShowStatus()
+            if (_tableEditor?.Table == null)
+                return;
+            _tableEditor.Table.RowOwnerLoad = load;
+            _tableEditor.Table.TagSettingsDirty();
+            _tableEditor.RefreshTableLockShowStatus();
         }
 
         public void GenerateBatchFormula()
         {
-            // TableEditor.GenerateBatchFormula()
+            if (_tableEditor?.Table != null)
+                _tableEditor.GenerateBatchFormula();
         }
     }
 }
