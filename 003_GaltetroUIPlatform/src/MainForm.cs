@@ -50,7 +50,7 @@ namespace Galtetro.UI.Platform
             View.FormClosing += (s, e) => LeaveChartView();
             // The advanced tab reads the edition through Program.MainForm on this first change.
             Program.MainForm = this;
-            SwitchStateTo(MainFormView.Table);
+            SwitchStateTo(MainFormView.None);
         }
 
         public Project CurrentProject { get; private set; }
@@ -448,23 +448,29 @@ namespace Galtetro.UI.Platform
             _tableEditor.Select(failed[next].Row.Index, failed[next].Column.Index);
         }
 
-        // 标题、表尾的行高命令交给正在编辑的表尾。
+        // 标题、表尾的行高命令交给正在编辑的标题或表尾。
         public void TitleIncreaseRowHeight()
         {
             if (State.ViewKind == MainFormView.EditingFoot)
                 TableEditor.FootEditor.IncreaseRowHeight();
+            else if (State.ViewKind == MainFormView.EditingTitle)
+                TableEditor.TitleEditor.IncreaseRowHeight();
         }
 
         public void TitleDecreaseRowHeight()
         {
             if (State.ViewKind == MainFormView.EditingFoot)
                 TableEditor.FootEditor.DecreaseRowHeight();
+            else if (State.ViewKind == MainFormView.EditingTitle)
+                TableEditor.TitleEditor.DecreaseRowHeight();
         }
 
         public void TitleUnifyRowHeight()
         {
             if (State.ViewKind == MainFormView.EditingFoot)
                 TableEditor.FootEditor.UnifyRowHeight();
+            else if (State.ViewKind == MainFormView.EditingTitle)
+                TableEditor.TitleEditor.UnifyRowHeight();
         }
 
         public void AlterInfo()

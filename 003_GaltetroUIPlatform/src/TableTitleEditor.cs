@@ -251,6 +251,47 @@ namespace Galtetro.UI.Platform
             AuxEditor.ShowList(Program.MainForm.View);
         }
 
+        // 增加行高。
+        public void IncreaseRowHeight()
+        {
+            var sel = _grid.Selection;
+            if (Title == null || !sel.IsValid) return;
+            // The title row's height follows its font, so only the rows under it change.
+            for (int row = Math.Max(1, sel.TopRow); row <= sel.BottomRow; row++)
+            {
+                Title.Rows[row - 1].Height += 5;
+            }
+            OnChanged();
+        }
+
+        // 减少行高。
+        public void DecreaseRowHeight()
+        {
+            var sel = _grid.Selection;
+            if (Title == null || !sel.IsValid) return;
+            for (int row = Math.Max(1, sel.TopRow); row <= sel.BottomRow; row++)
+            {
+                Title.Rows[row - 1].Height -= 5;
+            }
+            OnChanged();
+        }
+
+        // 统一行高。
+        public void UnifyRowHeight()
+        {
+            var sel = _grid.Selection;
+            if (Title == null || !sel.IsValid) return;
+            int top = Math.Max(1, sel.TopRow);
+            int rowCount = sel.BottomRow - top + 1;
+            if (rowCount <= 0) return;
+            int rowHeight = Title.Rows.Skip(top - 1).Take(rowCount).Sum(r => r.Height) / rowCount;
+            for (int row = top; row <= sel.BottomRow; row++)
+            {
+                Title.Rows[row - 1].Height = rowHeight;
+            }
+            OnChanged();
+        }
+
         // 应用当前主题。
         public void SetTheme()
         {
@@ -280,8 +321,9 @@ namespace Galtetro.UI.Platform
             if (!IsEditing)
             {
                 IsEditing = true;
-                Program.MainForm.SwitchStateTo(MainFormView.EditingTitle);
+                // Ending the other editing areas switches to the table view, so that comes first.
                 BeganEditing?.Invoke(this, EventArgs.Empty);
+                Program.MainForm.SwitchStateTo(MainFormView.EditingTitle);
             }
         }
 

@@ -33,6 +33,12 @@ namespace Galtetro.UI.Controls
 
         public RibbonTab RibbonTab { get; private set; }
 
+        /// <summary>
+        /// Whether the tab hides while nothing is open (MainFormView.None), its groups acting on
+        /// an open table or document.
+        /// </summary>
+        public bool HiddenWithNothingOpen { get; set; }
+
         public bool Visible
         {
             get { return _visible; }
@@ -56,6 +62,8 @@ namespace Galtetro.UI.Controls
         {
             foreach (var group in Groups)
                 group.OnAppStateChanged(state);
+            if (HiddenWithNothingOpen)
+                Visible = state.ViewKind != MainFormView.None;
         }
     }
 }

@@ -23,10 +23,10 @@ namespace Galtetro.UI.Controls
                 AppCommandGroups.PrintPreview, AppCommandGroups.Export));
             AddTab(Join(new AppTabCalculation(), AppCommandGroups.ApplyRange));
             AddTab(Join(new AppTabFormula(), AppCommandGroups.Help));
-            AddTab(NewTab("格式", AppCommandGroups.TableStyle, AppCommandGroups.DisplayOptions, AppCommandGroups.DocTableStyle,
+            AddTab(Join(new AppCommandTab("格式") { HiddenWithNothingOpen = true }, AppCommandGroups.TableStyle, AppCommandGroups.DisplayOptions, AppCommandGroups.DocTableStyle,
                 AppCommandGroups.TableLock, AppCommandGroups.FormatBrush, AppCommandGroups.Row, AppCommandGroups.Column,
                 AppCommandGroups.MergeCell, AppCommandGroups.TitleRow, AppCommandGroups.TitleColumn));
-            AddTab(NewTab("文字", AppCommandGroups.TableCharFormat, AppCommandGroups.Align, AppCommandGroups.Indent,
+            AddTab(Join(new AppCommandTab("文字") { HiddenWithNothingOpen = true }, AppCommandGroups.TableCharFormat, AppCommandGroups.Align, AppCommandGroups.Indent,
                 AppCommandGroups.DataFormat, AppCommandGroups.AuxEdit, AppCommandGroups.TicketMode));
             AddTab(Join(new AppTabAdvanced(), AppCommandGroups.MemberManage));
             AddTab(Join(new AppTabTicketDesign(), AppCommandGroups.TicketManage, AppCommandGroups.TicketRow,
