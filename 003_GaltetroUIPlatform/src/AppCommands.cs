@@ -67,5 +67,35 @@ namespace Galtetro.UI.Platform
         public static AppCommandGenerateBatchFormula GenerateBatchFormula { get; } = new AppCommandGenerateBatchFormula();
 
         public static AppCommandInformation Information { get; } = new AppCommandInformation();
+
+        public static AppCommandAction AlignTopLeft { get; } = new AppCommandAction("左上对齐", Resources.tb_AlignTopLeft, () => Program.MainForm.TableEditor.RibbonTopLeftClicked());
+
+        public static AppCommandAction AlignTopCenter { get; } = new AppCommandAction("中上对齐", Resources.tb_AlignTopCenter, () => Program.MainForm.TableEditor.RibbonTopCenterClicked());
+
+        public static AppCommandAction AlignTopRight { get; } = new AppCommandAction("右上对齐", Resources.tb_AlignTopRight, () => Program.MainForm.TableEditor.RibbonTopRightClicked());
+
+        public static AppCommandAction AlignMiddleLeft { get; } = new AppCommandAction("左中对齐", Resources.tb_AlignMiddleLeft, () => Program.MainForm.TableEditor.RibbonMiddleLeftClicked());
+
+        public static AppCommandAction AlignMiddleCenter { get; } = new AppCommandAction("中中对齐", Resources.tb_AlignMiddleCenter, () => Program.MainForm.TableEditor.RibbonMiddleCenterClicked());
+
+        public static AppCommandAction AlignMiddleRight { get; } = new AppCommandAction("右中对齐", Resources.tb_AlignMiddleRight, () => Program.MainForm.TableEditor.RibbonMiddleRightClicked());
+
+        public static AppCommandAction AlignBottomLeft { get; } = new AppCommandAction("左下对齐", Resources.tb_AlignBottomLeft, () => Program.MainForm.TableEditor.RibbonBottomLeftClicked());
+
+        public static AppCommandAction AlignBottomCenter { get; } = new AppCommandAction("中下对齐", Resources.AlignBottomCenter, () => Program.MainForm.TableEditor.RibbonBottomCenterClicked());
+
+        public static AppCommandAction AlignBottomRight { get; } = new AppCommandAction("右下对齐", Resources.tb_AlignBottomRight, () => Program.MainForm.TableEditor.RibbonBottomRightClicked());
+
+        public static AppCommandAction IndentCell { get; } = new AppCommandAction("增加缩进", Resources.IndentCell, () => Program.MainForm.TableEditor.Indent());
+
+        public static AppCommandAction UnindentCell { get; } = new AppCommandAction("减少缩进", Resources.UnindentCell, () => Program.MainForm.TableEditor.Unindent());
+
+        public static AppCommandAction MorePrecision { get; } = new AppCommandAction("增加小数位数", Resources.MorePrecision, () => Program.MainForm.TableEditor.MorePrecision());
+
+        public static AppCommandAction LessPrecision { get; } = new AppCommandAction("减少小数位数", Resources.LessPrecision, () => Program.MainForm.TableEditor.LessPrecision());
+
+        public static AppCommandAction IncreaseRowHeight { get; } = new AppCommandAction("增加行高", Resources.IncreaseRowHeight, () => Program.MainForm.TableEditor.RibbonIncreaseRowHeightClicked());
+
+        public static AppCommandAction DecreaseRowHeight { get; } = new AppCommandAction("减少行高", Resources.DecreaseRowHeight, () => Program.MainForm.TableEditor.RibbonDecreaseRowHeightClicked());
     }
 }

@@ -5,6 +5,12 @@ namespace Galtetro.UI.Platform
     /// </summary>
     public class AppGroupDataFormat : AppCommandGroup
     {
+        public AppGroupDataFormat()
+        {
+            this.Commands.Add(AppCommands.MorePrecision);
+            this.Commands.Add(AppCommands.LessPrecision);
+        }
+
         public override string Text
         {
             get { return "数据格式"; }

@@ -5,6 +5,12 @@ namespace Galtetro.UI.Platform
     /// </summary>
     public class AppGroupIndent : AppCommandGroup
     {
+        public AppGroupIndent()
+        {
+            this.Commands.Add(AppCommands.IndentCell);
+            this.Commands.Add(AppCommands.UnindentCell);
+        }
+
         public override string Text
         {
             get { return "段落缩进"; }

@@ -5,6 +5,12 @@ namespace Galtetro.UI.Platform
     /// </summary>
     public class AppGroupRow : AppCommandGroup
     {
+        public AppGroupRow()
+        {
+            this.Commands.Add(AppCommands.IncreaseRowHeight);
+            this.Commands.Add(AppCommands.DecreaseRowHeight);
+        }
+
         public override string Text
         {
             get { return "行"; }
