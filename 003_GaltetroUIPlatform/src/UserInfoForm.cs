@@ -27,7 +27,7 @@ namespace Galtetro.UI.Platform
             Controls.Add(new Label { Text = "姓名", Location = new Point(12, 47), AutoSize = true });
             _txtName.Text = user.Name;
             Controls.Add(_txtName);
-            var btnOK = new Button { Text = "确定", Location = new Point(114, 84), DialogResult = DialogResult.OK };
+            var btnOK = new Button { Text = "确定", Location = new Point(114, 84) };
             var btnCancel = new Button { Text = "取消", Location = new Point(195, 84), DialogResult = DialogResult.Cancel };
             btnOK.Click += BtnOK_Click;
             Controls.Add(btnOK);
@@ -41,10 +41,10 @@ namespace Galtetro.UI.Platform
             if (_txtName.Text.Trim().Length == 0)
             {
                 MessageBox.Show(this, "姓名不能为空。", Text);
-                DialogResult = DialogResult.None;
                 return;
             }
             _user.Name = _txtName.Text.Trim();
+            DialogResult = DialogResult.OK;
         }
     }
 }

@@ -25,7 +25,7 @@ namespace Galtetro.UI.Platform
             AddRow("原密码", _txtOld, 12);
             AddRow("新密码", _txtNew, 42);
             AddRow("确认新密码", _txtConfirm, 72);
-            var btnOK = new Button { Text = "确定", Location = new Point(114, 112), DialogResult = DialogResult.OK };
+            var btnOK = new Button { Text = "确定", Location = new Point(114, 112) };
             var btnCancel = new Button { Text = "取消", Location = new Point(195, 112), DialogResult = DialogResult.Cancel };
             btnOK.Click += BtnOK_Click;
             Controls.Add(btnOK);
@@ -56,7 +56,6 @@ namespace Galtetro.UI.Platform
         private void BtnOK_Click(object sender, EventArgs e)
         {
             MessageBox.Show(this, CheckInput() ?? "登录服务不可用，密码未修改。", Text);
-            DialogResult = DialogResult.None;
         }
     }
 }

@@ -23,7 +23,8 @@ namespace C1.Win.C1Command
 
         /// <summary>
         /// Asks the CommandStateQuery handlers for the state; they start from the current state
-        /// and what they leave is kept.
+        /// and what they change on the event is kept. A handler may set the command itself
+        /// instead, so a value the event leaves as it started does not overwrite the command's.
         /// </summary>
         internal void QueryState()
         {
@@ -31,10 +32,14 @@ namespace C1.Win.C1Command
             if (handler == null)
                 return;
             var e = new CommandStateQueryEventArgs(Visible, Enabled, Checked);
+            bool visible = e.Visible, enabled = e.Enabled, isChecked = e.Checked;
             handler(this, e);
-            Visible = e.Visible;
-            Enabled = e.Enabled;
-            Checked = e.Checked;
+            if (e.Visible != visible)
+                Visible = e.Visible;
+            if (e.Enabled != enabled)
+                Enabled = e.Enabled;
+            if (e.Checked != isChecked)
+                Checked = e.Checked;
         }
 
         /// <summary>Runs the command as a click on one of its links does.</summary>
