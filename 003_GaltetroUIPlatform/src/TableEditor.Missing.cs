@@ -727,6 +727,7 @@ namespace Galtetro.UI.Platform
 
         private void CmdRowRole_CommandStateQuery(object sender, CommandStateQueryEventArgs e)
         {
+            cmdRowRole.Text = "行性质";
             e.Enabled = _grid.BodyRow >= 0 && !IsTableLocked && HasSchemaPermission();
         }
 
