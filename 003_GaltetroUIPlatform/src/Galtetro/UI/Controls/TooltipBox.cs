@@ -115,7 +115,9 @@ namespace Galtetro.UI.Controls
         {
             ClientSize = _panel.GetPreferredSize(Size.Empty);
             var p = control.PointToScreen(point);
-            Location = IsBalloon ? new Point(p.X, p.Y - Height) : p;
+            // Hanging, the box also clears the pointer: under it, the control would lose the
+            // mouse to the box and hide it, then show it again, over and over.
+            Location = IsBalloon ? new Point(p.X, p.Y - Height) : new Point(p.X, Math.Max(p.Y, MousePosition.Y + SystemInformation.CursorSize.Height));
             if (!Visible)
                 Show(control.FindForm());
         }
