@@ -126,6 +126,9 @@ namespace Galtetro.UI.Platform
             _grid.BodyAfterRowColChange += _grid_BodyAfterRowColChange;
             _grid.BodyAfterScroll += _grid_BodyAfterScroll;
             _grid.BodySelectionChanged += _grid_BodySelectionChanged;
+            // The status bar's summary also follows an edited value and the rows a filter leaves.
+            _grid.BodyAfterEdit += (s, e) => BodySelectionChanged_Stats();
+            _grid.FilterManager.Executed += (s, e) => BodySelectionChanged_Stats();
 
             _timerFormulaHighlight.Tick += _timerFormulaHighlight_Tick;
             _timerWarningHighlight.Tick += _timerWarningHighlight_Tick;

@@ -42,6 +42,11 @@ namespace Galtetro.UI.Controls
         public bool IsFilteredExternally { get; set; }
 
         /// <summary>
+        /// The filters were applied to the rows (Execute).
+        /// </summary>
+        public event EventHandler Executed;
+
+        /// <summary>
         /// True when the column menu was opened from a column header: its filter items then act
         /// on the column under the mouse at that moment.
         /// </summary>
@@ -119,6 +124,7 @@ namespace Galtetro.UI.Controls
                 _grid.BodyGetRow(r).Visible = kept.Contains(r);
             }
             _grid.EndUpdate();
+            Executed?.Invoke(this, EventArgs.Empty);
         }
 
         /// <summary>
