@@ -43,15 +43,13 @@ namespace Galtetro.UI.Platform
         }
 
         /// <summary>
-        /// Shows the family without running FontSelected; a family not installed here throws
-        /// ArgumentException.
+        /// Shows the family without running FontSelected; a family not installed here selects
+        /// nothing.
         /// </summary>
         public void SelectFontFamily(string fontFamily)
         {
             var family = FontFamily.Families.FirstOrDefault(f => string.Equals(f.Name, fontFamily, StringComparison.OrdinalIgnoreCase));
-            if (family == null)
-                throw new ArgumentException("字体未安装：" + fontFamily, nameof(fontFamily));
-            var name = family.Name;
+            var name = family?.Name ?? string.Empty;
             if (ComboBox == null)
                 return;
             _showing = true;

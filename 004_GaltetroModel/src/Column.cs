@@ -64,7 +64,7 @@ namespace Galtetro.Model
 
         private CellStyle _captionStyle;
 
-        private static readonly CellStyle DefaultCaptionStyle = new CellStyle { ForeColor = Color.Black, Align = CellTextAlign.MiddleCenter };
+        private static readonly CellStyle DefaultCaptionStyle = new CellStyle { ForeColor = Color.Black, Align = CellTextAlign.MiddleCenter, FontFamily = "宋体", FontSize = 10.5f, Bold = true, Italic = false };
 
         public bool Visible { get; internal set; } = true;
 
