@@ -541,14 +541,15 @@ namespace C1.Win.C1FlexGrid
         }
 
         /// <summary>
-        /// Stores a cell's value, converted to the column's DataType in scrolling rows when
+        /// Stores a cell's value, converted to the cell style's DataType, else the column's, in
+        /// scrolling rows when
         /// <paramref name="coerce"/> is set; false (and nothing stored) when it does not convert.
         /// </summary>
         public bool SetData(int row, int col, object value, bool coerce)
         {
             Row r = Rows[row];
             Column c = Cols[col];
-            Type type = row >= Rows.Fixed ? c.DataType : null;
+            Type type = row >= Rows.Fixed ? GetCellStyle(row, col)?.DataType ?? c.DataType : null;
             if (coerce && type != null && value != null && !type.IsInstanceOfType(value))
             {
                 Type t = Nullable.GetUnderlyingType(type) ?? type;
@@ -1480,7 +1481,7 @@ namespace C1.Win.C1FlexGrid
 
         /// <summary>
         /// Closes the editor. Unless cancelled, ValidateEdit may keep it open; the value is then
-        /// stored (converted to the column's type; an unconvertible value keeps the editor open)
+        /// stored (converted to the cell's type; an unconvertible value keeps the editor open)
         /// and AfterEdit raised. True when no editor is open afterwards.
         /// </summary>
         public bool FinishEditing(bool cancel)
