@@ -85,6 +85,8 @@ namespace Galtetro.UI.Platform
             _dropDown.Items[0].Size = new System.Drawing.Size(Math.Max(Width, 160), 200);
             _list.Font = Font;
             _dropDown.Show(this, 0, Height);
+            // Mono's drop-down lays the hosted list out above its top; it is put back at the top.
+            _list.Location = System.Drawing.Point.Empty;
         }
 
         /// <summary>

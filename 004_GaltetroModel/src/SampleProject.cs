@@ -54,7 +54,7 @@ namespace Galtetro.Model
                     new object[] { new DateTime(2026, 3, 5), "华东商贸", "台灯", 4.0, 89.0, null },
                 });
             detail.Title.TitleCell.Value = "销售明细表";
-            detail.Columns[2].UpdateStyle(detail.CellStyles.MutateAndGet(detail.Columns[2].Style, s => s.Format = new DataFormat(DataFormatType.String) { ComboList = "笔记本|签字笔|台灯" }));
+            detail.Columns[2].UpdateStyle(detail.CellStyles.MutateAndGet(detail.Columns[2].Style, s => s.Format = new DataFormat(DataFormatType.String) { ComboList = string.Format("[2:{0}:{1}]", products.Id, products.Columns[0].Id) }));
             detail.Columns[5].UpdateFormula("[数量]*[单价]");
             // A merged title row over the body and a total row under it.
             detail.Rows.Insert(0, 1);
