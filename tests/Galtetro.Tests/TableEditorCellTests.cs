@@ -1,0 +1,85 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using Galtetro.Model;
+using Galtetro.UI.Platform;
+using Xunit;
+
+namespace Galtetro.Tests
+{
+    /// <summary>
+    /// Editing the cells of the sample's 销售明细 opened from the main window: column headers,
+    /// number and list cells, the foot.
+    /// </summary>
+    public class TableEditorCellTests : IDisposable
+    {
+        private readonly string _folder = Path.Combine(Path.GetTempPath(), "galtetro-cells-" + Guid.NewGuid().ToString("N"));
+        private readonly MainForm _main;
+        private readonly TableEditor _editor;
+
+        public TableEditorCellTests()
+        {
+            Project.DataFolder = _folder;
+            _main = Program.MainForm = new MainForm();
+            var project = _main.OpenOrSwitchToProject(SampleProject.EnsureCreated().Id).Result;
+            _main.ProjectHierarchy.FindAndSelectNode(project.GetAllTableNodes().First(n => n.Name == "销售明细"));
+            _main.OpenTable();
+            _editor = _main.TableEditor;
+        }
+
+        public void Dispose()
+        {
+            if (Directory.Exists(_folder)) Directory.Delete(_folder, true);
+        }
+
+        private Table Table
+        {
+            get { return _editor.Table; }
+        }
+
+        [Fact]
+        public void EditingAColumnHeaderShowsItsCaptionStyleOnTheRibbon()
+        {
+            AppCommands.Bold.IsPressed = false;
+
+            _editor.BeginEditColHeaders(3);
+
+            Assert.True(AppCommands.Bold.IsPressed);
+            Assert.Same(Table.Columns[3], _editor.FormulaEditor.Context.Column);
+        }
+
+        [Fact]
+        public void AWrongNumberIsRefusedAndARightOneStored()
+        {
+            var grid = _editor._grid;
+            // The cells take their data type when the grid draws them.
+            using (var bitmap = new System.Drawing.Bitmap(grid.Width, grid.Height))
+                grid.DrawToBitmap(bitmap, grid.ClientRectangle);
+            grid.StartEditing(1 + grid.Rows.Fixed, 3 + grid.Cols.Fixed);
+            grid.Editor.Text = "xyz";
+            Assert.False(grid.FinishEditing(false));
+            grid.FinishEditing(true);
+            Assert.Equal(300d, Table[1, 3].Value);
+
+            grid.StartEditing(1 + grid.Rows.Fixed, 3 + grid.Cols.Fixed);
+            grid.Editor.Text = "50";
+            Assert.True(grid.FinishEditing(false));
+            Assert.Equal(50d, Convert.ToDouble(Table[1, 3].Value));
+        }
+
+        [Fact]
+        public void AValueOutsideTheProductListIsRefused()
+        {
+            var grid = _editor._grid;
+            grid.StartEditing(1 + grid.Rows.Fixed, 2 + grid.Cols.Fixed);
+            var list = (ListBox)_editor.ListDropDown.SimpleList.View;
+            Assert.Equal(new[] { "笔记本", "签字笔", "台灯" }, list.Items.Cast<object>().Select(o => o.ToString()));
+
+            _editor.ListDropDown.DropDown.Text = "钢笔";
+            grid.FinishEditing(false);
+
+            Assert.Equal("签字笔", Table[1, 2].Value);
+        }
+    }
+}
