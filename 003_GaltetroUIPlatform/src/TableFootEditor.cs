@@ -2103,6 +2103,10 @@ namespace Galtetro.UI.Platform
             else if (dt == typeof(TimeSpan))
             {
                 style.Editor = _timeEdit;
+                // The time editor parses in TimeSpan syntax: the cell's format with its hours as h
+                // and the other characters escaped.
+                TableEditor.ConvertCellTimeDisplayFormatToTimeEditorFormat(df.GetFormatString(), out _, out string editFormat);
+                _timeEdit.EditFormat.CustomFormat = editFormat.Replace('H', 'h');
             }
             else
             {
@@ -2920,7 +2924,7 @@ namespace Galtetro.UI.Platform
             if (cell.Strikeout) fs |= FontStyle.Strikeout;
             if (cell.Underline) fs |= FontStyle.Underline;
             style.Font = new Font(cell.FontFamily, cell.FontSize, fs);
-            style.ForeColor = cell.ForeColor;
+            if (!cell.ForeColor.IsEmpty) style.ForeColor = cell.ForeColor;
             style.TextAlign = Galtetro.UI.Controls.C1FlexGridEx.ToTextAlign(cell.Align);
             // Only the left margin is used; it holds the indent set by Indent and Unindent.
             style.Margins = new System.Drawing.Printing.Margins(cell.Margin, 0, 0, 0);

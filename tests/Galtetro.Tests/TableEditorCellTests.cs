@@ -81,5 +81,19 @@ namespace Galtetro.Tests
 
             Assert.Equal("签字笔", Table[1, 2].Value);
         }
+
+        [Fact]
+        public void ATimeTypedInTheFootIsStored()
+        {
+            var foot = _editor.FootEditor;
+            foot.View.Select(0, 1);
+            foot.SetDataFormatTime(DataFormatType.Time);
+
+            foot.View.StartEditing(0, 1);
+            foot.View.Editor.Text = "10:20:30";
+            foot.View.FinishEditing(false);
+
+            Assert.Equal(new TimeSpan(10, 20, 30), Table.Foot.GetCell(0, 1).Value);
+        }
     }
 }
