@@ -2019,7 +2019,7 @@ namespace Galtetro.UI.Platform
                 }
                 else
                     e.Text = cell.GetDisplayValue();
-                style.BackColor = cell.BackColor;
+                style.BackColor = cell.BackColor.IsEmpty ? _grid.Styles.Normal.BackColor : cell.BackColor;
                 if (!string.IsNullOrEmpty(cell.Formula))
                 {
                     style.BackColor = UserSet.Config.TableStyle.FormalaColor;
