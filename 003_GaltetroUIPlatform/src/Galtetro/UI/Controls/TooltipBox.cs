@@ -23,6 +23,7 @@ namespace Galtetro.UI.Controls
             Location = Point.Empty
         };
         private Dictionary<string, object> _tags = new Dictionary<string, object>();
+        private bool _showing;
 
         public TooltipBox()
         {
@@ -117,7 +118,28 @@ namespace Galtetro.UI.Controls
             var p = control.PointToScreen(point);
             Location = IsBalloon ? new Point(p.X, p.Y - Height) : p;
             if (!Visible)
-                Show(control.FindForm());
+            {
+                // Mono gives the focus to a form it shows: it goes back to the form's active
+                // control, and a Hide that the control's losing it asks for meanwhile is not done.
+                var form = control.FindForm();
+                var active = form?.ActiveControl;
+                _showing = true;
+                try
+                {
+                    Show(form);
+                    active?.Focus();
+                }
+                finally
+                {
+                    _showing = false;
+                }
+            }
+        }
+
+        protected override void SetVisibleCore(bool value)
+        {
+            if (value || !_showing)
+                base.SetVisibleCore(value);
         }
     }
 }
