@@ -55,6 +55,9 @@ namespace Galtetro.Model
                 });
             detail.Title.TitleCell.Value = "销售明细表";
             detail.Columns[2].UpdateStyle(detail.CellStyles.MutateAndGet(detail.Columns[2].Style, s => s.Format = new DataFormat(DataFormatType.String) { ComboList = string.Format("[2:{0}:{1}]", products.Id, products.Columns[0].Id) }));
+            // The navigation tree beside the table: 客户, then 产品.
+            detail.Title.NavTreeCellIdList = new List<Id64> { detail.Columns[1].Id, detail.Columns[2].Id };
+            detail.TagTitleDirty();
             detail.Columns[5].UpdateFormula("[数量]*[单价]");
             // A merged title row over the body and a total row under it.
             detail.Rows.Insert(0, 1);
