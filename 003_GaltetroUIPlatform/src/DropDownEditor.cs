@@ -5,11 +5,11 @@ namespace Galtetro.UI.Platform
 {
     /// <summary>
     /// The cell editor of a list cell: a text box that opens its list (List) under itself when it
-    /// is shown or clicked. The grid reads the edited value from Value.
+    /// is shown or clicked. The grid reads the edited value from Value. The list is a child of
+    /// the editor's window, so the keys typed stay with the editor.
     /// </summary>
     public class DropDownEditor : TextBox
     {
-        private readonly ToolStripDropDown _dropDown = new ToolStripDropDown { AutoClose = true, Padding = Padding.Empty };
         private Control _list;
 
         public DropDownEditor()
@@ -48,11 +48,8 @@ namespace Galtetro.UI.Platform
             get { return _list; }
             set
             {
-                _dropDown.Close();
-                _dropDown.Items.Clear();
+                CloseList();
                 _list = value;
-                if (value != null)
-                    _dropDown.Items.Add(new ToolStripControlHost(value) { AutoSize = false, Margin = Padding.Empty, Padding = Padding.Empty });
             }
         }
 
@@ -81,12 +78,19 @@ namespace Galtetro.UI.Platform
         /// </summary>
         public void ShowList()
         {
-            if (_list == null || !Visible || _dropDown.Visible) return;
-            _dropDown.Items[0].Size = new System.Drawing.Size(Math.Max(Width, 160), 200);
+            var form = FindForm();
+            if (_list == null || !Visible || form == null || (_list.Visible && _list.Parent == form)) return;
             _list.Font = Font;
-            _dropDown.Show(this, 0, Height);
-            // Mono's drop-down lays the hosted list out above its top; it is put back at the top.
-            _list.Location = System.Drawing.Point.Empty;
+            form.Controls.Add(_list);
+            _list.Bounds = new System.Drawing.Rectangle(form.PointToClient(PointToScreen(new System.Drawing.Point(0, Height))),
+                new System.Drawing.Size(Math.Max(Width, 160), 200));
+            _list.Visible = true;
+            _list.BringToFront();
+        }
+
+        private void CloseList()
+        {
+            if (_list != null) _list.Visible = false;
         }
 
         /// <summary>
@@ -96,7 +100,7 @@ namespace Galtetro.UI.Platform
         {
             Text = text;
             if (!close) return;
-            _dropDown.Close();
+            CloseList();
             var grid = Parent as C1.Win.C1FlexGrid.C1FlexGridBase;
             if (grid != null) grid.FinishEditing(false);
         }
@@ -105,7 +109,7 @@ namespace Galtetro.UI.Platform
         {
             base.OnVisibleChanged(e);
             if (Visible && IsHandleCreated) BeginInvoke(new Action(ShowList));
-            else _dropDown.Close();
+            else CloseList();
         }
 
         protected override void OnClick(EventArgs e)
