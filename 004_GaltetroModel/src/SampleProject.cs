@@ -59,7 +59,10 @@ namespace Galtetro.Model
             detail.Columns[3].UpdateSubtotalAttribs(ColumnSubtotal.Total);
             detail.Columns[5].UpdateSubtotalAttribs(ColumnSubtotal.Total);
             detail.Title.TitleCell.Value = "销售明细表";
-            detail.Columns[2].UpdateStyle(detail.CellStyles.MutateAndGet(detail.Columns[2].Style, s => s.Format = new DataFormat(DataFormatType.String) { ComboList = "笔记本|签字笔|台灯" }));
+            detail.Columns[2].UpdateStyle(detail.CellStyles.MutateAndGet(detail.Columns[2].Style, s => s.Format = new DataFormat(DataFormatType.String) { ComboList = string.Format("[2:{0}:{1}]", products.Id, products.Columns[0].Id) }));
+            // The navigation tree beside the table: 客户, then 产品.
+            detail.Title.NavTreeCellIdList = new List<Id64> { detail.Columns[1].Id, detail.Columns[2].Id };
+            detail.TagTitleDirty();
             detail.Columns[5].UpdateFormula(Stored(detail, "[数量]*[单价]"));
             // A merged title row over the body and a total row under it.
             detail.Rows.Insert(0, 1);

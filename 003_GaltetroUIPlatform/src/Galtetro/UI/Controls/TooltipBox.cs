@@ -23,6 +23,7 @@ namespace Galtetro.UI.Controls
             Location = Point.Empty
         };
         private Dictionary<string, object> _tags = new Dictionary<string, object>();
+        private bool _showing;
 
         public TooltipBox()
         {
@@ -119,7 +120,28 @@ namespace Galtetro.UI.Controls
             // mouse to the box and hide it, then show it again, over and over.
             Location = IsBalloon ? new Point(p.X, p.Y - Height) : new Point(p.X, Math.Max(p.Y, MousePosition.Y + SystemInformation.CursorSize.Height));
             if (!Visible)
-                Show(control.FindForm());
+            {
+                // Mono gives the focus to a form it shows: it goes back to the form's active
+                // control, and a Hide that the control's losing it asks for meanwhile is not done.
+                var form = control.FindForm();
+                var active = form?.ActiveControl;
+                _showing = true;
+                try
+                {
+                    Show(form);
+                    active?.Focus();
+                }
+                finally
+                {
+                    _showing = false;
+                }
+            }
+        }
+
+        protected override void SetVisibleCore(bool value)
+        {
+            if (value || !_showing)
+                base.SetVisibleCore(value);
         }
     }
 }
