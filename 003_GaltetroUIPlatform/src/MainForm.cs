@@ -137,7 +137,7 @@ namespace Galtetro.UI.Platform
             // A node set to ticket mode, or a table with a ticket, opens in the ticket input view
             // where the organisation's level offers tickets.
             bool ticketView = table.Ticket.IsCurrentLevelSupported() && (_ticketModeNodes.Contains(node) || !table.Ticket.IsEmpty());
-            SwitchStateTo(ticketView ? MainFormView.TicketInput : MainFormView.Table);
+            SwitchStateTo(_tableView = ticketView ? MainFormView.TicketInput : MainFormView.Table);
             ShowTableInEditor(table);
             TicketInputEditor.ShowTicketView(ticketView ? table : null);
         }
@@ -161,6 +161,12 @@ namespace Galtetro.UI.Platform
         /// The nodes whose table opens in ticket (form) mode rather than as a table.
         /// </summary>
         private readonly HashSet<TreeNodeBase> _ticketModeNodes = new HashSet<TreeNodeBase>();
+
+        /// <summary>
+        /// The view the current table is open in; ending an edit in it (title, foot, formula)
+        /// switches to the table view, which is this one.
+        /// </summary>
+        private MainFormView _tableView = MainFormView.Table;
 
         public void SetOpenModeToTableMode(TreeNodeBase node)
         {
@@ -379,7 +385,7 @@ namespace Galtetro.UI.Platform
         /// </summary>
         public void SwitchStateTo(MainFormView view)
         {
-            State = new AppState(view);
+            State = new AppState(view == MainFormView.Table ? _tableView : view);
             CurrentEdition.OnAppStateChanged(State);
         }
 

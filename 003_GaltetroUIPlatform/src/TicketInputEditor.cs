@@ -64,7 +64,11 @@ namespace Galtetro.UI.Platform
         /// </summary>
         public void ShowNavTreePanelForTableEditor(Table table)
         {
+            // The record shown follows the table's changes (an edit, undo or redo in its grid).
+            if (Table != null)
+                Table.CommandsManager.Executed -= FlagSomeUserStayedCellChanged;
             Table = table;
+            table.CommandsManager.Executed += FlagSomeUserStayedCellChanged;
             Control list = table.Ticket.NavColumns.Count > 0 ? (Control)_navTree.View : _records;
             if (list.Parent != Program.MainForm.NavigationPanel)
                 Program.MainForm.NavigationPanel.Controls.Add(list);

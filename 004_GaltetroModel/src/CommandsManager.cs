@@ -15,6 +15,11 @@ namespace Galtetro.Model
         private readonly Stack<TableCommand> _redo = new Stack<TableCommand>();
         private readonly Table _table;
 
+        /// <summary>
+        /// A command was run, undone or redone and the formulas applied again.
+        /// </summary>
+        public event System.Action Executed;
+
         public CommandsManager(Table table)
         {
             _table = table;
@@ -61,6 +66,7 @@ namespace Galtetro.Model
         {
             if (_table.Rows.Count <= UserSet.Config.RowsApplyFormulaAuto)
                 _table.TryApplyFormula(true);
+            Executed?.Invoke();
         }
 
         internal void Clear()

@@ -123,6 +123,21 @@ namespace Galtetro.Tests
             Assert.Equal("21", Editor.View[2, 1]);
             // A label is no field, so it is not typed into.
             Assert.False(Editor.View.StartEditing(1, 0));
+            // Undone from the window, the record shows the value again.
+            _main.Undo();
+            Assert.Equal("300", Editor.View[1, 1]);
+        }
+
+        [Fact]
+        public void EndingAFormulaEditGoesBackToTheTicketView()
+        {
+            UserTeam.Current.Level = 1;
+            Open();
+
+            _main.TableEditor.BeginFormula();
+            _main.TableEditor.EndFormula();
+
+            Assert.Equal(MainFormView.TicketInput, _main.State.ViewKind);
         }
 
         [Fact]
