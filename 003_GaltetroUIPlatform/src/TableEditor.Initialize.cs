@@ -96,6 +96,9 @@ namespace Galtetro.UI.Platform
 
             _grid.KeyDown += _grid_KeyDown;
             _grid.MouseClick += _grid_MouseClick;
+            // A grid sized to its rows (a table with a foot) leaves the panel's blank area under and
+            // beside it, which takes the grid's menus as the grid's own blank area does.
+            pnlGrid.MouseClick += (s, e) => MouseClick_ContextMenu(new MouseEventArgs(e.Button, e.Clicks, e.X - _grid.Left, e.Y - _grid.Top, e.Delta));
             _grid.MouseDoubleClick += _grid_MouseDoubleClick;
             _grid.MouseDown += _grid_MouseDown;
             _grid.MouseMove += _grid_MouseMove;
