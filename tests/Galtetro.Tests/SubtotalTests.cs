@@ -57,6 +57,7 @@ namespace Galtetro.Tests
         [Fact]
         public void SubtotalByCustomerGivesEachCustomersLabelAndSums()
         {
+            // 客户 is empty (the model's null) in the title and 合计 rows, a group of its own.
             _editor.Select(1, 1);
             _editor.Subtotal();
 
@@ -85,17 +86,6 @@ namespace Galtetro.Tests
             Assert.DoesNotContain(Table.Rows, r => r.Role == RowRole.Subtotal || r.Role == RowRole.Total);
             Assert.Equal("合计", Table[rows - 1, 0].Value);
             Assert.False(IsShown("cmdCancelSubtotal"));
-        }
-
-        [Fact]
-        public void SubtotalOverAColumnWithEmptyCellsLabelsTheEmptyGroup()
-        {
-            Table[2, 1].UpdateValue(null);
-            _editor.Select(1, 1);
-            _editor.Subtotal();
-
-            var empty = RowLabelled(1, " 小计");
-            Assert.Equal(RowRole.Subtotal, empty.Role);
         }
 
         [Fact]

@@ -41,16 +41,13 @@ namespace Galtetro.Tests
         [Fact]
         public void RelatedTablesListTheTablesAFormulaReadsAndOpenThem()
         {
-            var detail = Open("销售明细");
-            var summary = Open("月度汇总");
-            summary[1, 1].UpdateFormula(string.Format("SUM([2:{0}:{1}])", detail.Id, detail.Columns[5].Id));
             Open("月度汇总");
 
             var menu = (C1ContextMenu)typeof(TableEditor).GetField("ctxToolbarTables", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(_main.TableEditor);
             var link = Assert.Single(menu.CommandLinks.Cast<C1CommandLink>());
             Assert.Equal("A-2 销售明细", link.Text);
             typeof(C1Command).GetMethod("Invoke", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(link.Command, null);
-            Assert.Same(detail, _main.CurrentTable);
+            Assert.Same(_project.GetAllTableNodes().First(n => n.Name == "销售明细").Table, _main.CurrentTable);
         }
 
         [Fact]
