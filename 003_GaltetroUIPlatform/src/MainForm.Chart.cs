@@ -46,6 +46,8 @@ namespace Galtetro.UI.Platform
             SwitchStateTo(MainFormView.ChartInput);
             if (ChartEditor.View.Parent != MainPanel)
             {
+                // The table editor's navigation tree goes with it.
+                _tableEditor?.OnLeaveView();
                 MainPanel.Controls.Clear();
                 MainPanel.Controls.Add(ChartEditor.View);
             }
