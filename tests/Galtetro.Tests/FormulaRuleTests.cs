@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Threading.Tasks;
 using System.Windows.Forms;
 using Galtetro.Model;
 using Galtetro.UI.Platform;
@@ -131,7 +132,7 @@ namespace Galtetro.Tests
             Assert.Equal(89d, editor.Table[0, 2].Value);
 
             bool referredTicked = false;
-            Answer(editor.GenerateBatchFormula, f =>
+            Answer(_main.GenerateBatchFormula, f =>
             {
                 var tree = f.Controls.OfType<TreeView>().Single();
                 var nodes = tree.Nodes.Cast<TreeNode>().SelectMany(n => n.Nodes.Cast<TreeNode>()).ToList();
@@ -144,6 +145,20 @@ namespace Galtetro.Tests
             Assert.True(referredTicked);
             Assert.Equal(new[] { detail.Id, catalogue.Id }, new FormulaEvaluator(share.Formula).GetReferredTableIds().OrderBy(id => id == catalogue.Id));
             Assert.Equal(178d, editor.Table[0, 2].Value);
+        }
+
+        [Fact]
+        public async Task ACheckReadingAnEmptyCellShowsItsRuleAndValuesInTheCellsTip()
+        {
+            var editor = Open("销售明细");
+            editor.Table.ValidationRules.Add(new ValidationRule { Note = "单价合计", LeftExpr = "[单价,5]", Operator = new ValidationOperator("="), RightExpr = "0" });
+
+            await AppCommands.ValidateCurrentTable.Click();
+            editor.Select(4, 4);
+
+            var lines = editor._ttpComment.Controls[0].Controls.Cast<Control>().Select(c => c.Text).ToList();
+            Assert.Contains("公式说明：单价合计", lines);
+            Assert.Contains("校验正确：0=0", lines);
         }
 
         [Fact]
@@ -169,12 +184,18 @@ namespace Galtetro.Tests
             var editor = Open("客户汇总");
 
             // Past the licence check, as ExecuteConsolidate runs it; the result is written on the
-            // window's thread, so messages are pumped meanwhile.
+            // window's thread, so messages are pumped meanwhile. A message box the consolidation
+            // shows (on its worker thread) is closed there and fails the test.
             Assert.NotEqual(IntPtr.Zero, _main.View.Handle);
             var consolidation = editor.Consolidate(summary, true, new ProgressRuntimeData());
             var end = DateTime.Now.AddSeconds(20);
             while (!consolidation.IsCompleted && DateTime.Now < end)
+            {
                 Application.DoEvents();
+                var box = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Modal);
+                box?.BeginInvoke(new Action(box.Close));
+                Assert.True(box == null, (string)box?.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance)?.GetValue(box));
+            }
             Assert.True(consolidation.Wait(0));
 
             var sums = summary.Rows.ToDictionary(r => (string)summary[r.Index, 0].Value, r => summary[r.Index, summary.Columns.Count - 1].Value);
