@@ -56,8 +56,9 @@ namespace Galtetro.Tests
         }
 
         /// <summary>
-        /// Runs the action, answering the first window that opens with answer (which closes it);
-        /// the window is returned.
+        /// Runs the action, answering the first window that opens with answer (which closes it)
+        /// and closing any later one, so a failure's message box ends the test; the first window
+        /// is returned.
         /// </summary>
         private static Form Answer(Action action, Action<Form> answer)
         {
@@ -66,8 +67,12 @@ namespace Galtetro.Tests
             timer.Tick += (s, e) =>
             {
                 var form = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Modal);
-                if (form == null) return;
-                timer.Stop();
+                if (form == null || form == shown) return;
+                if (shown != null)
+                {
+                    form.Close();
+                    return;
+                }
                 shown = form;
                 answer(form);
             };
