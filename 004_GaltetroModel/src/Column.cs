@@ -54,11 +54,12 @@ namespace Galtetro.Model
         public CellStyle Style { get; internal set; }
 
         /// <summary>
-        /// The style of the column's caption; a column without one shows black, centred text.
+        /// A copy of the column's caption style, which a caller may change and give back through
+        /// UpdateCaptionStyle; a column without one shows black, centred text.
         /// </summary>
         public CellStyle CaptionStyle
         {
-            get { return _captionStyle ?? DefaultCaptionStyle; }
+            get { var style = new CellStyle { Id = _captionStyle?.Id ?? 0 }; style.CopyFrom(_captionStyle ?? DefaultCaptionStyle); return style; }
             internal set { _captionStyle = value; }
         }
 

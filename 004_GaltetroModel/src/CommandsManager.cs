@@ -35,6 +35,7 @@ namespace Galtetro.Model
         {
             _undo.Push(command);
             _redo.Clear();
+            ApplyFormulas();
         }
 
         public void Undo()

@@ -50,6 +50,28 @@ namespace Galtetro.Tests
         }
 
         [Fact]
+        public void AnAlignmentGivenToOneColumnHeaderLeavesTheOthers()
+        {
+            _editor.BeginEditColHeaders(3);
+
+            _editor.SetAlign(CellTextAlign.TopLeft);
+
+            Assert.Equal(CellTextAlign.TopLeft, Table.Columns[3].CaptionStyle.Align);
+            Assert.Equal(CellTextAlign.MiddleCenter, Table.Columns[4].CaptionStyle.Align);
+        }
+
+        [Fact]
+        public void CuttingAQuantityRecalculatesItsAmountAndTheTotal()
+        {
+            _editor.Select(1, 3, 1, 3);
+
+            _editor.Cut();
+
+            Assert.Equal(0d, Convert.ToDouble(Table[1, 5].Value));
+            Assert.Equal(1856d, Convert.ToDouble(Table[4, 5].Value));
+        }
+
+        [Fact]
         public void AWrongNumberIsRefusedAndARightOneStored()
         {
             var grid = _editor._grid;
