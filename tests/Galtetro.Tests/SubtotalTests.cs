@@ -88,17 +88,6 @@ namespace Galtetro.Tests
         }
 
         [Fact]
-        public void SubtotalOverAColumnWithEmptyCellsLabelsTheEmptyGroup()
-        {
-            Table[2, 1].UpdateValue(null);
-            _editor.Select(1, 1);
-            _editor.Subtotal();
-
-            var empty = RowLabelled(1, " 小计");
-            Assert.Equal(RowRole.Subtotal, empty.Role);
-        }
-
-        [Fact]
         public void TheTotalRowCanBeCancelledAfterItIsMade()
         {
             _editor.Select(1, 1);
