@@ -40,6 +40,7 @@ namespace Galtetro.Model
         {
             _undo.Push(command);
             _redo.Clear();
+            ApplyFormulas();
         }
 
         public void Undo()
