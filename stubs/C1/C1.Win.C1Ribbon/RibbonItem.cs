@@ -86,7 +86,12 @@ namespace C1.Win.C1Ribbon
     {
         public RibbonToggleButton() : base(new CheckBox { Appearance = Appearance.Button, AutoSize = true, FlatStyle = FlatStyle.Flat })
         {
-            ((CheckBox)Control).CheckedChanged += (s, e) => PressedChanged?.Invoke(this, EventArgs.Empty);
+            // Mono draws a flat check box button alike pressed or not, so a pressed one is shaded.
+            ((CheckBox)Control).CheckedChanged += (s, e) =>
+            {
+                Control.BackColor = Pressed ? SystemColors.ControlDark : Color.Empty;
+                PressedChanged?.Invoke(this, EventArgs.Empty);
+            };
         }
 
         public event EventHandler PressedChanged;
