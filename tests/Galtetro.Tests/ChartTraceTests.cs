@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
@@ -10,18 +9,11 @@ using Xunit;
 
 namespace Galtetro.Tests
 {
-    public class ChartTraceTests : IDisposable
+    public class ChartTraceTests : SampleWindowTests
     {
-        private readonly string _folder = Path.Combine(Path.GetTempPath(), "galtetro-trace-" + Guid.NewGuid().ToString("N"));
-
         public ChartTraceTests()
+            : base(false)
         {
-            Project.DataFolder = _folder;
-        }
-
-        public void Dispose()
-        {
-            if (Directory.Exists(_folder)) Directory.Delete(_folder, true);
         }
 
         [Fact]

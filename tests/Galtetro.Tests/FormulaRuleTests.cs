@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Threading.Tasks;
@@ -14,34 +13,11 @@ namespace Galtetro.Tests
     /// Formulas as the user writes them (the formula bar, VLookUp, formulas across tables) and
     /// the consolidation of a local table, from the main window's start on the sample project.
     /// </summary>
-    public class FormulaRuleTests : IDisposable
+    public class FormulaRuleTests : SampleWindowTests
     {
-        private readonly string _folder = Path.Combine(Path.GetTempPath(), "galtetro-formularule-" + Guid.NewGuid().ToString("N"));
-        private readonly MainForm _main;
-        private readonly Project _project;
-
-        public FormulaRuleTests()
-        {
-            Project.DataFolder = _folder;
-            _main = Program.MainForm = new MainForm();
-            _project = _main.OpenOrSwitchToProject(SampleProject.EnsureCreated().Id).Result;
-        }
-
-        public void Dispose()
-        {
-            if (Directory.Exists(_folder)) Directory.Delete(_folder, true);
-        }
-
         private Table TableNamed(string name)
         {
             return _project.GetAllTableNodes().First(n => n.Name == name).Table.LoadAndReturn();
-        }
-
-        private TableEditor Open(string name)
-        {
-            _main.ProjectHierarchy.FindAndSelectNode(_project.GetAllTableNodes().First(n => n.Name == name));
-            _main.OpenTable();
-            return _main.TableEditor;
         }
 
         /// <summary>

@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Linq;
 using Galtetro.Model;
 using Galtetro.UI.Platform;
@@ -7,18 +6,11 @@ using Xunit;
 
 namespace Galtetro.Tests
 {
-    public class MainWindowTests : IDisposable
+    public class MainWindowTests : SampleWindowTests
     {
-        private readonly string _folder = Path.Combine(Path.GetTempPath(), "galtetro-main-" + Guid.NewGuid().ToString("N"));
-
         public MainWindowTests()
+            : base(false)
         {
-            Project.DataFolder = _folder;
-        }
-
-        public void Dispose()
-        {
-            if (Directory.Exists(_folder)) Directory.Delete(_folder, true);
         }
 
         [Fact]

@@ -14,19 +14,13 @@ namespace Galtetro.Tests
     /// Printing on the default printer: CUPS's PDF printer (see the README), which writes each job
     /// into the user's PDF folder, read back with pdftotext.
     /// </summary>
-    public class PrintTests : IDisposable
+    public class PrintTests : SampleWindowTests
     {
-        private readonly string _folder = Path.Combine(Path.GetTempPath(), "galtetro-print-" + Guid.NewGuid().ToString("N"));
         private readonly string _pdfFolder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "PDF");
 
         public PrintTests()
+            : base(false)
         {
-            Project.DataFolder = _folder;
-        }
-
-        public void Dispose()
-        {
-            if (Directory.Exists(_folder)) Directory.Delete(_folder, true);
         }
 
         [Fact]

@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Linq;
 using Galtetro.Model;
 using Galtetro.UI.Platform;
@@ -11,18 +10,11 @@ namespace Galtetro.Tests
     /// Edits are saved: the sample's 销售明细 edited in the table editor, the window closed, the
     /// project read back from disk.
     /// </summary>
-    public class SaveTests : IDisposable
+    public class SaveTests : SampleWindowTests
     {
-        private readonly string _folder = Path.Combine(Path.GetTempPath(), "galtetro-save-" + Guid.NewGuid().ToString("N"));
-
         public SaveTests()
+            : base(false)
         {
-            Project.DataFolder = _folder;
-        }
-
-        public void Dispose()
-        {
-            if (Directory.Exists(_folder)) Directory.Delete(_folder, true);
         }
 
         [Fact]

@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Linq;
 using System.Reflection;
 using C1.Win.C1Command;
@@ -13,30 +12,13 @@ namespace Galtetro.Tests
     /// Subtotals (分类汇总) and total rows (生成合计行) on the sample's 销售明细 (a title row, three
     /// sales rows, the sample's own 合计 row; 数量 and 金额 summed), opened from the project tree.
     /// </summary>
-    public class SubtotalTests : IDisposable
+    public class SubtotalTests : SampleWindowTests
     {
-        private readonly string _folder = Path.Combine(Path.GetTempPath(), "galtetro-subtotal-" + Guid.NewGuid().ToString("N"));
-        private readonly MainForm _main;
         private readonly TableEditor _editor;
 
         public SubtotalTests()
         {
-            Project.DataFolder = _folder;
-            _main = Program.MainForm = new MainForm();
-            var project = _main.OpenOrSwitchToProject(SampleProject.EnsureCreated().Id).Result;
-            _main.ProjectHierarchy.FindAndSelectNode(project.GetAllTableNodes().First(n => n.Name == "销售明细"));
-            _main.OpenTable();
-            _editor = _main.TableEditor;
-        }
-
-        public void Dispose()
-        {
-            if (Directory.Exists(_folder)) Directory.Delete(_folder, true);
-        }
-
-        private Table Table
-        {
-            get { return _editor.Table; }
+            _editor = Open("销售明细");
         }
 
         /// <summary>

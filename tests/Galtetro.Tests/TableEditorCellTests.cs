@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using Galtetro.Model;
@@ -12,30 +11,13 @@ namespace Galtetro.Tests
     /// Editing the cells of the sample's 销售明细 opened from the main window: column headers,
     /// number and list cells, the foot.
     /// </summary>
-    public class TableEditorCellTests : IDisposable
+    public class TableEditorCellTests : SampleWindowTests
     {
-        private readonly string _folder = Path.Combine(Path.GetTempPath(), "galtetro-cells-" + Guid.NewGuid().ToString("N"));
-        private readonly MainForm _main;
         private readonly TableEditor _editor;
 
         public TableEditorCellTests()
         {
-            Project.DataFolder = _folder;
-            _main = Program.MainForm = new MainForm();
-            var project = _main.OpenOrSwitchToProject(SampleProject.EnsureCreated().Id).Result;
-            _main.ProjectHierarchy.FindAndSelectNode(project.GetAllTableNodes().First(n => n.Name == "销售明细"));
-            _main.OpenTable();
-            _editor = _main.TableEditor;
-        }
-
-        public void Dispose()
-        {
-            if (Directory.Exists(_folder)) Directory.Delete(_folder, true);
-        }
-
-        private Table Table
-        {
-            get { return _editor.Table; }
+            _editor = Open("销售明细");
         }
 
         [Fact]

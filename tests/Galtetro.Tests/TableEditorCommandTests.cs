@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Linq;
 using System.Reflection;
 using C1.Win.C1Command;
@@ -13,31 +12,8 @@ namespace Galtetro.Tests
     /// Commands of the table editor's tool bar and ribbon, from the main window's start with the
     /// sample project.
     /// </summary>
-    public class TableEditorCommandTests : IDisposable
+    public class TableEditorCommandTests : SampleWindowTests
     {
-        private readonly string _folder = Path.Combine(Path.GetTempPath(), "galtetro-commands-" + Guid.NewGuid().ToString("N"));
-        private readonly MainForm _main;
-        private readonly Project _project;
-
-        public TableEditorCommandTests()
-        {
-            Project.DataFolder = _folder;
-            _main = Program.MainForm = new MainForm();
-            _project = _main.OpenOrSwitchToProject(SampleProject.EnsureCreated().Id).Result;
-        }
-
-        public void Dispose()
-        {
-            if (Directory.Exists(_folder)) Directory.Delete(_folder, true);
-        }
-
-        private Table Open(string name)
-        {
-            _main.ProjectHierarchy.FindAndSelectNode(_project.GetAllTableNodes().First(n => n.Name == name));
-            _main.OpenTable();
-            return _main.TableEditor.Table;
-        }
-
         [Fact]
         public void RelatedTablesListTheTablesAFormulaReadsAndOpenThem()
         {
@@ -53,7 +29,7 @@ namespace Galtetro.Tests
         [Fact]
         public void TheControlFormulaCommandOpensTheTablesControlFormula()
         {
-            var table = Open("销售明细");
+            var table = Open("销售明细").Table;
             table.UpdateControlFormula("1>0");
 
             AppCommandGroups.ControlFormula.Commands.OfType<AppCommandButton>().Single().Click().Wait();

@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Forms;
@@ -13,30 +12,13 @@ namespace Galtetro.Tests
     /// The table editor's jobs, from the main window's start: the sample's 销售明细 (a title row,
     /// three sales rows, a total row; 金额 = 数量 × 单价) opened from the project tree.
     /// </summary>
-    public class TableEditorTests : IDisposable
+    public class TableEditorTests : SampleWindowTests
     {
-        private readonly string _folder = Path.Combine(Path.GetTempPath(), "galtetro-editor-" + Guid.NewGuid().ToString("N"));
-        private readonly MainForm _main;
         private readonly TableEditor _editor;
 
         public TableEditorTests()
         {
-            Project.DataFolder = _folder;
-            _main = Program.MainForm = new MainForm();
-            var project = _main.OpenOrSwitchToProject(SampleProject.EnsureCreated().Id).Result;
-            _main.ProjectHierarchy.FindAndSelectNode(project.GetAllTableNodes().First(n => n.Name == "销售明细"));
-            _main.OpenTable();
-            _editor = _main.TableEditor;
-        }
-
-        public void Dispose()
-        {
-            if (Directory.Exists(_folder)) Directory.Delete(_folder, true);
-        }
-
-        private Table Table
-        {
-            get { return _editor.Table; }
+            _editor = Open("销售明细");
         }
 
         [Fact]

@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using Galtetro.Model;
@@ -14,18 +13,13 @@ namespace Galtetro.Tests
     /// with the program, so each test lays out a ticket on the sample's 销售明细 (日期, 数量 and
     /// 金额, a label and a field a row) and, where it says so, sets the organisation's level.
     /// </summary>
-    public class TicketInputTests : IDisposable
+    public class TicketInputTests : SampleWindowTests
     {
-        private readonly string _folder = Path.Combine(Path.GetTempPath(), "galtetro-ticketinput-" + Guid.NewGuid().ToString("N"));
-        private readonly MainForm _main;
         private readonly TreeTableNode _node;
 
         public TicketInputTests()
         {
-            Project.DataFolder = _folder;
-            _main = Program.MainForm = new MainForm();
-            var project = _main.OpenOrSwitchToProject(SampleProject.EnsureCreated().Id).Result;
-            _node = project.GetAllTableNodes().First(n => n.Name == "销售明细");
+            _node = _project.GetAllTableNodes().First(n => n.Name == "销售明细");
             var table = _node.Table.LoadAndReturn();
             var ticket = table.Ticket;
             ticket.Columns.AddRange(new[] { new TicketColumn { Width = 80 }, new TicketColumn { Width = 160 } });
@@ -40,10 +34,10 @@ namespace Galtetro.Tests
             table.Save();
         }
 
-        public void Dispose()
+        public override void Dispose()
         {
             UserTeam.Current.Level = 0;
-            if (Directory.Exists(_folder)) Directory.Delete(_folder, true);
+            base.Dispose();
         }
 
         private TicketInputEditor Editor
