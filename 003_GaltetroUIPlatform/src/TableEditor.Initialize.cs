@@ -129,9 +129,10 @@ namespace Galtetro.UI.Platform
             _grid.BodyAfterRowColChange += _grid_BodyAfterRowColChange;
             _grid.BodyAfterScroll += _grid_BodyAfterScroll;
             _grid.BodySelectionChanged += _grid_BodySelectionChanged;
-            // The status bar's summary also follows an edited value and the rows a filter leaves.
+            // The status bar's summary also follows an edited value and the rows a filter leaves;
+            // the layout follows those rows too, as after FilterManager.Execute in PopulateTable.
             _grid.BodyAfterEdit += (s, e) => BodySelectionChanged_Stats();
-            _grid.FilterManager.Executed += (s, e) => BodySelectionChanged_Stats();
+            _grid.FilterManager.Executed += (s, e) => { DoLayout(); BodySelectionChanged_Stats(); };
 
             _timerFormulaHighlight.Tick += _timerFormulaHighlight_Tick;
             _timerWarningHighlight.Tick += _timerWarningHighlight_Tick;
