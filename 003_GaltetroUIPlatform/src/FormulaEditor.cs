@@ -124,6 +124,9 @@ namespace Galtetro.UI.Platform
                 {
                     SetFormula(string.IsNullOrWhiteSpace(_view.Text) ? null : new FormulaDisplay(_view.Text.Trim()).ToFormula(Context));
                     IsEditing = false;
+                    // The table is shown again with its formulas applied, as the table editor does
+                    // after it sets a column's formula (PasteDistinct); its selection is kept.
+                    Program.MainForm.TableEditor.PopulateTable();
                     (LastClickedComponent as Control)?.Invalidate(true);
                 }
                 catch (FormulaException ex)
