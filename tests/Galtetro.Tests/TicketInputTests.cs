@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using Galtetro.Model;
 using Galtetro.UI.Controls;
@@ -120,6 +121,23 @@ namespace Galtetro.Tests
             // Undone from the window, the record shows the value again.
             _main.Undo();
             Assert.Equal("300", Editor.View[1, 1]);
+        }
+
+        [Fact]
+        public void AFormulaSetInTheFormulaBarIsFollowedByTheRecordShown()
+        {
+            UserTeam.Current.Level = 1;
+            Open();
+            Editor.NextRecord();
+            _main.TableEditor.Select(1, 4);
+
+            _main.FormulaEditor.SetFocus();
+            _main.FormulaEditor.View.Text = "10";
+            typeof(Control).GetMethod("OnKeyDown", BindingFlags.NonPublic | BindingFlags.Instance)
+                .Invoke(_main.FormulaEditor.View, new object[] { new KeyEventArgs(Keys.Enter) });
+
+            Assert.Equal(3000d, Convert.ToDouble(_main.CurrentTable[1, 5].Value));
+            Assert.Equal("3000", Editor.View[2, 1]);
         }
 
         [Fact]
