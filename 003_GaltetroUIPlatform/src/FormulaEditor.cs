@@ -125,9 +125,11 @@ namespace Galtetro.UI.Platform
                     SetFormula(string.IsNullOrWhiteSpace(_view.Text) ? null : new FormulaDisplay(_view.Text.Trim()).ToFormula(Context));
                     IsEditing = false;
                     // The table is shown again with its formulas applied, as the table editor does
-                    // after it sets a column's formula (PasteDistinct); its selection is kept. The
-                    // record in the ticket view follows, as after a changed cell.
-                    Program.MainForm.TableEditor.PopulateTable();
+                    // after it sets a column's formula (PasteDistinct); its selection is kept. A
+                    // title or foot cell, which they leave, keeps its edit and the bar's context.
+                    // The record in the ticket view follows, as after a changed cell.
+                    if (Context.Kind != FormulaContextKind.TitleOrFoot)
+                        Program.MainForm.TableEditor.PopulateTable();
                     Program.MainForm.TicketInputEditor.FlagSomeUserStayedCellChanged();
                     (LastClickedComponent as Control)?.Invalidate(true);
                 }

@@ -84,6 +84,20 @@ namespace Galtetro.Tests
         }
 
         [Fact]
+        public void AFormulaSetOnAFootCellKeepsTheBarOnThatCell()
+        {
+            var editor = Open("销售明细");
+            editor.FootEditor.EnterEdit();
+            editor.FootEditor.Select(0, 1);
+
+            TypeFormula("1+2");
+            TypeFormula("3+4");
+
+            Assert.Equal("3+4", editor.Table.Foot.GetCell(0, 1).Formula);
+            Assert.Null(editor.Table.Columns[0].Formula);
+        }
+
+        [Fact]
         public void VLookUpTakesTheValueAtTheFirstRowWhoseConditionHoldsAndIsEmptyWhereNone()
         {
             var detail = TableNamed("销售明细");
