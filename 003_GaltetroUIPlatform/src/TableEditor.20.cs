@@ -253,6 +253,12 @@ namespace Galtetro.UI.Platform
             {
                 tooltipManager.Hide();
             };
+            // A click (the header's menus open on one) hides the tip too: under Mono the grid has
+            // no MouseLeave while its menu holds the pointer, and the tip stayed, taking clicks.
+            _grid.MouseDown += (s1, e1) =>
+            {
+                tooltipManager.Hide();
+            };
 
             ToolBar.CurrentLinkChanged += (s1, e1) =>
             {
