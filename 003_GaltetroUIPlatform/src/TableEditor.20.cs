@@ -253,9 +253,9 @@ namespace Galtetro.UI.Platform
             {
                 tooltipManager.Hide();
             };
-            // A click (the header's menus open on one) hides the tip too: under Mono the grid has
-            // no MouseLeave while its menu holds the pointer, and the tip stayed, taking clicks.
-            _grid.MouseDown += (s1, e1) =>
+            // The column menu closing hides the tip too: under Mono the grid has no MouseLeave
+            // while its menu holds the pointer, and the tip stayed, taking clicks.
+            ctxColumn.Closed += (s1, e1) =>
             {
                 tooltipManager.Hide();
             };
