@@ -253,6 +253,12 @@ namespace Galtetro.UI.Platform
             {
                 tooltipManager.Hide();
             };
+            // The column menu closing hides the tip too: under Mono the grid has no MouseLeave
+            // while its menu holds the pointer, and the tip stayed, taking clicks.
+            ctxColumn.Closed += (s1, e1) =>
+            {
+                tooltipManager.Hide();
+            };
 
             ToolBar.CurrentLinkChanged += (s1, e1) =>
             {
