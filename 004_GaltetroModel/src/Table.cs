@@ -386,8 +386,9 @@ namespace Galtetro.Model
         /// the cells, a cell in quotes is unquoted. Cells past the table's last row or column, and
         /// cells that cannot be edited (or, with onlyFormulaArea, do not take typed values over
         /// their formula) are left out. Text copied inside the program (fromOutside false) reads
-        /// the same way, as the clipboard holds only text. The text comes back with its line ends
-        /// as "\n"; Item1 is null when nothing is to be written.
+        /// the same way, as the clipboard holds only text. A value is converted to its cell's data
+        /// type as a typed one is (text that does not convert stays text). The text comes back
+        /// with its line ends as "\n"; Item1 is null when nothing is to be written.
         /// </summary>
         public static Tuple<string, List<Tuple<Cell, object>>> PrepareForPaste_Rich(ref string text, bool fromOutside, Table table, int row, int col, bool onlyFormulaArea)
         {
@@ -405,7 +406,7 @@ namespace Galtetro.Model
                     var v = parts[j];
                     if (v.Length >= 2 && v[0] == '"' && v[v.Length - 1] == '"')
                         v = v.Substring(1, v.Length - 2).Replace("\"\"", "\"");
-                    values.Add(Tuple.Create(cell, (object)v));
+                    values.Add(Tuple.Create(cell, Cell.ChangeDataTypeImpl(v, cell.DisplayDataType)));
                 }
             }
             return Tuple.Create(values.Count > 0 ? text : null, values);
