@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
-using System.Text;
 
 namespace Galtetro.Model
 {
@@ -71,8 +70,8 @@ namespace Galtetro.Model
             {
                 case 'r':
                     var c = TicketCells(n.Ref, columnRows, rowToSheetRow);
-                    var first = ColumnLetters(c[1]) + (c[0] + 1);
-                    return c[0] == c[2] && c[1] == c[3] && n.Ref.Kind == 1 ? first : first + ":" + ColumnLetters(c[3]) + (c[2] + 1);
+                    var first = Column.GetLetter(c[1]) + (c[0] + 1);
+                    return c[0] == c[2] && c[1] == c[3] && n.Ref.Kind == 1 ? first : first + ":" + Column.GetLetter(c[3]) + (c[2] + 1);
                 case 'b':
                     // Excel has AND and OR as functions, not operators.
                     if (n.Text == "AND" || n.Text == "OR")
@@ -116,14 +115,6 @@ namespace Galtetro.Model
                 index = index * 26 + ch - 'A' + 1;
             }
             return index - 1;
-        }
-
-        private static string ColumnLetters(int col)
-        {
-            var sb = new StringBuilder();
-            for (int n = col + 1; n > 0; n = (n - 1) / 26)
-                sb.Insert(0, (char)('A' + (n - 1) % 26));
-            return sb.ToString();
         }
     }
 }
