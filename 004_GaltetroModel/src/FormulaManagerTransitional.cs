@@ -17,12 +17,12 @@ namespace Galtetro.Model
             _project = project;
         }
 
-        /// <param name="report">Called after each table with the tables done and the total.</param>
         public Task CalculateAllTables(TaskProgressValueUpdater updater)
         {
             return CalculateAllTables(updater.Update);
         }
 
+        /// <param name="report">Called after each table with the tables done and the total.</param>
         public Task CalculateAllTables(Action<int, int> report)
         {
             return Task.Run(() =>
