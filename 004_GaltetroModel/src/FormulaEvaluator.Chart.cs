@@ -61,7 +61,7 @@ namespace Galtetro.Model
         private Operand DataTable(Node n, Context x)
         {
             var columns = DataColumns(n, x);
-            var names = columns.Select(cells => cells.Count == 0 ? string.Empty : cells[0].Column.CaptionDisplay).ToList();
+            var names = columns.Select(Caption).ToList();
             var rows = new List<Operand[]>();
             for (int r = 0; r < columns.Select(cells => cells.Count).DefaultIfEmpty(0).Max(); r++)
                 rows.Add(columns.Select(cells => r < cells.Count ? (Operand)ValueOf(cells[r]) : null).ToArray());
@@ -106,7 +106,7 @@ namespace Galtetro.Model
             var rows = new List<Operand[]>();
             foreach (var group in Groups(columns[0]))
                 rows.Add(new Operand[] { new StringOperand(group.Key) }.Concat(columns.Skip(1).Select(c => (Operand)new NumberOperand(Sum(c, group)))).ToArray());
-            return new DataTableOperand(columns.Select(c => c.Count == 0 ? string.Empty : c[0].Column.CaptionDisplay).ToList(), rows);
+            return new DataTableOperand(columns.Select(Caption).ToList(), rows);
         }
 
         /// <summary>
@@ -122,7 +122,7 @@ namespace Galtetro.Model
             var rows = new List<Operand[]>();
             foreach (var group in Groups(columns[0]))
                 rows.Add(new Operand[] { new StringOperand(group.Key) }.Concat(across.Select(a => (Operand)new NumberOperand(Sum(columns[2], group.Intersect(a))))).ToArray());
-            var names = new[] { columns[0].Count == 0 ? string.Empty : columns[0][0].Column.CaptionDisplay }.Concat(across.Select(a => a.Key)).ToList();
+            var names = new[] { Caption(columns[0]) }.Concat(across.Select(a => a.Key)).ToList();
             return new DataTableOperand(names, rows);
         }
 
@@ -133,6 +133,14 @@ namespace Galtetro.Model
         private List<List<Cell>> DataColumns(Node n, Context x)
         {
             return n.Args.Select(arg => CellsOf(Eval(arg, x, true), n.Text).Where(c => c.Row.Role != RowRole.Title && c.Row.Role != RowRole.Header).ToList()).ToList();
+        }
+
+        /// <summary>
+        /// The caption of a column argument's column; empty when it has no cells.
+        /// </summary>
+        private static string Caption(List<Cell> cells)
+        {
+            return cells.Count == 0 ? string.Empty : cells[0].Column.CaptionDisplay;
         }
 
         /// <summary>
