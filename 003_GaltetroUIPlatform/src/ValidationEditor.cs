@@ -27,15 +27,13 @@ namespace Galtetro.UI.Platform
         };
         private readonly TextBox _expression = new TextBox { Dock = DockStyle.Top };
         private DataGridViewCell _editingCell;
-        // 比较符的文字。
-        private static readonly string[] OperatorTexts = { "=", "<>", ">", ">=", "<", "<=" };
 
         public ValidationEditor()
         {
             _grid.Columns.Add("Note", "说明");
             _grid.Columns.Add("LeftExpr", "左式");
             var op = new DataGridViewComboBoxColumn { Name = "Operator", HeaderText = "比较" };
-            op.Items.AddRange(OperatorTexts);
+            op.Items.AddRange("=", "<>", ">", ">=", "<", "<=");
             _grid.Columns.Add(op);
             _grid.Columns.Add("RightExpr", "右式");
             _grid.CurrentCellChanged += (s, e) =>
