@@ -11,8 +11,8 @@
   using C1.Win.C1FlexGrid;
   using CellImage = C1.Win.C1FlexGrid.CellImage;
   using Util = C1.Win.C1FlexGrid.Util;
-using Row = Galtetro.Model.Row;
-using Column = Galtetro.Model.Column;
+  using Row = Galtetro.Model.Row;
+  using Column = Galtetro.Model.Column;
 
   namespace Galtetro.UI.Platform
   {
