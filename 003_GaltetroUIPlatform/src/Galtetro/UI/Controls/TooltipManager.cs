@@ -16,14 +16,13 @@ namespace Galtetro.UI.Controls
         public bool ShouldDisplay { get; set; } = true;
 
         /// <summary>
-        /// Shows the tip under the point of the control, a cursor's height lower so that it is not
-        /// under the pointer, unless tips are switched off.
+        /// Shows the tip at the point of the control, unless tips are switched off.
         /// </summary>
         public void Show(TipInfo tip, Control control, int x, int y)
         {
             if (!ShouldDisplay) return;
             _box.SetText(tip.Title, tip.Text, false);
-            _box.Show(control, new Point(x, y + SystemInformation.CursorSize.Height));
+            _box.Show(control, new Point(x, y));
         }
 
         public void Hide()
