@@ -29,6 +29,14 @@ namespace Galtetro.UI.Platform
             View.Cols.Fixed = 0;
             // Only the fields of a record can be typed into; a typed value goes to its row.
             View.BeforeEdit += (s, e) => e.Cancel = _vm == null || _vm.GetCellVM(e.Row, e.Col).Column == null || _vm.GetTableRow(e.Row) < 0;
+            // A typed value that does not convert to its cell's data type (the cell style's, then
+            // the column's) is refused, as the table's grid refuses it, and the row keeps its value.
+            View.ValidateEdit += (s, e) =>
+            {
+                var cell = Table[_vm.GetTableRow(e.Row), _vm.GetCellVM(e.Row, e.Col).Column.Index];
+                var value = Cell.ChangeDataTypeImpl(View.Editor.Text, cell.DisplayDataType);
+                e.Cancel = value != null && !cell.DisplayDataType.IsInstanceOfType(value);
+            };
             View.AfterEdit += (s, e) => UpdateValue(e.Row, e.Col);
             _records.SelectedIndexChanged += (s, e) =>
             {
@@ -255,8 +263,10 @@ namespace Galtetro.UI.Platform
                 return;
             Table.Rows.Remove(RecordIndex, 1);
             _changed = true;
-            ListRecords(Math.Min(RecordIndex, Table.Rows.Count - 1));
+            // The table's grid is shown again first: it applies the formulas, so the record shown
+            // next has the totals of the rows left.
             Program.MainForm.TableEditor.PopulateTable();
+            ListRecords(Math.Min(RecordIndex, Table.Rows.Count - 1));
         }
 
         /// <summary>

@@ -59,6 +59,24 @@ namespace Galtetro.Tests
             Assert.True(Editor.View.FinishEditing(false));
         }
 
+        /// <summary>
+        /// Deletes the record shown by 删除表单, answering OK.
+        /// </summary>
+        private void DeleteShownRecord()
+        {
+            var timer = new Timer { Interval = 50 };
+            timer.Tick += (s, e) =>
+            {
+                var box = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Text == "删除表单");
+                if (box == null) return;
+                timer.Stop();
+                box.AcceptButton.PerformClick();
+            };
+            timer.Start();
+            AppCommands.TicketDelete.Click().Wait();
+            timer.Dispose();
+        }
+
         [Fact]
         public void ATicketIsSavedWithItsTableAndReadBack()
         {
@@ -158,22 +176,44 @@ namespace Galtetro.Tests
             UserTeam.Current.Level = 1;
             Open();
             Editor.NextRecord();
-            var timer = new Timer { Interval = 50 };
-            timer.Tick += (s, e) =>
-            {
-                var box = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Text == "删除表单");
-                if (box == null) return;
-                timer.Stop();
-                box.AcceptButton.PerformClick();
-            };
-            timer.Start();
-            AppCommands.TicketDelete.Click().Wait();
-            timer.Dispose();
+            DeleteShownRecord();
 
             var grid = _main.TableEditor._grid;
             Assert.Equal(4, _main.CurrentTable.Rows.Count);
             Assert.Equal(4, grid.Rows.Count - grid.Rows.Fixed);
             Assert.Equal("2026-03-02", Editor.View[0, 1]);
+        }
+
+        [Fact]
+        public void DeletingTheRecordBeforeTheTotalShowsTheTotalOfTheRowsLeft()
+        {
+            UserTeam.Current.Level = 1;
+            Open();
+            Editor.NextRecord();
+            Editor.NextRecord();
+            Editor.NextRecord();
+
+            DeleteShownRecord();
+
+            Assert.Equal("合计", Editor.View[0, 1]);
+            Assert.Equal("420", Editor.View[1, 1]);
+            Assert.Equal("2400", Editor.View[2, 1]);
+        }
+
+        [Fact]
+        public void AWrongNumberTypedIntoTheQuantityFieldIsRefused()
+        {
+            UserTeam.Current.Level = 1;
+            Open();
+            Editor.NextRecord();
+
+            Assert.True(Editor.View.StartEditing(1, 1));
+            Editor.View.Editor.Text = "abc";
+            Assert.False(Editor.View.FinishEditing(false));
+            Editor.View.FinishEditing(true);
+
+            Assert.Equal(300d, _main.CurrentTable[1, 3].Value);
+            Assert.Equal(900d, Convert.ToDouble(_main.CurrentTable[1, 5].Value));
         }
 
         [Fact]
