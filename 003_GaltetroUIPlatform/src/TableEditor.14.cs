@@ -108,6 +108,18 @@ namespace Galtetro.UI.Platform
                 FootEditor.LeaveEdit();
             }
 
+            SelectTableStyle();
+
+            // The formula context is reset on every grid entry, after the editors above have been
+            // left.
+            SetFormulaContext();
+        }
+
+        /// <summary>
+        /// 表格工具栏勾选对应的边框选择按钮
+        /// </summary>
+        private void SelectTableStyle()
+        {
             if (Table != null)
             {
                 // Syncs the toolbar border buttons with the table's border style. Values outside 0
@@ -135,10 +147,6 @@ namespace Galtetro.UI.Platform
                         break;
                 }
             }
-
-            // The formula context is reset on every grid entry, after the editors above have been
-            // left.
-            SetFormulaContext();
         }
 
         /// <summary>

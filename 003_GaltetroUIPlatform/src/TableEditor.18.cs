@@ -68,6 +68,9 @@ namespace Galtetro.UI.Platform
             {
                 _grid.Cols[0].Width = MIN_ROW_NUMBER_COL_WIDTH;
             }
+            // The navigation tree's nodes follow the rows shown (a sort, a subtotal, rows added,
+            // removed or moved).
+            ReBuildTableNavTree();
             _grid.EndUpdate();
         }
 

@@ -435,6 +435,9 @@ namespace Galtetro.UI.Platform
         public void OnLeaveView()
         {
             Program.MainForm.HideNavigationPanel();
+            // The status bar's summary and filter count are this table's: they go with it.
+            Program.MainForm.SelectionStats.BeginUpdateContent(true);
+            Program.MainForm.SelectionStats.EndUpdateContent();
         }
 
         public void BindNavTreeViewToNavigationPanel()

@@ -429,10 +429,13 @@ namespace Galtetro.UI.Platform
             set
             {
                 // The filter context and decorator must follow the new table, or filtering and
-                // drawing would still use the old one.
+                // drawing would still use the old one; so do the values changed in it.
+                if (_table != null)
+                    _table.CommandsManager.Executed -= Table_CommandsExecuted;
                 _table = value;
                 _tableFilterContext.Table = value;
                 gridDecorator?.SetTable(_table);
+                _table.CommandsManager.Executed += Table_CommandsExecuted;
             }
         }
         /// <summary>

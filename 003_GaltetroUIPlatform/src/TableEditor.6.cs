@@ -129,6 +129,7 @@ namespace Galtetro.UI.Platform
                         PopulateRow(Table.Rows[i], _grid.BodyGetRow(i));
                     }
                     PopulateMerges();
+                    ReBuildTableNavTree();
                     DoLayout();
                 }
                 catch (TableModelException ex)
@@ -464,6 +465,28 @@ namespace Galtetro.UI.Platform
             }
         }
 
+        /// <summary>
+        /// Rebuilds the navigation tree after the rows or values it was built from changed, while
+        /// it is this table's tree (not a ticket's list, nor another table's tree).
+        /// </summary>
+        private void ReBuildTableNavTree()
+        {
+            if (TableNavGrid.Table == Table && IsNeedShowTableNavTree())
+            {
+                ReBuildNavTree();
+            }
+        }
+
+        /// <summary>
+        /// A value typed, pasted, replaced, undone or redone in the table: the status bar's summary
+        /// and the navigation tree follow it.
+        /// </summary>
+        private void Table_CommandsExecuted()
+        {
+            BodySelectionChanged_Stats();
+            ReBuildTableNavTree();
+        }
+
         public void RestoreTableNavTreeStatusData()
         {
             // Restoring happens only when the nav grid is bound to this table, so a state cached
@@ -679,6 +702,8 @@ namespace Galtetro.UI.Platform
             AppCommands.RowOwnerLoad.IsPressed = Table.RowOwnerLoad;
 
             AppCommands.GenerateBatchFormula.Enabled = HasSchemaPermission();
+
+            SelectTableStyle();
 
             AppCommandGroups.Column.Enabled = true;
             AppCommandGroups.DataFormat.Enabled = true;

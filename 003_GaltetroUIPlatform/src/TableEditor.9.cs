@@ -55,6 +55,7 @@ namespace Galtetro.UI.Platform
                 LogWriter.Log(ex);
             }
             
+            this.PopulateRows();
             this._grid.EndUpdate();
         }
 

@@ -129,9 +129,9 @@ namespace Galtetro.UI.Platform
             _grid.BodyAfterRowColChange += _grid_BodyAfterRowColChange;
             _grid.BodyAfterScroll += _grid_BodyAfterScroll;
             _grid.BodySelectionChanged += _grid_BodySelectionChanged;
-            // The status bar's summary also follows an edited value and the rows a filter leaves;
-            // the layout follows those rows too, as after FilterManager.Execute in PopulateTable.
-            _grid.BodyAfterEdit += (s, e) => BodySelectionChanged_Stats();
+            // The status bar's summary also follows the rows a filter leaves (and a changed value,
+            // Table_CommandsExecuted); the layout follows those rows too, as after
+            // FilterManager.Execute in PopulateTable.
             _grid.FilterManager.Executed += (s, e) => { DoLayout(); BodySelectionChanged_Stats(); };
 
             _timerFormulaHighlight.Tick += _timerFormulaHighlight_Tick;

@@ -3,6 +3,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Forms;
 using Galtetro.Model;
+using Galtetro.UI.Controls;
 using Galtetro.UI.Platform;
 using Xunit;
 
@@ -28,6 +29,19 @@ namespace Galtetro.Tests
             Assert.Equal(MainFormView.Table, _main.State.ViewKind);
             Assert.Equal(Table.Rows.Count, _editor._grid.Rows.Count - _editor._grid.Rows.Fixed);
             Assert.Equal(Table.Columns.Count, _editor._grid.Cols.Count - _editor._grid.Cols.Fixed);
+        }
+
+        [Fact]
+        public void AfterASortANavigationNodeSelectsItsRow()
+        {
+            // 单价 descending puts 台灯 (89.00) before 笔记本 and 签字笔.
+            _editor.Select(1, 4);
+            _editor.SortDescending();
+
+            var view = _editor.TableNavGrid.View;
+            view.Select(Enumerable.Range(0, view.Rows.Count).First(i => ((TableNavGrid.NavNode)view.Rows[i].Node.Key).Text == "台灯"), 0);
+
+            Assert.Equal("台灯", Table[_editor._grid.BodyRow, 2].Value);
         }
 
         [Fact]
