@@ -126,10 +126,13 @@ namespace Galtetro.UI.Platform
                     IsEditing = false;
                     // The table is shown again with its formulas applied, as the table editor does
                     // after it sets a column's formula (PasteDistinct); its selection is kept. A
-                    // title or foot cell, which they leave, keeps its edit and the bar's context.
+                    // title or foot cell, or a caption in header editing, which they leave, keeps
+                    // its edit and the bar's context: the table is calculated and drawn again instead.
                     // The record in the ticket view follows, as after a changed cell.
-                    if (Context.Kind != FormulaContextKind.TitleOrFoot)
+                    if (Context.Kind != FormulaContextKind.TitleOrFoot && Context.Kind != FormulaContextKind.Dimension_ColName)
                         Program.MainForm.TableEditor.PopulateTable();
+                    else
+                        Program.MainForm.TableEditor.CalcCurrentTable();
                     Program.MainForm.TicketInputEditor.FlagSomeUserStayedCellChanged();
                     (LastClickedComponent as Control)?.Invalidate(true);
                 }

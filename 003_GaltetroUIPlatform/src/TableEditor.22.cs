@@ -127,7 +127,8 @@ namespace Galtetro.UI.Platform
         }
 
         /// <summary>
-        /// Recalculates the formulas of the current table and repaints it.
+        /// Recalculates the formulas of the current table and repaints it (with the captions
+        /// being edited).
         /// </summary>
         public void CalcCurrentTable()
         {
@@ -136,6 +137,7 @@ namespace Galtetro.UI.Platform
             FormulaEvaluator.ClearCache();
             Table.TryApplyFormula(true);
             Table.EvalControlFormula();
+            PopulateEditingColumnHeaders();
             _grid.Invalidate();
             TitleEditor.View.Invalidate();
             FootEditor.View.Invalidate();

@@ -429,12 +429,24 @@ namespace Galtetro.UI.Platform
             set
             {
                 // The filter context and decorator must follow the new table, or filtering and
-                // drawing would still use the old one.
+                // drawing would still use the old one. The title and the foot are drawn again
+                // after an edit, undo or redo, whose calculation changes their formula values.
+                if (_table != null)
+                    _table.CommandsManager.Executed -= InvalidateTitleAndFoot;
                 _table = value;
                 _tableFilterContext.Table = value;
                 gridDecorator?.SetTable(_table);
+                if (_table != null)
+                    _table.CommandsManager.Executed += InvalidateTitleAndFoot;
             }
         }
+
+        private void InvalidateTitleAndFoot()
+        {
+            TitleEditor.View.Invalidate();
+            FootEditor.View.Invalidate();
+        }
+
         /// <summary>
         /// 是否显示表间说明
         /// </summary>

@@ -147,10 +147,11 @@ namespace Galtetro.Model
         }
 
         /// <exception cref="FormulaSyntaxException">The formula does not parse.</exception>
+        /// <exception cref="FormulaNotApplicableException">The formula calls a function the engine does not have.</exception>
         public void UpdateFormula(string formula)
         {
             if (!string.IsNullOrEmpty(formula))
-                new FormulaEvaluator(formula);
+                new FormulaEvaluator(formula).CheckFunctions();
             Formula = formula;
             Table.TagStructureDirty();
         }

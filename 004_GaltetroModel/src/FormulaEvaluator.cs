@@ -502,6 +502,18 @@ namespace Galtetro.Model
         }
 
         /// <summary>
+        /// Refuses a formula that calls a function the engine does not have
+        /// (FunctionInfo.AllFunctionInfos), with the message its evaluation would give.
+        /// </summary>
+        /// <exception cref="FormulaNotApplicableException">The formula calls an unknown function.</exception>
+        public void CheckFunctions()
+        {
+            var unknown = Calls(Root).FirstOrDefault(c => !FunctionInfo.AllFunctionInfos.Any(f => string.Equals(f.Name, c.Text, StringComparison.OrdinalIgnoreCase)));
+            if (unknown != null)
+                throw new FormulaNotApplicableException("不支持的函数：" + unknown.Text);
+        }
+
+        /// <summary>
         /// Whether a drop-down list formula offers free input (InputList).
         /// </summary>
         public bool HasInputList()

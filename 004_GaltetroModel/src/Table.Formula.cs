@@ -61,9 +61,11 @@ namespace Galtetro.Model
 
         /// <summary>
         /// Calculates the table: the column formulas (when includeColumnFormulas) and the cell
-        /// formulas, twice so that formulas reading other formulas' cells settle, then the control
-        /// formula. Values typed over a formula stay; a formula that fails empties its cell, a
-        /// control formula that fails leaves no cell controlled.
+        /// formulas, twice so that formulas reading other formulas' cells settle, then the title
+        /// and foot cell formulas into their values and the column caption formulas into the
+        /// captions, then the control formula. Values typed over a formula stay; a formula that
+        /// fails empties its cell (or caption), a control formula that fails leaves no cell
+        /// controlled.
         /// </summary>
         public void TryApplyFormula(bool includeColumnFormulas)
         {
@@ -73,23 +75,45 @@ namespace Galtetro.Model
                     foreach (var column in Columns.Where(c => c.HasFormula))
                         column.TryApplyFormula(false, true, true);
                 foreach (var cell in Cells.Where(c => c.HasFormula && !c.IsExistManualInputValue).ToList())
-                {
-                    try
-                    {
-                        cell.UpdateValue(new FormulaEvaluator(cell.Formula) { Env = NewFormulaEnvironment(cell.Row.Index) }.EvaluateValue());
-                    }
-                    catch (FormulaException)
-                    {
-                        cell.UpdateValue(null);
-                    }
-                }
+                    cell.UpdateValue(EvaluateOrEmpty(cell.Formula, cell.Row.Index));
             }
+            foreach (var cell in TitleAndFootCells.Where(c => !string.IsNullOrEmpty(c.Formula)))
+            {
+                cell.Value = EvaluateOrEmpty(cell.Formula, -1) ?? string.Empty;
+                TagTitleDirty();
+                TagFootDirty();
+            }
+            foreach (var column in Columns.Where(c => !string.IsNullOrEmpty(c.CaptionFormula)))
+                column.UpdateCaption(EvaluateOrEmpty(column.CaptionFormula, -1)?.ToString());
             try
             {
                 EvalControlFormula();
             }
             catch (FormulaException)
             {
+            }
+        }
+
+        /// <summary>
+        /// The cells of the title (its title cell first) and of the foot.
+        /// </summary>
+        private IEnumerable<TableTitleCell> TitleAndFootCells
+        {
+            get { return new[] { Title.TitleCell }.Concat(Title.Rows.Concat(Foot.Rows).SelectMany(r => r.Cells)); }
+        }
+
+        /// <summary>
+        /// The formula's value at the row (-1: none); empty (null) when the formula fails.
+        /// </summary>
+        private object EvaluateOrEmpty(string formula, int row)
+        {
+            try
+            {
+                return new FormulaEvaluator(formula) { Env = NewFormulaEnvironment(row) }.EvaluateValue();
+            }
+            catch (FormulaException)
+            {
+                return null;
             }
         }
 
@@ -106,7 +130,8 @@ namespace Galtetro.Model
         {
             if (!calculated.Add(this))
                 return;
-            var formulas = Columns.Where(c => c.HasFormula).Select(c => c.Formula).Concat(Cells.Where(c => c.HasFormula).Select(c => c.Formula));
+            var formulas = Columns.Where(c => c.HasFormula).Select(c => c.Formula).Concat(Cells.Where(c => c.HasFormula).Select(c => c.Formula))
+                .Concat(TitleAndFootCells.Select(c => c.Formula)).Concat(Columns.Select(c => c.CaptionFormula)).Where(f => !string.IsNullOrEmpty(f));
             foreach (var formula in formulas)
             {
                 HashSet<Id64> tableIds;

@@ -98,6 +98,32 @@ namespace Galtetro.Tests
         }
 
         [Fact]
+        public void AFootCellFormulaIsCalculatedWithTheTable()
+        {
+            var editor = Open("销售明细");
+            editor.FootEditor.EnterEdit();
+            editor.FootEditor.Select(0, 1);
+
+            TypeFormula("Sum([金额])");
+            Assert.Equal(2756d, editor.Table.Foot.GetCell(0, 1).Value);
+            editor.Table.CommandsManager.ExecuteCommand(new CellUpdateValueCommand(editor.Table[1, 3], 200d));
+
+            Assert.Equal(2456d, editor.Table.Foot.GetCell(0, 1).Value);
+        }
+
+        [Fact]
+        public void AFormulaCallingAnUnknownFunctionIsRefusedWithTheEnginesMessage()
+        {
+            var amount = TableNamed("销售明细").Columns[5];
+            string formula = amount.Formula;
+
+            var refused = Assert.Throws<FormulaNotApplicableException>(() => amount.UpdateFormula("FOO(1)"));
+
+            Assert.Equal("不支持的函数：FOO", refused.Message);
+            Assert.Equal(formula, amount.Formula);
+        }
+
+        [Fact]
         public void VLookUpTakesTheValueAtTheFirstRowWhoseConditionHoldsAndIsEmptyWhereNone()
         {
             var detail = TableNamed("销售明细");
