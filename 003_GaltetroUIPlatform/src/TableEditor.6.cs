@@ -479,10 +479,13 @@ namespace Galtetro.UI.Platform
 
         /// <summary>
         /// A value typed, pasted, replaced, undone or redone in the table: the status bar's summary
-        /// and the navigation tree follow it.
+        /// and the navigation tree follow it, and the title and foot are drawn again (their formula
+        /// values are calculated anew).
         /// </summary>
         private void Table_CommandsExecuted()
         {
+            TitleEditor.View.Invalidate();
+            FootEditor.View.Invalidate();
             BodySelectionChanged_Stats();
             ReBuildTableNavTree();
         }
