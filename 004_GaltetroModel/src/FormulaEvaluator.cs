@@ -21,6 +21,7 @@ namespace Galtetro.Model
     ///   product := unary { ("*" | "/") unary }        unary := "-" unary | primary
     ///   primary := number | "text" ("" inside for ") | "(" expr ")" | name "(" [expr {"," expr}] ")"
     ///            | [ "{" table name "}" ] "[" reference "]"
+    ///            | "{" table name "}"                  (a table: Foot's first argument)
     /// References are stored by id and shown by name:
     ///   [1:table:cell]         [列,3]           a cell (rows are 1-based)
     ///   [2:table:column]       [列]             a column; in an operator or IF it is the column's
@@ -32,8 +33,11 @@ namespace Galtetro.Model
     /// Functions: SUM, AVERAGE, COUNT, MAX, MIN over values, columns and ranges (text is skipped),
     /// IF(condition, then[, else]), SUMIF(condition, column) (the condition is read at each row of
     /// the summed column), VLOOKUP(condition, column) (the column's value at the first row whose
-    /// condition holds, empty where none) and DISTINCT(column, …) (the distinct non-empty values,
-    /// one a row).
+    /// condition holds, empty where none), DISTINCT(column, …) (the distinct non-empty values,
+    /// one a row), DistinctUp and DistinctDown (the same sorted ascending, descending),
+    /// DistinctF(condition, column, …) (DISTINCT of each column's cells whose condition holds, the
+    /// condition read at each row as by SUMIF), Foot({table}, row, column) (the value of the
+    /// table's foot cell, 1-based) and ColName(column) (the column's caption).
     /// Columns leave out total and subtotal rows, so a total row can sum its own column.
     /// </summary>
     public partial class FormulaEvaluator
@@ -213,16 +217,24 @@ namespace Galtetro.Model
                     }
                     return StringOperand.Empty;
                 case "DISTINCT":
-                    var seen = new HashSet<string>();
-                    var distinct = new List<Tuple<Row, ValueOperand>>();
-                    foreach (var arg in args)
-                        foreach (var cell in CellsOf(Eval(arg, x, true), n.Text))
-                        {
-                            var value = ValueOf(cell);
-                            if (value.ToStringOp().Value.Length > 0 && seen.Add(value.ToStringOp().Value))
-                                distinct.Add(Tuple.Create(cell.Row, value));
-                        }
-                    return new ValueSetOperand(distinct);
+                case "DISTINCTF":
+                    return new ValueSetOperand(Distinct(n, x));
+                case "DISTINCTUP":
+                    return new ValueSetOperand(Distinct(n, x).OrderByCellValue(t => t.Item2.Evaluate()).ToList());
+                case "DISTINCTDOWN":
+                    return new ValueSetOperand(Distinct(n, x).OrderByCellValueDescending(t => t.Item2.Evaluate()).ToList());
+                case "FOOT":
+                    Arity(n, 3, 3);
+                    var table = Unwrap(args[0]).Kind == 't' ? Env?.Resolver?.GetTable(Unwrap(args[0]).Text) : null;
+                    int footRow = (int)Number(Eval(args[1], x, false)) - 1, footCol = (int)Number(Eval(args[2], x, false)) - 1;
+                    if (table == null || footRow < 0 || footRow >= table.Foot.Rows.Count || footCol < 0 || footCol >= table.Foot.Rows[footRow].Cells.Count)
+                        throw new FormulaBadReferenceException("引用不存在：" + Text(n, Raw));
+                    return Cell.ChangeToValueOperand(table.Foot.GetCell(footRow, footCol).Value, null);
+                case "COLNAME":
+                    Arity(n, 1, 1);
+                    if (Unwrap(args[0]).Kind != 'r')
+                        throw new FormulaTypeMismatchException(n.Text + " 的参数须是列");
+                    return new StringOperand(Resolve(Unwrap(args[0]).Ref).Column.Caption ?? string.Empty);
                 case "GETVALUE": return ChartInputValue(n, x);
                 case "TABLE": return DataTable(n, x);
                 case "TREELIST": return TreeList(n, x);
@@ -245,6 +257,27 @@ namespace Galtetro.Model
                 numbers.AddRange(values.Select(v => v.ToNumber()).Where(v => v != null).Select(v => v.Value));
             }
             return numbers;
+        }
+
+        /// <summary>
+        /// The distinct non-empty values of DISTINCT's columns (DistinctF: of each condition's
+        /// column, the cells at whose rows the condition holds), each with its row, in order met.
+        /// </summary>
+        private List<Tuple<Row, ValueOperand>> Distinct(Node n, Context x)
+        {
+            int step = n.Text.Equals("DistinctF", StringComparison.OrdinalIgnoreCase) ? 2 : 1;
+            if (n.Args.Count % step != 0)
+                throw new FormulaSyntaxException(n.Text + " 的参数个数不对");
+            var seen = new HashSet<string>();
+            var distinct = new List<Tuple<Row, ValueOperand>>();
+            for (int i = 0; i < n.Args.Count; i += step)
+                foreach (var cell in CellsOf(Eval(n.Args[i + step - 1], x, true), n.Text))
+                {
+                    var value = ValueOf(cell);
+                    if (value.ToStringOp().Value.Length > 0 && (step == 1 || Truth(Eval(n.Args[i], x.At(cell.Row.Index), false))) && seen.Add(value.ToStringOp().Value))
+                        distinct.Add(Tuple.Create(cell.Row, value));
+                }
+            return distinct;
         }
 
         private static IEnumerable<Cell> CellsOf(Operand op, string function)
@@ -556,6 +589,7 @@ namespace Galtetro.Model
                 case 'n': sb.Append(n.Text); break;
                 case 's': sb.Append('"').Append(n.Text.Replace("\"", "\"\"")).Append('"'); break;
                 case 'r': writeReference(n.Ref, sb); break;
+                case 't': sb.Append('{').Append(n.Text).Append('}'); break;
                 case 'u': sb.Append('-'); Emit(n.Args[0], sb, writeReference); break;
                 case 'p': sb.Append('('); Emit(n.Args[0], sb, writeReference); sb.Append(')'); break;
                 case 'b':
@@ -788,7 +822,8 @@ namespace Galtetro.Model
 
         /// <summary>
         /// A node of a parsed formula. Kind: n number, s text, u minus, b binary operator (Text),
-        /// p parentheses, c function call (Text the name), r reference, ';' statements.
+        /// p parentheses, c function call (Text the name), r reference, t table (Text its name),
+        /// ';' statements.
         /// </summary>
         internal sealed class Node
         {
@@ -985,6 +1020,9 @@ namespace Galtetro.Model
                         throw Error("表名缺少 }");
                     table = _s.Substring(_p + 1, end - _p - 1).Trim();
                     _p = end + 1;
+                    Skip();
+                    if (_p >= _s.Length || _s[_p] != '[')
+                        return new Node('t', table);
                 }
                 Expect("[");
                 int close = _s.IndexOf(']', _p);

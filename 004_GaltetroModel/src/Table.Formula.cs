@@ -60,12 +60,12 @@ namespace Galtetro.Model
         }
 
         /// <summary>
-        /// Calculates the table: the column formulas (when includeColumnFormulas) and the cell
-        /// formulas, twice so that formulas reading other formulas' cells settle, then the title
-        /// and foot cell formulas into their values and the column caption formulas into the
-        /// captions, then the control formula. Values typed over a formula stay; a formula that
-        /// fails empties its cell (or caption), a control formula that fails leaves no cell
-        /// controlled.
+        /// Calculates the table: the column formulas (when includeColumnFormulas), the cell
+        /// formulas and the title and foot cell formulas into their values, twice so that formulas
+        /// reading other formulas' cells (Foot: another foot cell) settle, then the column caption
+        /// formulas into the captions, then the control formula. Values typed over a formula stay;
+        /// a formula that fails empties its cell (or caption), a control formula that fails leaves
+        /// no cell controlled.
         /// </summary>
         public void TryApplyFormula(bool includeColumnFormulas)
         {
@@ -76,12 +76,12 @@ namespace Galtetro.Model
                         column.TryApplyFormula(false, true, true);
                 foreach (var cell in Cells.Where(c => c.HasFormula && !c.IsExistManualInputValue).ToList())
                     cell.UpdateValue(EvaluateOrEmpty(cell.Formula, cell.Row.Index));
-            }
-            foreach (var cell in TitleAndFootCells.Where(c => !string.IsNullOrEmpty(c.Formula)))
-            {
-                cell.Value = EvaluateOrEmpty(cell.Formula, -1) ?? string.Empty;
-                TagTitleDirty();
-                TagFootDirty();
+                foreach (var cell in TitleAndFootCells.Where(c => !string.IsNullOrEmpty(c.Formula)))
+                {
+                    cell.Value = EvaluateOrEmpty(cell.Formula, -1) ?? string.Empty;
+                    TagTitleDirty();
+                    TagFootDirty();
+                }
             }
             foreach (var column in Columns.Where(c => !string.IsNullOrEmpty(c.CaptionFormula)))
                 column.UpdateCaption(EvaluateOrEmpty(column.CaptionFormula, -1)?.ToString());

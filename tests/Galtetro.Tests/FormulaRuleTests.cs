@@ -112,6 +112,40 @@ namespace Galtetro.Tests
         }
 
         [Fact]
+        public void AFootCellReadsAnotherWithFootAndACaptionReadsAColumnsWithColName()
+        {
+            var editor = Open("销售明细");
+            editor.FootEditor.EnterEdit();
+            editor.FootEditor.Select(0, 1);
+            TypeFormula("Sum([金额])");
+            editor.FootEditor.Select(0, 0);
+            Answer(() => TypeFormula("Foot({A-2 销售明细},1,2)"), f => f.Close());
+            editor.BeginEditColHeaders(1);
+            TypeFormula("ColName([产品])&\"名\"");
+
+            editor.Table.CommandsManager.ExecuteCommand(new CellUpdateValueCommand(editor.Table[1, 3], 200d));
+
+            Assert.Equal(2456d, editor.Table.Foot.GetCell(0, 0).Value);
+            Assert.Equal("产品名", editor.Table.Columns[1].Caption);
+        }
+
+        [Fact]
+        public void PasteFilterAndDistinctUpFillAColumnWithTheDistinctValues()
+        {
+            var detail = TableNamed("销售明细");
+            detail.FilterInfo = new FilterCollection().First(new GreaterThanFilter<double>(4, 100) { ColumnId = detail.Columns[3].Id.ToString() }).Serialize();
+            var editor = Open("月度汇总");
+            editor.Table.Columns.Append(2);
+
+            Answer(() => editor.PasteFilter(detail.Columns[1], editor.Table.Columns[3]), f => f.Close());
+            editor.Table.Columns[4].UpdateFormula("DistinctUp([2:" + detail.Id + ":" + detail.Columns[3].Id + "])");
+            editor.CalcCurrentTable();
+
+            Assert.Equal(new object[] { "北方文化", "华东商贸" }, Enumerable.Range(0, 2).Select(r => editor.Table[r, 3].Value));
+            Assert.Equal(new object[] { 4d, 120d }, Enumerable.Range(0, 2).Select(r => editor.Table[r, 4].Value));
+        }
+
+        [Fact]
         public void AFormulaCallingAnUnknownFunctionIsRefusedWithTheEnginesMessage()
         {
             var amount = TableNamed("销售明细").Columns[5];
