@@ -215,6 +215,8 @@ namespace Galtetro.UI.Platform
                 case FormulaContextKind.TitleOrFoot:
                     if (Context.TitleOrFoot != null)
                     {
+                        if (!string.IsNullOrEmpty(formula))
+                            new FormulaEvaluator(formula).CheckFunctions();
                         Context.TitleOrFoot.Formula = formula;
                         Context.Table?.TagTitleDirty();
                         Context.Table?.TagFootDirty();

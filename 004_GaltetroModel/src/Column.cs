@@ -140,8 +140,11 @@ namespace Galtetro.Model
             Table.TagStructureDirty();
         }
 
+        /// <exception cref="FormulaNotApplicableException">The formula calls a function the engine does not have.</exception>
         public void UpdateCaptionFormula(string formula)
         {
+            if (!string.IsNullOrEmpty(formula))
+                new FormulaEvaluator(formula).CheckFunctions();
             CaptionFormula = formula;
             Table.TagStructureDirty();
         }

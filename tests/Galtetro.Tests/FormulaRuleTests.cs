@@ -158,6 +158,26 @@ namespace Galtetro.Tests
         }
 
         [Fact]
+        public void AnUnknownFunctionIsRefusedOnAFootCellAndACaption()
+        {
+            var editor = Open("销售明细");
+            editor.FootEditor.EnterEdit();
+            editor.FootEditor.Select(0, 1);
+            string formula = editor.Table.Foot.GetCell(0, 1).Formula;
+
+            string message = null;
+            Answer(() => TypeFormula("FOO(1)"), f =>
+            {
+                message = (string)f.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance)?.GetValue(f);
+                f.Close();
+            });
+
+            Assert.Equal("不支持的函数：FOO", message);
+            Assert.Equal(formula, editor.Table.Foot.GetCell(0, 1).Formula);
+            Assert.Throws<FormulaNotApplicableException>(() => editor.Table.Columns[1].UpdateCaptionFormula("FOO(1)"));
+        }
+
+        [Fact]
         public void VLookUpTakesTheValueAtTheFirstRowWhoseConditionHoldsAndIsEmptyWhereNone()
         {
             var detail = TableNamed("销售明细");
