@@ -237,6 +237,27 @@ namespace Galtetro.Tests
         }
 
         [Fact]
+        public void AClickOnAColumnHeaderPutsTheColumnIntoTheCheckRuleBeingEdited()
+        {
+            var editor = Open("销售明细");
+            var rules = Field<DataGridView>(editor.ValidationEditor, "_grid");
+            rules.CurrentCell = rules.Rows[0].Cells["LeftExpr"];
+            typeof(ValidationEditor).GetMethod("BeginEdit", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(editor.ValidationEditor, null);
+            var grid = Field<Control>(editor, "_grid");
+            var header = (System.Drawing.Rectangle)grid.GetType().GetMethod("GetCellRect").Invoke(grid, new object[] { 0, 4 });
+
+            typeof(TableEditor).GetMethod("_grid_MouseUp", BindingFlags.NonPublic | BindingFlags.Instance)
+                .Invoke(editor, new object[] { grid, new MouseEventArgs(MouseButtons.Left, 1, header.X + 5, header.Y + 5, 0) });
+
+            Assert.EndsWith("[数量]", Field<TextBox>(editor.ValidationEditor, "_expression").Text);
+        }
+
+        private static T Field<T>(object owner, string name)
+        {
+            return (T)owner.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
+        }
+
+        [Fact]
         public void ConsolidatingTheLocalSalesGivesTheSumsPerCustomer()
         {
             var detail = TableNamed("销售明细");

@@ -510,8 +510,7 @@ namespace C1.Win.C1FlexGrid
             }
             if (r < 0 || c < 0) return new HitTestInfo(x, y, r, c, HitTestTypeEnum.None);
             bool fixedRow = r < Rows.Fixed, fixedCol = c < Cols.Fixed;
-            HitTestTypeEnum type = fixedRow && fixedCol ? HitTestTypeEnum.Header
-                : fixedRow ? HitTestTypeEnum.ColumnHeader
+            HitTestTypeEnum type = fixedRow ? HitTestTypeEnum.ColumnHeader
                 : fixedCol ? HitTestTypeEnum.RowHeader : HitTestTypeEnum.Cell;
             return new HitTestInfo(x, y, r, c, type);
         }
@@ -1174,6 +1173,12 @@ namespace C1.Win.C1FlexGrid
                     break;
                 case HitTestTypeEnum.ColumnHeader:
                     if (Rows.Count <= Rows.Fixed) break;
+                    if (hit.Column < Cols.Fixed)
+                    {
+                        if (Cols.Count > Cols.Fixed)
+                            Select(Rows.Fixed, Cols.Fixed, Rows.Count - 1, Cols.Count - 1, false);
+                        break;
+                    }
                     if (shift && _col >= 0) Select(Rows.Fixed, _col, Rows.Count - 1, hit.Column, false);
                     else Select(Rows.Fixed, hit.Column, Rows.Count - 1, hit.Column, false);
                     _drag = DragKind.Columns;
@@ -1183,10 +1188,6 @@ namespace C1.Win.C1FlexGrid
                     if (shift && _row >= 0) Select(_row, Cols.Fixed, hit.Row, Cols.Count - 1, false);
                     else Select(hit.Row, Cols.Fixed, hit.Row, Cols.Count - 1, false);
                     _drag = DragKind.Rows;
-                    break;
-                case HitTestTypeEnum.Header:
-                    if (Rows.Count > Rows.Fixed && Cols.Count > Cols.Fixed)
-                        Select(Rows.Fixed, Cols.Fixed, Rows.Count - 1, Cols.Count - 1, false);
                     break;
             }
         }

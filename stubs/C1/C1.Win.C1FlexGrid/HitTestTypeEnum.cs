@@ -1,4 +1,5 @@
-// Stands in for ComponentOne's C1.Win.C1FlexGrid.HitTestTypeEnum: what lies under a point (HitTestInfo.Type); Header is the top-left corner of fixed cells.
+// Stands in for ComponentOne's C1.Win.C1FlexGrid.HitTestTypeEnum: what lies under a point (HitTestInfo.Type); ColumnHeader
+// is a fixed row (its fixed column too), and Header the same, as the formula editor's header clicks read it.
 namespace C1.Win.C1FlexGrid
 {
     public enum HitTestTypeEnum
@@ -7,9 +8,9 @@ namespace C1.Win.C1FlexGrid
         Cell,
         ColumnHeader,
         RowHeader,
-        Header,
         ColumnResize,
         RowResize,
-        ColumnFreeze
+        ColumnFreeze,
+        Header = ColumnHeader
     }
 }
