@@ -218,15 +218,14 @@ namespace Galtetro.UI.Platform
 
         /// <summary>
         /// Writes the value typed into a field to the record's row through the table's update
-        /// command (so it can be undone and the formulas follow), then shows both again.
+        /// command (so it can be undone and the formulas follow; the record is shown again on its
+        /// Executed), then shows the table again.
         /// </summary>
         private void UpdateValue(int row, int col)
         {
             var column = _vm.GetCellVM(row, col).Column;
             var cell = Table[_vm.GetTableRow(row), column.Index];
             Table.CommandsManager.ExecuteCommand(new CellUpdateValueCommand(cell, View[row, col]) { IsExistManualInputValue = cell.HasCellFormulaOrColumnFormula });
-            FormulaEvaluator.ClearCache();
-            FlagSomeUserStayedCellChanged();
             Program.MainForm.TableEditor.PopulateTable();
         }
 
