@@ -17,5 +17,6 @@ namespace Galtetro.DTO
         public string Permissions { get; set; }
         public int Subtotal { get; set; }
         public string Consolidate { get; set; }
+        public string CaptionFormula { get; set; }
     }
 }

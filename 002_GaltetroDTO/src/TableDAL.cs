@@ -37,7 +37,7 @@ namespace Galtetro.DTO
             using (var connection = GetConnection())
             {
                 connection.Execute("CREATE TABLE IF NOT EXISTS `Table`(`Id` INTEGER PRIMARY KEY, `FrozenCols` INTEGER NOT NULL, `DefaultStyleId` INTEGER NOT NULL, `BorderStyle` TEXT, `Title` TEXT, `Foot` TEXT, `SortRule` TEXT, `PageSetup` TEXT, `FilterInfo` TEXT, `RowOwnerLoad` INTEGER NOT NULL, `RowOwnerExclusive` INTEGER NOT NULL, `IsLocked` INTEGER NOT NULL, `HeaderHeights` TEXT, `ConsolidateSettings` TEXT, `RowOwnerLoadShare` TEXT, `ControlFormula` TEXT, `HeaderMode` INTEGER NOT NULL, `Checks` TEXT, `Ticket` TEXT);"
-                    + "CREATE TABLE IF NOT EXISTS `Column`(`Id` INTEGER PRIMARY KEY, `Idx` INTEGER NOT NULL, `Caption` TEXT, `Formula` TEXT, `Width` INTEGER NOT NULL, `Visible` INTEGER NOT NULL, `IsLocked` INTEGER NOT NULL, `StyleId` INTEGER NOT NULL, `CaptionStyleId` INTEGER NOT NULL, `Permissions` TEXT, `Subtotal` INTEGER NOT NULL, `Consolidate` TEXT);"
+                    + "CREATE TABLE IF NOT EXISTS `Column`(`Id` INTEGER PRIMARY KEY, `Idx` INTEGER NOT NULL, `Caption` TEXT, `Formula` TEXT, `Width` INTEGER NOT NULL, `Visible` INTEGER NOT NULL, `IsLocked` INTEGER NOT NULL, `StyleId` INTEGER NOT NULL, `CaptionStyleId` INTEGER NOT NULL, `Permissions` TEXT, `Subtotal` INTEGER NOT NULL, `Consolidate` TEXT, `CaptionFormula` TEXT);"
                     + "CREATE TABLE IF NOT EXISTS `Row`(`Id` INTEGER PRIMARY KEY, `Idx` INTEGER NOT NULL, `Role` INTEGER NOT NULL, `Height` INTEGER NOT NULL, `Creator` INTEGER NOT NULL, `IsLocked` INTEGER NOT NULL, `Permissions` TEXT);"
                     + "CREATE TABLE IF NOT EXISTS `Cell`(`Id` INTEGER PRIMARY KEY, `RowId` INTEGER NOT NULL, `ColumnId` INTEGER NOT NULL, `Value` TEXT, `ValueType` TEXT, `Formula` TEXT, `StyleId` INTEGER NOT NULL, `IsExistManualInputValue` INTEGER NOT NULL, `HeaderFormula` TEXT, `CollectSource` TEXT, `IsLocked` INTEGER NOT NULL);"
                     + "CREATE TABLE IF NOT EXISTS `CellStyle`(`Id` INTEGER PRIMARY KEY, `Setting` TEXT NOT NULL);"
@@ -112,7 +112,7 @@ namespace Galtetro.DTO
 
         public void SaveColumns(IEnumerable<TableColumnRecord> dtos)
         {
-            ReplaceAll("Column", "INSERT INTO `Column` VALUES(@Id, @Idx, @Caption, @Formula, @Width, @Visible, @IsLocked, @StyleId, @CaptionStyleId, @Permissions, @Subtotal, @Consolidate)", dtos);
+            ReplaceAll("Column", "INSERT INTO `Column` VALUES(@Id, @Idx, @Caption, @Formula, @Width, @Visible, @IsLocked, @StyleId, @CaptionStyleId, @Permissions, @Subtotal, @Consolidate, @CaptionFormula)", dtos);
         }
 
         public void SaveRows(IEnumerable<TableRowRecord> dtos)

@@ -479,13 +479,16 @@ namespace Galtetro.UI.Platform
 
         /// <summary>
         /// A value typed, pasted, replaced, undone or redone in the table: the status bar's summary
-        /// and the navigation tree follow it, and the title and foot are drawn again (their formula
-        /// values are calculated anew).
+        /// and the navigation tree follow it, and the title, the foot and the captions are drawn
+        /// again (their formula values are calculated anew).
         /// </summary>
         private void Table_CommandsExecuted()
         {
             TitleEditor.View.Invalidate();
             FootEditor.View.Invalidate();
+            PopulateEditingColumnHeaders();
+            if (!_isEditingHeaders && Table.Columns.Any(c => !string.IsNullOrEmpty(c.CaptionFormula)))
+                PopulateColumns();
             BodySelectionChanged_Stats();
             ReBuildTableNavTree();
         }

@@ -70,6 +70,7 @@ namespace Galtetro.UI.Platform
             _grid.BeforeEdit += _grid_BeforeEdit;
             _grid.AfterEdit += _grid_AfterEdit;
             _grid.Enter += _grid_Enter;
+            _grid.SelChange += (s, e) => SetFormulaContext();
 
             AuxEditor = new AuxEditor();
             _gridResizingManager = new GridResizingManager(_grid);
@@ -325,6 +326,23 @@ namespace Galtetro.UI.Platform
                 BeganEditing?.Invoke(this, EventArgs.Empty);
                 Program.MainForm.SwitchStateTo(MainFormView.EditingTitle);
             }
+            SetFormulaContext();
+        }
+
+        /// <summary>
+        /// Points the formula bar at the selected title cell, as the foot editor does for a foot
+        /// cell, enabled with schema permission; while a formula is edited the bar keeps its target,
+        /// so clicks insert references.
+        /// </summary>
+        private void SetFormulaContext()
+        {
+            var formulaEditor = Program.MainForm.FormulaEditor;
+            var cell = GetSelectedCells().FirstOrDefault();
+            if (!IsEditing || cell == null || formulaEditor.IsEditing) return;
+            formulaEditor.Context.TitleOrFoot = cell;
+            formulaEditor.Context.Kind = FormulaContextKind.TitleOrFoot;
+            formulaEditor.Populate();
+            formulaEditor.View.Enabled = Program.MainForm.TableEditor.HasSchemaPermission();
         }
 
         // 不是公式单元格才可编辑。

@@ -597,6 +597,7 @@ namespace Galtetro.Model
                 var column = new Column(this, c.Id) { IsLocked = c.IsLocked };
                 column.Caption = c.Caption;
                 column.Formula = c.Formula;
+                column.CaptionFormula = c.CaptionFormula;
                 column.Width = c.Width;
                 column.Visible = c.Visible;
                 column.Style = CellStyles.GetById(c.StyleId);
@@ -698,7 +699,7 @@ namespace Galtetro.Model
                 {
                     Id = c.Id, Idx = c.Index, Caption = c.Caption, Formula = c.Formula, Width = c.Width, Visible = c.Visible,
                     IsLocked = c.IsLocked, StyleId = c.Style?.Id ?? 0, CaptionStyleId = c.CaptionStyle?.Id ?? 0, Permissions = c.Permissions.Serialize(),
-                    Subtotal = (int)c.SubtotalAttributes, Consolidate = c.SerializeConsolidateAttributes()
+                    Subtotal = (int)c.SubtotalAttributes, Consolidate = c.SerializeConsolidateAttributes(), CaptionFormula = c.CaptionFormula
                 }));
                 dal.SaveRows(Rows.Select(r => new TableRowRecord
                 {

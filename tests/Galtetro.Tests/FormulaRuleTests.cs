@@ -112,6 +112,42 @@ namespace Galtetro.Tests
         }
 
         [Fact]
+        public void ATitleCellFormulaTypedIntoTheBarGoesToTheTitleAndFollowsAnEdit()
+        {
+            var editor = Open("销售明细");
+            editor.Select(2, 1);
+            // A click on the title: the title grid is entered, then its cell is selected.
+            typeof(Control).GetMethod("OnEnter", BindingFlags.NonPublic | BindingFlags.Instance)
+                .Invoke(editor.TitleEditor.View, new object[] { EventArgs.Empty });
+            editor.TitleEditor.View.Select(0, 0);
+
+            TypeFormula("\"合计\"&Sum([数量])");
+            editor.Table.CommandsManager.ExecuteCommand(new CellUpdateValueCommand(editor.Table[1, 3], 200d));
+
+            Assert.Equal("合计324", editor.Table.Title.TitleCell.Value);
+            Assert.Equal("华东商贸", editor.Table[2, 1].Value);
+            Assert.Null(editor.Table[2, 1].Formula);
+        }
+
+        [Fact]
+        public void ACaptionFormulaFollowsAnEditInTheHeaderAndIsReadBackFromTheSavedTable()
+        {
+            var editor = Open("销售明细");
+            editor.BeginEditColHeaders(1);
+            TypeFormula("\"N\"&SUM([数量])");
+            editor.EndEditColHeaders();
+
+            editor.Table.CommandsManager.ExecuteCommand(new CellUpdateValueCommand(editor.Table[1, 3], 200d));
+            Assert.Equal("N324", editor._grid[0, 1 + editor._grid.Cols.Fixed]);
+            // What closing the window does.
+            _project.Save();
+
+            var stored = Project.Open(_project.Id).GetAllTableNodes().First(n => n.Name == "销售明细").Table.LoadAndReturn();
+            stored.CommandsManager.ExecuteCommand(new CellUpdateValueCommand(stored[1, 3], 100d));
+            Assert.Equal("N224", stored.Columns[1].Caption);
+        }
+
+        [Fact]
         public void AFootCellReadsAnotherWithFootAndACaptionReadsAColumnsWithColName()
         {
             var editor = Open("销售明细");
