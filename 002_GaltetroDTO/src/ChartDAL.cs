@@ -65,21 +65,9 @@ namespace Galtetro.DTO
             using (var connection = GetConnection())
             using (var tran = connection.BeginTransaction())
             {
-                // A plain INSERT fails on a duplicate Id, and the transaction is then disposed
-                // without commit.
-                connection.Execute($"INSERT INTO `Chart`(`Id`, `Setting`) VALUES(@Id, @Setting)", dto, tran);
+                // An existing row with the same Id is replaced by the saved chart.
+                connection.Execute($"INSERT OR REPLACE INTO `Chart`(`Id`, `Setting`) VALUES(@Id, @Setting)", dto, tran);
                 tran.Commit();
-            }
-        }
-
-        /// <summary>
-        /// Writes the settings of the chart saved before under the same Id.
-        /// </summary>
-        public void UpdateChart(Chart dto)
-        {
-            using (var connection = GetConnection())
-            {
-                connection.Execute("UPDATE `Chart` SET `Setting` = @Setting WHERE `Id` = @Id", dto);
             }
         }
     }

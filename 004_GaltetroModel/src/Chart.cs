@@ -124,12 +124,8 @@ namespace Galtetro.Model
             if (!IsDirty)
                 return;
             Directory.CreateDirectory(TreeNode.Project.Folder);
-            var dal = new ChartDAL(FileName);
             var dto = new DTO.Chart { Id = TreeNode.Id, Setting = JsonConvert.SerializeObject(this, JsonSettings) };
-            if (dal.GetChart() == null)
-                dal.SaveChart(dto);
-            else
-                dal.UpdateChart(dto);
+            new ChartDAL(FileName).SaveChart(dto);
             ClearDirty();
         }
 

@@ -1,5 +1,4 @@
 using System;
-using System.Data.SQLite;
 using System.IO;
 using Galtetro.DTO;
 using Xunit;
@@ -29,12 +28,12 @@ namespace Galtetro.Tests
         }
 
         [Fact]
-        public void ADuplicateIdIsRefusedAndTheFirstChartStays()
+        public void SavingAChartAgainUnderItsIdReplacesIt()
         {
             var dal = new ChartDAL(_file);
             dal.SaveChart(new Chart { Id = new Id64(7), Setting = "first" });
-            Assert.Throws<SQLiteException>(() => dal.SaveChart(new Chart { Id = new Id64(7), Setting = "second" }));
-            Assert.Equal("first", dal.GetChart().Setting);
+            dal.SaveChart(new Chart { Id = new Id64(7), Setting = "second" });
+            Assert.Equal("second", new ChartDAL(_file).GetChart().Setting);
         }
 
         [Fact]
