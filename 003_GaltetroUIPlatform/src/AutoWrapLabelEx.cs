@@ -12,6 +12,7 @@ namespace Galtetro.UI.Platform
         {
             // Double buffering avoids flicker when the wrapped text is repainted on resize.
             DoubleBuffered = true;
+            ResizeRedraw = true;
         }
 
         protected override void OnPaintBackground(PaintEventArgs pevent)
