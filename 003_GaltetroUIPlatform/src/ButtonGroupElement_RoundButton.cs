@@ -256,12 +256,16 @@ namespace Galtetro.UI.Platform
 
         protected override void OnMouseEnter(EventArgs e)
         {
-            // Only records the hover state. The hover colours appear at the next paint.
+            // Records the hover state and repaints so the hover colours show.
+            base.OnMouseEnter(e);
             _isHotOver = true;
+            Invalidate();
         }
         protected override void OnMouseLeave(EventArgs e)
         {
+            base.OnMouseLeave(e);
             _isHotOver = false;
+            Invalidate();
         }
 
         protected override void OnSizeChanged(EventArgs e)
