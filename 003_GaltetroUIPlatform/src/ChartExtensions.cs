@@ -43,11 +43,13 @@ namespace Galtetro.UI.Platform
                 // The stream must be rewound after SaveImage writes to it, or the Bitmap would
                 // read from the end and fail.
                 memoryStream.Position = 0;
-                // GDI+ keeps reading the source stream for the image's lifetime, so using the
-                // stream here and then disposing it when returning can break later use of this
-                // bitmap.
-                Bitmap bitmap = new Bitmap(memoryStream);
-                return bitmap;
+                // GDI+ keeps reading the source stream for the image's lifetime, so the decoded
+                // image is copied into a bitmap that no longer depends on the stream.
+                using (Bitmap source = new Bitmap(memoryStream))
+                {
+                    Bitmap bitmap = new Bitmap(source);
+                    return bitmap;
+                }
             }
         }
         public static System.Drawing.Image GetChartImageWithoutGUI(this PieChartEx chart)
@@ -57,8 +59,11 @@ namespace Galtetro.UI.Platform
             {
                 InMemrayChart.SaveImage(memoryStream, SKEncodedImageFormat.Png);
                 memoryStream.Position = 0;
-                Bitmap bitmap = new Bitmap(memoryStream);
-                return bitmap;
+                using (Bitmap source = new Bitmap(memoryStream))
+                {
+                    Bitmap bitmap = new Bitmap(source);
+                    return bitmap;
+                }
             }
         }
     }
