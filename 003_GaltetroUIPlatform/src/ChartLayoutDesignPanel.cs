@@ -92,20 +92,22 @@ namespace Galtetro.UI.Platform
         /// </summary>
         private void FinishDragImpl(MouseEventArgs e)
         {
+            // State is cleared before DragEndHandle runs, so a handler that starts a new drag is
+            // not undone afterwards.
+            bool wasDragging = _isInDragingControl;
+            Control dragTarget = _inDraggingControl;
+            _isInDragingControl = false;
+            _inDraggingControl = null;
+
             if (Capture)
             {
                 Capture = false;
             }
 
-            if (!_isInDragingControl)
+            if (!wasDragging)
             {
                 return;
             }
-            // State is cleared before DragEndHandle runs, so a handler that starts a new drag is
-            // not undone afterwards.
-            Control dragTarget = _inDraggingControl;
-            _isInDragingControl = false;
-            _inDraggingControl = null;
             // Without event args the current pointer position is synthesized as a left-button
             // release.
             if (e == null)

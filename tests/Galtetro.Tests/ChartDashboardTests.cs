@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
@@ -37,6 +38,26 @@ namespace Galtetro.Tests
             Assert.Same(node.Chart, main.ChartEditor.Chart);
             var panels = Descendants(main.ChartEditor.View).OfType<ChartPanelBase>().ToList();
             Assert.Equal(new[] { "客户销量", "产品销量" }, panels.Select(p => p.ChartSetting.ChartTitle).OrderByDescending(t => t));
+        }
+
+        [Fact]
+        public void ReleasingTheMouseEndsACardDragAsADrop()
+        {
+            var layout = new ChartLayoutDesignPanel { Size = new Size(400, 300) };
+            var card = new Panel();
+            layout.Controls.Add(card);
+            var form = new Form();
+            form.Controls.Add(layout);
+            form.Show();
+            var ends = new List<MouseEventArgs>();
+            layout.DragEndHandle += (sender, target, args) => ends.Add(args);
+
+            layout.StartDragControl(card);
+            typeof(ChartLayoutDesignPanel).GetMethod("OnMouseUp", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                .Invoke(layout, new object[] { new MouseEventArgs(MouseButtons.Left, 1, 30, 40, 0) });
+            form.Close();
+
+            Assert.Equal(new[] { new Point(30, 40) }, ends.Select(a => a?.Location ?? Point.Empty));
         }
 
         private static IEnumerable<Control> Descendants(Control control)
