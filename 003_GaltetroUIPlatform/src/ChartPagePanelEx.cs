@@ -185,8 +185,8 @@ namespace Galtetro.UI.Platform
 
             if (this.SelectedValueChangedHandle != null) 
             {
-                // IsButtonValueEquals counts a null button as equal, so going from or to no
-                // selection raises no event here.
+                // IsButtonValueEquals counts a null button as equal only to another null button,
+                // so going from or to no selection raises the event here.
                 if (!IsButtonValueEquals(beSelectedBtn, _selectedButton))  //看选择项是否改变了才发起事件
                 {
                     this.SelectedValueChangedHandle();
@@ -202,14 +202,14 @@ namespace Galtetro.UI.Platform
         /// <returns></returns>
         protected static bool IsButtonValueEquals(RoundButton_TransparentBackground btn1, RoundButton_TransparentBackground btn2)
         {
-            // If either button is null, the pair counts as equal.
+            // If either button is null, the pair counts as equal only when both are null.
             if (btn1 == null || btn2 == null)
             {
-                return true;
+                return btn1 == btn2;
             }
-            if (btn1.Value == null && btn2.Value != null)
+            if (btn1.Value == null)
             {
-                return false;
+                return btn2.Value == null;
             }
             if (btn1.Value != null && btn2.Value == null)
             {

@@ -21,13 +21,14 @@ namespace Galtetro.Tests
             strip.AllowChangeSelectedButtonOnClick = () => true;
             strip.TrySelectButtonByValue(null);
             Assert.Equal("p1", strip.SelectedButtonValue);
+            Assert.Equal(1, changes);
 
             typeof(RoundButton_TransparentBackground).GetMethod("OnMouseDown", BindingFlags.NonPublic | BindingFlags.Instance)
                 .Invoke(tabs[2], new object[] { new MouseEventArgs(MouseButtons.Left, 1, 5, 5, 0) });
 
             Assert.Equal("p3", strip.SelectedButtonValue);
             Assert.True(tabs[2].Checked && !tabs[0].Checked);
-            Assert.Equal(1, changes);
+            Assert.Equal(2, changes);
         }
     }
 }
