@@ -571,14 +571,12 @@ namespace Galtetro.UI.Platform
                                 if (maxIndex == -1)
                                 {
                                     maxIndex = i;
-                                    // Max() throws on a series with no values. The outer catch
-                                    // then abandons the whole render, including the series
-                                    // assignment.
-                                    seriesMaxValue = renderSetting.ValueList[i].ValueList.Max();
+                                    // A series with no values counts as a maximum of 0.
+                                    seriesMaxValue = renderSetting.ValueList[i].ValueList.DefaultIfEmpty().Max();
                                 }
                                 else
                                 {
-                                    var maxNumber = renderSetting.ValueList[i].ValueList.Max();
+                                    var maxNumber = renderSetting.ValueList[i].ValueList.DefaultIfEmpty().Max();
                                     if (maxNumber > seriesMaxValue)
                                     {
                                         maxIndex = i;
