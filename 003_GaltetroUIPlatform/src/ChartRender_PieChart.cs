@@ -167,7 +167,7 @@ namespace Galtetro.UI.Platform
                             InnerRadiusRatio = renderSetting.PieRenderType == PieChartRenderType.YuanHuanTu ? 0.55F : 1,
                             DataLabelsSize = 12,
                             DataLabelsPaint = useDataLabel ? new SolidColorPaint(dataLabelcolor) { SKTypeface = SKTypeface.FromFamilyName(ChartRenderCommsetting.LabelFontName) } : null,
-                            DataLabelsPosition = renderSetting.DataLabelPosition == ChartDataLabelPosition.InsideCenter ? PolarLabelsPosition.ChartCenter : PolarLabelsPosition.Outer,
+                            DataLabelsPosition = renderSetting.DataLabelPosition == ChartDataLabelPosition.InsideCenter ? PolarLabelsPosition.Middle : PolarLabelsPosition.Outer,
                             DataLabelsFormatter = (point) =>
                             {
                                 double value = point.Coordinate.PrimaryValue;
@@ -298,6 +298,16 @@ namespace Galtetro.UI.Platform
                     if (!preRenderData.DataPointsList.ContainsKey(preKey))
                     {
                         return;
+                    }
+                }
+                for (int i = 0; i < preRenderData.SeriesList.Count && i < currentRenderData.SeriesList.Count; i++)
+                {
+                    var preSeries = preRenderData.SeriesList[i] as SupportInnerRadiusRaido_PieSeries<ObservableValue>;
+                    var curSeries = currentRenderData.SeriesList[i] as SupportInnerRadiusRaido_PieSeries<ObservableValue>;
+                    if (preSeries != null && curSeries != null)
+                    {
+                        preSeries.DataLabelsFormatter = curSeries.DataLabelsFormatter;
+                        preSeries.ToolTipLabelFormatter = curSeries.ToolTipLabelFormatter;
                     }
                 }
                 foreach (var key in currentRenderData.DataPointsList.Keys)
