@@ -345,9 +345,9 @@ namespace Galtetro.UI.Platform
         }
 
         /// <summary>
-        /// Drop targets are found with a fresh HitTest. The hit row is passed to SafeMove or Insert
-        /// as a list position without subtracting Rows.Fixed, so a drop on a body row lands one
-        /// slot past that row. A drop on empty space appends to the end.
+        /// Drop targets are found with a fresh HitTest. The hit row, less Rows.Fixed, is passed to
+        /// SafeMove or Insert as a list position, so a drop on a body row lands at that row. A drop
+        /// on empty space appends to the end.
         /// </summary>
         private void _gridSrc_DragDrop(object sender, DragEventArgs e)
         {
@@ -359,7 +359,7 @@ namespace Galtetro.UI.Platform
                 var hittest = _gridSrc.HitTest();
                 if (hittest.Type == HitTestTypeEnum.Cell)
                 {
-                    _vm.Src.SafeMove(_dragIndex, hittest.Row);
+                    _vm.Src.SafeMove(_dragIndex, hittest.Row - _gridSrc.Rows.Fixed);
                     Populate();
                 }
                 else if (hittest.Type == HitTestTypeEnum.None)
@@ -376,7 +376,7 @@ namespace Galtetro.UI.Platform
                 var hittest = _gridSrc.HitTest();
                 if (hittest.Type == HitTestTypeEnum.Cell)
                 {
-                    _vm.Src.Insert(hittest.Row, _vm.Dst[_dragIndex]);
+                    _vm.Src.Insert(hittest.Row - _gridSrc.Rows.Fixed, _vm.Dst[_dragIndex]);
                     _vm.Dst.RemoveAt(_dragIndex);
                     Populate();
                 }
@@ -402,7 +402,7 @@ namespace Galtetro.UI.Platform
         }
 
         /// <summary>
-        /// While armed, the drag starts only if the pointer is still inside an 8x8 box centred on
+        /// While armed, the drag starts only once the pointer leaves an 8x8 box centred on
         /// the press point. With the press at (100,50) that box spans x 96..103 and y 46..53.
         /// </summary>
         private void _gridDst_MouseMove(object sender, MouseEventArgs e)
@@ -413,11 +413,13 @@ namespace Galtetro.UI.Platform
                 Size beginDragSize = new Size(8, 8);
                 Rectangle beginDragRect = new Rectangle(new Point(_gridDstMouseDownPoint.X - beginDragSize.Width / 2,
                     _gridDstMouseDownPoint.Y - beginDragSize.Height / 2), beginDragSize);
-                if (beginDragRect.Contains(e.Location) &&
+                if (!beginDragRect.Contains(e.Location) &&
                     _gridDstDragRowIndex >= 0 && _gridDstDragRowIndex < _gridDst.Rows.Count)
                 {
-                    _gridDst.DoDragDrop(_gridDstDragRowIndex, DragDropEffects.Move);
+                    // Disarmed before DoDragDrop, whose loop can still deliver moves to this
+                    // handler, so a second drag is not started inside the first.
                     _isGridDstPrepareToDrag = false;
+                    _gridDst.DoDragDrop(_gridDstDragRowIndex, DragDropEffects.Move);
                 }
                 if (_isGridDstNeedShowSortImageShadow)
                 {
@@ -516,7 +518,7 @@ namespace Galtetro.UI.Platform
                 var hittest = _gridDst.HitTest();
                 if (hittest.Type == HitTestTypeEnum.Cell)
                 {
-                    _vm.Dst.Insert(hittest.Row, _vm.Src[_dragIndex]);
+                    _vm.Dst.Insert(hittest.Row - _gridDst.Rows.Fixed, _vm.Src[_dragIndex]);
                     _vm.Src.RemoveAt(_dragIndex);
                     Populate();
                 }
@@ -532,7 +534,7 @@ namespace Galtetro.UI.Platform
                 var hittest = _gridDst.HitTest();
                 if (hittest.Type == HitTestTypeEnum.Cell)
                 {
-                    _vm.Dst.SafeMove(_dragIndex, hittest.Row);
+                    _vm.Dst.SafeMove(_dragIndex, hittest.Row - _gridDst.Rows.Fixed);
                     Populate();
                 }
                 else if (hittest.Type == HitTestTypeEnum.None)
@@ -719,13 +721,13 @@ namespace Galtetro.UI.Platform
 
         /// <summary>
         /// Builds the rule from the "sort by" list in its current order, so row order there is the
-        /// sort priority. With an empty list Result is not assigned here, so any Result left from
-        /// an earlier confirm is applied again below; the table's rule is cleared either way before
-        /// that.
+        /// sort priority. With an empty list Result is set to null, so the table's rule is only
+        /// cleared.
         /// </summary>
         private void _btnOk_Click(object sender, EventArgs e)
         {
             TableSortRule sortRule = null;
+            Result = null;
             List<Column> updatedColumn = _vm.Dst.Select(vm => vm.Column).ToList();
             if (updatedColumn != null && updatedColumn.Count > 0)
             {
