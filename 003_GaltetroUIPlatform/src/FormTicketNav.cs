@@ -358,10 +358,9 @@ namespace Galtetro.UI.Platform
                 C1.Win.C1FlexGrid.HitTestInfo hittest = _gridSrc.HitTest();
                 if (hittest.Type == C1.Win.C1FlexGrid.HitTestTypeEnum.Cell)
                 {
-                    // hittest.Row is a grid row that still counts the fixed header row, while
-                    // _dragIndex has already had Rows.Fixed subtracted, so the two indexes are on
-                    // different bases.
-                    _vm.Src.SafeMove(_dragIndex, hittest.Row);
+                    // hittest.Row is a grid row that still counts the fixed header row, so
+                    // Rows.Fixed is subtracted to put it on the same base as _dragIndex.
+                    _vm.Src.SafeMove(_dragIndex, hittest.Row - _gridSrc.Rows.Fixed);
                     Populate();
                     return;
                 }
@@ -382,7 +381,7 @@ namespace Galtetro.UI.Platform
                     // The item is inserted into Src before it is removed from Dst, because
                     // RemoveAt shifts later Dst entries and _dragIndex must still point at the
                     // dragged item when it is read.
-                    _vm.Src.Insert(hittest.Row, _vm.Dst[_dragIndex]);
+                    _vm.Src.Insert(hittest.Row - _gridSrc.Rows.Fixed, _vm.Dst[_dragIndex]);
                     _vm.Dst.RemoveAt(_dragIndex);
                     Populate();
                     return;
@@ -443,8 +442,8 @@ namespace Galtetro.UI.Platform
                 {
                     // The item is inserted into Dst before it is removed from Src, so _dragIndex
                     // still refers to the dragged item when it is read. hittest.Row includes the
-                    // header row, so the item lands one position below the row it was dropped on.
-                    _vm.Dst.Insert(hittest.Row, _vm.Src[_dragIndex]);
+                    // header row, so Rows.Fixed is subtracted to get the list index.
+                    _vm.Dst.Insert(hittest.Row - _gridDst.Rows.Fixed, _vm.Src[_dragIndex]);
                     _vm.Src.RemoveAt(_dragIndex);
                     Populate();
                     return;
@@ -462,7 +461,7 @@ namespace Galtetro.UI.Platform
                 C1.Win.C1FlexGrid.HitTestInfo hittest = _gridDst.HitTest();
                 if (hittest.Type == C1.Win.C1FlexGrid.HitTestTypeEnum.Cell)
                 {
-                    _vm.Dst.SafeMove(_dragIndex, hittest.Row);
+                    _vm.Dst.SafeMove(_dragIndex, hittest.Row - _gridDst.Rows.Fixed);
                     Populate();
                     return;
                 }
