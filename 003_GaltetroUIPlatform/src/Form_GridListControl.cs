@@ -51,9 +51,9 @@ namespace Galtetro.UI.Platform
         public int RowHeightOnTreeMode = 35;
 
         public System.Drawing.Color NormalBackGroundColor = System.Drawing.Color.White;
-        public System.Drawing.Color NormalTextColor = System.Drawing.Color.White;
+        public System.Drawing.Color NormalTextColor = System.Drawing.Color.Black;
         public System.Drawing.Color SelectedBackGroundColor = System.Drawing.Color.Blue;
-        public System.Drawing.Color SelectedTextColor = System.Drawing.Color.Blue;
+        public System.Drawing.Color SelectedTextColor = System.Drawing.Color.White;
 
         protected C1FlexGridEx _grid;
         protected object _needToShowData;//列出行组成的单列模式用List<RowData>，树形模式此处用NavNode
@@ -252,8 +252,8 @@ namespace Galtetro.UI.Platform
                     if(SelectedValueChangedHandle!=null)
                     {
                         // A change to a different row still raises no event when both rows hold
-                        // equal values; a change to or from no selection always counts as equal
-                        // here.
+                        // equal values; a change to or from no selection always counts as a
+                        // change here.
                         if(!IsRowValueEquals(oldRow, newRow))
                             SelectedValueChangedHandle();
                     }
@@ -440,9 +440,10 @@ namespace Galtetro.UI.Platform
 
         static protected bool IsRowValueEquals(RowData row1, RowData row2)
         {
-            // A null on either side counts as equal, so moving to or from no selection never fires
-            // the change handler from this check.
-            if (row1 == null || row2 == null) return true;
+            // Two nulls count as equal; a null on only one side counts as different, so moving to
+            // or from no selection fires the change handler.
+            if (row1 == null && row2 == null) return true;
+            if (row1 == null || row2 == null) return false;
             if (row1.Value is null && !(row2.Value is null)) return false;
             if (!(row1.Value is null) && row2.Value is null) return false;
             // Both Values are non-null here. Equal(...).ToBool() must give a value, or .Value
@@ -761,6 +762,10 @@ namespace Galtetro.UI.Platform
                 if (foundRowData != null)
                 {
                     _grid.SafeSelect(foundRowData.KeyData.RowIndex, 0, false);
+                }
+                else
+                {
+                    _grid.Select(-1, -1);
                 }
 
                 _grid.Invalidate();

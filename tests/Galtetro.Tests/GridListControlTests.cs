@@ -29,12 +29,13 @@ namespace Galtetro.Tests
                 Enumerable.Range(0, grid.Rows.Count).Select(i => grid.Rows[i].Node.Level + (string)grid[i, 0]).ToArray());
 
             list.TrySelectRow(new ListRowKeyData { DisplayText = "华东", RowIndex = 0 });
+            Assert.Equal(1, changes);
             list.TrySelectRow(new ListRowKeyData { DisplayText = "华北", RowIndex = 2 });
             list.TrySelectRow(new ListRowKeyData { DisplayText = "北方", RowIndex = 3 });
 
             Assert.Equal(3, grid.Row);
             Assert.Equal("北方", list.SelectedRowKey.DisplayText);
-            Assert.Equal(1, changes);
+            Assert.Equal(2, changes);
         }
     }
 }
