@@ -397,18 +397,18 @@ namespace Galtetro.UI.Platform {
                 // The new value comes from the current cell only. A true value becomes false, and
                 // anything else becomes true. The whole selection is then set to that same value,
                 // so mixed cells end up in one state.
-                object val = !cell.Value.Equals(true);
+                object val = !true.Equals(cell.Value);
                 List<Tuple<Cell, object>> tuples = new List<Tuple<Cell, object>>();
                 bool isTableExistFillFormula = IsTableExistFillFormula();
-                // This loop walks from the current cell to the selection end, so it assumes
-                // BodyRowSel >= BodyRow and BodyColSel >= BodyCol. A selection made upward or
-                // leftward toggles only the current cell.
-                for(int i = this._grid.BodyRow; i <= this._grid.BodyRowSel; i++) {
+                // The loop walks the normalized selection, so it is covered whichever way it was
+                // made.
+                CellRange selection = this._grid.BodySelection;
+                for(int i = selection.TopRow; i <= selection.BottomRow; i++) {
                     C1.Win.C1FlexGrid.Row row = this._grid.BodyGetRow(i);
                     if(!row.Visible) {
                         continue;
                     }
-                    for(int j = this._grid.BodyCol; j <= this._grid.BodyColSel; j++) {
+                    for(int j = selection.LeftCol; j <= selection.RightCol; j++) {
                         Cell _cell = this.Table[i, j];
                         if(CanEditCell(_cell, isTableExistFillFormula, false)) {
                             dataFormat = _cell.DisplayFormat;
@@ -609,7 +609,10 @@ namespace Galtetro.UI.Platform {
                             _grid.EndUpdate();
 
                             for(int i = _grid.BodyCol; i <= _grid.BodyColSel; i++) {
-                                Table.Columns[i].UpdateWidth(_grid.BodyGetCol(i).WidthDisplay);
+                                int _width = _grid.BodyGetCol(i).WidthDisplay;
+                                if(_width > 0) {
+                                    Table.Columns[i].UpdateWidth(_width);
+                                }
                             }
                         } else {
                             _grid.AutoSizeCol(_resizingColumn);
