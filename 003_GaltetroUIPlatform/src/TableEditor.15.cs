@@ -457,7 +457,7 @@
                                     // Any value other than true becomes true, and true becomes
                                     // false. Every cell in the selection gets this same value,
                                     // based on the clicked cell.
-                                    object val = !cell.Value.Equals(true);
+                                    object val = !true.Equals(cell.Value);
                                     // A click inside the selection toggles every visible, editable
                                     // General or Check cell in it as one undoable command. A click
                                     // outside it toggles only the clicked cell.
@@ -467,12 +467,12 @@
                                         var changedCellList = new List<Tuple<Cell, object>>();//Cell,值
                                         // Hidden rows are skipped, so filtered-out cells keep
                                         // their values.
-                                        for (int row = _grid.BodyRow; row <= _grid.BodyRowSel; row++)
+                                        for (int row = Math.Min(_grid.BodyRow, _grid.BodyRowSel); row <= Math.Max(_grid.BodyRow, _grid.BodyRowSel); row++)
                                         {
                                             if (((RowCol)_grid.BodyGetRow(row)).Visible)
                                             {
                                                 Console.WriteLine(row);
-                                                for (int col = _grid.BodyCol; col <= _grid.BodyColSel; col++)
+                                                for (int col = Math.Min(_grid.BodyCol, _grid.BodyColSel); col <= Math.Max(_grid.BodyCol, _grid.BodyColSel); col++)
                                                 {
                                                     var changedCell = Table[row, col];
                                                     if (CanEditCell(changedCell, isTableExistFillFormula))
