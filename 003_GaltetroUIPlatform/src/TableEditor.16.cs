@@ -66,14 +66,14 @@ namespace Galtetro.UI.Platform
                 if (displayFormat.FormatType == DataFormatType.SingleChoice)
                 {
                     e.Text = string.Empty;
-                    e.Image = cell.Value.Equals(true) ? _grid.Glyphs[GlyphEnum.Checked] : _grid.Glyphs[GlyphEnum.Unchecked];
+                    e.Image = true.Equals(cell.Value) ? _grid.Glyphs[GlyphEnum.Checked] : _grid.Glyphs[GlyphEnum.Unchecked];
                     style.ImageAlign = C1FlexGridEx.ToImageAlign(cell.DisplayAlign);
                 }
                 else if (displayFormat.FormatType == DataFormatType.SimpleSwitchChoice)
                 {
                     e.Text = string.Empty;
                     e.Image =
-                        (cell.Value.Equals(true) ? Resources.On : Resources.Off);
+                        (true.Equals(cell.Value) ? Resources.On : Resources.Off);
                     style.ImageAlign = C1FlexGridEx.ToImageAlign(cell.DisplayAlign);
                 }
                 else
