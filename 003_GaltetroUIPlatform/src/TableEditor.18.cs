@@ -459,7 +459,7 @@ namespace Galtetro.UI.Platform
                     }
                     else
                     {
-                        MessageBox.Show(MessageBoxIcon.None, ex.InnerException.Message, MessageBoxButtons.OK);
+                        MessageBox.Show(MessageBoxIcon.None, (ex.InnerException ?? ex).Message, MessageBoxButtons.OK);
                     }
                    
                     return false;
@@ -476,7 +476,7 @@ namespace Galtetro.UI.Platform
                 }
                 catch (HttpRequestException ex)
                 {
-                    MessageBox.Show(MessageBoxIcon.None, ex.InnerException.Message, MessageBoxButtons.OK);
+                    MessageBox.Show(MessageBoxIcon.None, (ex.InnerException ?? ex).Message, MessageBoxButtons.OK);
                     return false;
                 }
 
