@@ -234,12 +234,13 @@ namespace Galtetro.UI.Platform
 				var src = selected[j];
 				for (int i = 0; i < dataSrcCount; i++)
 				{
-					// An existing source column is found by project and source column id only.
+					// An existing source column is found by project, table and source column id.
 					// Each pass puts the column just before the aggregate column it feeds, so
 					// later sources push earlier ones leftward.
 					var existing = Table.Columns.FirstOrDefault(c => c.ConsolidateAttributes != null
 					&& c.ConsolidateAttributes.Role == ConsolidateRole.SrcCol
 					&& c.ConsolidateAttributes.ProjectId == src.ProjectId
+					&& c.ConsolidateAttributes.TableId == src.TableId
 					&& c.ConsolidateAttributes.ColumnId == src.DataSrcId[i]);
 					var srcDataCol = Table.ConsolidateSettings.AggregateDest[i];
 					int newDataColIdx = srcDataCol.Index;
