@@ -375,10 +375,9 @@ namespace Galtetro.UI.Platform
 
         void CmdRemoveColumnFormula_Click(object sender, ClickEventArgs e)
         {
-            // Iterates from the cursor column to the selection end column, which assumes BodyCol
-            // is not greater than BodyColSel; a selection made right to left would clear nothing
-            // here.
-            for (int c = _grid.BodyCol; c <= _grid.BodyColSel; c++)
+            // Iterates over the normalized selection columns, so a selection made in either
+            // direction clears the same columns.
+            for (int c = _grid.BodySelection.LeftCol; c <= _grid.BodySelection.RightCol; c++)
             {
                 _table.Columns[c].UpdateFormula(string.Empty);
             }
