@@ -117,7 +117,7 @@ namespace Galtetro.UI.Platform
                 if (d.HostKind == FormulaDependencyObjectKind.CellFormula)
                 {
                     // reference can still be null at this point when the host table was not found.
-                    Cell cell = reference.GetCellById(d.HostObject);
+                    Cell cell = reference?.GetCellById(d.HostObject);
                     if (cell == null)
                         sb.Append(@"相关单元格的单元格运算");
                     else
@@ -125,7 +125,7 @@ namespace Galtetro.UI.Platform
                 }
                 else if (d.HostKind == FormulaDependencyObjectKind.ColumnFormula)
                 {
-                    Column col = reference.Columns.GetById(d.HostObject);
+                    Column col = reference?.Columns.GetById(d.HostObject);
                     if (col == null)
                         sb.Append(@"相关列的列运算");
                     else
@@ -186,7 +186,7 @@ namespace Galtetro.UI.Platform
                         }
                     }
                     else
-                        Table.UnmergeCells(merge.TopLeft.Row.Index, s);
+                        Table.UnmergeCells(merge.TopLeft.Row.Index, merge.TopLeft.Column.Index);
                 }
             }
 
