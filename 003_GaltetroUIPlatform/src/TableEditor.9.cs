@@ -87,7 +87,7 @@ namespace Galtetro.UI.Platform
                 // 体现新规则：每行合并完后为创建分类后，行角色会变为"分解(Disaggregate=6)"
                 if (selection.LeftCol == 0 && selection.RightCol == this._grid.BodyColsCount - 1)
                 {
-                    for (int i = this._grid.BodyRow; i <= this._grid.BodyRowSel; ++i)
+                    for (int i = selection.TopRow; i <= selection.BottomRow; ++i)
                     {
                         switch (Table.Rows[i].Role)
                         {
@@ -331,6 +331,7 @@ namespace Galtetro.UI.Platform
                 if (t.TreeNode.HasReadPermission() && t.TreeNode.HasWritePermission() &&
                     t.TreeNode.HasSchemaPermission())
                 {
+                    afterInsertingAllColumns = insertPointCaption == null;
                     if (!afterInsertingAllColumns)
                     {
                         var insertPoint = t.Columns.GetByCaption(insertPointCaption);
@@ -525,7 +526,7 @@ namespace Galtetro.UI.Platform
                 return;
             }
             // The expansion receives every selected table except the current one.
-            var newFormula = fe.PatternMatchBatch(formulaModelResolver, this.Table, frmSelector.Selected.OfType<TreeTableNode>().Except(new [] { Table.TreeNode }).Select(n => n.Table.LoadAndReturn()));
+            var newFormula = fe.PatternMatchBatch(formulaModelResolver, this.Table, selectedTables.Where(t => !Equals(t.TreeNode, Table.TreeNode)));
 
             // Null means pattern matching failed, and the column formula is left unchanged.
             if(newFormula == null)
@@ -750,11 +751,11 @@ namespace Galtetro.UI.Platform
                 return;
 
             var newValues = new List<Tuple<Model.Cell, object>>();
+            // The method awaits a dialog, so a second paste could start before the first
+            // finishes. This flag rejects it.
+            if (_isInPasting) return; // potential reentrancy
             try
             {
-                // The method awaits a dialog, so a second paste could start before the first
-                // finishes. This flag rejects it.
-                if (_isInPasting) return; // potential reentrancy
                 _isInPasting = true;
                 var isOnlySelectFormulaArea = this.IsSelectedRangeOnlyContainsFormulaArea(this._grid.Selection);
 
