@@ -663,8 +663,7 @@ namespace Galtetro.UI.Platform
             {
                 for (int col = sel.LeftCol; col <= sel.RightCol; col++)
                 {
-                    // The left margin changes by 10 per step; nothing here stops it from going
-                    // below zero.
+                    // The left margin changes by 10 per step; Unindent stops it at zero.
                     GetCell(row, col).Margin += 10;
                 }
             }
@@ -681,7 +680,7 @@ namespace Galtetro.UI.Platform
             {
                 for (int col = sel.LeftCol; col <= sel.RightCol; col++)
                 {
-                    GetCell(row, col).Margin -= 10;
+                    GetCell(row, col).Margin = Math.Max(0, GetCell(row, col).Margin - 10);
                 }
             }
             Populate();
@@ -888,8 +887,9 @@ namespace Galtetro.UI.Platform
                         Foot.Rows[r].Cells[c].Value = string.Empty;
                 }
             }
-            // Merges change cell content but nothing here marks the foot dirty.
+            // Merges change cell content, so the foot is marked dirty.
             Populate();
+            Foot.Table.TagFootDirty();
 
             object GetFirstNotEmptyValue()
             {
@@ -929,6 +929,7 @@ namespace Galtetro.UI.Platform
             }
             // Only the merges are refreshed, because splitting does not change values or styles.
             PopulateMerge();
+            Foot.Table.TagFootDirty();
         }
 
         // 进入编辑表底内容。
@@ -1561,6 +1562,7 @@ namespace Galtetro.UI.Platform
                 // Columns are removed from the current column through the right edge of the
                 // selection.
                 Foot.RemoveColumn(currentColIndex, sel.RightCol - currentColIndex + 1, _owner.GetPanelWidth(), _owner.Get1stColumnWidth());
+                Foot.Table.TagFootDirty();
                 _owner.pnlGrid.SuspendDrawing();
                 Populate();
                 _owner.PopulateColumns();
@@ -1654,6 +1656,7 @@ namespace Galtetro.UI.Platform
                 MergeRowCells(row, rg.LeftCol, rg.RightCol);
             }
             Populate();
+            Foot.Table.TagFootDirty();
         }
 
         private void CmdMergeCells_Click(object sender, ClickEventArgs e)
@@ -2008,13 +2011,13 @@ namespace Galtetro.UI.Platform
                     // Check box and switch cells show only an image, so the text is cleared. Any
                     // value other than boolean true draws as unchecked or off.
                     e.Text = string.Empty;
-                    e.Image = cell.Value.Equals(true) ? _grid.Glyphs[GlyphEnum.Checked] : _grid.Glyphs[GlyphEnum.Unchecked];
+                    e.Image = true.Equals(cell.Value) ? _grid.Glyphs[GlyphEnum.Checked] : _grid.Glyphs[GlyphEnum.Unchecked];
                     style.ImageAlign = Galtetro.UI.Controls.C1FlexGridEx.ToImageAlign(cell.Align);
                 }
                 else if (df.FormatType == DataFormatType.SwitchButton)
                 {
                     e.Text = string.Empty;
-                    e.Image = cell.Value.Equals(true) ? Resources.On : Resources.Off;
+                    e.Image = true.Equals(cell.Value) ? Resources.On : Resources.Off;
                     style.ImageAlign = Galtetro.UI.Controls.C1FlexGridEx.ToImageAlign(cell.Align);
                 }
                 else
@@ -3031,11 +3034,11 @@ namespace Galtetro.UI.Platform
         // 设置选中单元格的勾选状态。
         private void SetSelectionCheckState(object newValue)
         {
-            // Body row and column to their Sel counterparts give the selection in the order it was
-            // made. If it was dragged upward or leftward the loops run zero times.
-            for (int rowIndex = _grid.BodyRow; rowIndex <= _grid.BodyRowSel; rowIndex++)
+            // The body selection range is normalized, so it is covered whichever way it was made.
+            var sel = _grid.BodySelection;
+            for (int rowIndex = sel.TopRow; rowIndex <= sel.BottomRow; rowIndex++)
             {
-                for (int colIndex = _grid.BodyCol; colIndex <= _grid.BodyColSel; colIndex++)
+                for (int colIndex = sel.LeftCol; colIndex <= sel.RightCol; colIndex++)
                 {
                     var cell = GetCell(rowIndex, colIndex);
                     DataFormat df = cell.DataFormat;
@@ -3047,8 +3050,8 @@ namespace Galtetro.UI.Platform
                     }
                 }
             }
-            // This marks the title as dirty, unlike the other foot edits, which call TagFootDirty.
-            Foot.Table.TagTitleDirty();
+            // This marks the foot as dirty, like the other foot edits.
+            Foot.Table.TagFootDirty();
             _grid.Invalidate();
         }
 

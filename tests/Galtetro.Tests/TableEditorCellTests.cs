@@ -99,5 +99,19 @@ namespace Galtetro.Tests
 
             Assert.Equal(new TimeSpan(10, 20, 30), Table.Foot.GetCell(0, 1).Value);
         }
+
+        [Fact]
+        public void FootCellsMergedAreSavedAndAnUnindentStopsAtNoMargin()
+        {
+            var foot = _editor.FootEditor;
+            foot.View.Select(0, 0, 0, 1);
+            foot.MergeCells();
+            _project.Save();
+            var stored = Project.Open(_project.Id).GetAllTableNodes().First(n => n.Name == "销售明细").Table.LoadAndReturn();
+            Assert.Contains(stored.Foot.Merges, m => m.TopRow == 0 && m.LeftColumn == 0 && m.BottomRow == 0 && m.RightColumn == 1);
+
+            foot.Unindent();
+            Assert.Equal(0, Table.Foot.GetCell(0, 0).Margin);
+        }
     }
 }
