@@ -565,7 +565,7 @@ namespace Galtetro.UI.Platform
                 if (tmp.Length + str.Length > 30)
                 {
                     int num3 = 30 - str.Length;
-                    tst = tmp.Substring(0, num3) + str;
+                    tst = tmp.Substring(0, num3);
                 }
                 sheetName = tst + str;
             }
