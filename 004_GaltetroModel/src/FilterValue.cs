@@ -81,7 +81,7 @@ namespace Galtetro.Model
                     result = val.CompareTo(other.Value);
                     break;
                 case DateTime   val:
-                    result = val.Date.CompareTo(other.Value);
+                    result = val.Date.CompareTo(((DateTime)other.Value).Date);
                     break;
             }
             return result;

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using Galtetro.Model;
@@ -51,6 +52,20 @@ namespace Galtetro.Tests
             var filters = new C1FlexGridFilters();
             filters.Or(new StringContainsFilter(1, FilterValue.FromObject("an")));
             Assert.Equal(new[] { 2 }, filters.Apply(Source()));
+        }
+
+        [Fact]
+        public void ADateFilterComparesTheDaysOfBothValues()
+        {
+            var source = new List<Dictionary<int, FilterValue>> { new Dictionary<int, FilterValue>
+            {
+                [1] = FilterValue.FromObject(new DateTime(2026, 3, 5, 15, 0, 0)),
+                [2] = FilterValue.FromObject(new DateTime(2026, 3, 4, 18, 0, 0)),
+                [3] = FilterValue.FromObject(new DateTime(2026, 3, 6, 8, 0, 0)),
+            } };
+            var filters = new C1FlexGridFilters();
+            filters.First(new GreaterThanOrEqualsFilter<FilterValue>(0, FilterValue.FromObject(new DateTime(2026, 3, 5, 10, 0, 0))));
+            Assert.Equal(new[] { 1, 3 }, filters.Apply(source));
         }
 
         [Fact]
