@@ -57,12 +57,12 @@ namespace Galtetro.Model
         {
             if (max < Int32.MaxValue)
             {
-                return rdm.Next(0, (int)max);
+                return (decimal)rdm.NextDouble() * max;
             }
 
             decimal c = max / Int32.MaxValue;
             decimal m = max % Int32.MaxValue;
-            int tmp = 0;
+            decimal tmp = 0;
             for (int i = 0; i < c; i++)
             {
                 tmp += rdm.Next(0, Int32.MaxValue);
