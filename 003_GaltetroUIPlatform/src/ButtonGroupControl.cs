@@ -201,19 +201,20 @@ namespace Galtetro.UI.Platform
             }
 
             // The callback fires only when the selected values differ. IsButtonValueEquals treats
-            // a null button as equal, so moving to or from no selection raises nothing here.
+            // a null button as equal only to another null button, so moving to or from no
+            // selection raises it here.
             if (SelectedValueChangedHandle != null&& !IsButtonValueEquals(oldBtn,_selectedButton))
                 SelectedValueChangedHandle();
         }
 
         /// <summary>
-        /// Returns true when either button is null, which suppresses the change notification in
-        /// those cases.
+        /// A null button equals only another null button, so a change to or from no selection is
+        /// notified.
         /// </summary>
         protected static bool IsButtonValueEquals(ButtonGroupElement_RoundButton btn1,ButtonGroupElement_RoundButton btn2)
         {
             if ((btn1 == null) || (btn2 == null))
-                return true;
+                return btn1 == btn2;
             if (btn1.Value == null && btn2.Value == null)
                 return true;
             if (btn1.Value == null && btn2.Value != null)

@@ -37,11 +37,12 @@ namespace Galtetro.Tests
             // One row of three 80-pixel buttons, 30 apart, centred in 400 x 100.
             Assert.Equal(new[] { new Point(50, 35), new Point(160, 35), new Point(270, 35) }, buttons.Select(b => b.Location));
             Assert.True(buttons[0].Checked);
+            Assert.Equal(1, changes);
 
             Press(buttons[2]);
             Assert.Equal("c", group.SelectedButtonValue.ToStringOp().Value);
             Assert.False(buttons[0].Checked);
-            Assert.Equal(1, changes);
+            Assert.Equal(2, changes);
         }
 
         [Fact]
