@@ -772,7 +772,7 @@ namespace Galtetro.UI.Platform
             }
 
             int originIndent = Table[rowIndex, this._grid.BodyCol].DisplayMargin;
-            this.MutateCellStyle(cs => cs.Margin, originIndent - MAX_ROW_CONVERT_NUM);
+            this.MutateCellStyle(cs => cs.Margin, Math.Max(0, originIndent - MAX_ROW_CONVERT_NUM));
         }
 
         #region 格式top
