@@ -230,21 +230,21 @@ namespace Galtetro.UI.Platform
         {
             // A format set on the column's style wins over the cell's own DataFormat. With neither
             // one set, the style keeps no number format.
-            DataFormat? foo1 = (cellSetting.Column != null && cellSetting.Column.Style != null) ?
+            DataFormat? dataFormat = (cellSetting.Column != null && cellSetting.Column.Style != null) ?
                 (cellSetting.Column.Style.Format.HasValue ?
                 cellSetting.Column.Style.Format : cellSetting.DataFormat) :
                 cellSetting.DataFormat;
-            if (!foo1.HasValue)
+            if (!dataFormat.HasValue)
                 return;
 
             try
             {
-                var foo2 = foo1.Value.GetFormatString();
+                var formatString = dataFormat.Value.GetFormatString();
                 // A trailing dot is trimmed before conversion, so "0." becomes "0".
-                if (foo2.EndsWith("."))
-                    foo2 = foo2.Substring(0, foo2.Length - 1);
+                if (formatString.EndsWith("."))
+                    formatString = formatString.Substring(0, formatString.Length - 1);
 
-                target.Format = C1.C1Excel.XLStyle.FormatDotNetToXL(foo2);
+                target.Format = C1.C1Excel.XLStyle.FormatDotNetToXL(formatString);
             }
             catch (ArgumentOutOfRangeException)
             {
@@ -550,24 +550,24 @@ namespace Galtetro.UI.Platform
         /// <returns></returns>
         private static string nonRepetitiveSheetName(C1.C1Excel.C1XLBook xLBook, string sheetName)
         {
-            var tmp = sheetName;
-            int num1 = 1;
+            var originalName = sheetName;
+            int suffixNumber = 1;
             // Keeps appending a parenthesised counter until the name is not already used in the
             // book.
             while (xLBook.Sheets.IndexOf(sheetName) != -1)
             {
-                int num2 = num1++;
-                var str = string.Format("({0})", num1++);
-                var tst = tmp;
-                // 如果sheetName + str 可能会使得sheetName的长度
+                suffixNumber++;
+                var suffix = string.Format("({0})", suffixNumber++);
+                var baseName = originalName;
+                // 如果sheetName + suffix 可能会使得sheetName的长度
                 // 超出规定的30个字符的时候：
-                // 就先截取sheetName，再添加str。
-                if (tmp.Length + str.Length > 30)
+                // 就先截取sheetName，再添加suffix。
+                if (originalName.Length + suffix.Length > 30)
                 {
-                    int num3 = 30 - str.Length;
-                    tst = tmp.Substring(0, num3);
+                    int baseLength = 30 - suffix.Length;
+                    baseName = originalName.Substring(0, baseLength);
                 }
-                sheetName = tst + str;
+                sheetName = baseName + suffix;
             }
             return sheetName;
         }
