@@ -46,28 +46,28 @@ namespace Galtetro.UI.Platform
             {
                 if (c.SubtotalAttributes != Galtetro.Model.ColumnSubtotal.MergedSubtotalDivide)
                 {
-                    Galtetro.Model.CellStyle cellStyle1 = c.Style;
-                    System.Nullable<bool> nullable;
+                    Galtetro.Model.CellStyle columnStyle = c.Style;
+                    System.Nullable<bool> isNumeric;
 
-                    if ((object)cellStyle1 == null)
+                    if (columnStyle == null)
                     {
-                        nullable = default(System.Nullable<bool>);
+                        isNumeric = default(System.Nullable<bool>);
                     }
                     else
                     {
-                        System.Nullable<Galtetro.Model.DataFormat> nullable5 = cellStyle1.Format;
+                        System.Nullable<Galtetro.Model.DataFormat> format = columnStyle.Format;
 
-                        if (!nullable5.HasValue)
+                        if (!format.HasValue)
                         {
-                            nullable = default(System.Nullable<bool>);
+                            isNumeric = default(System.Nullable<bool>);
                         }
                         else
                         {
-                            nullable = new System.Nullable<bool>(nullable5.GetValueOrDefault().IsNumericFormat());
+                            isNumeric = new System.Nullable<bool>(format.GetValueOrDefault().IsNumericFormat());
                         }
                     }
 
-                    return nullable.GetValueOrDefault();
+                    return isNumeric.GetValueOrDefault();
                 }
 
                 return false;
@@ -97,31 +97,29 @@ namespace Galtetro.UI.Platform
                 Galtetro.Model.FormulaEvaluationEnvironment env;
                 env = new Galtetro.Model.FormulaEvaluationEnvironment
                 {
-                    Resolver = (Galtetro.Model.FormulaReferenceResolver)dataReferenceResolver,
+                    Resolver = dataReferenceResolver,
                     RowIndex = tableRowIndex,
                     HostTable = editor.Table,
                     RefManager = editor.Table.Project.DataReferenceManager,
                     RefEvalContext = new Galtetro.Model.DataReferenceEvaluationContext
                     {
                         Project = editor.Table.Project,
-                        CurrentTreeNode = (Galtetro.Model.TreeNodeBase)editor.Table.TreeNode
+                        CurrentTreeNode = editor.Table.TreeNode
                     }
                 };
-                Galtetro.Model.FormulaEvaluator evaluator;
-                evaluator = new Galtetro.Model.FormulaEvaluator(formula)
+                return new Galtetro.Model.FormulaEvaluator(formula)
                 {
                     Env = env
                 };
-                return evaluator;
             }
 
             internal Galtetro.Model.LedgerVirtualTableEvalContext CreateLedgerEvalContext()
             {
-                Galtetro.Model.LedgerVirtualTableEvalContext cxt;
-                cxt = new Galtetro.Model.LedgerVirtualTableEvalContext();
+                Galtetro.Model.LedgerVirtualTableEvalContext context;
+                context = new Galtetro.Model.LedgerVirtualTableEvalContext();
                 // The virtual table is built empty on first use and kept, so later lookups reuse
                 // it.
-                cxt.BalanceTable_ResolveColumn = new Func<Galtetro.DTO.Id64, Galtetro.Model.CellsOperand>(
+                context.BalanceTable_ResolveColumn = new Func<Galtetro.DTO.Id64, Galtetro.Model.CellsOperand>(
                     (Galtetro.DTO.Id64 colId) =>
                     {
                         if (balanceVirtualTable == null)
@@ -138,15 +136,13 @@ namespace Galtetro.UI.Platform
 
                         if (iCol >= 0 && iCol < table.Columns.Count)
                         {
-                            Galtetro.Model.LedgerVirtualTableColumnOperand operand;
-                            operand = new Galtetro.Model.LedgerVirtualTableColumnOperand(table.Columns[iCol]);
-                            return operand;
+                            return new Galtetro.Model.LedgerVirtualTableColumnOperand(table.Columns[iCol]);
                         }
 
                         return null;
                     }
                 );
-                cxt.VoucherTable_ResolveColumn = new Func<Galtetro.DTO.Id64, Galtetro.Model.CellsOperand>(
+                context.VoucherTable_ResolveColumn = new Func<Galtetro.DTO.Id64, Galtetro.Model.CellsOperand>(
                     (Galtetro.DTO.Id64 colId) =>
                     {
                         if (voucherVirtualTable == null)
@@ -161,15 +157,13 @@ namespace Galtetro.UI.Platform
 
                         if (iCol >= 0 && iCol < table.Columns.Count)
                         {
-                            Galtetro.Model.LedgerVirtualTableColumnOperand operand;
-                            operand = new Galtetro.Model.LedgerVirtualTableColumnOperand(table.Columns[iCol]);
-                            return operand;
+                            return new Galtetro.Model.LedgerVirtualTableColumnOperand(table.Columns[iCol]);
                         }
 
                         return null;
                     }
                 );
-                return cxt;
+                return context;
             }
         }
 
@@ -250,45 +244,45 @@ namespace Galtetro.UI.Platform
                         ret = newRet;
                     }
 
-                    int isMinRowsCanExtend1;
+                    int extraRows;
                     // Extra rows needed is clipboard rows minus visible rows from the current row
                     // down, clamped to zero; e.g. 10 clipboard rows with 7 visible rows left need
                     // 3 new rows.
-                    isMinRowsCanExtend1 = ret.Count - editor.GetVisibleRowsCountAfterRow(row);
+                    extraRows = ret.Count - editor.GetVisibleRowsCountAfterRow(row);
 
-                    if (isMinRowsCanExtend1 < 0)
+                    if (extraRows < 0)
                     {
-                        isMinRowsCanExtend1 = 0;
+                        extraRows = 0;
                     }
 
-                    int isMinRowsCanExtend2;
+                    int extraColumns;
                     // The width of the first clipboard row alone sets the extra column count, so
                     // shorter or longer later rows do not change it.
-                    isMinRowsCanExtend2 = (ret[0].Count - editor.GetVisibleColsCountAfterCol(col));
+                    extraColumns = (ret[0].Count - editor.GetVisibleColsCountAfterCol(col));
 
-                    if (isMinRowsCanExtend2 < 0)
+                    if (extraColumns < 0)
                     {
-                        isMinRowsCanExtend2 = 0;
+                        extraColumns = 0;
                     }
 
-                    if (isMinRowsCanExtend1 > 0 || isMinRowsCanExtend2 > 0)
+                    if (extraRows > 0 || extraColumns > 0)
                     {
                         // 行数扩展检查授权和结构调整权限
-                        if (isMinRowsCanExtend1 > 0 && !SoftwareLicenseManager.IsAllowAddTableRows(true))
+                        if (extraRows > 0 && !SoftwareLicenseManager.IsAllowAddTableRows(true))
                         {
                             return;
                         }
 
                         // 列数扩展检查授权和结构调整权限
-                        if (isMinRowsCanExtend2 > 0 && !SoftwareLicenseManager.IsAllowAddColumn(true))
+                        if (extraColumns > 0 && !SoftwareLicenseManager.IsAllowAddColumn(true))
                         {
-                            isMinRowsCanExtend2 = 0;
+                            extraColumns = 0;
                         }
 
                         // The limit is checked against the table size after both extensions, using
                         // the column count already set to zero if columns were refused.
                         if (SoftwareLicenseManager.IsTableRowsAndColsOutOfLicenseLimit(
-                                editor.Table.Rows.Count + isMinRowsCanExtend1, editor.Table.Columns.Count + isMinRowsCanExtend2))
+                                editor.Table.Rows.Count + extraRows, editor.Table.Columns.Count + extraColumns))
                         {
                             return;
                         }
@@ -302,17 +296,17 @@ namespace Galtetro.UI.Platform
                     }
 
                     // 先提前对列进行扩展
-                    if (isMinRowsCanExtend2 > 0)
+                    if (extraColumns > 0)
                     {
-                        editor.Table.Columns.Append(isMinRowsCanExtend2);
+                        editor.Table.Columns.Append(extraColumns);
                         // 不刷新的话，后续代码在使用 grid 时会越界
                         Program.MainForm.View.Invoke(new Action(editor.PopulateColumns));
                     }
 
                     // 再扩展行
-                    if (isMinRowsCanExtend1 > 0)
+                    if (extraRows > 0)
                     {
-                        editor.Table.Rows.Append(isMinRowsCanExtend1);
+                        editor.Table.Rows.Append(extraRows);
                         // 不刷新的话，后续代码在使用 grid 时会越界
                         Program.MainForm.View.Invoke(new Action(editor.PopulateRows));
                     }
@@ -483,8 +477,8 @@ namespace Galtetro.UI.Platform
                     };
                     editor.Table.CommandsManager.ExecuteCommand(updateCommand);
 
-                    C1RibbonForm obj54;
-                    obj54 = Program.MainForm.View;
+                    C1RibbonForm mainView;
+                    mainView = Program.MainForm.View;
                     System.Action action;
                     action = pasteScope.refreshAction;
 
@@ -496,7 +490,7 @@ namespace Galtetro.UI.Platform
                         pasteScope.refreshAction = action;
                     }
 
-                    obj54.Invoke(action);
+                    mainView.Invoke(action);
                 }
             }
         }
@@ -556,8 +550,8 @@ namespace Galtetro.UI.Platform
                 // UI thread through Invoke.
                 if (await editor.ValidateConsolidateSettings())
                 {
-                    C1RibbonForm obj52;
-                    obj52 = Program.MainForm.View;
+                    C1RibbonForm mainView;
+                    mainView = Program.MainForm.View;
                     Action action;
                     action = consolidateAction;
 
@@ -567,7 +561,7 @@ namespace Galtetro.UI.Platform
                         consolidateAction = action;
                     }
 
-                    obj52.Invoke(action);
+                    mainView.Invoke(action);
                 }
             }
 
@@ -646,7 +640,7 @@ namespace Galtetro.UI.Platform
 
             internal void SetValueAndRestore(CellStyle s)
             {
-                this.pi.SetValue((object)s, (object)this.value);
+                this.pi.SetValue(s, this.value);
                 TableEditor.bfb<T>(s, this.oldIsAllowManualInput);
             }
         }
@@ -676,31 +670,31 @@ namespace Galtetro.UI.Platform
 
             internal void ApplyValue(CellStyle s)
             {
-                this.pi.SetValue((object)s, (object)this.value);
+                this.pi.SetValue(s, this.value);
                 return;
             }
 
             internal void ApplyColumnValue(CellStyle s)
             {
-                this.pi.SetValue((object)s, (object)this.value);
+                this.pi.SetValue(s, this.value);
                 return;
             }
 
             internal void ClearValue(CellStyle s)
             {
-                this.pi.SetValue((object)s, (object)null);
+                this.pi.SetValue(s, null);
                 return;
             }
 
             internal void ClearColumnValue(CellStyle s)
             {
-                this.pi.SetValue((object)s, (object)null);
+                this.pi.SetValue(s, null);
                 return;
             }
 
             internal void ApplyRowValue(CellStyle s)
             {
-                this.pi.SetValue((object)s, (object)this.value);
+                this.pi.SetValue(s, this.value);
                 return;
             }
         }
@@ -717,7 +711,7 @@ namespace Galtetro.UI.Platform
 
             internal void ClearValueAndRestore(CellStyle s)
             {
-                this.outer.pi.SetValue((object)s, (object)null);
+                this.outer.pi.SetValue(s, null);
                 TableEditor.bfc<T>(s, this.oldIsAllowManualInput);
             }
         }
@@ -734,7 +728,7 @@ namespace Galtetro.UI.Platform
 
             internal void SetValueAndRestore(CellStyle s)
             {
-                this.outer.pi.SetValue((object)s, (object)this.outer.value);
+                this.outer.pi.SetValue(s, this.outer.value);
                 TableEditor.bfc<T>(s, this.oldIsAllowManualInput);
             }
         }
@@ -802,7 +796,7 @@ namespace Galtetro.UI.Platform
 
             internal void AppendValidationResult(ValidationResult vf, string anchorPrefix)
             {
-                xBody.Add((object)(new XElement("p", (object)("公式说明：" + vf.Source.Note))));
+                xBody.Add(new XElement("p", "公式说明：" + vf.Source.Note));
                 FormulaEvaluator evaluator;
                 evaluator = new FormulaEvaluator(vf.Source.LeftExpr);
                 XElement leftop;
@@ -837,7 +831,7 @@ namespace Galtetro.UI.Platform
                 }
 
                 leftop.Add(formulatTooltipSegments.Item2);
-                xBody.Add((object)leftop);
+                xBody.Add(leftop);
                 string leftstr;
                 leftstr = null;
                 string rightstr;
@@ -845,7 +839,7 @@ namespace Galtetro.UI.Platform
 
                 // A 0 on one side and an empty string on the other are both shown as "0", so a
                 // blank compared with zero does not display as a mismatch.
-                if (((object)vf.LeftValue).Equals(0d) && ((object)vf.RightValue).Equals(string.Empty) || ((object)vf.LeftValue).Equals(string.Empty) && ((object)vf.RightValue).Equals(0d))
+                if (vf.LeftValue.Equals(0d) && vf.RightValue.Equals(string.Empty) || vf.LeftValue.Equals(string.Empty) && vf.RightValue.Equals(0d))
                 {
                     leftstr = "0";
                     rightstr = "0";
@@ -857,9 +851,9 @@ namespace Galtetro.UI.Platform
                 }
 
                 // Green text with "正确" when the check passed, red text with "错误" when it failed.
-                xBody.Add((object)(new XElement("p", new XAttribute("style", "color:" + (vf.Passed ? "green" : "red")), "校验" + (vf.Passed ? "正确" : "错误") + "：",
-                    leftstr, vf.Source.Operator.Display, rightstr)));
-                xBody.Add((object)(new XElement("hr")));
+                xBody.Add(new XElement("p", new XAttribute("style", "color:" + (vf.Passed ? "green" : "red")), "校验" + (vf.Passed ? "正确" : "错误") + "：",
+                    leftstr, vf.Source.Operator.Display, rightstr));
+                xBody.Add(new XElement("hr"));
             }
         }
     }
