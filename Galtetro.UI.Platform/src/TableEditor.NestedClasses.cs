@@ -641,7 +641,7 @@ namespace Galtetro.UI.Platform
             internal void SetValueAndRestore(CellStyle s)
             {
                 this.pi.SetValue(s, this.value);
-                TableEditor.bfb<T>(s, this.oldIsAllowManualInput);
+                TableEditor.RollBackFormatStyle(s, this.oldIsAllowManualInput);
             }
         }
 
@@ -712,7 +712,7 @@ namespace Galtetro.UI.Platform
             internal void ClearValueAndRestore(CellStyle s)
             {
                 this.outer.pi.SetValue(s, null);
-                TableEditor.bfc<T>(s, this.oldIsAllowManualInput);
+                TableEditor.RollBackFormatStyle(s, this.oldIsAllowManualInput);
             }
         }
 
@@ -729,7 +729,7 @@ namespace Galtetro.UI.Platform
             internal void SetValueAndRestore(CellStyle s)
             {
                 this.outer.pi.SetValue(s, this.outer.value);
-                TableEditor.bfc<T>(s, this.oldIsAllowManualInput);
+                TableEditor.RollBackFormatStyle(s, this.oldIsAllowManualInput);
             }
         }
 

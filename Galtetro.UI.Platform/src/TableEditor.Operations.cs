@@ -200,16 +200,6 @@ namespace Galtetro.UI.Platform
             s.Format = format;
         }
 
-        private static void bfb<T>(CellStyle s, bool? oldIsAllowManualInput)
-        {
-            RollBackFormatStyle(s, oldIsAllowManualInput);
-        }
-
-        private static void bfc<T>(CellStyle s, bool? oldIsAllowManualInput)
-        {
-            RollBackFormatStyle(s, oldIsAllowManualInput);
-        }
-
         #endregion
 
         #region 合并报表、粘贴
