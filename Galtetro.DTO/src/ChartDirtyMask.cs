@@ -39,10 +39,10 @@ namespace Galtetro.DTO
         /// </summary>
         public bool AnySetExceptPageOrder()
         {
-            int f0 = this.ToInt();
-            int f1 = ~CHARTDIRTY_PAGEORDER;
+            int bits = this.ToInt();
+            int exceptPageOrderMask = ~CHARTDIRTY_PAGEORDER;
 
-            return (f0 & f1) != 0;
+            return (bits & exceptPageOrderMask) != 0;
         }
 
 

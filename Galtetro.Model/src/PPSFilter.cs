@@ -18,30 +18,30 @@ namespace Galtetro.Model
         {
             decimal sum=0;
             List<int> result = values.Keys.ToList();
-            Dictionary<int, decimal> copy = values.ToDictionary(t => t.Key, t => dm(t,ref sum));
+            Dictionary<int, decimal> cumulativeWeights = values.ToDictionary(t => t.Key, t => AddToSum(t,ref sum));
             Random rdm = new System.Random();
             var chosen = new List<int>();
             while (chosen.Count < value && chosen.Count < values.Count)
             {
                 decimal pointer = getRdmDecimal(rdm, sum);
-                var tmp = copy.First(t => Convert.ToDecimal(t.Value) >= pointer).Key;
-                if (!chosen.Contains(tmp))
+                var pickedKey = cumulativeWeights.First(t => Convert.ToDecimal(t.Value) >= pointer).Key;
+                if (!chosen.Contains(pickedKey))
                 {
-                    chosen.Add(tmp);
-                    result.Remove(tmp);
+                    chosen.Add(pickedKey);
+                    result.Remove(pickedKey);
                 }
                 else
                 {
-                    int idx = result[rdm.Next(0, result.Count)];
-                    chosen.Add(idx);
-                    result.Remove(idx);
+                    int randomKey = result[rdm.Next(0, result.Count)];
+                    chosen.Add(randomKey);
+                    result.Remove(randomKey);
                 }
             }
 
             return chosen;
         }
 
-        decimal dm(KeyValuePair<int, FilterValue> v,ref decimal sum)
+        decimal AddToSum(KeyValuePair<int, FilterValue> v,ref decimal sum)
         {
             decimal val;
             if (decimal.TryParse(v.Value.ToString(), out val))
