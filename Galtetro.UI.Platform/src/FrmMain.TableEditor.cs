@@ -229,23 +229,23 @@ namespace Galtetro.UI.Platform
                 {
                     // The format puts group separators in the whole part and prints up to thirty
                     // decimals without trailing zeros. For example, 1234.5 shows as "1,234.5".
-                    var d1 = string.Format("{0:#,0.##############################}", list.Sum());
-                    var d2 = string.Format("{0}", list.Count);
-                    var d3 = string.Format("{0:#,0.##############################}", list.Average());
+                    var sumText = string.Format("{0:#,0.##############################}", list.Sum());
+                    var countText = string.Format("{0}", list.Count);
+                    var averageText = string.Format("{0:#,0.##############################}", list.Average());
 
-                    Program.MainForm.SelectionStats.AppendString($"求和：{d1}");
+                    Program.MainForm.SelectionStats.AppendString($"求和：{sumText}");
                     Program.MainForm.SelectionStats.AppendSpace(3);
                     // The image carries the formatted text, so clicking it copies exactly what is
                     // displayed.
-                    Program.MainForm.SelectionStats.AppendImage(Galtetro.UI.Platform.Properties.Resources.copySumValue, d1, 3);
+                    Program.MainForm.SelectionStats.AppendImage(Galtetro.UI.Platform.Properties.Resources.copySumValue, sumText, 3);
 
-                    Program.MainForm.SelectionStats.AppendString($"计数：{d2}");
+                    Program.MainForm.SelectionStats.AppendString($"计数：{countText}");
                     Program.MainForm.SelectionStats.AppendSpace(3);
-                    Program.MainForm.SelectionStats.AppendImage(Galtetro.UI.Platform.Properties.Resources.copySumValue, d2, 3);
+                    Program.MainForm.SelectionStats.AppendImage(Galtetro.UI.Platform.Properties.Resources.copySumValue, countText, 3);
 
-                    Program.MainForm.SelectionStats.AppendString($"平均值：{d3}");
+                    Program.MainForm.SelectionStats.AppendString($"平均值：{averageText}");
                     Program.MainForm.SelectionStats.AppendSpace(3);
-                    Program.MainForm.SelectionStats.AppendImage(Galtetro.UI.Platform.Properties.Resources.copySumValue, d3, 3);
+                    Program.MainForm.SelectionStats.AppendImage(Galtetro.UI.Platform.Properties.Resources.copySumValue, averageText, 3);
                 }
 
                 if (this._grid.FilterManager.IsFiltering)

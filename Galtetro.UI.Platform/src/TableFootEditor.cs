@@ -1107,11 +1107,11 @@ namespace Galtetro.UI.Platform
 
             var linkDic = new Dictionary<string, object>();
             bool hasValidation = false;
-            if (Program.MainForm.TableValidationResults.TryGetValue(Foot.Table.TreeNode, out TableValidationInfo vif))
+            if (Program.MainForm.TableValidationResults.TryGetValue(Foot.Table.TreeNode, out TableValidationInfo validationInfo))
             {
                 // Validation results store 1-based row and column numbers, so the 0-based grid
                 // indices are shifted by one before comparing.
-                var results = vif.Foots.Where(t => t.Item2 == row + 1 && t.Item3 == col + 1);
+                var results = validationInfo.Foots.Where(t => t.Item2 == row + 1 && t.Item3 == col + 1);
                 hasValidation = results.Any();
                 if (hasValidation)
                 {
@@ -1122,7 +1122,7 @@ namespace Galtetro.UI.Platform
                         int i = 0;
                         foreach (var vr in results)
                         {
-                            void f(ValidationResult vf, string anchorPrefix)
+                            void AppendValidationResult(ValidationResult vf, string anchorPrefix)
                             {
                                 xBody.Add(new XElement("p", "公式说明：", vf.Source.Note));
                                 var leftP = new XElement("p", "校验等式：");
@@ -1172,7 +1172,7 @@ namespace Galtetro.UI.Platform
                                 xBody.Add(new XElement("hr"));
                                 i++;
                             }
-                            f(vr.Item4, "c");
+                            AppendValidationResult(vr.Item4, "c");
                         }
                     }
                     catch
@@ -2031,12 +2031,12 @@ namespace Galtetro.UI.Platform
                 // 表格底方根据校验信息着色
                 if (Program.MainForm.ShowHelperTooltip)
                 {
-                    if (Program.MainForm.TableValidationResults.TryGetValue(Foot.Table.TreeNode, out TableValidationInfo vif))
+                    if (Program.MainForm.TableValidationResults.TryGetValue(Foot.Table.TreeNode, out TableValidationInfo validationInfo))
                     {
                         // Same 1-based match as in the tooltip. Only the first result for a cell
                         // sets its colour, and this colour overrides both the cell colour and the
                         // formula colour set above.
-                        var t = vif.Foots.FirstOrDefault(t2 => (t2.Item2 == e.Row + 1) && (t2.Item3 == e.Col + 1));
+                        var t = validationInfo.Foots.FirstOrDefault(t2 => (t2.Item2 == e.Row + 1) && (t2.Item3 == e.Col + 1));
                         if (t != null)
                             style.BackColor = (t.Item4.Passed ? UserSet.Config.TableStyle.CheckPassColor : UserSet.Config.TableStyle.CheckFailColor);
                     }
