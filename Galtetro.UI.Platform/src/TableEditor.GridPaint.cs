@@ -247,7 +247,7 @@ namespace Galtetro.UI.Platform
 
         void _grid_Paint(object sender, PaintEventArgs e)
         {
-            void DrawRowResizing(PaintEventArgs id)
+            void DrawRowResizing(PaintEventArgs paintArgs)
             {
                 if (_isRowResizingStartedDragging)
                 {
@@ -256,22 +256,22 @@ namespace Galtetro.UI.Platform
                     // The guide line follows the live mouse position converted to grid client
                     // coordinates, not a position stored at drag start.
                     int y = Control.MousePosition.Y - p.Y;
-                    id.Graphics.DrawLine(PenResizeDragging, 0, y, _grid.ClientSize.Width, y);
+                    paintArgs.Graphics.DrawLine(PenResizeDragging, 0, y, _grid.ClientSize.Width, y);
                 }
             }
 
-            void DrawColumnResizing(PaintEventArgs @in)
+            void DrawColumnResizing(PaintEventArgs paintArgs)
             {
                 if (_isColumnResizingStartedDragging)
                 {
                     // 列宽拖拽指示线
                     Point p = _grid.PointToScreen(Point.Empty);
                     int x = Control.MousePosition.X - p.X;
-                    @in.Graphics.DrawLine(PenResizeDragging, x, 0, x, _grid.ClientSize.Height);
+                    paintArgs.Graphics.DrawLine(PenResizeDragging, x, 0, x, _grid.ClientSize.Height);
                 }
             }
 
-            void DrawBorderStyle(PaintEventArgs kc)
+            void DrawBorderStyle(PaintEventArgs paintArgs)
             {
                 TableBorderStyle style = Table.BorderStyle;
                 if (style == null)
@@ -291,7 +291,7 @@ namespace Galtetro.UI.Platform
                 // SecondLine
                 if (style.SecondLine != LineStyle.None)
                 {
-                    kc.Graphics.DrawLine(GetPen(style.SecondLine),
+                    paintArgs.Graphics.DrawLine(GetPen(style.SecondLine),
                          0, fixedY - 1, right - 1, fixedY - 1);
                 }
 
@@ -302,12 +302,12 @@ namespace Galtetro.UI.Platform
                     // any style other than None.
                     if (style.UpDownLine == LineStyle.Thick)
                     {
-                        kc.Graphics.DrawLine(GetPen(style.UpDownLine),
+                        paintArgs.Graphics.DrawLine(GetPen(style.UpDownLine),
                             0, 0, right - 1, 0);
                     }
                     if (Table.BorderStyle.UpDownLine != LineStyle.None)
                     {
-                        kc.Graphics.DrawLine(GetPen(style.UpDownLine),
+                        paintArgs.Graphics.DrawLine(GetPen(style.UpDownLine),
                             0, bottom - 1, right - 1, bottom - 1);
                     }
                 }
@@ -318,21 +318,21 @@ namespace Galtetro.UI.Platform
                     Pen p = GetPen(style.LeftRightLine);
                     // The left line is placed at pen width minus 1, so a thick pen stays inside
                     // the client area instead of half of it being clipped at x = 0.
-                    kc.Graphics.DrawLine(p, p.Width - 1, 0, p.Width - 1, bottom - 1);
-                    kc.Graphics.DrawLine(GetPen(style.LeftRightLine),
+                    paintArgs.Graphics.DrawLine(p, p.Width - 1, 0, p.Width - 1, bottom - 1);
+                    paintArgs.Graphics.DrawLine(GetPen(style.LeftRightLine),
                         right - 1, 0, right - 1, bottom - 1);
                 }
             }
 
-            void DrawRefIntervals(PaintEventArgs lc)
+            void DrawRefIntervals(PaintEventArgs paintArgs)
             {
                 // The source rectangle is grown by one pixel on each side so the 2-pixel outline
                 // sits on the cell border and does not cover its content.
                 void DrawARefRectangle(Rectangle rect, bool isFilled,
-                    PaintEventArgs id, FormulaDisplayRef rf)
+                    PaintEventArgs refPaintArgs, FormulaDisplayRef rf)
                 {
                     using (SolidBrush b = new SolidBrush(Color.FromArgb(134, 188, 188, 235)))
-                    using (SolidBrush b1 = new SolidBrush(Color.FromArgb(250, 250, 250)))
+                    using (SolidBrush textBrush = new SolidBrush(Color.FromArgb(250, 250, 250)))
                     using (Pen p = new Pen(Color.RoyalBlue, 2))
                     using (TextFormat tf = new TextFormat
                     {
@@ -341,13 +341,13 @@ namespace Galtetro.UI.Platform
                         WordWrap = false,
                     })
                     {
-                        Rectangle r1 = new Rectangle(rect.X - 1, rect.Y - 1, rect.Width + 2, rect.Height + 2);
+                        Rectangle outlineRect = new Rectangle(rect.X - 1, rect.Y - 1, rect.Width + 2, rect.Height + 2);
                         if (isFilled)
                         {
-                            id.Graphics.FillRectangle(b, r1);
+                            refPaintArgs.Graphics.FillRectangle(b, outlineRect);
                         }
-                        id.Graphics.DrawString(Resources.Source, b1, r1, tf);
-                        id.Graphics.DrawRectangle(p, r1);
+                        refPaintArgs.Graphics.DrawString(Resources.Source, textBrush, outlineRect, tf);
+                        refPaintArgs.Graphics.DrawRectangle(p, outlineRect);
                     }
                 }
 
@@ -374,7 +374,7 @@ namespace Galtetro.UI.Platform
                                     }
                                     int col1 = ri.Cell.Column.Index + _grid.Cols.Fixed;
                                     Rectangle rect = _grid.GetCellRectUnclipped(row1, col1);
-                                    DrawARefRectangle(rect, true, lc, ri);
+                                    DrawARefRectangle(rect, true, paintArgs, ri);
                                 }
                                 break;
                             case FormulaDisplayRefKind.Column:
@@ -382,7 +382,7 @@ namespace Galtetro.UI.Platform
                                 {
                                     int col1 = ri.Column.Index + _grid.Cols.Fixed;
                                     Rectangle rect = _grid.GetColumnRectUnclipped(col1);
-                                    DrawARefRectangle(rect, true, lc, ri);
+                                    DrawARefRectangle(rect, true, paintArgs, ri);
                                 }
                                 break;
                             case FormulaDisplayRefKind.Data:
@@ -405,7 +405,7 @@ namespace Galtetro.UI.Platform
                                         if (row0 < _grid.Rows.Count)
                                         {
                                             Rectangle rect = _grid.GetCellRectUnclipped(row0, ri_c);
-                                            DrawARefRectangle(rect, true, lc, ri);
+                                            DrawARefRectangle(rect, true, paintArgs, ri);
                                         }
                                     }
                                     else if (FormulaEditor.Context.Kind == FormulaContextKind.Column)
@@ -413,14 +413,14 @@ namespace Galtetro.UI.Platform
                                         int ri_c = ri.Column.Index + _grid.Cols.Fixed;
                                         Rectangle rect = _grid.GetColumnRectUnclipped(ri_c);
                                         // 要加上表头，属于查选单元格区域时，在表头也显示选择去区域
-                                        DrawARefRectangle(rect, true, lc, ri);
+                                        DrawARefRectangle(rect, true, paintArgs, ri);
                                     }
                                     else if (FormulaEditor.Context.Kind == FormulaContextKind.DataTable)
                                     {
                                         int ri_c = ri.Column.Index + _grid.Cols.Fixed;
                                         Rectangle rect = _grid.GetColumnRectUnclipped(ri_c);
                                         // 要加上表头，属于查选单元格区域时，在表头也显示选择去区域
-                                        DrawARefRectangle(rect, true, lc, ri);
+                                        DrawARefRectangle(rect, true, paintArgs, ri);
                                     }
                                     else if (FormulaEditor.Context.Kind == FormulaContextKind.GenerateCellFormula)
                                     {
@@ -432,7 +432,7 @@ namespace Galtetro.UI.Platform
                                         int row1 = gc.GetHeaderLastRow() + (_isEditingHeaders ? 1 : _grid.Rows.Fixed);
                                         int ri_c = ri.Column.Index + _grid.Cols.Fixed;
                                         Rectangle rect = _grid.GetCellRangeRectUnclipped(row0, ri_c, row1, ri_c);
-                                        DrawARefRectangle(rect, true, lc, ri);
+                                        DrawARefRectangle(rect, true, paintArgs, ri);
                                     }
                                 }
                                 break;
@@ -446,14 +446,14 @@ namespace Galtetro.UI.Platform
                                         if (row0 < _grid.Rows.Count)
                                         {
                                             Rectangle rect = _grid.GetCellRectUnclipped(row0, ri_c);
-                                            DrawARefRectangle(rect, true, lc, ri);
+                                            DrawARefRectangle(rect, true, paintArgs, ri);
                                         }
                                     }
                                     else if (FormulaEditor.Context.Kind == FormulaContextKind.Column)
                                     {
                                         int ri_c = ri.Cell.Column.Index + _grid.Cols.Fixed;
                                         Rectangle rect = _grid.GetColumnRectUnclipped(ri_c);
-                                        DrawARefRectangle(rect, true, lc, ri);
+                                        DrawARefRectangle(rect, true, paintArgs, ri);
                                     }
                                     else if (FormulaEditor.Context.Kind == FormulaContextKind.DataTable)
                                     {
@@ -461,7 +461,7 @@ namespace Galtetro.UI.Platform
                                         int row0 = ri.Cell.Row.Index + 1 + (_isEditingHeaders ? 1 : _grid.Rows.Fixed);
                                         int row1 = ri.Cell.GetHeaderLastRow() + (_isEditingHeaders ? 1 : _grid.Rows.Fixed);
                                         Rectangle rect = _grid.GetCellRangeRectUnclipped(row0, ri_c, row1, ri_c);
-                                        DrawARefRectangle(rect, true, lc, ri);
+                                        DrawARefRectangle(rect, true, paintArgs, ri);
                                     }
                                     else if (FormulaEditor.Context.Kind == FormulaContextKind.GenerateCellFormula)
                                     {
@@ -470,7 +470,7 @@ namespace Galtetro.UI.Platform
                                         int row1 = gc.GetHeaderLastRow() + (_isEditingHeaders ? 1 : _grid.Rows.Fixed);
                                         int ri_c = ri.Cell.Column.Index + _grid.Cols.Fixed;
                                         Rectangle rect = _grid.GetCellRangeRectUnclipped(row0, ri_c, row1, ri_c);
-                                        DrawARefRectangle(rect, true, lc, ri);
+                                        DrawARefRectangle(rect, true, paintArgs, ri);
                                     }
                                 }
                                 break;
@@ -482,7 +482,7 @@ namespace Galtetro.UI.Platform
                                     int row2 = ri.Cell2.Row.Index + (_isEditingHeaders ? 1 : _grid.Rows.Fixed);
                                     int col2 = ri.Cell2.Column.Index + _grid.Cols.Fixed;
                                     Rectangle rect = _grid.GetCellRangeRectUnclipped(ri_c, row1, row2, col2);
-                                    DrawARefRectangle(rect, true, lc, ri);
+                                    DrawARefRectangle(rect, true, paintArgs, ri);
                                 }
                                 break;
                             case FormulaDisplayRefKind.Contain:
@@ -498,12 +498,12 @@ namespace Galtetro.UI.Platform
                                     if (isRightCell)
                                     {
                                         Rectangle rect = _grid.GetCellRectUnclipped(0, ri_c);
-                                        DrawARefRectangle(rect, false, lc, ri);
+                                        DrawARefRectangle(rect, false, paintArgs, ri);
                                     }
                                     else
                                     {
                                         Rectangle rect = _grid.GetCellRangeRectUnclipped(0, ri_c, _grid.Rows.Fixed - 1, ri_c);
-                                        DrawARefRectangle(rect, false, lc, ri);
+                                        DrawARefRectangle(rect, false, paintArgs, ri);
                                     }
                                 }
                                 break;
@@ -514,7 +514,7 @@ namespace Galtetro.UI.Platform
                                     int row1 = ri.Cell.GetHeaderLastRow() + (_isEditingHeaders ? 1 : _grid.Rows.Fixed);
                                     int ri_c = ri.Cell.Column.Index + _grid.Cols.Fixed;
                                     Rectangle rect = _grid.GetCellRangeRectUnclipped(row0, ri_c, row1, ri_c);
-                                    DrawARefRectangle(rect, true, lc, ri);
+                                    DrawARefRectangle(rect, true, paintArgs, ri);
                                 }
                                 break;
                         }
@@ -522,7 +522,7 @@ namespace Galtetro.UI.Platform
                 }
             }
 
-            void DrawEditingFormula(PaintEventArgs le)
+            void DrawEditingFormula(PaintEventArgs paintArgs)
             {
                 if (FormulaEditor.IsEditing || ValidationEditor.IsEditing || AuxEditor.IsEditing
                 || TitleEditor.AuxEditor.IsEditing || FootEditor.AuxEditor.IsEditing ||
@@ -542,7 +542,7 @@ namespace Galtetro.UI.Platform
                                 // Each rectangle is shifted up and left by one pixel so the
                                 // outline lands on the grid lines around the cell.
                                 rect.Offset(-1, -1);
-                                le.Graphics.DrawRectangle(_penFormulaCell, rect);
+                                paintArgs.Graphics.DrawRectangle(_penFormulaCell, rect);
                                 break;
                             case FormulaContextKind.Column:
                                 int col1 = FormulaContext.Column.Index + _grid.Cols.Fixed;
@@ -552,7 +552,7 @@ namespace Galtetro.UI.Platform
                                 Rectangle rect2 = GetCellRangeRectUnclippedJustContainsViewport(
                                     _grid, _grid.Rows.Fixed, col1, _grid.Rows.Count - 1, col1);
                                 rect2.Offset(-1, -1);
-                                le.Graphics.DrawRectangle(_penFormulaCell, rect2);
+                                paintArgs.Graphics.DrawRectangle(_penFormulaCell, rect2);
                                 break;
                             case FormulaContextKind.GenerateCellFormula:
                                 int row = FormulaContext.Cell.Row.Index + 1 + _grid.Rows.Fixed;
@@ -561,7 +561,7 @@ namespace Galtetro.UI.Platform
                                 Rectangle r2 = GetCellRangeRectUnclippedJustContainsViewport(
                                     _grid, row, col, rowe, col);
                                 r2.Offset(-1, -1);
-                                le.Graphics.DrawRectangle(_penFormulaCell, r2);
+                                paintArgs.Graphics.DrawRectangle(_penFormulaCell, r2);
                                 break;
                         }
                     }
@@ -593,7 +593,7 @@ namespace Galtetro.UI.Platform
                                     _penAnimateDash.Color = Control.MouseButtons == MouseButtons.Left
                                         ? Theme.SelectedJalrorioTheme.ThemeContext.DarkColor
                                         : FormulaEditor.NextColor;
-                                    le.Graphics.DrawRectangle(_penAnimateDash, rect);
+                                    paintArgs.Graphics.DrawRectangle(_penAnimateDash, rect);
                                 }
                                 catch (ArgumentOutOfRangeException)
                                 {
@@ -605,7 +605,7 @@ namespace Galtetro.UI.Platform
                 }
             }
 
-            void DrawBeginEditingColHeader(PaintEventArgs lr)
+            void DrawBeginEditingColHeader(PaintEventArgs paintArgs)
             {
                 // The header icons appear only in table view, when no resize or secondary formula
                 // editor is active, the table is unlocked, the user has schema permission, and the
@@ -628,9 +628,9 @@ namespace Galtetro.UI.Platform
                         {
                             _brushStartEditingColHeaderBackground.Color
                                 = Util.DarkenColor(_grid.Styles.SelectedColumnHeader.BackColor, 0.1);
-                            lr.Graphics.FillRectangle(_brushStartEditingColHeaderBackground, r);
+                            paintArgs.Graphics.FillRectangle(_brushStartEditingColHeaderBackground, r);
                         }
-                        lr.Graphics.DrawImage(Resources.EditColHeader, r.Location);
+                        paintArgs.Graphics.DrawImage(Resources.EditColHeader, r.Location);
                     }
                     if (c.Width >= GetColumnMinWidthForShowColumnHeaderIcon() &&
                         !_grid.FilterManager.IsColumnInFilting(_mouseHeaderCol))
@@ -641,9 +641,9 @@ namespace Galtetro.UI.Platform
                             Rectangle br = GetColHeaderShowMoreMenuImageShadowRectangle(_mouseHeaderCol);
                             _brushStartEditingColHeaderBackground.Color
                                 = Util.DarkenColor(_grid.Styles.SelectedColumnHeader.BackColor, 0.1);
-                            lr.Graphics.FillRectangle(_brushStartEditingColHeaderBackground, br);
+                            paintArgs.Graphics.FillRectangle(_brushStartEditingColHeaderBackground, br);
                         }
-                        lr.Graphics.DrawImage(Resources.menuMoreOperation, r.Location);
+                        paintArgs.Graphics.DrawImage(Resources.menuMoreOperation, r.Location);
                     }
                 }
             }
