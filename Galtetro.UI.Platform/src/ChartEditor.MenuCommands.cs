@@ -939,9 +939,9 @@ namespace Galtetro.UI.Platform
         /// </summary>
         protected void MakeChartNameUnique(ChartCard target)
         {
-            if (target is ChartCard_AnNiuZu ins100)
+            if (target is ChartCard_AnNiuZu buttonGroupCard)
             {
-                ins100.ChartName = CreateUniqueChartName("选项钮{0}");
+                buttonGroupCard.ChartName = CreateUniqueChartName("选项钮{0}");
                 return;
             }
 

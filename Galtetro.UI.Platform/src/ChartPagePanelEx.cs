@@ -293,7 +293,7 @@ namespace Galtetro.UI.Platform
                 int row = 1;
                 int col = _buttonList.Count;
                 int vspace = 0;
-                int lv = 0;
+                int buttonVGap = 0;
 
                 #region 计算垂直布局
                 // Space above the row. It is at least 10. Above ButtonVSpaceMax it splits the free
@@ -303,24 +303,24 @@ namespace Galtetro.UI.Platform
                 if (compute_vspace <= 10)
                 {
                     vspace = 10;
-                    lv = 10;
+                    buttonVGap = 10;
                 }
                 else if (compute_vspace > this.ButtonVSpaceMax)
                 {
-                    lv = this.ButtonVSpaceMax;
-                    var by = height - row * ButtonHeight - (row - 1) * lv;
+                    buttonVGap = this.ButtonVSpaceMax;
+                    var by = height - row * ButtonHeight - (row - 1) * buttonVGap;
                     vspace = by / 2;
                 }
                 else
                 {
                     vspace = compute_vspace;
-                    lv = compute_vspace;
+                    buttonVGap = compute_vspace;
                 }
 
                 #endregion
                 #region 计算水平布局
                 int hspace = 0;
-                int rv = 0;
+                int buttonHGap = 0;
                 // Example: width 500 with three 100-wide buttons gives (500-300)/4 = 50. That is
                 // above the max of 30, so the gap is 30 and the margin is (500-300-60)/2 = 70,
                 // which centres the row at x 70, 200 and 330.
@@ -331,23 +331,23 @@ namespace Galtetro.UI.Platform
                     // and runs past the right edge. Example: width 280 with three buttons gives x
                     // 0, 110 and 220.
                     hspace = 0;
-                    rv = 10;
+                    buttonHGap = 10;
                 }
                 else if (compute_hspace <= 10)
                 {
                     hspace = 10;
-                    rv = 10;
+                    buttonHGap = 10;
                 }
                 else if (compute_hspace > this.ButtonHSpaceMax)
                 {
-                    rv = ButtonHSpaceMax;
-                    var bx = width - col * ButtonWidth - (col - 1) * rv;
+                    buttonHGap = ButtonHSpaceMax;
+                    var bx = width - col * ButtonWidth - (col - 1) * buttonHGap;
                     hspace = bx / 2;
                 }
                 else
                 {
                     hspace = compute_hspace;
-                    rv = compute_hspace;
+                    buttonHGap = compute_hspace;
                 }
                 #endregion
 
@@ -358,8 +358,8 @@ namespace Galtetro.UI.Platform
                         int idx = r * col + c;
                         if (idx < _buttonList.Count)
                         {
-                            int x = hspace + c * (ButtonWidth + rv);
-                            int y = vspace + r * (ButtonHeight + lv);
+                            int x = hspace + c * (ButtonWidth + buttonHGap);
+                            int y = vspace + r * (ButtonHeight + buttonVGap);
                             _buttonList[idx].Location = new System.Drawing.Point(x, y);
                         }
                     }

@@ -59,14 +59,14 @@ namespace Galtetro.UI.Platform
                         valueList[i - 1] = seriesData;
                         seriesData.SeriesName = dt.GetColumnName(i);
                         seriesData.ValueList = new List<double>(len);
-                        var valueList2 = seriesData.ValueList;
+                        var seriesValues = seriesData.ValueList;
 
                         for (var j = 0; j < len; j++)
                         {
                             var cellValue = dt.GetCellValue(j, i);
                             // Null cells become 0 so all series keep one value per category.
                             var value = cellValue == null ? 0 : cellValue.ToNumber().Value;
-                            valueList2.Add(value);
+                            seriesValues.Add(value);
                         }
                     }
 
@@ -472,14 +472,14 @@ namespace Galtetro.UI.Platform
                         {
                             var seriesData = renderSetting.ValueList[i];
                             var paint = renderSetting.ChartColorSetting.SeriesColor[i % renderSetting.ChartColorSetting.SeriesColor.Length].ToSKColor();
-                            var paint2 = paint;
+                            var dataLabelColor = paint;
                             if (renderSetting.DataLabelPosition != Model.ChartDataLabelPosition.Inside)
                             {
-                                paint2 = renderSetting.ChartColorSetting.DataLabelColor[i % renderSetting.ChartColorSetting.DataLabelColor.Length].ToSKColor();
+                                dataLabelColor = renderSetting.ChartColorSetting.DataLabelColor[i % renderSetting.ChartColorSetting.DataLabelColor.Length].ToSKColor();
                             }
                             else if (i != renderSetting.ValueList.Length - 1)
                             {
-                                paint2 = SKColors.White;
+                                dataLabelColor = SKColors.White;
                             }
 
                             Func<ChartPoint, string> getLabelTextFun = (value) =>
@@ -535,7 +535,7 @@ namespace Galtetro.UI.Platform
                                 Ry = 0,
 
                                 DataLabelsSize = 12,
-                                DataLabelsPaint = dataLabelCanShowName ? new SolidColorPaint(paint2) { SKTypeface = SKTypeface.FromFamilyName(ChartRenderCommsetting.LabelFontName) } : null,
+                                DataLabelsPaint = dataLabelCanShowName ? new SolidColorPaint(dataLabelColor) { SKTypeface = SKTypeface.FromFamilyName(ChartRenderCommsetting.LabelFontName) } : null,
                                 DataLabelsPosition = renderSetting.DataLabelPosition == Model.ChartDataLabelPosition.Inside ? LiveChartsCore.Measure.DataLabelsPosition.Top : LiveChartsCore.Measure.DataLabelsPosition.End,
                                 DataLabelsFormatter = (value) => getLabelTextFun(value),
                                 MaxBarWidth = 40,
@@ -591,17 +591,17 @@ namespace Galtetro.UI.Platform
                             var seriesData = renderSetting.ValueList[i];
 
                             var paint = renderSetting.ChartColorSetting.SeriesColor[i % renderSetting.ChartColorSetting.SeriesColor.Length].ToSKColor();
-                            var paint2 = paint;
+                            var dataLabelColor = paint;
                             if (renderSetting.DataLabelPosition != Model.ChartDataLabelPosition.Inside)
                             {
-                                paint2 = renderSetting.ChartColorSetting.DataLabelColor[i % renderSetting.ChartColorSetting.DataLabelColor.Length].ToSKColor();
+                                dataLabelColor = renderSetting.ChartColorSetting.DataLabelColor[i % renderSetting.ChartColorSetting.DataLabelColor.Length].ToSKColor();
                             }
 
                             // A single row series coloured per point has no one bar colour to
                             // match, so the label uses the axis label colour.
                             if (renderSetting.ValueList.Length == 1 && renderSetting.DataLabelPosition == Model.ChartDataLabelPosition.Inside)
                             {
-                                paint2 = renderSetting.ChartColorSetting.AxisLabelColor.ToSKColor();
+                                dataLabelColor = renderSetting.ChartColorSetting.AxisLabelColor.ToSKColor();
                             }
 
                             Func<ChartPoint, string> getLabelTextFun = (value) =>
@@ -675,7 +675,7 @@ namespace Galtetro.UI.Platform
                                 MaxBarWidth = 40,
 
                                 DataLabelsSize = 12,
-                                DataLabelsPaint = dataLabelCanShowName ? new SolidColorPaint(paint2) { SKTypeface = SKTypeface.FromFamilyName(ChartRenderCommsetting.LabelFontName) } : null,
+                                DataLabelsPaint = dataLabelCanShowName ? new SolidColorPaint(dataLabelColor) { SKTypeface = SKTypeface.FromFamilyName(ChartRenderCommsetting.LabelFontName) } : null,
                                 DataLabelsPosition = !labelsAtRight ? (renderSetting.DataLabelPosition == Model.ChartDataLabelPosition.Inside ? LiveChartsCore.Measure.DataLabelsPosition.Start : LiveChartsCore.Measure.DataLabelsPosition.End) : LiveChartsCore.Measure.DataLabelsPosition.Right,
                                 DataLabelsFormatter = (value) => getLabelTextFun(value),
                                 XToolTipLabelFormatter = (point) =>
@@ -788,14 +788,14 @@ namespace Galtetro.UI.Platform
                         {
                             var seriesData = renderSetting.ValueList[i];
                             var paint = renderSetting.ChartColorSetting.SeriesColor[i % renderSetting.ChartColorSetting.SeriesColor.Length].ToSKColor();
-                            var paint2 = paint;
+                            var dataLabelColor = paint;
                             if (renderSetting.DataLabelPosition != Model.ChartDataLabelPosition.Inside)
                             {
-                                paint2 = renderSetting.ChartColorSetting.DataLabelColor[i % renderSetting.ChartColorSetting.DataLabelColor.Length].ToSKColor();
+                                dataLabelColor = renderSetting.ChartColorSetting.DataLabelColor[i % renderSetting.ChartColorSetting.DataLabelColor.Length].ToSKColor();
                             }
                             else if (i != renderSetting.ValueList.Length - 1)
                             {
-                                paint2 = SKColors.White;
+                                dataLabelColor = SKColors.White;
                             }
 
 
@@ -856,7 +856,7 @@ namespace Galtetro.UI.Platform
                                 MaxBarWidth = 40,
 
                                 DataLabelsSize = 12,
-                                DataLabelsPaint = dataLabelCanShowName ? new SolidColorPaint(paint2) { SKTypeface = SKTypeface.FromFamilyName(ChartRenderCommsetting.LabelFontName) } : null,
+                                DataLabelsPaint = dataLabelCanShowName ? new SolidColorPaint(dataLabelColor) { SKTypeface = SKTypeface.FromFamilyName(ChartRenderCommsetting.LabelFontName) } : null,
                                 DataLabelsPosition = renderSetting.DataLabelPosition == Model.ChartDataLabelPosition.Inside ? LiveChartsCore.Measure.DataLabelsPosition.Middle : LiveChartsCore.Measure.DataLabelsPosition.End,
                                 DataLabelsTranslate = renderSetting.DataLabelPosition == Model.ChartDataLabelPosition.Inside ? new LvcPoint(1, 0) : (LvcPoint?)null,
                                 DataLabelsFormatter = (value) => getLabelTextFun(value),

@@ -115,7 +115,7 @@ namespace Galtetro.UI.Platform
                 // 第一个进度环数据（实际进度）
                 var values = new ObservableCollection<ObservableValue>();
                 values.Add(new ObservableValue { Value = value });
-                var s_1 = new SupportInnerRadiusRaido_PieSeries<ObservableValue>(true, true)
+                var progressSeries = new SupportInnerRadiusRaido_PieSeries<ObservableValue>(true, true)
                 {
                     Values = values,
                     InnerRadiusRatio = innerRadius,
@@ -134,30 +134,30 @@ namespace Galtetro.UI.Platform
                         return val.ToString("0.##") + "%";
                     },
                 } as ISeries;
-                seriesList.Add(s_1);
+                seriesList.Add(progressSeries);
                 // This ObservableValue is kept so the next render can change its Value in place
                 // and animate the ring instead of replacing the series.
                 previousChartRenderData.ProgressValue = values[0];
 
 
                 // 第二个圆环数据（背景圆环，固定值100）
-                var values2 = new ObservableCollection<ObservableValue>();
+                var backgroundValues = new ObservableCollection<ObservableValue>();
                 // The background ring has a fixed value of 100, equal to MaxValue, so it always
                 // fills the full circle.
-                values2.Add(new ObservableValue { Value = 100 });
-                var s_2 = new SupportInnerRadiusRaido_PieSeries<ObservableValue>(true, true)
+                backgroundValues.Add(new ObservableValue { Value = 100 });
+                var backgroundSeries = new SupportInnerRadiusRaido_PieSeries<ObservableValue>(true, true)
                 {
                     ZIndex = -1,
                     IsFillSeries = true,
                     IsVisibleAtLegend = false,
-                    Values = values2,
+                    Values = backgroundValues,
                     InnerRadiusRatio = innerRadius,
                     HoverPushout = 0,
                     Fill = new SolidColorPaint(c2),
                     AnimationsSpeed = TimeSpan.Zero,
                 } as ISeries;
 
-                seriesList.Add(s_2);
+                seriesList.Add(backgroundSeries);
                 previousChartRenderData.SeriesList = seriesList;
 
                 // 设置图表属性

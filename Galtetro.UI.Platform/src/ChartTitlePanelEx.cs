@@ -32,10 +32,10 @@ namespace Galtetro.UI.Platform
                 e.Graphics.TextRenderingHint = System.Drawing.Text.TextRenderingHint.AntiAliasGridFit;
                 using (SolidBrush stringBrush = new SolidBrush(this.ForeColor))
                 {
-                    using (Font tms5_Bold = new Font(FontName, this.FontSize, FontStyle.Bold))
+                    using (Font titleFont = new Font(FontName, this.FontSize, FontStyle.Bold))
                     {
-                        Size size2 = base.ClientSize;
-                        Rectangle layoutRectangle = new Rectangle(0, 0, size2.Width, size2.Height);
+                        Size clientSize = base.ClientSize;
+                        Rectangle layoutRectangle = new Rectangle(0, 0, clientSize.Width, clientSize.Height);
                         // A one-pixel inset keeps the text off the panel edge.
                         layoutRectangle.Inflate(-1, -1);
                         StringFormat stringFormat2 = new StringFormat();
@@ -56,7 +56,7 @@ namespace Galtetro.UI.Platform
                                 stringFormat2.Alignment = StringAlignment.Center;
                                 break;
                         }
-                        e.Graphics.DrawString(this.TitleText, tms5_Bold, stringBrush, layoutRectangle, stringFormat2);
+                        e.Graphics.DrawString(this.TitleText, titleFont, stringBrush, layoutRectangle, stringFormat2);
                     }
                 }
             }
