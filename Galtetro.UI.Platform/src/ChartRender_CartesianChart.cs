@@ -137,7 +137,7 @@ namespace Galtetro.UI.Platform
 
                 if (enableSeriesAnimation)
                 {
-                    target.LegendTextSize = 12;
+                    target.LegendTextSize = ChartRenderCommsetting.LegendTextSize;
 
                     target.LegendTextPaint = new SolidColorPaint(renderSetting.ChartColorSetting.AxisLabelColor.ToSKColor())
                     {
@@ -154,7 +154,7 @@ namespace Galtetro.UI.Platform
                     {
                         Name = renderSetting.AxisXRenderSetting.Title,
                         Labels = xLabels,
-                        TextSize = 12,
+                        TextSize = ChartRenderCommsetting.LabelFontSize,
                         LabelsPaint = new SolidColorPaint(renderSetting.ChartColorSetting.AxisLabelColor.ToSKColor())
                         {
                             SKTypeface = SKTypeface.FromFamilyName(ChartRenderCommsetting.LabelFontName)
@@ -186,7 +186,7 @@ namespace Galtetro.UI.Platform
                         MinLimit = minLimit,
                         MaxLimit = maxLimit,
 
-                        TextSize = 12,
+                        TextSize = ChartRenderCommsetting.LabelFontSize,
                         LabelsPaint = new SolidColorPaint(renderSetting.ChartColorSetting.AxisLabelColor.ToSKColor())
                         {
                             SKTypeface = SKTypeface.FromFamilyName(ChartRenderCommsetting.LabelFontName)
@@ -219,7 +219,7 @@ namespace Galtetro.UI.Platform
                     {
                         Name = renderSetting.AxisXRenderSetting.Title,
                         Labels = yLabels,
-                        TextSize = 12,
+                        TextSize = ChartRenderCommsetting.LabelFontSize,
                         SeparatorsPaint = null,
                         LabelsPaint = new SolidColorPaint(renderSetting.ChartColorSetting.AxisLabelColor.ToSKColor())
                         {
@@ -257,7 +257,7 @@ namespace Galtetro.UI.Platform
                         MinLimit = minLimit,
                         MaxLimit = maxLimit,
 
-                        TextSize = 12,
+                        TextSize = ChartRenderCommsetting.LabelFontSize,
                         LabelsPaint = new SolidColorPaint(renderSetting.ChartColorSetting.AxisLabelColor.ToSKColor())
                         {
                             SKTypeface = SKTypeface.FromFamilyName(ChartRenderCommsetting.LabelFontName)
@@ -357,7 +357,7 @@ namespace Galtetro.UI.Platform
 
                                     LineSmoothness = renderSetting.LineType == ChartRenderSetting_CartesianChart.SeriesLineType.SmoothLine ? 1.0F : 0F,
                                     Stroke = new SolidColorPaint(paint) { StrokeThickness = 2 },
-                                    DataLabelsSize = 12,
+                                    DataLabelsSize = ChartRenderCommsetting.LabelFontSize,
                                     DataLabelsPaint = dataLabelCanShowName ? new SolidColorPaint(paint) { SKTypeface = SKTypeface.FromFamilyName(ChartRenderCommsetting.LabelFontName) } : null,
                                     DataLabelsPosition = LiveChartsCore.Measure.DataLabelsPosition.Top,
                                     DataLabelsFormatter = (value) => getLabelTextFun(value),
@@ -444,7 +444,7 @@ namespace Galtetro.UI.Platform
                                 Rx = 0,
                                 Ry = 0,
 
-                                DataLabelsSize = 12,
+                                DataLabelsSize = ChartRenderCommsetting.LabelFontSize,
                                 DataLabelsPaint = dataLabelCanShowName ? new SolidColorPaint(dataLabelPaint) { SKTypeface = SKTypeface.FromFamilyName(ChartRenderCommsetting.LabelFontName) } : null,
                                 DataLabelsPosition = renderSetting.DataLabelPosition == Model.ChartDataLabelPosition.Inside ? LiveChartsCore.Measure.DataLabelsPosition.Top : LiveChartsCore.Measure.DataLabelsPosition.End,
                                 DataLabelsFormatter = (value) => getLabelTextFun(value),
@@ -534,7 +534,7 @@ namespace Galtetro.UI.Platform
                                 Rx = 0,
                                 Ry = 0,
 
-                                DataLabelsSize = 12,
+                                DataLabelsSize = ChartRenderCommsetting.LabelFontSize,
                                 DataLabelsPaint = dataLabelCanShowName ? new SolidColorPaint(dataLabelColor) { SKTypeface = SKTypeface.FromFamilyName(ChartRenderCommsetting.LabelFontName) } : null,
                                 DataLabelsPosition = renderSetting.DataLabelPosition == Model.ChartDataLabelPosition.Inside ? LiveChartsCore.Measure.DataLabelsPosition.Top : LiveChartsCore.Measure.DataLabelsPosition.End,
                                 DataLabelsFormatter = (value) => getLabelTextFun(value),
@@ -674,7 +674,7 @@ namespace Galtetro.UI.Platform
 
                                 MaxBarWidth = 40,
 
-                                DataLabelsSize = 12,
+                                DataLabelsSize = ChartRenderCommsetting.LabelFontSize,
                                 DataLabelsPaint = dataLabelCanShowName ? new SolidColorPaint(dataLabelColor) { SKTypeface = SKTypeface.FromFamilyName(ChartRenderCommsetting.LabelFontName) } : null,
                                 DataLabelsPosition = !labelsAtRight ? (renderSetting.DataLabelPosition == Model.ChartDataLabelPosition.Inside ? LiveChartsCore.Measure.DataLabelsPosition.Start : LiveChartsCore.Measure.DataLabelsPosition.End) : LiveChartsCore.Measure.DataLabelsPosition.Right,
                                 DataLabelsFormatter = (value) => getLabelTextFun(value),
@@ -855,7 +855,7 @@ namespace Galtetro.UI.Platform
 
                                 MaxBarWidth = 40,
 
-                                DataLabelsSize = 12,
+                                DataLabelsSize = ChartRenderCommsetting.LabelFontSize,
                                 DataLabelsPaint = dataLabelCanShowName ? new SolidColorPaint(dataLabelColor) { SKTypeface = SKTypeface.FromFamilyName(ChartRenderCommsetting.LabelFontName) } : null,
                                 DataLabelsPosition = renderSetting.DataLabelPosition == Model.ChartDataLabelPosition.Inside ? LiveChartsCore.Measure.DataLabelsPosition.Middle : LiveChartsCore.Measure.DataLabelsPosition.End,
                                 DataLabelsTranslate = renderSetting.DataLabelPosition == Model.ChartDataLabelPosition.Inside ? new LvcPoint(1, 0) : (LvcPoint?)null,
@@ -1046,7 +1046,7 @@ namespace Galtetro.UI.Platform
                                     LineSmoothness = 0,
                                     Stroke = new SolidColorPaint(paint) { StrokeThickness = 2 },
 
-                                    DataLabelsSize = 12,
+                                    DataLabelsSize = ChartRenderCommsetting.LabelFontSize,
                                     DataLabelsPaint = dataLabelCanShowName ? new SolidColorPaint(paint) { SKTypeface = SKTypeface.FromFamilyName(ChartRenderCommsetting.LabelFontName) } : null,
                                     DataLabelsPosition = LiveChartsCore.Measure.DataLabelsPosition.Top,
                                     DataLabelsFormatter = (value) => getLabelTextFun(value),
@@ -1066,7 +1066,7 @@ namespace Galtetro.UI.Platform
                                     Rx = 0,
                                     Ry = 0,
 
-                                    DataLabelsSize = 12,
+                                    DataLabelsSize = ChartRenderCommsetting.LabelFontSize,
                                     DataLabelsPaint = dataLabelCanShowName ? new SolidColorPaint(dataLabelPaint) { SKTypeface = SKTypeface.FromFamilyName(ChartRenderCommsetting.LabelFontName) } : null,
                                     DataLabelsPosition = renderSetting.DataLabelPosition == Model.ChartDataLabelPosition.Inside ? LiveChartsCore.Measure.DataLabelsPosition.Top : LiveChartsCore.Measure.DataLabelsPosition.End,
                                     DataLabelsFormatter = (value) => getLabelTextFun(value),

@@ -124,7 +124,7 @@ namespace Galtetro.UI.Platform
                 }
                 if (useLegend)
                 {
-                    target.LegendTextSize = 12;
+                    target.LegendTextSize = ChartRenderCommsetting.LegendTextSize;
                     target.LegendTextPaint = new SolidColorPaint(renderSetting.ChartColorSetting.AxisLabelColor.ToSKColor()) { SKTypeface = SKTypeface.FromFamilyName(ChartRenderCommsetting.LabelFontName) };
                 }
 
@@ -165,7 +165,7 @@ namespace Galtetro.UI.Platform
                             Stroke = null,
                             HoverPushout = renderSetting.PushOut,
                             InnerRadiusRatio = renderSetting.PieRenderType == PieChartRenderType.YuanHuanTu ? 0.55F : 1,
-                            DataLabelsSize = 12,
+                            DataLabelsSize = ChartRenderCommsetting.LabelFontSize,
                             DataLabelsPaint = useDataLabel ? new SolidColorPaint(dataLabelcolor) { SKTypeface = SKTypeface.FromFamilyName(ChartRenderCommsetting.LabelFontName) } : null,
                             DataLabelsPosition = renderSetting.DataLabelPosition == ChartDataLabelPosition.InsideCenter ? PolarLabelsPosition.Middle : PolarLabelsPosition.Outer,
                             DataLabelsFormatter = (point) =>
