@@ -33,7 +33,7 @@ namespace Galtetro.UI.Platform
             // both depend on these indexes.
             AddComboxOption(this._dataLabelPostionCombox, ChartDataLabelPosition.TopEnd, "显示在顶部");
             AddComboxOption(this._dataLabelPostionCombox, ChartDataLabelPosition.BottomEnd, "显示在中间");
-            AddInputRow_Empty(layoutSetting, 10);
+            AddInputRow_Empty(layoutSetting, EmptyRowHeight);
             // Handlers can attach only if the base layout built the content checkboxes before
             // calling this hook.
             if (this._dataLabelContextCheckBox != null)

@@ -33,18 +33,18 @@ namespace Galtetro.UI.Micoat.Audit
 
             //                     新增高度: 1*(25 + 10)= 25+10
 
-            this.AddInputRow_Empty(layoutSetting, 10);
+            this.AddInputRow_Empty(layoutSetting, EmptyRowHeight);
             this.AddInputRow_LineCount(layoutSetting, 25);
-            this.AddInputRow_Empty(layoutSetting, 10);
+            this.AddInputRow_Empty(layoutSetting, EmptyRowHeight);
             this.AddInputRow_DataLabelContext(layoutSetting);
-            this.AddInputRow_Empty(layoutSetting, 10);
+            this.AddInputRow_Empty(layoutSetting, EmptyRowHeight);
             this.OnAddInputRow_DataLabelPosition(layoutSetting);
             this.AddInputRow_Legend(layoutSetting);
 
-            this.AddInputRow_Empty(layoutSetting, 10);
+            this.AddInputRow_Empty(layoutSetting, EmptyRowHeight);
             this.AddInputRow_ShowGridLine(layoutSetting);
 
-            this.AddInputRow_Empty(layoutSetting, 10);
+            this.AddInputRow_Empty(layoutSetting, EmptyRowHeight);
 
             this.AddGroupBar_DataSource(layoutSetting, "数据源", 70);
             this.AddInputRow_Empty(layoutSetting, 5);
