@@ -47,8 +47,7 @@ namespace Galtetro.UI.Platform
                 // image is copied into a bitmap that no longer depends on the stream.
                 using (Bitmap source = new Bitmap(memoryStream))
                 {
-                    Bitmap bitmap = new Bitmap(source);
-                    return bitmap;
+                    return new Bitmap(source);
                 }
             }
         }
@@ -61,8 +60,7 @@ namespace Galtetro.UI.Platform
                 memoryStream.Position = 0;
                 using (Bitmap source = new Bitmap(memoryStream))
                 {
-                    Bitmap bitmap = new Bitmap(source);
-                    return bitmap;
+                    return new Bitmap(source);
                 }
             }
         }
