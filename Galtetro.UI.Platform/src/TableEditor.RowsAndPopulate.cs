@@ -118,12 +118,12 @@ namespace Galtetro.UI.Platform
                 try
                 {
                     int pos = _grid.BodyRow;
-                    int num = (int)countWhatYouWant.Value;
+                    int insertCount = (int)countWhatYouWant.Value;
                     // The model and the grid get the same block of rows at the same position, and
                     // then each new row is populated. PopulateRow relies on both sides having
                     // index i.
-                    Table.Rows.Insert(pos, num);
-                    _grid.QuickInsertRows(pos, num);
+                    Table.Rows.Insert(pos, insertCount);
+                    _grid.QuickInsertRows(pos, insertCount);
                     for (int i = pos; i < pos + countWhatYouWant.Value; i++)
                     {
                         PopulateRow(Table.Rows[i], _grid.BodyGetRow(i));
