@@ -2699,16 +2699,33 @@ namespace Galtetro.UI.Platform
                     _grid.Copy();
                     break;
                 case Keys.Control | Keys.V:
+                    bool pasted = false;
                     try
                     {
+                        // Pasting writes to the grid only, so the grid is loaded with the foot
+                        // values first and every cell the paste changes is copied into its foot
+                        // cell; Populate then redraws the grid from the model.
+                        for (int r = 0; r < _grid.Rows.Count; r++)
+                            for (int c = 0; c < _grid.Cols.Count; c++)
+                                _grid.SetData(r, c, GetCell(r, c).Value, false);
                         _grid.Paste();
+                        for (int r = 0; r < _grid.Rows.Count; r++)
+                            for (int c = 0; c < _grid.Cols.Count; c++)
+                                if (!Equals(_grid[r, c], GetCell(r, c).Value))
+                                {
+                                    GetCell(r, c).Value = _grid[r, c] ?? "";
+                                    pasted = true;
+                                }
                     }
                     catch (Exception ex)
                     {
                         LogWriter.Log(ex, "向表底区粘贴数据时发生了未预期的异常");
                     }
-                    // Pasting writes to the grid only, and Populate then redraws it from the
-                    // model. Pasted values are not copied into the foot cells here.
+                    if (pasted)
+                    {
+                        Foot.Table.TagFootDirty();
+                        _owner.CalcCurrentTable();
+                    }
                     Populate();
                     break;
                 case Keys.Control | Keys.X:

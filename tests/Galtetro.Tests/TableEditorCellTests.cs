@@ -101,6 +101,21 @@ namespace Galtetro.Tests
         }
 
         [Fact]
+        public void TextPastedIntoTheFootIsStored()
+        {
+            var foot = _editor.FootEditor;
+            foot.EnterEdit();
+            foot.View.Select(0, 0);
+            Clipboard.SetText("制表人：王五\t审核人：李四");
+
+            typeof(Control).GetMethod("OnPreviewKeyDown", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                .Invoke(foot.View, new object[] { new PreviewKeyDownEventArgs(Keys.Control | Keys.V) });
+
+            Assert.Equal("制表人：王五", Table.Foot.GetCell(0, 0).Value);
+            Assert.Equal("审核人：李四", Table.Foot.GetCell(0, 1).Value);
+        }
+
+        [Fact]
         public void FootCellsMergedAreSavedAndAnUnindentStopsAtNoMargin()
         {
             var foot = _editor.FootEditor;
