@@ -6,6 +6,7 @@ namespace Galtetro.Model
 {
     public class EquidistanceFilter : FilterBase
     {
+        [Newtonsoft.Json.JsonProperty]
         int value;
         public EquidistanceFilter(int col,int value):base(col)
         {

@@ -6,6 +6,7 @@ namespace Galtetro.Model
 {
     public class PPSFilter : FilterBase
     {
+        [Newtonsoft.Json.JsonProperty]
         int value { get; set; }
         Dictionary<int, object> dic { get; set; }
         public PPSFilter(int col, int value)

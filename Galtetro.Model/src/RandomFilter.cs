@@ -6,6 +6,7 @@ namespace Galtetro.Model
 {
     public class RandomFilter : FilterBase
     {
+        [Newtonsoft.Json.JsonProperty]
         int value;
         public RandomFilter(int col,int value):base(col)
         {

@@ -82,6 +82,14 @@ namespace Galtetro.Tests
             Assert.Equal(filters.filters.Select(f => f.GetType()), loaded.filters.Select(f => f.GetType()));
             Assert.Equal(new[] { FilterRelation.And, FilterRelation.And, FilterRelation.Or }, loaded.filters.Select(f => f.relation).ToArray());
             Assert.Equal(filters.Apply(Source()).OrderBy(k => k), loaded.Apply(Source()).OrderBy(k => k));
+
+            // An extract filter keeps the number of rows it takes.
+            foreach (var extract in new FilterBase[] { new EquidistanceFilter(0, 2), new RandomFilter(0, 2), new PPSFilter(0, 2) })
+            {
+                var reloaded = new C1FlexGridFilters();
+                reloaded.Deserialize(new C1FlexGridFilters().First(extract).Serialize());
+                Assert.Equal(2, reloaded.Apply(Source()).Count);
+            }
         }
     }
 }
