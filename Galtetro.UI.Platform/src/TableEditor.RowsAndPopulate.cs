@@ -193,9 +193,8 @@ namespace Galtetro.UI.Platform
                 }
                 if (first.HostKind == FormulaDependencyObjectKind.Cell)
                 {
-                    // funcTable is null here when the host table is not found, yet this branch
-                    // dereferences it without a check.
-                    Cell funcCell = funcTable.GetCellById(first.HostObject);
+                    // funcTable is null here when the host table is not found.
+                    Cell funcCell = funcTable?.GetCellById(first.HostObject);
                     if (funcCell == null)
                     {
                         strBuilder.Append("相关单元格的单元格运算");
@@ -207,7 +206,7 @@ namespace Galtetro.UI.Platform
                 }
                 else if (first.HostKind == FormulaDependencyObjectKind.Column)
                 {
-                    Column funcColumn = funcTable.Columns.GetById(first.HostObject);
+                    Column funcColumn = funcTable?.Columns.GetById(first.HostObject);
                     if (funcColumn == null)
                     {
                         strBuilder.Append("相关列的列运算");
