@@ -313,6 +313,7 @@ namespace Galtetro.UI.Platform
             {
                 _grid.FilterManager.Execute();
             }
+            CalcCurrentTable();
             DoLayout();
         }
 

@@ -54,6 +54,16 @@ namespace Galtetro.Tests
         }
 
         [Fact]
+        public void DeletingARowRecalculatesTheTotal()
+        {
+            _editor.Select(2, 0, 2, 0);
+            _editor.RemoveRows();
+
+            Assert.Equal(304d, Convert.ToDouble(Table[3, 3].Value));
+            Assert.Equal(1256d, Convert.ToDouble(Table[3, 5].Value));
+        }
+
+        [Fact]
         public void TheRibbonsBoldButtonBoldsOnlyTheSelectedCells()
         {
             _editor.Select(1, 1, 2, 2);
