@@ -2699,12 +2699,11 @@ namespace Galtetro.UI.Platform
                     _grid.Copy();
                     break;
                 case Keys.Control | Keys.V:
-                    bool pasted = false;
                     try
                     {
-                        // Pasting writes to the grid only, so the grid is loaded with the foot
-                        // values first and every cell the paste changes is copied into its foot
-                        // cell; Populate then redraws the grid from the model.
+                        // Pasting writes to the grid only and raises no AfterEdit, so the grid is
+                        // loaded with the foot values first and the edit handler is called for
+                        // every cell the paste changes; Populate then redraws it from the model.
                         for (int r = 0; r < _grid.Rows.Count; r++)
                             for (int c = 0; c < _grid.Cols.Count; c++)
                                 _grid.SetData(r, c, GetCell(r, c).Value, false);
@@ -2712,19 +2711,11 @@ namespace Galtetro.UI.Platform
                         for (int r = 0; r < _grid.Rows.Count; r++)
                             for (int c = 0; c < _grid.Cols.Count; c++)
                                 if (!Equals(_grid[r, c], GetCell(r, c).Value))
-                                {
-                                    GetCell(r, c).Value = _grid[r, c] ?? "";
-                                    pasted = true;
-                                }
+                                    _grid_AfterEdit(_grid, new RowColEventArgs(r, c));
                     }
                     catch (Exception ex)
                     {
                         LogWriter.Log(ex, "向表底区粘贴数据时发生了未预期的异常");
-                    }
-                    if (pasted)
-                    {
-                        Foot.Table.TagFootDirty();
-                        _owner.CalcCurrentTable();
                     }
                     Populate();
                     break;
